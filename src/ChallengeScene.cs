@@ -7,13 +7,11 @@ using System.Threading;
 
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.SceneManagement;
 using Sfs2X;
 using Sfs2X.Core;
 using Sfs2X.Entities;
 using Sfs2X.Entities.Data;
 using Sfs2X.Requests;
-using UnityEngine.EventSystems;
 using Sfs2X.Util;
 
 public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListener {

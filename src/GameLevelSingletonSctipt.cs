@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Sfs2X.Requests;
 using Sfs2X.Entities.Data;

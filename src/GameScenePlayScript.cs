@@ -11,7 +11,6 @@ using Sfs2X.Util;
 using UnityEngine;
 using System.Security.Cryptography;
 using ArabicSupport;
-using Stores;
 using Sfs2X.Entities.Variables;
 using Facebook.Unity;
 using Firebase.Analytics;

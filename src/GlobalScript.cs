@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using SmartLocalization;
 using System;
@@ -7,7 +6,6 @@ using System.Collections;
 using System.IO;
 using Sfs2X;
 using UnityEngine.Purchasing;
-using UnityEngine.Networking;
 using System.Net;
 using System.Linq;
 #if UNITY_ANDROID
@@ -283,7 +281,8 @@ public class GlobalScript : MonoBehaviour {
 		MultiGameScene,
 		ChallengeView,
 		inviteFriendsView,
-		NewStoreScene
+		NewStoreScene,
+		LobbyScene = 1, MultiGameModeScene = 2, MapGameModeScene = 4
 	}
 	public enum Scenes
 	{

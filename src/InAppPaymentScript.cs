@@ -12,10 +12,8 @@ using ArabicSupport;
 using Firebase;
 using Firebase.Analytics;
 using SmartLocalization;
-using UnityEngine.SceneManagement;
 
 using CompleteProject;
-using UnityEngine.EventSystems;
 
 public class InAppPaymentScript : MonoBehaviour
 {

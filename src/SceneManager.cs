@@ -1,5 +1,3 @@
-using Boomlagoon.JSON;
-using HutongGames.PlayMaker;
 using SmartLocalization;
 using Sfs2X;
 using Sfs2X.Core;
@@ -10,8 +8,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 

@@ -11,7 +11,6 @@ using Sfs2X.Entities.Data;
 using Sfs2X.Requests;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.SceneManagement;
 using Sfs2X.Entities;
 
 /// <summary>

@@ -1,0 +1,181 @@
+// The start: does the engine player's part. It builds the one scene, registers every view and
+// popup prefab with the scripts it holds, starts the game-server stand-in with a server script,
+// runs frames and serves the console commands (wait, screen, click, press, type, server, quit).
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Stubs.Server;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class GamePlayer
+{
+    public static void Register()
+    {
+        Engine.RegisterPrefab("SplashScene", typeof(SplashSceneScript));
+        Engine.RegisterPrefab("LoginScene", typeof(LoginSceneScript));
+        Engine.RegisterPrefab("SilentScene", typeof(SilentLogin));
+        Engine.RegisterPrefab("LobbyView", typeof(LobbyScene), typeof(PagerScript), typeof(TuroialsScript), typeof(DynamicScrollView));
+        Engine.RegisterPart("LobbyView", "titleBar", typeof(titleBarScript));
+        Engine.RegisterPrefab("MapScene", typeof(GameControl), typeof(GameLevelSingletonSctipt), typeof(LevelControl));
+        Engine.RegisterPart("MapScene", "titleBar", typeof(titleBarScript));
+        Engine.RegisterPrefab("SingleModeScene", typeof(SingleModeScript));
+        Engine.RegisterPart("SingleModeScene", "titleBar", typeof(titleBarScript));
+        Engine.RegisterPrefab("MultiGameScene - Panel", typeof(GameScenePlayScript), typeof(GameSceneHexas), typeof(GameSceneTimerScript),
+            typeof(GameSceneTurnScript), typeof(GameSceneQuestionScript), typeof(GameSceneWeaponsScript), typeof(GameScenePlayersScript),
+            typeof(GameSceneSettingsScript), typeof(MGParicleSystem));
+        Engine.RegisterPart("MultiGameScene - Panel", "titleBar", typeof(titleBarScript));
+        Engine.RegisterPart("MultiGameScene - Panel", "resultPanel", typeof(GameSceneResultScript));
+        Engine.RegisterPrefab("WaitingView", typeof(WaitingScene));
+        Engine.RegisterPrefab("ChallengeView", typeof(ChallengeScene), typeof(InputFieldSimulator), typeof(androidInputReshaper));
+        Engine.RegisterPrefab("Top-10View", typeof(Top10));
+        Engine.RegisterPrefab("ProfileView", typeof(ProfileSceneSript));
+        Engine.RegisterPrefab("NotificationView", typeof(NotificationsScript));
+        Engine.RegisterPrefab("inviteFriendsView", typeof(InviteScene));
+        Engine.RegisterPrefab("newStore", typeof(newStoreScript));
+        Engine.RegisterPart("newStore", "rewardPanel", typeof(RewardScript));
+        Engine.RegisterPrefab("NewStoreScene", typeof(Store));
+        Engine.RegisterPrefab("Free Coins - Panel", typeof(FreeCoinsScript));
+        Engine.RegisterPrefab("Mail - Panel", typeof(MailConfirmationScript));
+        Engine.RegisterPrefab("QuestionForm - Panel", typeof(QuestionFormScript));
+        Engine.RegisterPrefab("GPS - Panel", typeof(GPSScript));
+        Engine.RegisterPrefab("Congratulation - Panel", typeof(CongratzScript));
+        Engine.RegisterPrefab("Gift Timer - Panel", typeof(HeartTimerScript));
+        Engine.RegisterPrefab("Reward - Panel", typeof(RewardScript));
+        Engine.RegisterPrefab("TutorialnewFeatures - Panel", typeof(pagerscriptfornewfeatures));
+        Engine.RegisterPrefab("Tutorial - Panel (1)", typeof(TutorialScript));
+        Engine.RegisterPrefab("leagueTutorial - Panel", typeof(TutorialScript));
+        Engine.RegisterPrefab("HexaCell", typeof(HexaCell));
+        Engine.RegisterPrefab("HexaCell-New", typeof(HexaCell_NEW));
+    }
+
+    // the one scene, as its file would build it
+    public static void Boot(string serverScript)
+    {
+        Engine.Reset();
+        GlobalScript.sceneManager = null;
+        Register();
+        GameServer.Reset();
+        if (serverScript != null)
+            GameServer.Start(Firebase.RemoteConfig.FirebaseRemoteConfig.GetValue("HostIP").StringValue,
+                int.Parse(Firebase.RemoteConfig.FirebaseRemoteConfig.GetValue("ServerPort").StringValue), serverScript);
+        BuildScene();
+        Application.Reload = BuildScene;
+    }
+
+    static void BuildScene()
+    {
+        Engine.Spawn("lobbyMusic", typeof(AudioSource), typeof(backgroundMusic));
+        Engine.Spawn("InApp - Payment", typeof(InAppPaymentScript), typeof(CompleteProject.Purchaser));
+        GameObject camera = Engine.Spawn("Main Camera", typeof(Camera), typeof(AudioSource), typeof(Blur), typeof(VideoAdsScript),
+            typeof(SceneManager), typeof(InviteFriendsScript));
+        camera.tag = "MainCamera";
+    }
+
+    public static void Main(string[] args)
+    {
+        Boot(args.Length > 0 ? args[0] : null);
+        Engine.Run(0.1f);
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            if (line.Trim() == "quit") break;
+            Execute(line, Console.Out);
+        }
+        Engine.Quit();
+    }
+
+    public static void Execute(string line, TextWriter output)
+    {
+        string[] parts = line.Trim().Split(new[] { ' ' }, 2);
+        string rest = parts.Length > 1 ? parts[1] : "";
+        switch (parts[0])
+        {
+            case "": break;
+            case "wait": Engine.Run(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); break;
+            case "screen": Screen(output); break;
+            case "click": Act(output, () => Click(rest, output)); break;
+            case "press": Act(output, () => Press(rest, output)); break;
+            case "type": Act(output, () => Type(rest, output)); break;
+            case "server": Act(output, () => GameServer.Push(rest)); break;
+            case "quit": Engine.Quit(); break;
+            default: output.WriteLine("unknown command: " + parts[0]); break;
+        }
+    }
+
+    // an action runs inside the frame loop, then a frame passes
+    static void Act(TextWriter output, Action action)
+    {
+        try { action(); }
+        catch (TargetInvocationException ex) { Engine.Report(ex.InnerException ?? ex); }
+        catch (Exception ex) { Engine.Report(ex); }
+        Engine.Frame();
+    }
+
+    static string Path(Component c)
+    {
+        return Engine.PathOf(c.gameObject).Replace("/Main Camera/parentPanel/", "/").Replace("/Main Camera/toastsPanel/", "/");
+    }
+
+    // the open views and popups: what is under the scene manager's view and toast panels
+    static void Screen(TextWriter output)
+    {
+        SceneManager manager = GlobalScript.sceneManager;
+        if (manager == null) return;
+        foreach (GameObject go in Engine.AllObjects().Where(g => g.activeInHierarchy
+            && (g.transform.IsChildOf(manager.parentPanel.transform) || g.transform.IsChildOf(manager.toastsPanel.transform)) && g != manager.parentPanel.gameObject && g != manager.toastsPanel.gameObject))
+        {
+            if (go.transform.parent == manager.parentPanel.transform || go.transform.parent == manager.toastsPanel.transform)
+                output.WriteLine("== " + go.name + " ==");
+            foreach (Component c in go.GetComponents<Component>())
+            {
+                if (c is Text t && t.enabled && t.text.Length > 0) output.WriteLine(Path(c) + ": " + t.text);
+                else if (c is Button b && b.enabled) output.WriteLine(Path(c) + " [button" + (b.interactable ? "" : ", disabled") + "]");
+                else if (c is Toggle g && g.enabled) output.WriteLine(Path(c) + " [toggle " + (g.isOn ? "on" : "off") + "]");
+                else if (c is InputField f && f.enabled) output.WriteLine(Path(c) + " [input] " + f.text);
+            }
+        }
+    }
+
+    static T Named<T>(string name) where T : Component
+    {
+        return Engine.AllObjects().Where(g => g.activeInHierarchy && (g.name == name || Engine.PathOf(g).EndsWith("/" + name)))
+            .Select(g => g.GetComponents<T>().FirstOrDefault()).LastOrDefault(c => c != null);
+    }
+
+    static void Click(string name, TextWriter output)
+    {
+        Button button = Named<Button>(name);
+        Toggle toggle = Named<Toggle>(name);
+        if (button != null && button.interactable) button.onClick.Invoke();
+        else if (toggle != null && toggle.interactable) toggle.isOn = !toggle.isOn;
+        else output.WriteLine("no active button or toggle: " + name);
+    }
+
+    static void Press(string rest, TextWriter output)
+    {
+        string[] parts = rest.Split(new[] { ' ' }, 2);
+        string[] target = parts[0].Split('.');
+        MonoBehaviour script = Engine.AllObjects().Where(g => g.activeInHierarchy)
+            .SelectMany(g => g.GetComponents<MonoBehaviour>()).LastOrDefault(m => m.GetType().Name == target[0] && m.enabled);
+        if (script == null) { output.WriteLine("no active script: " + target[0]); return; }
+        MethodInfo method = script.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+            .FirstOrDefault(m => m.Name == target[1] && m.GetParameters().Length == (parts.Length > 1 ? 1 : 0));
+        if (method == null) { output.WriteLine("no method: " + parts[0]); return; }
+        object[] args = parts.Length > 1 ? new[] { Convert.ChangeType(parts[1], method.GetParameters()[0].ParameterType) } : new object[0];
+        object result = method.Invoke(script, args);
+        if (result is System.Collections.IEnumerator routine) script.StartCoroutine(routine);
+    }
+
+    static void Type(string rest, TextWriter output)
+    {
+        string[] parts = rest.Split(new[] { ' ' }, 2);
+        string text = parts.Length > 1 ? parts[1] : "";
+        if (BridgeClass.KeyboardOpen) { BridgeClass.TypeText(text); return; }
+        InputField field = Named<InputField>(parts[0]);
+        if (field == null) { output.WriteLine("no active input field: " + parts[0]); return; }
+        field.text = text;
+        field.onEndEdit.Invoke(text);
+    }
+}

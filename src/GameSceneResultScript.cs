@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class GameSceneResultScript : MonoBehaviour
+{
+    public void showFinalResultView(bool isWinner, bool isDraw)
+    {
+    }
+}

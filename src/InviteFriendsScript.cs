@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class InviteFriendsScript : MonoBehaviour
+{
+    public void inviteFriends()
+    {
+    }
+}

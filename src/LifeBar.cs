@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class LifeBar : MonoBehaviour
+{
+    public int to;
+}

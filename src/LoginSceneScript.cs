@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class LoginSceneScript : MonoBehaviour
+{
+    public static bool connectionFailed = false;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class RewardScript : MonoBehaviour
+{
+    public int rewardValue;
+    public Sprite rewardImage;
+}

@@ -1,0 +1,261 @@
+// Stand-in for the Facebook SDK for Unity (namespace Facebook.Unity): FB, its delegates and
+// results, AccessToken and HttpMethod, as src calls them. Sign-in gives the test account of
+// stubs/Facebook/account.json; every answer arrives on the next engine frame.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using UnityEngine;
+
+namespace Facebook.Unity
+{
+    public delegate void InitDelegate();
+
+    public delegate void HideUnityDelegate(bool isUnityShown);
+
+    public delegate void FacebookDelegate<T>(T result) where T : IResult;
+
+    public enum HttpMethod { GET, POST, DELETE }
+
+    public interface IResult
+    {
+        string Error { get; }
+        string RawResult { get; }
+        bool Cancelled { get; }
+    }
+
+    public interface ILoginResult : IResult { }
+
+    public interface IGraphResult : IResult { }
+
+    public interface IShareResult : IResult
+    {
+        string PostId { get; }
+    }
+
+    public class AccessToken
+    {
+        internal AccessToken(string tokenString) { TokenString = tokenString; }
+
+        public static AccessToken CurrentAccessToken { get; internal set; }
+
+        public string TokenString { get; }
+    }
+
+    /// <summary>One answer of the stand-in; it is every kind of result src reads.</summary>
+    internal sealed class FacebookResult : ILoginResult, IGraphResult, IShareResult
+    {
+        public string Error { get; set; }
+        public string RawResult { get; set; }
+        public bool Cancelled { get; set; }
+        public string PostId { get; set; }
+    }
+
+    /// <summary>The test account signed in with (stubs/Facebook/account.json).</summary>
+    public class FacebookAccount
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+        public string Email { get; set; }
+        public string Token { get; set; }
+        public List<Dictionary<string, object>> Friends { get; set; } = new List<Dictionary<string, object>>();
+    }
+
+    /// <summary>Settings and records of the stand-in, for tests and the console.</summary>
+    public static class FacebookSettings
+    {
+        static FacebookAccount account;
+
+        public static string AccountFile =>
+            Path.Combine(AppContext.BaseDirectory, "stubs", "Facebook", "account.json");
+
+        /// <summary>The account sign-in gives; read from AccountFile when first needed.</summary>
+        public static FacebookAccount Account
+        {
+            get
+            {
+                if (account == null)
+                {
+                    account = JsonSerializer.Deserialize<FacebookAccount>(File.ReadAllText(AccountFile),
+                        new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
+                }
+                return account;
+            }
+            set { account = value; }
+        }
+
+        /// <summary>When true, sign-in answers as if the person closed the dialog.</summary>
+        public static bool CancelLogin;
+
+        /// <summary>When true, the share dialog answers cancelled.</summary>
+        public static bool CancelShare;
+
+        /// <summary>Every link shared, in order.</summary>
+        public static readonly List<SharedLink> Shares = new List<SharedLink>();
+    }
+
+    public sealed class SharedLink
+    {
+        public Uri ContentUrl;
+        public string Title;
+        public string Description;
+        public Uri PhotoUrl;
+        public string PostId;
+    }
+
+    public static class FB
+    {
+        public static bool IsInitialized { get; private set; }
+
+        public static bool IsLoggedIn { get; private set; }
+
+        public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
+        {
+            Engine.Post(() =>
+            {
+                IsInitialized = true;
+                onInitComplete?.Invoke();
+            });
+        }
+
+        public static void ActivateApp()
+        {
+            RequireInit();
+        }
+
+        public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
+        {
+            RequireInit();
+            var granted = (permissions ?? Enumerable.Empty<string>()).ToList();
+            Engine.Post(() =>
+            {
+                var result = new FacebookResult();
+                if (FacebookSettings.CancelLogin)
+                {
+                    result.Cancelled = true;
+                    result.RawResult = "{\"cancelled\":true}";
+                }
+                else
+                {
+                    var account = FacebookSettings.Account;
+                    AccessToken.CurrentAccessToken = new AccessToken(account.Token);
+                    IsLoggedIn = true;
+                    result.RawResult = JsonSerializer.Serialize(new Dictionary<string, object>
+                    {
+                        ["user_id"] = account.Id,
+                        ["access_token"] = account.Token,
+                        ["granted_permissions"] = granted,
+                    });
+                }
+                callback?.Invoke(result);
+            });
+        }
+
+        public static void LogOut()
+        {
+            IsLoggedIn = false;
+            AccessToken.CurrentAccessToken = null;
+        }
+
+        /// <summary>
+        /// Answers "me" (id and name), "me?fields=a,b" (those fields of the account) and
+        /// "me/friends" (the account's friend list); other paths answer an error.
+        /// </summary>
+        public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
+        {
+            RequireInit();
+            Engine.Post(() => callback?.Invoke(Graph(query)));
+        }
+
+        public static void ShareLink(Uri contentURL = null, string contentTitle = "", string contentDescription = "", Uri photoURL = null, FacebookDelegate<IShareResult> callback = null)
+        {
+            RequireInit();
+            Engine.Post(() =>
+            {
+                var result = new FacebookResult();
+                if (FacebookSettings.CancelShare)
+                {
+                    result.Cancelled = true;
+                    result.RawResult = "{\"cancelled\":true}";
+                }
+                else
+                {
+                    var postId = FacebookSettings.Account.Id + "_" + (FacebookSettings.Shares.Count + 1);
+                    FacebookSettings.Shares.Add(new SharedLink
+                    {
+                        ContentUrl = contentURL, Title = contentTitle, Description = contentDescription,
+                        PhotoUrl = photoURL, PostId = postId,
+                    });
+                    result.PostId = postId;
+                    result.RawResult = "{\"postId\":\"" + postId + "\"}";
+                }
+                callback?.Invoke(result);
+            });
+        }
+
+        static void RequireInit()
+        {
+            if (!IsInitialized)
+                throw new InvalidOperationException("Facebook object is not yet loaded.  Did you call FB.Init()?");
+        }
+
+        static FacebookResult Graph(string query)
+        {
+            if (!IsLoggedIn)
+                return GraphError("An active access token must be used to query information about the current user.");
+            var account = FacebookSettings.Account;
+            var parts = (query ?? "").Trim().TrimStart('/').Split('?', 2);
+            var path = parts[0].TrimEnd('/');
+            string fields = null;
+            if (parts.Length > 1)
+            {
+                foreach (var pair in parts[1].Split('&'))
+                {
+                    var kv = pair.Split('=', 2);
+                    if (kv[0] == "fields" && kv.Length > 1) fields = Uri.UnescapeDataString(kv[1]);
+                }
+            }
+
+            object body;
+            if (path == "me" || path == account.Id)
+            {
+                var all = new Dictionary<string, object> { ["id"] = account.Id, ["name"] = account.Name, ["email"] = account.Email };
+                var wanted = fields == null ? new[] { "id", "name" } : fields.Split(',').Select(f => f.Trim());
+                var answer = new Dictionary<string, object>();
+                foreach (var f in wanted)
+                {
+                    if (all.TryGetValue(f, out var v) && v != null) answer[f] = v;
+                }
+                if (!answer.ContainsKey("id")) answer["id"] = account.Id;
+                body = answer;
+            }
+            else if (path == "me/friends" || path == account.Id + "/friends")
+            {
+                var friends = account.Friends ?? new List<Dictionary<string, object>>();
+                body = new Dictionary<string, object>
+                {
+                    ["data"] = friends,
+                    ["summary"] = new Dictionary<string, object> { ["total_count"] = friends.Count },
+                };
+            }
+            else
+            {
+                return GraphError("Unsupported get request: " + query);
+            }
+            return new FacebookResult { RawResult = JsonSerializer.Serialize(body) };
+        }
+
+        static FacebookResult GraphError(string message)
+        {
+            return new FacebookResult
+            {
+                Error = message,
+                RawResult = JsonSerializer.Serialize(new Dictionary<string, object>
+                {
+                    ["error"] = new Dictionary<string, object> { ["message"] = message, ["type"] = "OAuthException" },
+                }),
+            };
+        }
+    }
+}

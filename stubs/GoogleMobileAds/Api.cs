@@ -1,0 +1,107 @@
+// Stand-in for the Google Mobile Ads Unity plugin (namespace GoogleMobileAds.Api): MobileAds,
+// AdRequest, the rewarded video ad and its event arguments, as src uses them. src/GoogleMobileAds
+// keeps its own types (Gender, NativeAdType, the client interfaces). No ad is fetched: LoadAd
+// answers "loaded" on the next engine frame, and Show plays the whole ad on the next frame,
+// raising opening, started, rewarded and closed in that order.
+using System;
+using UnityEngine;
+
+namespace GoogleMobileAds.Api
+{
+    public static class MobileAds
+    {
+        public static void Initialize(string appId)
+        {
+        }
+    }
+
+    public class AdRequest
+    {
+        AdRequest() { }
+
+        public class Builder
+        {
+            public AdRequest Build()
+            {
+                return new AdRequest();
+            }
+        }
+    }
+
+    public class Reward : EventArgs
+    {
+        public string Type { get; set; }
+        public double Amount { get; set; }
+    }
+
+    public class AdFailedToLoadEventArgs : EventArgs
+    {
+        public string Message { get; set; }
+    }
+
+    public class CustomNativeEventArgs : EventArgs
+    {
+    }
+
+    public class RewardBasedVideoAd
+    {
+        public static RewardBasedVideoAd Instance { get; } = new RewardBasedVideoAd();
+
+        /// <summary>The reward an ad gives when watched.</summary>
+        public static string RewardType = "coins";
+        public static double RewardAmount = 1;
+
+        /// <summary>When set, loading fails with this message (no fill, no network...).</summary>
+        public static string LoadError;
+
+        /// <summary>How many ads have been shown.</summary>
+        public static int AdsShown;
+
+        bool loaded;
+
+        RewardBasedVideoAd() { }
+
+        public event EventHandler<EventArgs> OnAdLoaded;
+        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+        public event EventHandler<EventArgs> OnAdOpening;
+        public event EventHandler<EventArgs> OnAdStarted;
+        public event EventHandler<Reward> OnAdRewarded;
+        public event EventHandler<EventArgs> OnAdClosed;
+
+        public void LoadAd(AdRequest request, string adUnitId)
+        {
+            Engine.Post(() =>
+            {
+                if (LoadError != null)
+                {
+                    loaded = false;
+                    OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = LoadError });
+                }
+                else
+                {
+                    loaded = true;
+                    OnAdLoaded?.Invoke(this, EventArgs.Empty);
+                }
+            });
+        }
+
+        public void Show()
+        {
+            if (!loaded)
+            {
+                Debug.Log("RewardBasedVideoAd: the ad is not ready to be shown");
+                return;
+            }
+            loaded = false;
+            AdsShown++;
+            var reward = new Reward { Type = RewardType, Amount = RewardAmount };
+            Engine.Post(() =>
+            {
+                OnAdOpening?.Invoke(this, EventArgs.Empty);
+                OnAdStarted?.Invoke(this, EventArgs.Empty);
+                OnAdRewarded?.Invoke(this, reward);
+                OnAdClosed?.Invoke(this, EventArgs.Empty);
+            });
+        }
+    }
+}

@@ -1,0 +1,213 @@
+// Stand-in for BridgeClass, the game's Android plug-in bridge (mail, local notifications, GPS
+// settings, native keyboard, store prices and purchases, app version, analytics). Requests are
+// recorded in public static lists; answers go, as the plug-in's did, to a named object's method on
+// the next engine frame. Purchases answer unpaid.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public static class BridgeClass
+{
+    public sealed class Mail
+    {
+        public string To, Language, Text, Screen;
+    }
+
+    public sealed class Notification
+    {
+        /// <summary>"hearts", "map" or "reminder".</summary>
+        public string Kind;
+        /// <summary>When it fires, as the caller gave it (days for reminders; minutes or seconds
+        /// for hearts and map, depending on the caller).</summary>
+        public int Delay;
+        public string Message;
+        public string ObjectName;
+    }
+
+    public sealed class PurchaseRequest
+    {
+        public string Sku, Type, ObjectName, Screen;
+    }
+
+    // ---- records ----
+
+    public static readonly List<Mail> Mails = new List<Mail>();
+    public static readonly List<Notification> Notifications = new List<Notification>();
+    public static readonly List<PurchaseRequest> Purchases = new List<PurchaseRequest>();
+    /// <summary>Event names given to DoLogEvent.</summary>
+    public static readonly List<string> LoggedEvents = new List<string>();
+    /// <summary>How many times the GPS settings page was opened.</summary>
+    public static int GpsSettingsOpened;
+
+    // ---- settings ----
+
+    static string storeVersion;
+
+    /// <summary>The version the store has: set here, else $GAME_STORE_VERSION, else Application.version.</summary>
+    public static string StoreVersion
+    {
+        get => storeVersion ?? Environment.GetEnvironmentVariable("GAME_STORE_VERSION") ?? Application.version;
+        set => storeVersion = value;
+    }
+
+    /// <summary>What the GPS settings page answers when the person comes back: "cancel" keeps
+    /// location off; anything else means it was switched on.</summary>
+    public static string GpsSettingsAnswer = "enabled";
+
+    /// <summary>Store prices by SKU that getPricesList reports; SKUs without one get no price.</summary>
+    public static readonly Dictionary<string, string> StorePrices = new Dictionary<string, string>();
+
+    /// <summary>Empties the records and puts the settings and the keyboard back as they start.</summary>
+    public static void Reset()
+    {
+        Mails.Clear();
+        Notifications.Clear();
+        Purchases.Clear();
+        LoggedEvents.Clear();
+        GpsSettingsOpened = 0;
+        storeVersion = null;
+        GpsSettingsAnswer = "enabled";
+        StorePrices.Clear();
+        KeyboardOpen = false;
+        KeyboardObject = null;
+        CurrentText = string.Empty;
+    }
+
+    // ---- mail ----
+
+    public static void SendMail(string to, string language, string text, string screen)
+    {
+        Mails.Add(new Mail { To = to, Language = language, Text = text, Screen = screen });
+        Console.WriteLine("mail: to " + to + " subject " + screen + " (" + language + "): " + text);
+    }
+
+    // ---- local notifications ----
+
+    public static void setHeartLocalNotification(int delay, string message, string objectName)
+    {
+        Notifications.Add(new Notification { Kind = "hearts", Delay = delay, Message = message, ObjectName = objectName });
+    }
+
+    public static void setMapLocalNotification(int delay, string message, string objectName)
+    {
+        Notifications.Add(new Notification { Kind = "map", Delay = delay, Message = message, ObjectName = objectName });
+    }
+
+    public static void localNotification(int[] fireDays, string[] messages)
+    {
+        for (int i = 0; i < fireDays.Length && i < messages.Length; i++)
+        {
+            Notifications.Add(new Notification { Kind = "reminder", Delay = fireDays[i], Message = messages[i] });
+        }
+    }
+
+    // ---- GPS ----
+
+    /// <summary>Opens the location settings; on the way back the page answers
+    /// gpsPluginCallback(GpsSettingsAnswer) to the object.</summary>
+    public static void OpenGPSSettingsView(string objectName)
+    {
+        GpsSettingsOpened++;
+        Debug.Log("BridgeClass: location settings opened");
+        var answer = GpsSettingsAnswer;
+        Answer(objectName, "gpsPluginCallback", answer);
+    }
+
+    // ---- native keyboard ----
+
+    public static bool KeyboardOpen { get; private set; }
+
+    /// <summary>The object that opened the keyboard.</summary>
+    public static string KeyboardObject { get; private set; }
+
+    public static string CurrentText { get; private set; } = string.Empty;
+
+    public static void ToggleKeyBoard(bool open, string objectName)
+    {
+        KeyboardOpen = open;
+        KeyboardObject = objectName;
+    }
+
+    public static void ClearText()
+    {
+        CurrentText = string.Empty;
+    }
+
+    public static string GetCurrentText()
+    {
+        return CurrentText;
+    }
+
+    /// <summary>
+    /// Types into the open keyboard: it then holds text, which androidInputReshaper reads each
+    /// frame through GetCurrentText. With done, the person also presses Done: the keyboard closes
+    /// and the PlayerPrefs key "InputField" is set to 1, the plug-in's done signal. Answers false
+    /// when no keyboard is open.
+    /// </summary>
+    public static bool TypeText(string text, bool done = true)
+    {
+        if (!KeyboardOpen) return false;
+        CurrentText = text ?? string.Empty;
+        if (done)
+        {
+            KeyboardOpen = false;
+            PlayerPrefs.SetInt("InputField", 1);
+            PlayerPrefs.Save();
+        }
+        return true;
+    }
+
+    // ---- app and store ----
+
+    /// <summary>Asks the store for its version of the app: answers StoreVersion to the object's method.</summary>
+    public static void getApplicationVersion(string objectName, string method, string storeUrl)
+    {
+        Answer(objectName, method, StoreVersion);
+    }
+
+    /// <summary>How the app was launched (from which notification). A plain launch: nothing to
+    /// answer, and no object in src has a method for it.</summary>
+    public static void getSceneType(string objectName)
+    {
+    }
+
+    /// <summary>Answers recieve_product("sku,price") for each SKU of the comma-separated list
+    /// that has a price in StorePrices, then recieve_product("finish").</summary>
+    public static void getPricesList(string skus, string objectName)
+    {
+        foreach (var sku in (skus ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+        {
+            if (StorePrices.TryGetValue(sku.Trim(), out var price))
+                Answer(objectName, "recieve_product", sku.Trim() + "," + price);
+        }
+        Answer(objectName, "recieve_product", "finish");
+    }
+
+    /// <summary>Starts a purchase. Nothing is paid here: the object's purchase callback,
+    /// pluginCallBack, gets an error.</summary>
+    public static void sendInapp(string sku, string type, string objectName, string screen)
+    {
+        Purchases.Add(new PurchaseRequest { Sku = sku, Type = type, ObjectName = objectName, Screen = screen });
+        Answer(objectName, "pluginCallBack", "Error: the purchase of " + sku + " was not completed");
+    }
+
+    // ---- analytics ----
+
+    public static void DoLogEvent(string eventName)
+    {
+        LoggedEvents.Add(eventName);
+    }
+
+    /// <summary>Sends value to the named object's method on the next frame, as UnitySendMessage does.</summary>
+    static void Answer(string objectName, string method, string value)
+    {
+        Engine.Post(() =>
+        {
+            var target = GameObject.Find(objectName);
+            if (target == null)
+                Debug.LogWarning("BridgeClass: no object named " + objectName + " for " + method);
+            else
+                target.SendMessage(method, value);
+        });
+    }
+}

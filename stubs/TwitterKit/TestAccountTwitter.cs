@@ -1,0 +1,133 @@
+// Stand-in for Twitter Kit's native platform (an implementation of src/TwitterKit/Internal/
+// ITwitter.cs): sign-in gives the test account of stubs/TwitterKit/account.json, and Compose
+// posts nothing but keeps the tweet in Tweets. Answers arrive on the next engine frame.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+using TwitterKit.Unity;
+using UnityEngine;
+
+namespace TwitterKit.Internal
+{
+    /// <summary>The settings file: the app's consumer key pair and the test account.</summary>
+    public class TwitterAccount
+    {
+        public string ConsumerKey { get; set; }
+        public string ConsumerSecret { get; set; }
+        public long UserId { get; set; }
+        public string UserName { get; set; }
+        public string Token { get; set; }
+        public string Secret { get; set; }
+    }
+
+    public sealed class Tweet
+    {
+        public string UserName;
+        public string ImageUri;
+        public string Text;
+        public string[] Hashtags;
+        public string TweetId;
+    }
+
+    public class TestAccountTwitter : ITwitter
+    {
+        static TwitterAccount account;
+        static TwitterSession session;
+        static bool initialized;
+
+        public static string AccountFile =>
+            Path.Combine(AppContext.BaseDirectory, "stubs", "TwitterKit", "account.json");
+
+        /// <summary>The settings; read from AccountFile when first needed.</summary>
+        public static TwitterAccount Account
+        {
+            get
+            {
+                if (account == null)
+                {
+                    account = JsonSerializer.Deserialize<TwitterAccount>(File.ReadAllText(AccountFile),
+                        new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
+                }
+                return account;
+            }
+            set { account = value; }
+        }
+
+        /// <summary>When set, sign-in fails with this error.</summary>
+        public static ApiError LoginError;
+
+        /// <summary>When true, the composer answers as if the person cancelled it.</summary>
+        public static bool CancelCompose;
+
+        /// <summary>Every tweet posted, in order.</summary>
+        public static readonly List<Tweet> Tweets = new List<Tweet>();
+
+        public void Init(string consumerKey, string consumerSecret)
+        {
+            initialized = !string.IsNullOrEmpty(consumerKey) && !string.IsNullOrEmpty(consumerSecret);
+        }
+
+        public void LogIn()
+        {
+            Engine.Post(() =>
+            {
+                if (!initialized)
+                {
+                    Twitter.LoginFailed(new ApiError { code = -1, message = "Twitter Kit has not been initialized" });
+                }
+                else if (LoginError != null)
+                {
+                    Twitter.LoginFailed(LoginError);
+                }
+                else
+                {
+                    var a = Account;
+                    session = new TwitterSession
+                    {
+                        id = a.UserId,
+                        userName = a.UserName,
+                        authToken = new TwitterAuthToken { token = a.Token, secret = a.Secret },
+                    };
+                    Twitter.LoginCompleted(session);
+                }
+            });
+        }
+
+        public void LogOut()
+        {
+            session = null;
+        }
+
+        public TwitterSession Session()
+        {
+            return session;
+        }
+
+        public void RequestEmail(TwitterSession session)
+        {
+            // src never asks for the e-mail address.
+        }
+
+        public void Compose(TwitterSession session, string imageUri, string text, string[] hashtags)
+        {
+            Engine.Post(() =>
+            {
+                if (session == null || session.authToken == null)
+                {
+                    Twitter.TweetFailed(new ApiError { code = 89, message = "Invalid or expired token" });
+                }
+                else if (CancelCompose)
+                {
+                    Twitter.TweetCancelled();
+                }
+                else
+                {
+                    var tweetId = (900000000000000000L + Tweets.Count + 1).ToString();
+                    Tweets.Add(new Tweet { UserName = session.userName, ImageUri = imageUri, Text = text, Hashtags = hashtags, TweetId = tweetId });
+                    Twitter.TweetCompleted(tweetId);
+                }
+            });
+        }
+    }
+}

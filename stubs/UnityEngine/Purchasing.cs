@@ -1,0 +1,120 @@
+// Stand-in for the engine's in-app purchasing (UnityEngine.Purchasing): the store knows the
+// products it was initialised with and answers every purchase unpaid. Only a test's own call
+// (ApproveNextPurchaseForTest) makes the next purchase go through.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.Purchasing
+{
+    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+    public enum PurchaseProcessingResult { Complete, Pending }
+
+    public interface IStoreListener
+    {
+        void OnInitialized(IStoreController controller, IExtensionProvider extensions);
+        void OnInitializeFailed(InitializationFailureReason error);
+        PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
+        void OnPurchaseFailed(Product product, PurchaseFailureReason reason);
+    }
+
+    public interface IExtensionProvider { }
+
+    public class ProductDefinition
+    {
+        public string id, storeSpecificId;
+        public ProductType type;
+    }
+
+    public class ProductMetadata
+    {
+        public string localizedPriceString = "";
+        public decimal localizedPrice;
+        public string isoCurrencyCode = "";
+    }
+
+    public class Product
+    {
+        public ProductDefinition definition;
+        public ProductMetadata metadata = new ProductMetadata();
+        public bool availableToPurchase = true;
+        public string transactionID;
+        public string receipt;
+        public bool hasReceipt { get { return receipt != null; } }
+    }
+
+    public class ProductCollection
+    {
+        internal readonly List<Product> products = new List<Product>();
+        public Product WithID(string id) { return products.FirstOrDefault(p => p.definition.id == id); }
+        public Product[] all { get { return products.ToArray(); } }
+    }
+
+    public class PurchaseEventArgs
+    {
+        public Product purchasedProduct { get; internal set; }
+    }
+
+    public interface IStoreController
+    {
+        ProductCollection products { get; }
+        void InitiatePurchase(Product product);
+        void InitiatePurchase(string productId);
+    }
+
+    public interface IPurchasingModule { }
+
+    public class StandardPurchasingModule : IPurchasingModule
+    {
+        public static StandardPurchasingModule Instance() { return new StandardPurchasingModule(); }
+    }
+
+    public class ConfigurationBuilder
+    {
+        internal readonly List<ProductDefinition> definitions = new List<ProductDefinition>();
+        public static ConfigurationBuilder Instance(IPurchasingModule module) { return new ConfigurationBuilder(); }
+        public ConfigurationBuilder AddProduct(string id, ProductType type)
+        {
+            definitions.Add(new ProductDefinition { id = id, storeSpecificId = id, type = type });
+            return this;
+        }
+    }
+
+    public static class UnityPurchasing
+    {
+        static int approved;
+
+        // tests only: the billing service pays for the next purchase
+        public static void ApproveNextPurchaseForTest() { approved++; }
+
+        public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
+        {
+            var store = new Store(listener);
+            foreach (ProductDefinition d in builder.definitions)
+                store.products.products.Add(new Product { definition = d });
+            Engine.Post(() => listener.OnInitialized(store, store));
+        }
+
+        class Store : IStoreController, IExtensionProvider
+        {
+            readonly IStoreListener listener;
+            readonly ProductCollection collection = new ProductCollection();
+            public Store(IStoreListener listener) { this.listener = listener; }
+            public ProductCollection products { get { return collection; } }
+            public void InitiatePurchase(string productId) { InitiatePurchase(collection.WithID(productId)); }
+            public void InitiatePurchase(Product product)
+            {
+                if (approved == 0)
+                {
+                    Engine.Post(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined));
+                    return;
+                }
+                approved--;
+                product.transactionID = "T" + Engine.FrameCount;
+                product.receipt = "{\"Store\":\"GooglePlay\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"" + product.definition.id + "\"}";
+                Engine.Post(() => listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product }));
+            }
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using Xunit;
+
+namespace Game.Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void FreshInstallOpensTheLoginView()
+        {
+            var game = new Session();
+            string screen = game.Do("wait 3", "screen");
+            Assert.Contains("== LoginScene(Clone) ==", screen);
+            game.NoExceptions();
+        }
+    }
+}
