@@ -9,10 +9,7 @@ using Sfs2X.Core;
 using Sfs2X.Requests;
 using Sfs2X.Entities;
 using Sfs2X.Entities.Data;
-using Sfs2X.Protocol.Serialization;
-using Sfs2X.Requests.Buddylist;
 using Sfs2X.Entities.Variables;
-using Sfs2X.Exceptions;
 using UnityEngine;
 using UnityEngine.UI;
 
