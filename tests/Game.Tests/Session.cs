@@ -26,6 +26,26 @@ namespace Game.Tests
             Engine.Run(0.1f);
         }
 
+        // a returning player: the profile a previous sign-in saved, so the start goes through the
+        // silent login (the sample server script's profile, unless another is given)
+        public static Session ReturningPlayer(string serverScript = null)
+        {
+            string prefs = Directory.CreateTempSubdirectory("prefs").FullName;
+            File.WriteAllText(Path.Combine(prefs, "playerprefs.json"),
+                "{\"isSilentLogin\":1,\"userDBID\":\"7\",\"playerName\":\"Sam Player\",\"playerScore\":\"1200\",\"playerPoints\":\"250\",\"playerTitle\":\"Scholar\",\"lastSelectedLanguage\":\"english\",\"socialNetwork\":\"facebook\"}");
+            return new Session(serverScript ?? File.ReadAllText(SampleScript), prefs);
+        }
+
+        public static string SampleScript
+        {
+            get
+            {
+                string dir = AppContext.BaseDirectory;
+                while (!File.Exists(Path.Combine(dir, "Game.sln"))) dir = Path.GetDirectoryName(dir);
+                return Path.Combine(dir, "stubs", "server", "sample.json");
+            }
+        }
+
         public string Do(params string[] lines)
         {
             var output = new StringWriter();

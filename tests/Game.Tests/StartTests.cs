@@ -12,5 +12,14 @@ namespace Game.Tests
             Assert.Contains("== LoginScene(Clone) ==", screen);
             game.NoExceptions();
         }
+
+        [Fact]
+        public void ReturningPlayerReachesTheLobby()
+        {
+            var game = Session.ReturningPlayer();
+            string screen = game.Do("wait 4", "screen");
+            Assert.Contains("== LobbyView(Clone) ==", screen);
+            Assert.Contains("playerName: Sam Player", screen);
+        }
     }
 }
