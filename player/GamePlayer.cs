@@ -51,17 +51,25 @@ public static class GamePlayer
     }
 
     // the one scene, as its file would build it
+    static string script;
+
     public static void Boot(string serverScript)
     {
+        script = serverScript;
         Engine.Reset();
         GlobalScript.sceneManager = null;
         Register();
         GameServer.Reset();
-        if (serverScript != null)
-            GameServer.Start(Firebase.RemoteConfig.FirebaseRemoteConfig.GetValue("HostIP").StringValue,
-                int.Parse(Firebase.RemoteConfig.FirebaseRemoteConfig.GetValue("ServerPort").StringValue), serverScript);
+        if (serverScript != null) ServerUp();
         BuildScene();
         Application.Reload = BuildScene;
+    }
+
+    // the server stand-in at the address the Remote Config settings give
+    static void ServerUp()
+    {
+        GameServer.Start(Firebase.RemoteConfig.FirebaseRemoteConfig.GetValue("HostIP").StringValue,
+            int.Parse(Firebase.RemoteConfig.FirebaseRemoteConfig.GetValue("ServerPort").StringValue), script);
     }
 
     static void BuildScene()
@@ -98,7 +106,11 @@ public static class GamePlayer
             case "click": Act(output, () => Click(rest, output)); break;
             case "press": Act(output, () => Press(rest, output)); break;
             case "type": Act(output, () => Type(rest, output)); break;
-            case "server": Act(output, () => GameServer.Push(rest)); break;
+            case "server":
+                if (rest == "down") GameServer.Stop();
+                else if (rest == "up") ServerUp();
+                else Act(output, () => GameServer.Push(rest));
+                break;
             case "quit": Engine.Quit(); break;
             default: output.WriteLine("unknown command: " + parts[0]); break;
         }

@@ -227,8 +227,8 @@ public class SilentLogin : MonoBehaviour
     }
 
     /// <summary>
-    /// Starts a new connection with the stored social credentials, isOldConnection false. Reconnect
-    /// does the same with true.
+    /// Starts a new connection with the stored social credentials; isOldConnection tells the server
+    /// whether a lost connection is being resumed. Reconnect does the same with true.
     /// </summary>
     public void conenctToSmartfox()
     {
@@ -253,7 +253,7 @@ public class SilentLogin : MonoBehaviour
         // The key is spelled "socailId", so the value must be written under that exact spelling.
         sfs.socialId = PlayerPrefs.GetString("socailId");
         sfs.secretKey = PlayerPrefs.GetString("secretKey");
-        sfs.isOldConnection = false;
+        sfs.isOldConnection = GlobalScript.isOldConnection;
         GlobalScript.sfs = sfs;
         sfs.Caller = this;
     }
@@ -671,7 +671,7 @@ public class SilentLogin : MonoBehaviour
         {
             message = GlobalScript.currentLanguagesValues["Key.AlreadyLoggedIn"];
         }
-        else if (message.ToLower().Contains("already logged"))
+        else if (message.ToLower().Contains("connection closed by remote side"))
         {
             message = "Connection closed by remote side";
         }

@@ -36,11 +36,13 @@ namespace Facebook.Unity
 
     public class AccessToken
     {
-        internal AccessToken(string tokenString) { TokenString = tokenString; }
+        internal AccessToken(string tokenString, string userId) { TokenString = tokenString; UserId = userId; }
 
         public static AccessToken CurrentAccessToken { get; internal set; }
 
         public string TokenString { get; }
+
+        public string UserId { get; }
     }
 
     /// <summary>One answer of the stand-in; it is every kind of result src reads.</summary>
@@ -139,7 +141,7 @@ namespace Facebook.Unity
                 else
                 {
                     var account = FacebookSettings.Account;
-                    AccessToken.CurrentAccessToken = new AccessToken(account.Token);
+                    AccessToken.CurrentAccessToken = new AccessToken(account.Token, account.Id);
                     IsLoggedIn = true;
                     result.RawResult = JsonSerializer.Serialize(new Dictionary<string, object>
                     {

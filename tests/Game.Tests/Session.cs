@@ -1,5 +1,9 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -12,8 +16,37 @@ namespace Game.Tests
     {
         public readonly string Prefs;
 
+        // the statics of the game and its stand-ins as a new process has them
+        static List<(FieldInfo Field, object Value)> statics;
+
+        static void FreshStatics()
+        {
+            if (statics == null)
+            {
+                Type[] types = typeof(GlobalScript).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters).ToArray();
+                foreach (Type t in types) System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+                statics = types.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    .Where(f => !f.IsLiteral).Select(f => (f, Copy(f.GetValue(null)))).ToList();
+            }
+            foreach (var (field, value) in statics)
+            {
+                if (field.IsInitOnly && value is IList list) { var now = (IList)field.GetValue(null); now.Clear(); foreach (object o in list) now.Add(o); }
+                else if (field.IsInitOnly && value is IDictionary dict) { var now = (IDictionary)field.GetValue(null); now.Clear(); foreach (DictionaryEntry e in dict) now.Add(e.Key, e.Value); }
+                else if (!field.IsInitOnly) field.SetValue(null, Copy(value));
+            }
+        }
+
+        static object Copy(object value)
+        {
+            if (value is Array array) return array.Clone();
+            if (value is IList || value is IDictionary || value?.GetType().Name.StartsWith("HashSet") == true)
+                return Activator.CreateInstance(value.GetType(), value);
+            return value;
+        }
+
         public Session(string serverScript = null, string prefs = null)
         {
+            FreshStatics();
             Prefs = prefs ?? Directory.CreateTempSubdirectory("prefs").FullName;
             Environment.SetEnvironmentVariable("GAME_PREFS_DIR", Prefs);
             string script = null;
