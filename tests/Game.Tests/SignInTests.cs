@@ -116,5 +116,15 @@ namespace Game.Tests
             Assert.Contains("Connection closed by remote side", screen);
             Assert.DoesNotContain(GlobalScript.currentLanguagesValues["Key.ConnectionUnkown"], screen);
         }
+    
+        [Fact]
+        public void LivesAndMapTimesScheduleTheirNotifications()
+        {
+            string script = File.ReadAllText(Session.SampleScript).Replace("\"$login\": [", "\"$login\": [{\"uservars\": {\"hl\": 0, \"ml\": 3}}, ");
+            var game = Session.ReturningPlayer(script);
+            game.Do("wait 2");
+            Assert.Contains(BridgeClass.Notifications, n => n.Kind == "hearts" && n.Delay == 3);
+            Assert.Contains(BridgeClass.Notifications, n => n.Kind == "map" && n.Delay == 3);
+        }
     }
 }
