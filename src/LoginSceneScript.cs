@@ -24,11 +24,6 @@ public class LoginSceneScript : MonoBehaviour
     public Text errorText;
     public Button facebookButton, twitterButton, googleButton, guestButton;
 
-    void Awake()
-    {
-        GlobalScript.updateLocalization(PlayerPrefs.GetString("lastSelectedLanguage"));
-    }
-
     void Start()
     {
         LoadingObj.gameObject.SetActive(false);

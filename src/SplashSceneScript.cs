@@ -1,11 +1,16 @@
 using UnityEngine;
 
 /// <summary>
-/// The splash view: a returning player (isSilentLogin saved by SilentLogin) goes to the silent
-/// login, anyone else to the login view.
+/// The splash view loads the last language chosen; a returning player (isSilentLogin saved by
+/// SilentLogin) goes to the silent login, anyone else to the login view.
 /// </summary>
 public class SplashSceneScript : MonoBehaviour
 {
+    void Awake()
+    {
+        GlobalScript.updateLocalization(PlayerPrefs.GetString("lastSelectedLanguage"));
+    }
+
     void Start()
     {
         if (PlayerPrefs.GetInt("isSilentLogin") == 1)

@@ -94,14 +94,15 @@ namespace UnityEngine
             var now = posted.ToList();
             posted.Clear();
             foreach (Action a in now) Guard(a);
-            foreach (MonoBehaviour mb in Live())
-                if (!mb.started && mb.awoken) { mb.started = true; Call(mb, "Start"); }
-            foreach (MonoBehaviour mb in Live()) Call(mb, "FixedUpdate");
-            foreach (MonoBehaviour mb in Live()) Call(mb, "Update");
+            List<MonoBehaviour> live = Live();
+            foreach (MonoBehaviour mb in live)
+                if (!mb.started && mb.awoken && Running(mb)) { mb.started = true; Call(mb, "Start"); }
+            foreach (string message in new[] { "FixedUpdate", "Update" })
+                foreach (MonoBehaviour mb in live) if (Running(mb)) Call(mb, message);
             RunTimers();
             RunCoroutines();
-            foreach (MonoBehaviour mb in Live()) Call(mb, "LateUpdate");
-            foreach (MonoBehaviour mb in Live()) Call(mb, "OnGUI");
+            foreach (string message in new[] { "LateUpdate", "OnGUI" })
+                foreach (MonoBehaviour mb in live) if (Running(mb)) Call(mb, message);
             FrameCount++;
             UnityEngine.Time.deltaTime = Step * UnityEngine.Time.timeScale;
             Time += Step;
@@ -117,14 +118,22 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in Live()) Call(mb, "OnApplicationQuit");
         }
 
+        // still in the scene, active and enabled since the frame began
+        static bool Running(MonoBehaviour mb) { return !mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy; }
+
         static List<MonoBehaviour> Live()
         {
             var list = new List<MonoBehaviour>();
-            foreach (GameObject go in AllObjects())
-                if (go.activeInHierarchy)
-                    foreach (Component c in go.components.ToList())
-                        if (c is MonoBehaviour mb && mb.enabled && !mb.destroyed) list.Add(mb);
+            foreach (GameObject r in roots.ToList()) LiveIn(r, list);
             return list;
+        }
+        static void LiveIn(GameObject go, List<MonoBehaviour> list)
+        {
+            if (go.destroyed || !go.active) return;
+            foreach (Component c in go.components)
+                if (c is MonoBehaviour mb && mb.enabled && !mb.destroyed) list.Add(mb);
+            List<Transform> children = go.transform.children;
+            for (int i = 0; i < children.Count; i++) LiveIn(children[i].gameObject, list);
         }
 
         public static IEnumerable<GameObject> AllObjects()
@@ -137,7 +146,8 @@ namespace UnityEngine
         {
             if (go.destroyed) return;
             list.Add(go);
-            foreach (Transform c in go.transform.children.ToList()) Walk(c.gameObject, list);
+            List<Transform> children = go.transform.children;
+            for (int i = 0; i < children.Count; i++) Walk(children[i].gameObject, list);
         }
 
         public static string PathOf(GameObject go)
