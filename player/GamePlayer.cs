@@ -34,11 +34,13 @@ public static class GamePlayer
         Engine.RegisterPrefab("NotificationView", typeof(NotificationsScript));
         Engine.RegisterPrefab("inviteFriendsView", typeof(InviteScene));
         Engine.RegisterPrefab("newStore", typeof(newStoreScript));
-        Engine.RegisterPart("newStore", "rewardPanel", typeof(RewardScript));
+        Engine.RegisterHiddenPart("newStore", "rewardPanel", typeof(RewardScript));
         Engine.RegisterPrefab("NewStoreScene", typeof(Store));
         Engine.RegisterPrefab("Free Coins - Panel", typeof(FreeCoinsScript));
         Engine.RegisterPrefab("Mail - Panel", typeof(MailConfirmationScript));
         Engine.RegisterPrefab("QuestionForm - Panel", typeof(QuestionFormScript));
+        foreach (string part in new[] { "categoryListPanel", "questionErrorImage", "answer1ErrorImage", "answer2ErrorImage", "answer3ErrorImage", "answer4ErrorImage", "categoriesErrorImage" })
+            Engine.RegisterHiddenPart("QuestionForm - Panel", part);
         Engine.RegisterPrefab("GPS - Panel", typeof(GPSScript));
         Engine.RegisterPrefab("Congratulation - Panel", typeof(CongratzScript));
         Engine.RegisterPrefab("Gift Timer - Panel", typeof(HeartTimerScript));
@@ -71,6 +73,7 @@ public static class GamePlayer
         GameObject camera = Engine.Spawn("Main Camera", typeof(Camera), typeof(AudioSource), typeof(Blur), typeof(VideoAdsScript),
             typeof(SceneManager), typeof(InviteFriendsScript));
         camera.tag = "MainCamera";
+        camera.GetComponent<Blur>().enabled = false; // the image effect starts off; a modal turns it on
     }
 
     public static void Main(string[] args)

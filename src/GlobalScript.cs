@@ -1016,10 +1016,6 @@ public class GlobalScript : MonoBehaviour {
 
 	public static void sendStorePackage(int provider, int pckId,string subId,string subType,string subToken,string ReceiptData){
 		print ("send store package");
-		subId = "points_400";
-		subToken = "PURCHASE_TOKEN_PLACEHOLDER";
-		subType = "pr";
-		pckId = 5;
 		SFSObject storeObject = new SFSObject();
 		storeObject.PutInt("prv", provider);
 		storeObject.PutInt("pid", pckId); 

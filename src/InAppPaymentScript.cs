@@ -77,9 +77,11 @@ public class InAppPaymentScript : MonoBehaviour
 	{
 
 		// Product IDs are collected from featured, lives, experience and coins in that order, each
-		// from its "pen" field, and are appended without clearing earlier entries.
+		// from its "pen" field; each GAP reply replaces the earlier list.
 		if (e.Params["cmd"].Equals("GAP") == true)
 		{
+			packagesIdentifers = string.Empty;
+			purchaserScript.productsIDS.Clear();
 			SFSObject responseObj = (SFSObject)e.Params["params"];
 			print(" GAP Obj is : " + responseObj.GetDump());
 			arrFeatured = (SFSArray)responseObj.GetSFSArray("featured");

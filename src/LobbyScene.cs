@@ -880,8 +880,8 @@ public class LobbyScene : MonoBehaviour {
 				pkgObj.PutUtfString("rd", PlayerPrefs.GetString("storeData"));		
 			}else{//apple
 				pkgObj.PutUtfString("sbid", PlayerPrefs.GetString("storeSubId"));	
-				pkgObj.PutUtfString("sbty", PlayerPrefs.GetString("subType"));	
-				pkgObj.PutUtfString("sbt", PlayerPrefs.GetString("subToken"));	
+				pkgObj.PutUtfString("sbty", PlayerPrefs.GetString("storeSubType"));	
+				pkgObj.PutUtfString("sbt", PlayerPrefs.GetString("storeToken"));	
 			}
 			sfsFox.Send (new ExtensionRequest ("PUR", pkgObj));
 		}

@@ -126,7 +126,8 @@ public class QuestionFormScript : MonoBehaviour
     public void goToLobby()
     {
         // When opened over the lobby, the form is hidden and the lobby gets Caller back, so lobby
-        // responses go to it again. Without a lobby the form is simply destroyed.
+        // responses go to it again. Without a lobby the form is destroyed and its opener gets
+        // Caller back.
         if (lobbyScene != null)
         {
             lobbyScene.sfsFox = GlobalScript.sfs;
@@ -138,11 +139,23 @@ public class QuestionFormScript : MonoBehaviour
         }
         else
         {
+            giveCallerBack();
             Destroy(gameObject);
            
         }
     }
 
+    private void giveCallerBack()
+    {
+        if (singleModeScipt != null)
+        {
+            sfs.Caller = singleModeScipt;
+        }
+        else if (freeCoinsScipt != null)
+        {
+            sfs.Caller = freeCoinsScipt;
+        }
+    }
 
     private void getCategoriesList()
     {
@@ -294,11 +307,13 @@ public class QuestionFormScript : MonoBehaviour
             if (singleModeScipt != null)
             {
                 singleModeScipt.updateCoins(difCoins);
+                giveCallerBack();
                 Destroy(this.gameObject);
             }
             else if (freeCoinsScipt != null)
             {
                 freeCoinsScipt.updateCoins(difCoins);
+                giveCallerBack();
                 Destroy(this.gameObject);
             }
             else if (gcScipt != null)

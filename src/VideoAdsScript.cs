@@ -79,8 +79,9 @@ public class VideoAdsScript : MonoBehaviour {
     public void HandlerOnAdClosed(object sender, EventArgs args)
     {
         print("ad has been closed");
-        // Set whether or not the video completed, so the lobby stops waiting either way.
+        // Set whether or not the video completed, so the lobby and free coins stop waiting either way.
         LobbyScene.loadingFinished = true;
+        FreeCoinsScript.loadingFinished = true;
 
         if (videoCompleted)
         {

@@ -121,7 +121,7 @@ public class newStoreScript : MonoBehaviour
 		coinPanel.gameObject.SetActive (true);
 		doublePanel.gameObject.SetActive(false);
 		grid = coinPanel;
-		LoadingObj.gameObject.SetActive (true);
+		LoadingObj.gameObject.SetActive (false);
 		if (coinToggle.isOn) {
 			featuredToggle.interactable=true;coinToggle.interactable=false;liveToggle.interactable=true;doubleToggle.interactable=true;
 			print ("entered coin list ");

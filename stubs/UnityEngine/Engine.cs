@@ -19,6 +19,7 @@ namespace UnityEngine
         static readonly List<Action> posted = new List<Action>();
         static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>();
         static readonly Dictionary<string, Type[]> parts = new Dictionary<string, Type[]>();
+        static readonly HashSet<string> hiddenParts = new HashSet<string>();
         static string building;
         public static float Time;
         public static int FrameCount;
@@ -46,6 +47,8 @@ namespace UnityEngine
         public static void RegisterPrefab(string name, params Type[] scripts) { prefabs[name] = scripts; }
         // a part of a prefab the inspector wired into a script's field, carrying scripts of its own
         public static void RegisterPart(string prefab, string field, params Type[] scripts) { parts[prefab + "/" + field] = scripts; }
+        // a part the prefab keeps inactive until a script shows it
+        public static void RegisterHiddenPart(string prefab, string field, params Type[] scripts) { RegisterPart(prefab, field, scripts); hiddenParts.Add(prefab + "/" + field); }
 
         internal static GameObject LoadPrefab(string name)
         {
@@ -424,6 +427,7 @@ namespace UnityEngine
                 var go = new GameObject(name, owner.asset);
                 go.transform.SetParent(owner.transform, false);
                 Type[] scripts;
+                if (building != null && hiddenParts.Contains(building + "/" + name)) go.active = false;
                 if (building != null && parts.TryGetValue(building + "/" + name, out scripts))
                     foreach (Type t in scripts) go.AddComponent(t);
                 if (type == typeof(GameObject)) return go;
