@@ -304,7 +304,7 @@ namespace UnityEngine
         public Transform GetChild(int index)
         {
             while (gameObject.blank && index >= children.Count && index < 64)
-                new GameObject(children.Count.ToString(), gameObject.asset).transform.SetParent(this, false);
+                new GameObject(name + "[" + children.Count + "]", gameObject.asset).transform.SetParent(this, false);
             return children[index];
         }
         public Transform Find(string n)

@@ -31,7 +31,7 @@ namespace Game.Tests
                 string screen = game.Do("wait 1", "screen");
                 Assert.Contains("== UpdateVersion(Clone) ==", screen);
                 Assert.Contains(GlobalScript.currentLanguagesValues["Key.UpdateMsg"], screen);
-                game.Do("click UpdateVersion(Clone)/0/2");
+                game.Do("click UpdateVersion(Clone)[0][2]");
                 Assert.Equal("https://play.google.com/store/apps/details?id=com.gs.hexa", Application.OpenedUrls.Last());
                 Environment.SetEnvironmentVariable("GAME_STORE_VERSION", "1.0");
                 Assert.DoesNotContain("UpdateVersion", new Session().Do("wait 1", "screen"));
