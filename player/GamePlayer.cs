@@ -23,11 +23,14 @@ public static class GamePlayer
         Engine.RegisterPrefab("SingleModeScene", typeof(SingleModeScript));
         Engine.RegisterPart("SingleModeScene", "titleBar", typeof(titleBarScript));
         Engine.RegisterPrefab("MultiGameScene - Panel", typeof(GameScenePlayScript), typeof(GameSceneHexas), typeof(GameSceneTimerScript),
-            typeof(GameSceneTurnScript), typeof(GameSceneQuestionScript), typeof(GameSceneWeaponsScript), typeof(GameScenePlayersScript),
-            typeof(GameSceneSettingsScript), typeof(MGParicleSystem));
+            typeof(GameSceneWeaponsScript), typeof(GameScenePlayersScript), typeof(GameSceneSettingsScript));
         Engine.RegisterPart("MultiGameScene - Panel", "titleBar", typeof(titleBarScript));
-        Engine.RegisterPart("MultiGameScene - Panel", "resultPanel", typeof(GameSceneResultScript));
+        Engine.RegisterPart("MultiGameScene - Panel", "turnPopupPanel", typeof(GameSceneTurnScript));
+        Engine.RegisterHiddenPart("MultiGameScene - Panel", "questionPanel", typeof(GameSceneQuestionScript));
+        Engine.RegisterHiddenPart("MultiGameScene - Panel", "resultPanel", typeof(GameSceneResultScript), typeof(MGParicleSystem));
         Engine.RegisterPrefab("WaitingView", typeof(WaitingScene));
+        Engine.RegisterHiddenPart("WaitingView", "soloButton");
+        Engine.RegisterHiddenPart("WaitingView", "noPlayersFoundText");
         Engine.RegisterPrefab("ChallengeView", typeof(ChallengeScene), typeof(InputFieldSimulator), typeof(androidInputReshaper));
         Engine.RegisterPrefab("Top-10View", typeof(Top10));
         Engine.RegisterPrefab("ProfileView", typeof(ProfileSceneSript));
@@ -71,6 +74,7 @@ public static class GamePlayer
         GameObject camera = Engine.Spawn("Main Camera", typeof(Camera), typeof(AudioSource), typeof(Blur), typeof(VideoAdsScript),
             typeof(SceneManager), typeof(InviteFriendsScript));
         camera.tag = "MainCamera";
+        camera.GetComponent<Blur>().enabled = false; // off in the scene: src turns it on for popups
     }
 
     public static void Main(string[] args)

@@ -18,8 +18,10 @@ namespace UnityEngine
         static readonly List<Timer> timers = new List<Timer>();
         static readonly List<Action> posted = new List<Action>();
         static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>();
-        static readonly Dictionary<string, Type[]> parts = new Dictionary<string, Type[]>();
+        static readonly Dictionary<string, Type[]> parts = new Dictionary<string, Type[]>(StringComparer.OrdinalIgnoreCase);
+        static readonly HashSet<string> hiddenParts = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         static string building;
+        static Dictionary<string, GameObject> built;
         public static float Time;
         public static int FrameCount;
         public static int ExceptionCount;
@@ -45,7 +47,14 @@ namespace UnityEngine
         // a view or popup prefab: Resources.Load of the name gives an object with these scripts
         public static void RegisterPrefab(string name, params Type[] scripts) { prefabs[name] = scripts; }
         // a part of a prefab the inspector wired into a script's field, carrying scripts of its own
+        // (one object of the prefab: every field of that name, in any case, is wired to it)
         public static void RegisterPart(string prefab, string field, params Type[] scripts) { parts[prefab + "/" + field] = scripts; }
+        // a part the prefab holds switched off until a script shows it
+        public static void RegisterHiddenPart(string prefab, string field, params Type[] scripts)
+        {
+            RegisterPart(prefab, field, scripts);
+            hiddenParts.Add(prefab + "/" + field);
+        }
 
         internal static GameObject LoadPrefab(string name)
         {
@@ -67,9 +76,12 @@ namespace UnityEngine
         {
             var go = new GameObject(name, true);
             string outer = building;
+            var outerBuilt = built;
             building = name;
+            built = new Dictionary<string, GameObject>(StringComparer.OrdinalIgnoreCase);
             foreach (Type t in scripts) go.AddComponent(t);
             building = outer;
+            built = outerBuilt;
             // the inspector wires a field of a script type to that script on the same prefab
             foreach (Component c in go.GetComponentsInChildren<Component>(true))
                 for (Type t = c.GetType(); t != null && !IsEngineType(t); t = t.BaseType)
@@ -421,11 +433,20 @@ namespace UnityEngine
             if (!typeof(Object).IsAssignableFrom(type) || !IsEngineType(type) || type.IsAbstract) return null;
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
-                var go = new GameObject(name, owner.asset);
+                Type[] scripts = null;
+                string part = building + "/" + name;
+                bool isPart = building != null && parts.TryGetValue(part, out scripts);
+                GameObject go;
+                if (isPart && built.TryGetValue(part, out go))
+                    return type == typeof(GameObject) ? go : go.GetComponent(type);
+                go = new GameObject(name, owner.asset);
                 go.transform.SetParent(owner.transform, false);
-                Type[] scripts;
-                if (building != null && parts.TryGetValue(building + "/" + name, out scripts))
+                if (isPart)
+                {
+                    built[part] = go;
+                    if (hiddenParts.Contains(part)) go.active = false;
                     foreach (Type t in scripts) go.AddComponent(t);
+                }
                 if (type == typeof(GameObject)) return go;
                 return go.GetComponent(type);
             }
