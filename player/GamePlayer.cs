@@ -26,6 +26,8 @@ public static class GamePlayer
             typeof(GameSceneWeaponsScript), typeof(GameScenePlayersScript), typeof(GameSceneSettingsScript));
         Engine.RegisterPart("MultiGameScene - Panel", "titleBar", typeof(titleBarScript));
         Engine.RegisterPart("MultiGameScene - Panel", "turnPopupPanel", typeof(GameSceneTurnScript));
+        foreach (string shared in new[] { "gameScenePanel", "loadingView", "blueTimerText" })
+            Engine.RegisterPart("MultiGameScene - Panel", shared);
         Engine.RegisterHiddenPart("MultiGameScene - Panel", "questionPanel", typeof(GameSceneQuestionScript));
         Engine.RegisterHiddenPart("MultiGameScene - Panel", "resultPanel", typeof(GameSceneResultScript), typeof(MGParicleSystem));
         Engine.RegisterPrefab("WaitingView", typeof(WaitingScene));
@@ -161,8 +163,11 @@ public static class GamePlayer
     {
         string[] parts = rest.Split(new[] { ' ' }, 2);
         string[] target = parts[0].Split('.');
-        MonoBehaviour script = Engine.AllObjects().Where(g => g.activeInHierarchy)
-            .SelectMany(g => g.GetComponents<MonoBehaviour>()).LastOrDefault(m => m.GetType().Name == target[0] && m.enabled);
+        // Script[n]: the nth active one in scene order (the board's cells), else the last
+        string[] indexed = target[0].TrimEnd(']').Split('[');
+        var scripts = Engine.AllObjects().Where(g => g.activeInHierarchy)
+            .SelectMany(g => g.GetComponents<MonoBehaviour>()).Where(m => m.GetType().Name == indexed[0] && m.enabled).ToList();
+        MonoBehaviour script = indexed.Length > 1 ? scripts.ElementAtOrDefault(int.Parse(indexed[1])) : scripts.LastOrDefault();
         if (script == null) { output.WriteLine("no active script: " + target[0]); return; }
         MethodInfo method = script.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
             .FirstOrDefault(m => m.Name == target[1] && m.GetParameters().Length == (parts.Length > 1 ? 1 : 0));

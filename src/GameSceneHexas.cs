@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Sfs2X.Entities.Data;
+using Sfs2X.Requests;
 
 public class GameSceneHexas : MonoBehaviour {
 	
@@ -169,6 +170,23 @@ public class GameSceneHexas : MonoBehaviour {
 	}
     
 	
+	
+	// The opponent left before the board was drawn: the server is told we leave, and its GUL reply
+	// (the game is marked ended) opens the lobby.
+	void KickPlayerOut()
+	{
+		SFSObject obj = new SFSObject();
+		obj.PutBool("grv", false);
+		if (GlobalScript.isGuestLogin)
+		{
+			obj.PutBool("ig", true);
+		}
+		else
+		{
+			obj.PutBool("ig", false);
+		}
+		gamesScenePlayScript.SFox.Send(new ExtensionRequest("GUL", obj));
+	}
 	
 	public void DimCells(bool myTurn)
 	{

@@ -519,7 +519,7 @@ public class GameScenePlayScript : MonoBehaviour
                 errorMsg = GlobalScript.showPopupToast(GlobalScript.currentLanguagesValues["Key.IdleLeaveGame"]);
             }
             if(questionPanel.gameObject.activeSelf){
-                questionPanel.gameObject.SetActive(true);
+                questionPanel.gameObject.SetActive(false);
             }
             // The server is told that we leave the game. ig tells whether the user is a guest, and
             // grv is always false here.

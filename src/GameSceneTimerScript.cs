@@ -23,6 +23,7 @@ public class GameSceneTimerScript : MonoBehaviour {
 	private float gqaw;
 
 	void Update () {
+		isGameEnded = GetComponent<GameScenePlayScript>().isGameEnded;
 		// The turn timer stops once it reaches zero or below, so the last text shown can read
 		// 00:01 and never 00:00.
 		if (timerStarted == true && timer > 0 && isGameEnded == false) {

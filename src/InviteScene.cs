@@ -40,7 +40,7 @@ public class InviteScene : MonoBehaviour
 			if(!disconnected) {
 				// The disconnected flag makes this branch run only once, so the toast and the
 				// scene change are not repeated every physics step.
-				sfs.sfs.Disconnect();
+				if(sfs != null) sfs.sfs.Disconnect();
 				Image conLostPopup = GlobalScript.showPopupToast(GlobalScript.currentLanguagesValues["Key.ConnectionLost"]);
 				
 				StartCoroutine(goConnectionIsLost());
@@ -245,15 +245,6 @@ public class InviteScene : MonoBehaviour
 		// The current room is left before the waiting view opens.
 		sfs.Send(new LeaveRoomRequest(GlobalScript.room));
 		GlobalScript.sceneManager.drawViewAsParent("WaitingView");
-		
-		StartCoroutine(removePrent());
-	}
-	
-	IEnumerator removePrent() {
-		// The waiting view is drawn as a new parent first; after 0.3 seconds the first child of
-		// the parent panel, taken to be the old view, is destroyed.
-		yield return new WaitForSeconds (0.3f);
-		Destroy(GlobalScript.sceneManager.parentPanel.transform.GetChild(0).gameObject);
 	}
 	
 	void OnADMIN_MESSAGE(BaseEvent evt) {

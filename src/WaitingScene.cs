@@ -34,7 +34,7 @@ public class WaitingScene : MonoBehaviour {
 
 	public Image mapViewPanel;
 
-	bool isWaitingPaused, noOnfound, backbuttonClicked, searchIsDone, timerIsOut;
+	bool isWaitingPaused, noOnfound, backbuttonClicked, searchIsDone, timerIsOut, disconnected;
 	private float seconds = 10, secondsNumber = 10;
 
 	public bool musicFadeOut;
@@ -123,7 +123,7 @@ public class WaitingScene : MonoBehaviour {
 			player2Mask.gameObject.SetActive (true);
 			player2Name.text = GlobalScript.currentLanguagesValues ["Key.Searhing"];
 			player2Title.text = GlobalScript.currentLanguagesValues ["Key.Opponent"];
-			GlobalScript.playerColorId = playerColorId;
+			playerColorId = GlobalScript.playerColorId;
 		}
 	}
 
@@ -156,8 +156,8 @@ public class WaitingScene : MonoBehaviour {
 		// main thread in FixedUpdate.
 		if (sfs != null) {
 			sfs.sfs.ProcessEvents ();
-		} else {
-			sfs.sfs.Disconnect ();
+		} else if (!disconnected) {
+			disconnected = true;
 			Image popup = GlobalScript.showPopupToast (GlobalScript.currentLanguagesValues ["Key.ConnectionLost"]);
 			GlobalScript.removeWarningPopup (popup);
 			StartCoroutine (goConnectionIsLost ());
@@ -186,8 +186,8 @@ public class WaitingScene : MonoBehaviour {
 
 	void Update(){
 		// The countdown only runs while the search button is hidden, so showing it pauses the
-		// search timer.
-		if (!searchButton.IsActive()) {
+		// search timer; it stops for good once a match is found.
+		if (!searchButton.IsActive() && !gameStarted) {
 			// The whole seconds are read before the decrement, so the timeout fires one frame
 			// after seconds reaches zero; with 10 it fires just after ten seconds.
 			int seconds2 = (int)seconds;
@@ -378,15 +378,6 @@ public class WaitingScene : MonoBehaviour {
 	{
 		GlobalScript.sendAnalyticsLog ("Exit to Lobby From Waiting View", string.Empty, string.Empty, string.Empty);
 		GameObject go = GlobalScript.sceneManager.drawViewAsParent ("LobbyView");
-		StartCoroutine (destoryWaiting ());
-	}
-
-	IEnumerator destoryWaiting()
-	{
-		yield return new WaitForSeconds (0.4f);
-		// Removes the first child of the parent panel after the lobby has been drawn; this expects
-		// the waiting view to still be child 0.
-		Destroy (GlobalScript.sceneManager.parentPanel.transform.GetChild (0).gameObject);
 	}
 
 	IEnumerator goToGameScene(float seconds) {

@@ -34,6 +34,12 @@ namespace Facebook.Unity
         string PostId { get; }
     }
 
+    public interface IAppRequestResult : IResult
+    {
+        string RequestID { get; }
+        IEnumerable<string> To { get; }
+    }
+
     public class AccessToken
     {
         internal AccessToken(string tokenString) { TokenString = tokenString; }
@@ -44,8 +50,10 @@ namespace Facebook.Unity
     }
 
     /// <summary>One answer of the stand-in; it is every kind of result src reads.</summary>
-    internal sealed class FacebookResult : ILoginResult, IGraphResult, IShareResult
+    internal sealed class FacebookResult : ILoginResult, IGraphResult, IShareResult, IAppRequestResult
     {
+        public string RequestID { get; set; }
+        public IEnumerable<string> To { get; set; }
         public string Error { get; set; }
         public string RawResult { get; set; }
         public bool Cancelled { get; set; }
@@ -93,6 +101,9 @@ namespace Facebook.Unity
 
         /// <summary>Every link shared, in order.</summary>
         public static readonly List<SharedLink> Shares = new List<SharedLink>();
+
+        /// <summary>Every app request (invite) sent, in order.</summary>
+        public static readonly List<IAppRequestResult> AppRequests = new List<IAppRequestResult>();
     }
 
     public sealed class SharedLink
@@ -190,6 +201,31 @@ namespace Facebook.Unity
                     result.PostId = postId;
                     result.RawResult = "{\"postId\":\"" + postId + "\"}";
                 }
+                callback?.Invoke(result);
+            });
+        }
+
+        /// <summary>
+        /// The request dialog: sent to the ids given, else to the account's friends (the ones the
+        /// person picks), less excludeIds, up to maxRecipients. Signed out, it answers an error.
+        /// </summary>
+        public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null,
+            IEnumerable<string> excludeIds = null, int? maxRecipients = null, string data = "", string title = "",
+            FacebookDelegate<IAppRequestResult> callback = null)
+        {
+            RequireInit();
+            Engine.Post(() =>
+            {
+                if (!IsLoggedIn)
+                {
+                    callback?.Invoke(GraphError("An active access token must be used to send app requests."));
+                    return;
+                }
+                var ids = (to ?? FacebookSettings.Account.Friends.Select(f => f["id"].ToString()))
+                    .Except(excludeIds ?? Enumerable.Empty<string>()).Take(maxRecipients ?? int.MaxValue).ToList();
+                var result = new FacebookResult { RequestID = "req_" + (FacebookSettings.AppRequests.Count + 1), To = ids };
+                result.RawResult = JsonSerializer.Serialize(new Dictionary<string, object> { ["request"] = result.RequestID, ["to"] = ids });
+                FacebookSettings.AppRequests.Add(result);
                 callback?.Invoke(result);
             });
         }

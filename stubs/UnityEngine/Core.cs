@@ -227,6 +227,8 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         static Dictionary<string, JsonElement> values;
+        // a float may be NaN or infinite, as the engine stores it
+        static readonly JsonSerializerOptions floats = new JsonSerializerOptions { NumberHandling = System.Text.Json.Serialization.JsonNumberHandling.AllowNamedFloatingPointLiterals };
         public static string Folder
         {
             get
@@ -252,7 +254,7 @@ namespace UnityEngine
         internal static void Reload() { values = null; }
         static void Set(string key, object value)
         {
-            Values[key] = JsonSerializer.SerializeToElement(value);
+            Values[key] = JsonSerializer.SerializeToElement(value, floats);
             Save();
         }
         public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Values)); }
@@ -278,6 +280,8 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue)
         {
             JsonElement v;
+            if (Values.TryGetValue(key, out v) && v.ValueKind == JsonValueKind.String && float.TryParse(v.GetString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float named) && !float.IsFinite(named))
+                return named;
             return Values.TryGetValue(key, out v) && v.ValueKind == JsonValueKind.Number ? v.GetSingle() : defaultValue;
         }
     }
