@@ -1,0 +1,380 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using Facebook.Unity;
+using Stubs.Server;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // the waiting room, the online match and its result, the invite view
+    public class MultiplayerTests
+    {
+        const string Usi = "{\"cmd\":\"USI\",\"params\":{\"rscore\":1250,\"rmin\":1000,\"rmax\":2000,\"interval\":100,\"bmin\":1000,\"bmax\":2000,\"bscore\":1500,\"new_title\":false}}";
+
+        // SM: the opponent, 25 questions (cell n = i*5+j asks "Question n?", right answer "abcd"[n % 4]),
+        // four weapons (Remove two costs 20, two uses left)
+        static string Sm(int gcid = 1, bool imt = true, string more = "")
+        {
+            var cells = new List<string>();
+            for (int i = 0; i < 5; i++)
+                for (int j = 0; j < 5; j++)
+                {
+                    int n = i * 5 + j;
+                    cells.Add($"\"{i},{j}\":{{\"q\":\"Question {n}?\",\"a\":\"A{n}\",\"b\":\"B{n}\",\"c\":\"C{n}\",\"d\":\"D{n}\",\"ca\":\"{"abcd"[n % 4]}\","
+                        + $"\"fl\":\"\",\"scs\":\"\",\"scn\":\"Science\",\"qi\":{100 + n},\"lid\":1,\"sci\":{1 + n % 3}}}");
+                }
+            string wps = "[{\"wpn\":\"Double time\",\"wpi\":0,\"wppt\":10,\"wpti\":1},{\"wpn\":\"Remove two\",\"wpi\":1,\"wppt\":20,\"wpti\":2},"
+                + "{\"wpn\":\"Pass\",\"wpi\":2,\"wppt\":30,\"wpti\":1},{\"wpn\":\"Try twice\",\"wpi\":3,\"wppt\":40,\"wpti\":1}]";
+            return $"{{\"cmd\":\"SM\",\"params\":{{\"god\":{{\"ufn\":\"Alice Quiz\",\"ut\":\"Expert\",\"av\":\"\"}},\"gqm\":{{{string.Join(",", cells)}}},"
+                + $"\"wps\":{wps},\"gcid\":{gcid},\"gqaw\":20,\"gcqw\":10,\"imt\":{(imt ? "true" : "false")}{more}}}}}";
+        }
+
+        static string Qa(bool gica, bool imt, string gqi, string gcs = "PLAYING", string more = "")
+        {
+            return $"{{\"cmd\":\"QA\",\"params\":{{\"gica\":{(gica ? "true" : "false")},\"imt\":{(imt ? "true" : "false")},\"gcs\":\"{gcs}\",\"gqi\":\"{gqi}\"{more}}}}}";
+        }
+
+        // the start's script with these answers added ("CMD": "[messages]" or "[[...], [...]]")
+        static Session Lobby(params (string Cmd, string Answers)[] on)
+        {
+            var options = new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true };
+            JsonNode script = JsonNode.Parse(File.ReadAllText(Session.SampleScript), null, options);
+            script["on"]["RM"] = JsonNode.Parse("[{\"cmd\":\"RM\",\"params\":{\"rsp\":\"w\"}}]");
+            foreach (var (cmd, answers) in on) script["on"][cmd] = JsonNode.Parse(answers);
+            // one process runs every test: the match's statics start as a fresh run has them
+            GlobalScript.player2Name = GlobalScript.player2Title = "";
+            GlobalScript.gameWasEnded = GlobalScript.isWaitingForAccept = GlobalScript.shouldOpenCoinsTab = GlobalScript.playerNowPlaying = false;
+            GlobalScript.isDefaultWaitingScene = true;
+            GlobalScript.roundNo = GlobalScript.challengerID = 0;
+            string prefs = Directory.CreateTempSubdirectory("prefs").FullName;
+            File.WriteAllText(Path.Combine(prefs, "playerprefs.json"),
+                "{\"isSilentLogin\":1,\"userDBID\":\"7\",\"playerName\":\"Sam Player\",\"playerScore\":\"1200\",\"playerPoints\":\"250\",\"playerTitle\":\"Scholar\","
+                + "\"lastSelectedLanguage\":\"english\",\"socialNetwork\":\"facebook\",\"shownfirsttime\":1,\"MultiGameTutorial\":1}");
+            var game = new Session(script.ToJsonString(), prefs);
+            game.Do("wait 4");
+            return game;
+        }
+
+        static Session OnTheBoard(params (string Cmd, string Answers)[] on)
+        {
+            Session game = Lobby(on);
+            game.Do("press LobbyScene.playGame", "wait 1", "server " + Sm(), "wait 5");
+            return game;
+        }
+
+        static List<Sfs2X.Entities.Data.SFSObject> Sent(string cmd)
+        {
+            return GameServer.Requests.Where(r => r.Cmd == cmd).Select(r => r.Params).ToList();
+        }
+
+        static int Count(string text, string part) { return text.Split('\n').Count(l => l.Contains(part)); }
+
+        // the lobby's tutorial pager throws in its Start until the lobby's own issue mends it;
+        // nothing else may throw
+        static void NoExceptions()
+        {
+            var others = Engine.Exceptions.Where(e => !e.Contains("TuroialsScript.Start")).ToList();
+            Assert.True(others.Count == 0, string.Join("\n", others));
+        }
+
+        [Fact]
+        public void SearchFindsAMatchAndTheBoardShowsItsQuestions()
+        {
+            Session game = Lobby();
+            game.Do("press LobbyScene.playGame", "wait 1");
+            Assert.False(Sent("RM").Single().GetBool("ig"));
+            string waiting = game.Do("server " + Sm(gcid: 2), "wait 0.5", "screen");
+            Assert.Contains("WaitingView(Clone)/player2Name: Alice Quiz", waiting);
+            Assert.Contains("WaitingView(Clone)/player2Title: Expert", waiting);
+            string board = game.Do("wait 4.5", "screen");
+            Assert.DoesNotContain("== WaitingView", board);
+            Assert.Equal(25, Count(board, "cellsPanel/HexaCell-New(Clone) [button]"));
+            Assert.Contains("player2Name: Alice Quiz", board);
+            Assert.Equal(2, GlobalScript.playerColorId);
+            string question = game.Do("press HexaCell_NEW[7].OnCellClick", "wait 1.5", "screen");
+            Assert.Equal("1,2", Sent("GOS").Single().GetUtfString("gqi"));
+            Assert.Contains("questionPanel/QuestionText: Question 7?", question);
+            Assert.Contains("questionPanel/answersTexts[3]: D7", question);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void NoMatchInTenSecondsOffersTheOtherWaysAndRetrySearchesAgain()
+        {
+            Session game = Lobby(("GTW", "[{\"cmd\":\"GTW\",\"params\":{}}]"));
+            game.Do("press LobbyScene.playGame", "wait 5");
+            Assert.DoesNotContain("No players found", game.Screen());
+            string timedOut = game.Do("wait 6", "screen");
+            Assert.Single(Sent("GTW"));
+            Assert.Contains("noPlayersFoundText: No players found", timedOut);
+            Assert.Contains("WaitingView(Clone)/soloButton [button]", timedOut);
+            Assert.Contains("refreshButtonText: Refresh", timedOut);
+            Assert.Contains("inviteText: Invite", timedOut);
+            Assert.Contains("challengeText: Challenge", timedOut);
+            string again = game.Do("press WaitingScene.refreshSearch", "wait 1", "screen");
+            Assert.Equal(2, Sent("RM").Count);
+            Assert.DoesNotContain("No players found", again);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void AnswersRightAndWrongPassTheTurnAndTheOpponentsTurnComesFromTheServer()
+        {
+            Session game = OnTheBoard(("GOS", "[[{\"cmd\":\"GOS\",\"params\":{\"gqi\":\"0,0\",\"imt\":true}}],[{\"cmd\":\"GOS\",\"params\":{\"gqi\":\"2,2\",\"imt\":true}}]]"),
+                ("QA", $"[[{Qa(true, false, "0,0")}],[{Qa(false, false, "2,2")}]]"));
+            string after = game.Do("press HexaCell_NEW[0].OnCellClick", "wait 1.5", "press GameSceneQuestionScript.sendAnswer a", "wait 2", "screen");
+            var right = Sent("QA").Single();
+            Assert.True(right.GetBool("gica"));
+            Assert.Equal("0,0", right.GetUtfString("gqi"));
+            Assert.Equal("100", right.GetUtfString("qi"));
+            Assert.DoesNotContain("questionPanel/", after);
+            Assert.Contains("turnPopupPanel/turnBlockButton [button]", after);
+            Assert.Contains("turnPopupPanel/turnText: Turn", after);
+
+            string mine = game.Do("server {\"cmd\":\"GOS\",\"params\":{\"gqi\":\"1,1\",\"imt\":false}}", "wait 0.5",
+                "server " + Qa(false, true, "1,1"), "wait 0.5", "screen");
+            Assert.DoesNotContain("turnBlockButton", mine);
+            Assert.Contains("turnPopupPanel/blueTimerText: 00:09", mine);
+
+            game.Do("press HexaCell_NEW[12].OnCellClick", "wait 1.5", "press GameSceneQuestionScript.sendAnswer b", "wait 2");
+            Assert.False(Sent("QA")[1].GetBool("gica"));
+            Assert.Contains("turnPopupPanel/turnBlockButton [button]", game.Screen());
+            NoExceptions();
+        }
+
+        [Fact]
+        public void RemoveTwoTakesTwoAnswersAndAUseAndIsLoggedAtItsOwnCost()
+        {
+            Session game = OnTheBoard(("QA", $"[[{Qa(false, true, "0,0")}]]"));
+            string used = game.Do("press HexaCell_NEW[0].OnCellClick", "wait 1.5", "press GameSceneWeaponsScript.setWeapon 1", "wait 1", "screen");
+            Assert.Equal(1, Sent("QA").Single().GetInt("wp"));
+            Assert.Equal(2, Count(used, "questionPanel/answersButtons["));
+            Assert.Contains("answersButtons[0] [button]", used);
+            Assert.Contains("questionPanel/RemoveTwoText: 1", used);
+            Assert.Contains("questionPanel/RemoveTwoButton [button, disabled]", used);
+            var hit = GoogleAnalyticsV4.Hits.OfType<EventHitBuilder>().Last(h => h.EventCategory == "Weapon Used: Multi Game Mode");
+            Assert.Equal("Remove two answers Clicked", hit.EventAction);
+            Assert.Equal("20", hit.EventLabel);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void AWeaponTheServerRefusesOpensTheWeaponStore()
+        {
+            Session game = OnTheBoard(("QA", "[[{\"cmd\":\"QA\",\"params\":{\"gica\":false,\"imt\":true,\"gcs\":\"not_allowed\"}}]]"));
+            string refused = game.Do("press HexaCell_NEW[0].OnCellClick", "wait 1.5", "press GameSceneWeaponsScript.setWeapon 2", "wait 1", "screen");
+            Assert.Contains("== WeaponStore - Panel(Clone) ==", refused);
+            Assert.Equal(4, Count(refused, "questionPanel/answersButtons["));
+            NoExceptions();
+        }
+
+        [Fact]
+        public void AWinShowsTheResultAndTheTitleBarAndPlayAgainSearchesAgain()
+        {
+            Session game = OnTheBoard(("QA", $"[[{Qa(true, false, "0,0", "FINISHED", ",\"gisw\":true,\"gisd\":false")},{Usi}]]"),
+                ("USI", "[" + Usi + "]"), ("GUL", "[{\"cmd\":\"GUL\",\"params\":{\"rsp\":false}}]"));
+            int usi = Sent("USI").Count;
+            string result = game.Do("press HexaCell_NEW[0].OnCellClick", "wait 1.5", "press GameSceneQuestionScript.sendAnswer a", "wait 0.5", "screen");
+            Assert.Contains("resultPanel/finalResultText: You win!", result);
+            Assert.Contains("resultPanel/playerNameText: Sam Player", result);
+            Assert.Contains("resultPanel/player2NameText: Alice Quiz", result);
+            Assert.DoesNotContain("questionPanel/", result);
+            game.Do("wait 4");
+            Assert.Contains(" / 2000", game.Screen().Split('\n').Single(l => l.Contains("titleBar/progressBar")));
+            Assert.Equal(0.5f, PlayerPrefs.GetFloat("Current"));
+
+            string waiting = game.Do("press GameSceneResultScript.playAgain", "wait 1", "screen");
+            Assert.Equal(usi + 1, Sent("USI").Count);
+            Assert.True(Sent("GUL").Single().GetBool("grv"));
+            Assert.Contains("== WaitingView(Clone) ==", waiting);
+            Assert.Equal(2, Sent("RM").Count);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void ALossAndADrawShowTheirResultAndHomeLeadsToTheLobby()
+        {
+            Session game = OnTheBoard(("QA", $"[[{Qa(false, false, "0,0", "FINISHED", ",\"gisw\":false,\"gisd\":false")}]]"),
+                ("GUL", "[{\"cmd\":\"GUL\",\"params\":{\"rsp\":false}}]"));
+            string lost = game.Do("press HexaCell_NEW[0].OnCellClick", "wait 1.5", "press GameSceneQuestionScript.sendAnswer b", "wait 0.5", "screen");
+            Assert.Contains("resultPanel/finalResultText: You lose", lost);
+            string lobby = game.Do("press GameSceneResultScript.goHome", "wait 1", "screen");
+            Assert.Contains("== LobbyView(Clone) ==", lobby);
+            Assert.DoesNotContain("MultiGameScene", lobby);
+            NoExceptions();
+
+            game = OnTheBoard(("QA", $"[[{Qa(true, false, "0,0", "FINISHED", ",\"gisw\":false,\"gisd\":true")}]]"));
+            string draw = game.Do("press HexaCell_NEW[0].OnCellClick", "wait 1.5", "press GameSceneQuestionScript.sendAnswer a", "wait 0.5", "screen");
+            Assert.Contains("resultPanel/finalResultText: Draw", draw);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void TheOpponentLeavingEndsTheMatchAsAWin()
+        {
+            Session game = OnTheBoard();
+            string result = game.Do("press HexaCell_NEW[0].OnCellClick", "wait 1.5", "server {\"cmd\":\"GOHL\",\"params\":{}}", "wait 0.5", "screen");
+            Assert.Contains("turnPopupPanel/turnText: Your opponent left the game", result);
+            Assert.Contains("resultPanel/finalResultText: You win!", result);
+            Assert.DoesNotContain("questionPanel/", result);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void SettingsMuteAndLeaveTheMatchForTheLobby()
+        {
+            Session game = OnTheBoard(("GUL", "[{\"cmd\":\"GUL\",\"params\":{\"rsp\":false}}]"));
+            int usi = Sent("USI").Count;
+            game.Do("click effectsToggle", "press GameSceneSettingsScript.muteEffects", "click musicToggle", "press GameSceneSettingsScript.muteMusic");
+            Assert.Equal(1, PlayerPrefs.GetInt("effectSound"));
+            Assert.Equal(1, PlayerPrefs.GetInt("musicSound"));
+            Assert.False(GlobalScript.gameSceneMusicObject.activeSelf);
+            game.Do("press GameSceneSettingsScript.openSettingsView", "press GameSceneSettingsScript.goToLobby");
+            Assert.Equal(usi + 1, Sent("USI").Count);
+            Assert.False(Sent("GUL").Single().GetBool("grv"));
+            string lobby = game.Do("wait 1", "screen");
+            Assert.Contains("== LobbyView(Clone) ==", lobby);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void AMatchWhoseOpponentAlreadyLeftTakesThePlayerBackToTheLobby()
+        {
+            Session game = Lobby(("GUL", "[{\"cmd\":\"GUL\",\"params\":{\"rsp\":true}}]"));
+            string lobby = game.Do("press LobbyScene.playGame", "wait 1", "server " + Sm(more: ",\"rsp\":\"left\""), "wait 7", "screen");
+            Assert.False(Sent("GUL").Single().GetBool("grv"));
+            Assert.Contains("== LobbyView(Clone) ==", lobby);
+            Assert.DoesNotContain("MultiGameScene", lobby);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void WaitingRoomPushes()
+        {
+            Session game = Lobby();
+            string shown = game.Do("press LobbyScene.playGame", "wait 1", "server {\"cmd\":\"GCU\",\"params\":{\"scu\":[{\"id\":21},{\"id\":22}]}}",
+                "server {\"cmd\":\"RFR\",\"params\":{\"fa\":true,\"msg\":\"Dan accepted your request\"}}", "wait 0.5", "screen");
+            Assert.Equal(2, GlobalScript.connectedUsersCount);
+            Assert.Contains("Dan accepted your request", shown);
+            // the opponent is gone before the match opens: it opens on the result
+            string result = game.Do("server {\"cmd\":\"GODS\",\"params\":{}}", "server " + Sm(), "wait 5", "screen");
+            Assert.Contains("resultPanel/finalResultText: You win!", result);
+            NoExceptions();
+
+            game = Lobby();
+            string lobby = game.Do("press LobbyScene.playGame", "wait 1", "server {\"cmd\":\"GOHL\",\"params\":{}}", "wait 1", "screen");
+            Assert.Contains("Your opponent left the game", lobby);
+            Assert.Contains("== LobbyView(Clone) ==", lobby);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void TheInviteViewInvitesFacebookFriendsAndTakesAcceptedChallengesToTheWaitingRoom()
+        {
+            int before = FacebookSettings.AppRequests.Count;
+            Session game = Lobby(("GIFF", "[{\"cmd\":\"GIFF\",\"params\":{\"msg\":\"Thanks for inviting your friends\",\"rsp\":true}}]"));
+            string invited = game.Do("press LobbyScene.goToInviteView", "wait 1", "press InviteScene.loginFacebook", "wait 1", "screen");
+            Assert.Equal(new[] { "100000000000002", "100000000000003" }, FacebookSettings.AppRequests.Last().To);
+            Assert.Equal(before + 1, FacebookSettings.AppRequests.Count);
+            Assert.Single(Sent("GIFF"));
+            Assert.Contains("Thanks for inviting your friends", invited);
+            Assert.Contains("== Reward - Panel(Clone) ==", invited);
+
+            string refused = game.Do("server {\"cmd\":\"CH\",\"params\":{\"rsp\":false,\"msg\":\"busy\"}}", "wait 0.5", "screen");
+            Assert.Contains("is not available", refused);
+            string waiting = game.Do("server {\"cmd\":\"CH\",\"params\":{}}", "wait 2", "screen");
+            Assert.Contains("== WaitingView(Clone) ==", waiting);
+            Assert.DoesNotContain("== inviteFriendsView", waiting);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void AMatchStartedOnTheInviteViewShowsTheOpponentThenTheBoard()
+        {
+            Session game = Lobby();
+            string waiting = game.Do("press LobbyScene.goToInviteView", "wait 1", "server " + Sm(), "wait 1.5", "screen");
+            Assert.Contains("WaitingView(Clone)/player2Name: Alice Quiz", waiting);
+            string board = game.Do("wait 3", "screen");
+            Assert.Contains("== MultiGameScene - Panel(Clone) ==", board);
+            Assert.DoesNotContain("== WaitingView", board);
+            // (InviteScene fetches the avatar into GlobalScript.challengerImage, which only a
+            // challenge popup sets: with none shown first, that download throws)
+        }
+
+        // ---- slips ----
+
+        [Fact]
+        public void AnIdleKickClosesTheOpenQuestion()
+        {
+            Session game = OnTheBoard();
+            string kicked = game.Do("press HexaCell_NEW[0].OnCellClick", "wait 1.5", "server {\"cmd\":\"GKP\",\"params\":{}}", "wait 0.5", "screen");
+            Assert.Contains("You left the game for too long.", kicked);
+            Assert.False(Sent("GUL").Single().GetBool("grv"));
+            Assert.DoesNotContain("questionPanel/", kicked);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void WithNoConnectionTheWaitingAndInviteViewsGoToTheSilentSignIn()
+        {
+            foreach (string open in new[] { "LobbyScene.playGame", "LobbyScene.goToInviteView" })
+            {
+                Session game = Lobby();
+                GlobalScript.sfs = null; // as the lobby leaves it when the connection is lost
+                string screen = game.Do("press " + open, "wait 3", "screen");
+                Assert.Contains("== SilentScene(Clone) ==", screen);
+                Assert.DoesNotContain(Engine.Exceptions, e => e.Contains("FixedUpdate"));
+            }
+        }
+
+        [Fact]
+        public void AMatchFoundLateInTheSearchStopsTheTimeOut()
+        {
+            Session game = Lobby();
+            game.Do("press LobbyScene.playGame", "wait 8", "server " + Sm(), "wait 4");
+            Assert.Empty(Sent("GTW"));
+            Assert.Contains("== MultiGameScene - Panel(Clone) ==", game.Screen());
+            NoExceptions();
+        }
+
+        [Fact]
+        public void WaitingForAChallengedFriendKeepsTheColourOfTheMatch()
+        {
+            Session game = Lobby();
+            WaitingScene.playerColorId = 2; // left from an earlier match
+            GlobalScript.playerColorId = 1;
+            game.Do("press LobbyScene.goToInviteView", "wait 1", "server {\"cmd\":\"CH\",\"params\":{}}", "wait 2");
+            Assert.Equal(1, GlobalScript.playerColorId);
+            Assert.Equal(1, WaitingScene.playerColorId);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void TheTimersStopWhenTheOpponentIsGone()
+        {
+            Session game = OnTheBoard(("QA", $"[[{Qa(true, false, "0,0")}]]"));
+            game.Do("press HexaCell_NEW[0].OnCellClick", "wait 1.5", "press GameSceneQuestionScript.sendAnswer a", "wait 2",
+                "server {\"cmd\":\"GODS\",\"params\":{}}", "wait 0.5");
+            string timer = game.Screen().Split('\n').Single(l => l.Contains("blueTimerText"));
+            string later = game.Do("wait 3", "screen");
+            Assert.Contains(timer, later);
+            Assert.Contains("resultPanel/finalResultText: You win!", later);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void HomeFromTheWaitingRoomKeepsTheLobbyItOpens()
+        {
+            Session game = Lobby();
+            string lobby = game.Do("press LobbyScene.playGame", "wait 1", "press WaitingScene.goToLobby", "wait 2", "screen");
+            Assert.Single(Sent("GTW"));
+            Assert.Contains("== LobbyView(Clone) ==", lobby);
+            Assert.DoesNotContain("== WaitingView", lobby);
+            NoExceptions();
+        }
+    }
+}
