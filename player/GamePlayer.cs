@@ -20,6 +20,9 @@ public static class GamePlayer
         Engine.RegisterPart("LobbyView", "titleBar", typeof(titleBarScript));
         Engine.RegisterPrefab("MapScene", typeof(GameControl), typeof(GameLevelSingletonSctipt), typeof(LevelControl));
         Engine.RegisterPart("MapScene", "titleBar", typeof(titleBarScript));
+        foreach (string pattern in new[] { "LevelsStartPattern1", "LevelsPattern1", "LevelsPattern2", "LevelsEndPattern2" })
+            Engine.RegisterPart("MapScene", pattern, LevelNodes);
+        Engine.RegisterPart("MapScene", "tutorialView", typeof(TutorialScript));
         Engine.RegisterPrefab("SingleModeScene", typeof(SingleModeScript));
         Engine.RegisterPart("SingleModeScene", "titleBar", typeof(titleBarScript));
         Engine.RegisterPrefab("MultiGameScene - Panel", typeof(GameScenePlayScript), typeof(GameSceneHexas), typeof(GameSceneTimerScript),
@@ -48,6 +51,12 @@ public static class GamePlayer
         Engine.RegisterPrefab("leagueTutorial - Panel", typeof(TutorialScript));
         Engine.RegisterPrefab("HexaCell", typeof(HexaCell));
         Engine.RegisterPrefab("HexaCell-New", typeof(HexaCell_NEW));
+    }
+
+    // a map section: a row of ten level nodes, each a Button with its number Text
+    static void LevelNodes(GameObject pattern)
+    {
+        for (int i = 0; i < 10; i++) pattern.transform.GetChild(0).GetChild(i).GetComponent<Button>();
     }
 
     // the one scene, as its file would build it
@@ -131,7 +140,7 @@ public static class GamePlayer
             foreach (Component c in go.GetComponents<Component>())
             {
                 if (c is Text t && t.enabled && t.text.Length > 0) output.WriteLine(Path(c) + ": " + t.text);
-                else if (c is Button b && b.enabled) output.WriteLine(Path(c) + " [button" + (b.interactable ? "" : ", disabled") + "]");
+                else if (c is Button b) output.WriteLine(Path(c) + " [button" + (b.interactable && b.enabled ? "" : ", disabled") + "]");
                 else if (c is Toggle g && g.enabled) output.WriteLine(Path(c) + " [toggle " + (g.isOn ? "on" : "off") + "]");
                 else if (c is InputField f && f.enabled) output.WriteLine(Path(c) + " [input] " + f.text);
             }
@@ -157,13 +166,20 @@ public static class GamePlayer
     {
         string[] parts = rest.Split(new[] { ' ' }, 2);
         string[] target = parts[0].Split('.');
-        MonoBehaviour script = Engine.AllObjects().Where(g => g.activeInHierarchy)
-            .SelectMany(g => g.GetComponents<MonoBehaviour>()).LastOrDefault(m => m.GetType().Name == target[0] && m.enabled);
+        // Script#n: the n-th active one in screen order, else the last
+        string[] which = target[0].Split('#');
+        MonoBehaviour[] scripts = Engine.AllObjects().Where(g => g.activeInHierarchy)
+            .SelectMany(g => g.GetComponents<MonoBehaviour>()).Where(m => m.GetType().Name == which[0] && m.enabled).ToArray();
+        MonoBehaviour script = which.Length > 1 ? scripts.ElementAtOrDefault(int.Parse(which[1]) - 1) : scripts.LastOrDefault();
         if (script == null) { output.WriteLine("no active script: " + target[0]); return; }
         MethodInfo method = script.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
             .FirstOrDefault(m => m.Name == target[1] && m.GetParameters().Length == (parts.Length > 1 ? 1 : 0));
         if (method == null) { output.WriteLine("no method: " + parts[0]); return; }
-        object[] args = parts.Length > 1 ? new[] { Convert.ChangeType(parts[1], method.GetParameters()[0].ParameterType) } : new object[0];
+        Type type = parts.Length > 1 ? method.GetParameters()[0].ParameterType : null;
+        // an object argument (a button, a node) is the active one of that name
+        object arg = type == null ? null : type == typeof(GameObject) ? Named<Transform>(parts[1])?.gameObject
+            : typeof(Component).IsAssignableFrom(type) ? Named<Component>(parts[1])?.GetComponent(type) : Convert.ChangeType(parts[1], type);
+        object[] args = type != null ? new[] { arg } : new object[0];
         object result = method.Invoke(script, args);
         if (result is System.Collections.IEnumerator routine) script.StartCoroutine(routine);
     }

@@ -19,6 +19,7 @@ namespace UnityEngine
         static readonly List<Action> posted = new List<Action>();
         static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>();
         static readonly Dictionary<string, Type[]> parts = new Dictionary<string, Type[]>();
+        static readonly Dictionary<string, Action<GameObject>> shapes = new Dictionary<string, Action<GameObject>>();
         static string building;
         public static float Time;
         public static int FrameCount;
@@ -46,6 +47,8 @@ namespace UnityEngine
         public static void RegisterPrefab(string name, params Type[] scripts) { prefabs[name] = scripts; }
         // a part of a prefab the inspector wired into a script's field, carrying scripts of its own
         public static void RegisterPart(string prefab, string field, params Type[] scripts) { parts[prefab + "/" + field] = scripts; }
+        // a part whose children and components the prefab holds (art the code counts or walks)
+        public static void RegisterPart(string prefab, string field, Action<GameObject> shape) { shapes[prefab + "/" + field] = shape; }
 
         internal static GameObject LoadPrefab(string name)
         {
@@ -426,6 +429,8 @@ namespace UnityEngine
                 Type[] scripts;
                 if (building != null && parts.TryGetValue(building + "/" + name, out scripts))
                     foreach (Type t in scripts) go.AddComponent(t);
+                Action<GameObject> shape;
+                if (building != null && shapes.TryGetValue(building + "/" + name, out shape)) shape(go);
                 if (type == typeof(GameObject)) return go;
                 return go.GetComponent(type);
             }
