@@ -258,6 +258,8 @@ public class GameControl : MonoBehaviour
                 string endTime = (string)sfs.sfs.MySelf.GetVariable("hrt").GetStringValue();
                 string currentTime = (string)sfs.sfs.MySelf.GetVariable("cd").GetStringValue();
                 currentDateTime = Convert.ToDateTime(currentTime);
+                heartEndDateTime = Convert.ToDateTime(endTime);
+                heartTimerCount = (float)(heartEndDateTime - currentDateTime).TotalSeconds;
                 heartTimerStarted = true;
                 scoreTimerViewPanel.gameObject.SetActive(true);
 
@@ -879,15 +881,14 @@ public class GameControl : MonoBehaviour
 
         leaderboardLoading.gameObject.SetActive(false);
 
-        // An empty list hides the column headers and shows a message instead. The headers are not
-        // re-enabled on this path when data comes back later.
+        // An empty list hides the column headers and shows a message instead.
+        infoText.gameObject.SetActive(listCount != 0);
+        levelsText.gameObject.SetActive(listCount != 0);
+        rankText.gameObject.SetActive(listCount != 0);
         if (listCount == 0)
         {
             noDataText.gameObject.SetActive(true);
             noDataText.text = GlobalScript.currentLanguagesValues["Key.NoLeaderboardData"];
-            infoText.gameObject.SetActive(false);
-            levelsText.gameObject.SetActive(false);
-            rankText.gameObject.SetActive(false);
         }
 
         for (int i = 0; i < listCount; i++)
@@ -1038,9 +1039,9 @@ public class GameControl : MonoBehaviour
     void OnConnectionLost(Sfs2X.Core.BaseEvent e)
     {
         print("guestPopupAppeared IN LOBBY " + GlobalScript.guestPopupAppeared);
-        // Once the fields below are cleared, FixedUpdate takes its null-connection branch. That
-        // branch runs because the flag is reset here first.
-        disconnected = false;
+        // The flag stops FixedUpdate's null-connection branch from showing the loss a second time
+        // once the fields below are cleared.
+        disconnected = true;
         print("connection lost " + (string)e.Params["reason"]);
         // The caller is detached before the shared connection is cleared, so no further events are
         // routed to this scene.

@@ -38,9 +38,9 @@ public class HeartTimerScript : MonoBehaviour
 			if (heartEndDateTime > currentDateTime && heartTimerCount > 1) {
 				heartTimerCount -= Time.deltaTime;
 				var time = TimeSpan.FromSeconds(heartTimerCount);
-				// Only minutes and seconds are shown; a wait of an hour or more drops the hours,
-				// e.g. 3725 seconds shows as "02 : 05".
-				string str = string.Format("{0:00} : {1:00}", time.Minutes, time.Seconds);
+				// Minutes and seconds are shown; the hours count in the minutes, e.g. 3725 seconds
+				// shows as "62 : 05".
+				string str = string.Format("{0:00} : {1:00}", (int)time.TotalMinutes, time.Seconds);
 				timerPopupHoursNumberText.text = str;
 			} else {
 				heartTimerStarted = false;

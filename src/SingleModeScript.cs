@@ -514,8 +514,8 @@ public class SingleModeScript : MonoBehaviour {
     if (GlobalScript.playerImage != null) {
       playerImage.sprite = GlobalScript.playerImage;
     } else {
-      GlobalScript.coDownloadImage(playerImage, GlobalScript.playerImageString,
-                                   1, GlobalScript.defaultImage);
+      StartCoroutine(GlobalScript.coDownloadImage(playerImage, GlobalScript.playerImageString,
+                                   1, GlobalScript.defaultImage));
     }
 
     yield return new WaitForSeconds(0.0f);
@@ -841,9 +841,9 @@ public class SingleModeScript : MonoBehaviour {
     if (GlobalScript.playerImage != null) {
       finalResultPlayer1Image.sprite = GlobalScript.playerImage;
     } else {
-      GlobalScript.coDownloadImage(finalResultPlayer1Image,
+      StartCoroutine(GlobalScript.coDownloadImage(finalResultPlayer1Image,
                                    GlobalScript.playerImageString, 1,
-                                   GlobalScript.defaultImage);
+                                   GlobalScript.defaultImage));
     }
 
     finalResultPlayer1Text.text = playerName.text;
@@ -1191,9 +1191,9 @@ public class SingleModeScript : MonoBehaviour {
                   " conds " + answeredCells.Count + " cells " +
                   data.GetDump());
             // A previously answered cell is kept when its mapping text appears anywhere in the
-            // dumped "aqs" array. The inner loop stops at the first array entry it examines either
-            // way.
+            // dumped "aqs" array; its answer is compared with the entry of that index.
             if (data.GetDump().Contains(cell.Key)) {
+              if (!cellData.GetUtfString("index").Equals(cell.Key)) continue;
               if (cellData.GetBool("isCorrect").ToString().ToLower().Equals(
                       cell.Value.ToString().ToLower())) {
                 Debug.Log("cells are the same .. ");
@@ -1206,11 +1206,8 @@ public class SingleModeScript : MonoBehaviour {
                         " cells " + answeredCells);
               keyToBeRemoved.Add(cell.Key);
 
-              // The cell reset here is the one named by this reply's gqi, not necessarily
-              // cell.Key.
               for (var j = 0; j < PlayerHexas.Count; j++) {
-                if (PlayerHexas[j].Question.Maping.Equals(
-                        SFSObj.GetUtfString("gqi"))) {
+                if (PlayerHexas[j].Question.Maping.Equals(cell.Key)) {
                   PlayerHexas[j].retrieveCell();
                   break;
                 }
@@ -1498,19 +1495,19 @@ public class SingleModeScript : MonoBehaviour {
       case 2:
         GlobalScript.sendAnalyticsLog("Weapon Used: Multi Game Mode",
                                       "Pass Question Clicked",
-                                      weaponsPoints[0].ToString(),
+                                      weaponsPoints[2].ToString(),
                                       string.Empty);
         break;
       case 3:
         GlobalScript.sendAnalyticsLog("Weapon Used: Multi Game Mode",
                                       "Try Twice Clicked",
-                                      weaponsPoints[0].ToString(),
+                                      weaponsPoints[3].ToString(),
                                       string.Empty);
         break;
       default:
         GlobalScript.sendAnalyticsLog("Weapon Used: Multi Game Mode",
                                       "Remove Two Weapon Clicked",
-                                      weaponsPoints[0].ToString(),
+                                      weaponsPoints[1].ToString(),
                                       string.Empty);
         break;
     }
@@ -2254,24 +2251,22 @@ public class SingleModeScript : MonoBehaviour {
         PlayerPrefs.SetString("playerTitle", GlobalScript.playerTitle);
       }
 
-      // This saves the points held before this update; the new value is stored only on the next
-      // event.
+      // The comparison must run before playerPoints is overwritten, or the coin animation would
+      // never play. The animation is skipped while results are shown.
+      if (GlobalScript.playerPoints != actPoints &&
+          !resultPanel.gameObject.activeSelf) {
+        CategoryIdImage.GetComponent<Animator>().Play(
+            "CoinsDecreaseAnimationClip");
+      } else {
+        print("coins is the same ..");
+      }
+      GlobalScript.playerPoints = actPoints;
+
       PlayerPrefs.SetString("playerPoints", GlobalScript.playerPoints);
       PlayerPrefs.Save();
 
       coinsCountText.text =
           GlobalScript.formatString(GlobalScript.playerPoints);
-
-      // The comparison must run before playerPoints is overwritten, or the coin animation would
-      // never play. It is skipped while results are shown.
-      if (GlobalScript.playerPoints != actPoints &&
-          !resultPanel.gameObject.activeSelf) {
-        CategoryIdImage.GetComponent<Animator>().Play(
-            "CoinsDecreaseAnimationClip");
-        GlobalScript.playerPoints = actPoints;
-      } else {
-        print("coins is the same ..");
-      }
 
       if (QuestionPanel.gameObject.activeSelf) {
         questionCurrentCoinsText.text =
