@@ -25,6 +25,8 @@ public static class GamePlayer
         Engine.RegisterPart("MapScene", "tutorialView", typeof(TutorialScript));
         Engine.RegisterPrefab("SingleModeScene", typeof(SingleModeScript));
         Engine.RegisterPart("SingleModeScene", "titleBar", typeof(titleBarScript));
+        foreach (string panel in new[] { "QuestionPanel", "resultPanel", "questionTutorialCanvas" })
+            Engine.RegisterPart("SingleModeScene", panel, Hidden);
         Engine.RegisterPrefab("MultiGameScene - Panel", typeof(GameScenePlayScript), typeof(GameSceneHexas), typeof(GameSceneTimerScript),
             typeof(GameSceneTurnScript), typeof(GameSceneQuestionScript), typeof(GameSceneWeaponsScript), typeof(GameScenePlayersScript),
             typeof(GameSceneSettingsScript), typeof(MGParicleSystem));
@@ -58,6 +60,9 @@ public static class GamePlayer
     {
         for (int i = 0; i < 10; i++) pattern.transform.GetChild(0).GetChild(i).GetComponent<Button>();
     }
+
+    // a part the prefab holds hidden until the code shows it
+    static void Hidden(GameObject part) { part.SetActive(false); }
 
     // the one scene, as its file would build it
     public static void Boot(string serverScript)

@@ -250,9 +250,11 @@ namespace UnityEngine
             }
         }
         internal static void Reload() { values = null; }
+        // a float may be NaN or infinite, as the engine's prefs keep it
+        static readonly JsonSerializerOptions floats = new JsonSerializerOptions { NumberHandling = System.Text.Json.Serialization.JsonNumberHandling.AllowNamedFloatingPointLiterals };
         static void Set(string key, object value)
         {
-            Values[key] = JsonSerializer.SerializeToElement(value);
+            Values[key] = JsonSerializer.SerializeToElement(value, floats);
             Save();
         }
         public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Values)); }
@@ -278,7 +280,9 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue)
         {
             JsonElement v;
-            return Values.TryGetValue(key, out v) && v.ValueKind == JsonValueKind.Number ? v.GetSingle() : defaultValue;
+            if (!Values.TryGetValue(key, out v)) return defaultValue;
+            if (v.ValueKind == JsonValueKind.Number) return v.GetSingle();
+            return v.ValueKind == JsonValueKind.String && v.GetString() is "NaN" or "Infinity" or "-Infinity" ? v.Deserialize<float>(floats) : defaultValue;
         }
     }
 
