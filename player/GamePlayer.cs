@@ -23,6 +23,7 @@ public static class GamePlayer
         foreach (string pattern in new[] { "LevelsStartPattern1", "LevelsPattern1", "LevelsPattern2", "LevelsEndPattern2" })
             Engine.RegisterPart("MapScene", pattern, LevelNodes);
         Engine.RegisterPart("MapScene", "tutorialView", typeof(TutorialScript));
+        Engine.RegisterPart("MapScene", "heartPopup", Unset);
         Engine.RegisterPrefab("SingleModeScene", typeof(SingleModeScript));
         Engine.RegisterPart("SingleModeScene", "titleBar", typeof(titleBarScript));
         foreach (string panel in new[] { "QuestionPanel", "resultPanel", "questionTutorialCanvas" })
@@ -51,6 +52,8 @@ public static class GamePlayer
         Engine.RegisterPrefab("TutorialnewFeatures - Panel", typeof(pagerscriptfornewfeatures));
         Engine.RegisterPrefab("Tutorial - Panel (1)", typeof(TutorialScript));
         Engine.RegisterPrefab("leagueTutorial - Panel", typeof(TutorialScript));
+        // the "a friend asks for a heart" popup: accept and refuse buttons
+        Engine.RegisterPrefab("GiftRecievedAction - Panel", popup => { popup.transform.GetChild(0).GetChild(4).GetComponent<Button>(); popup.transform.GetChild(0).GetChild(5).GetComponent<Button>(); });
         Engine.RegisterPrefab("HexaCell", typeof(HexaCell));
         Engine.RegisterPrefab("HexaCell-New", typeof(HexaCell_NEW));
     }
@@ -60,6 +63,9 @@ public static class GamePlayer
     {
         for (int i = 0; i < 10; i++) pattern.transform.GetChild(0).GetChild(i).GetComponent<Button>();
     }
+
+    // a field the inspector leaves empty: the code sets it at run time
+    static void Unset(GameObject part) { UnityEngine.Object.DestroyImmediate(part); }
 
     // a part the prefab holds hidden until the code shows it
     static void Hidden(GameObject part) { part.SetActive(false); }

@@ -37,6 +37,12 @@ namespace UnityEngine
         // the start and the tests: a fresh scene
         public static void Reset()
         {
+            // the old scene's objects are gone (== null), as in a new process
+            foreach (GameObject go in AllObjects())
+            {
+                foreach (Component c in go.components) c.destroyed = true;
+                go.destroyed = true;
+            }
             roots.Clear(); coroutines.Clear(); timers.Clear(); posted.Clear();
             Time = 0; FrameCount = 0; ExceptionCount = 0; Exceptions.Clear();
             UnityEngine.Time.timeScale = 1f;
@@ -45,6 +51,8 @@ namespace UnityEngine
 
         // a view or popup prefab: Resources.Load of the name gives an object with these scripts
         public static void RegisterPrefab(string name, params Type[] scripts) { prefabs[name] = scripts; }
+        // a prefab's children and components the code counts or walks
+        public static void RegisterPrefab(string name, Action<GameObject> shape) { shapes[name] = shape; }
         // a part of a prefab the inspector wired into a script's field, carrying scripts of its own
         public static void RegisterPart(string prefab, string field, params Type[] scripts) { parts[prefab + "/" + field] = scripts; }
         // a part whose children and components the prefab holds (art the code counts or walks)
@@ -53,7 +61,10 @@ namespace UnityEngine
         internal static GameObject LoadPrefab(string name)
         {
             Type[] scripts;
-            return Build(name, prefabs.TryGetValue(name, out scripts) ? scripts : new Type[0]);
+            Action<GameObject> shape;
+            GameObject go = Build(name, prefabs.TryGetValue(name, out scripts) ? scripts : new Type[0]);
+            if (shapes.TryGetValue(name, out shape)) shape(go);
+            return go;
         }
 
         // an object of the one scene, built as the scene file would have it
@@ -429,10 +440,10 @@ namespace UnityEngine
                 Type[] scripts;
                 if (building != null && parts.TryGetValue(building + "/" + name, out scripts))
                     foreach (Type t in scripts) go.AddComponent(t);
+                object part = type == typeof(GameObject) ? go : go.GetComponent(type);
                 Action<GameObject> shape;
                 if (building != null && shapes.TryGetValue(building + "/" + name, out shape)) shape(go);
-                if (type == typeof(GameObject)) return go;
-                return go.GetComponent(type);
+                return part;
             }
             var asset = (Object)Activator.CreateInstance(type);
             asset.name = name;
