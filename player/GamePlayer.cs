@@ -20,8 +20,14 @@ public static class GamePlayer
         Engine.RegisterPart("LobbyView", "titleBar", typeof(titleBarScript));
         Engine.RegisterPrefab("MapScene", typeof(GameControl), typeof(GameLevelSingletonSctipt), typeof(LevelControl));
         Engine.RegisterPart("MapScene", "titleBar", typeof(titleBarScript));
+        foreach (string pattern in new[] { "LevelsStartPattern1", "LevelsPattern1", "LevelsPattern2", "LevelsEndPattern2" })
+            Engine.RegisterPart("MapScene", pattern, LevelNodes);
+        Engine.RegisterPart("MapScene", "tutorialView", typeof(TutorialScript));
+        Engine.RegisterPart("MapScene", "heartPopup", Unset);
         Engine.RegisterPrefab("SingleModeScene", typeof(SingleModeScript));
         Engine.RegisterPart("SingleModeScene", "titleBar", typeof(titleBarScript));
+        foreach (string panel in new[] { "QuestionPanel", "resultPanel", "questionTutorialCanvas" })
+            Engine.RegisterHiddenPart("SingleModeScene", panel);
         Engine.RegisterPrefab("MultiGameScene - Panel", typeof(GameScenePlayScript), typeof(GameSceneHexas), typeof(GameSceneTimerScript),
             typeof(GameSceneWeaponsScript), typeof(GameScenePlayersScript), typeof(GameSceneSettingsScript));
         Engine.RegisterPart("MultiGameScene - Panel", "titleBar", typeof(titleBarScript));
@@ -53,9 +59,20 @@ public static class GamePlayer
         Engine.RegisterPrefab("TutorialnewFeatures - Panel", typeof(pagerscriptfornewfeatures));
         Engine.RegisterPrefab("Tutorial - Panel (1)", typeof(TutorialScript));
         Engine.RegisterPrefab("leagueTutorial - Panel", typeof(TutorialScript));
+        // the "a friend asks for a heart" popup: accept and refuse buttons
+        Engine.RegisterPrefab("GiftRecievedAction - Panel", popup => { popup.transform.GetChild(0).GetChild(4).GetComponent<Button>(); popup.transform.GetChild(0).GetChild(5).GetComponent<Button>(); });
         Engine.RegisterPrefab("HexaCell", typeof(HexaCell));
         Engine.RegisterPrefab("HexaCell-New", typeof(HexaCell_NEW));
     }
+
+    // a map section: a row of ten level nodes, each a Button with its number Text
+    static void LevelNodes(GameObject pattern)
+    {
+        for (int i = 0; i < 10; i++) pattern.transform.GetChild(0).GetChild(i).GetComponent<Button>();
+    }
+
+    // a field the inspector leaves empty: the code sets it at run time
+    static void Unset(GameObject part) { UnityEngine.Object.DestroyImmediate(part); }
 
     // the one scene, as its file would build it
     static string script;
@@ -143,15 +160,17 @@ public static class GamePlayer
     {
         SceneManager manager = GlobalScript.sceneManager;
         if (manager == null) return;
+        // the view panel, the modal panel over it and the toasts
+        Transform[] panels = { manager.parentPanel.transform, manager.blurPanel.transform, manager.toastsPanel.transform };
         foreach (GameObject go in Engine.AllObjects().Where(g => g.activeInHierarchy
-            && (g.transform.IsChildOf(manager.parentPanel.transform) || g.transform.IsChildOf(manager.toastsPanel.transform)) && g != manager.parentPanel.gameObject && g != manager.toastsPanel.gameObject))
+            && panels.Any(p => g.transform.IsChildOf(p) && g.transform != p)))
         {
-            if (go.transform.parent == manager.parentPanel.transform || go.transform.parent == manager.toastsPanel.transform)
+            if (panels.Contains(go.transform.parent))
                 output.WriteLine("== " + go.name + " ==");
             foreach (Component c in go.GetComponents<Component>())
             {
                 if (c is Text t && t.enabled && t.text.Length > 0) output.WriteLine(Path(c) + ": " + t.text);
-                else if (c is Button b && b.enabled) output.WriteLine(Path(c) + " [button" + (b.interactable ? "" : ", disabled") + "]");
+                else if (c is Button b) output.WriteLine(Path(c) + " [button" + (b.interactable && b.enabled ? "" : ", disabled") + "]");
                 else if (c is Toggle g && g.enabled) output.WriteLine(Path(c) + " [toggle " + (g.isOn ? "on" : "off") + "]");
                 else if (c is InputField f && f.enabled) output.WriteLine(Path(c) + " [input] " + f.text);
             }
@@ -186,7 +205,11 @@ public static class GamePlayer
         MethodInfo method = script.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
             .FirstOrDefault(m => m.Name == target[1] && m.GetParameters().Length == (parts.Length > 1 ? 1 : 0));
         if (method == null) { output.WriteLine("no method: " + parts[0]); return; }
-        object[] args = parts.Length > 1 ? new[] { Convert.ChangeType(parts[1], method.GetParameters()[0].ParameterType) } : new object[0];
+        Type type = parts.Length > 1 ? method.GetParameters()[0].ParameterType : null;
+        // an object argument (a button, a node) is the active one of that name
+        object arg = type == null ? null : type == typeof(GameObject) ? Named<Transform>(parts[1])?.gameObject
+            : typeof(Component).IsAssignableFrom(type) ? Named<Component>(parts[1])?.GetComponent(type) : Convert.ChangeType(parts[1], type);
+        object[] args = type != null ? new[] { arg } : new object[0];
         object result = method.Invoke(script, args);
         if (result is System.Collections.IEnumerator routine) script.StartCoroutine(routine);
     }

@@ -280,9 +280,9 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue)
         {
             JsonElement v;
-            if (Values.TryGetValue(key, out v) && v.ValueKind == JsonValueKind.String && float.TryParse(v.GetString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float named) && !float.IsFinite(named))
-                return named;
-            return Values.TryGetValue(key, out v) && v.ValueKind == JsonValueKind.Number ? v.GetSingle() : defaultValue;
+            if (!Values.TryGetValue(key, out v)) return defaultValue;
+            if (v.ValueKind == JsonValueKind.Number) return v.GetSingle();
+            return v.ValueKind == JsonValueKind.String && v.GetString() is "NaN" or "Infinity" or "-Infinity" ? v.Deserialize<float>(floats) : defaultValue;
         }
     }
 

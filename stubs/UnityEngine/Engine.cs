@@ -20,6 +20,7 @@ namespace UnityEngine
         static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>();
         static readonly Dictionary<string, Type[]> parts = new Dictionary<string, Type[]>(StringComparer.OrdinalIgnoreCase);
         static readonly HashSet<string> hiddenParts = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+        static readonly Dictionary<string, Action<GameObject>> shapes = new Dictionary<string, Action<GameObject>>(StringComparer.OrdinalIgnoreCase);
         static string building;
         static Dictionary<string, GameObject> built;
         public static float Time;
@@ -38,6 +39,12 @@ namespace UnityEngine
         // the start and the tests: a fresh scene
         public static void Reset()
         {
+            // the old scene's objects are gone (== null), as in a new process
+            foreach (GameObject go in AllObjects())
+            {
+                foreach (Component c in go.components) c.destroyed = true;
+                go.destroyed = true;
+            }
             roots.Clear(); coroutines.Clear(); timers.Clear(); posted.Clear();
             Time = 0; FrameCount = 0; ExceptionCount = 0; Exceptions.Clear();
             UnityEngine.Time.timeScale = 1f;
@@ -46,6 +53,8 @@ namespace UnityEngine
 
         // a view or popup prefab: Resources.Load of the name gives an object with these scripts
         public static void RegisterPrefab(string name, params Type[] scripts) { prefabs[name] = scripts; }
+        // a prefab's children and components the code counts or walks
+        public static void RegisterPrefab(string name, Action<GameObject> shape) { shapes[name] = shape; }
         // a part of a prefab the inspector wired into a script's field, carrying scripts of its own
         // (one object of the prefab: every field of that name, in any case, is wired to it)
         public static void RegisterPart(string prefab, string field, params Type[] scripts) { parts[prefab + "/" + field] = scripts; }
@@ -55,11 +64,16 @@ namespace UnityEngine
             RegisterPart(prefab, field, scripts);
             hiddenParts.Add(prefab + "/" + field);
         }
+        // a part whose children and components the prefab holds (art the code counts or walks)
+        public static void RegisterPart(string prefab, string field, Action<GameObject> shape) { shapes[prefab + "/" + field] = shape; }
 
         internal static GameObject LoadPrefab(string name)
         {
             Type[] scripts;
-            return Build(name, prefabs.TryGetValue(name, out scripts) ? scripts : new Type[0]);
+            Action<GameObject> shape;
+            GameObject go = Build(name, prefabs.TryGetValue(name, out scripts) ? scripts : new Type[0]);
+            if (shapes.TryGetValue(name, out shape)) shape(go);
+            return go;
         }
 
         // an object of the one scene, built as the scene file would have it
@@ -457,8 +471,10 @@ namespace UnityEngine
                     if (hiddenParts.Contains(part)) go.active = false;
                     foreach (Type t in scripts) go.AddComponent(t);
                 }
-                if (type == typeof(GameObject)) return go;
-                return go.GetComponent(type);
+                object result = type == typeof(GameObject) ? go : go.GetComponent(type);
+                Action<GameObject> shape;
+                if (building != null && shapes.TryGetValue(part, out shape)) shape(go);
+                return result;
             }
             var asset = (Object)Activator.CreateInstance(type);
             asset.name = name;

@@ -147,7 +147,7 @@ namespace Game.Tests
         void InSoloGame()
         {
             InLobby();
-            game.Do("press LobbyScene.playSoloGame", "wait 3", "server {\"cmd\":\"HTS\",\"params\":{\"uml\":true}}", "wait 2");
+            game.Do("press LobbyScene.playSoloGame", "wait 3", "press LevelControl.loadLevel Node 05", "wait 7");
             Assert.True(Shown("SingleModeScene(Clone)"));
         }
 
@@ -172,7 +172,8 @@ namespace Game.Tests
         public void WeaponStorePaysWithCoinsOrGoesToBilling()
         {
             InSoloGame();
-            string screen = game.Do("server {\"cmd\":\"QASM\",\"params\":{\"rsp\":false,\"msg\":\"not_allowed\"}}", "wait 0.5", "screen");
+            // the store opens over the question that asked for a weapon
+            string screen = game.Do("press HexaCell[24].OnCellClick", "wait 1.5", "server {\"cmd\":\"QASM\",\"params\":{\"rsp\":false,\"msg\":\"not_allowed\"}}", "wait 0.5", "screen");
             Assert.Contains("WeaponStore - Panel(Clone)[0][0]: Get more power-ups", screen);
             game.Do("click WeaponStore - Panel(Clone)[0][3]", "wait 0.2");
             Assert.Equal("POINTS_400", BridgeClass.Purchases.Last().Sku);
