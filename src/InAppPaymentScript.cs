@@ -52,8 +52,13 @@ public class InAppPaymentScript : MonoBehaviour
 
 	public void loadInAppData()
 	{
-		sfsObj = GlobalScript.sfs;
-		sfsObj.Caller = this;
+		// GAP and PUR replies are heard beside sfs.Caller, which stays the view's so that it keeps
+		// its own replies and pushes; once per connection, so a reply is handled once.
+		if (sfsObj != GlobalScript.sfs)
+		{
+			sfsObj = GlobalScript.sfs;
+			sfsObj.sfs.AddEventListener(SFSEvent.EXTENSION_RESPONSE, OnExtensionResponse);
+		}
 
 		ISFSObject req = new SFSObject();
 		sfsObj.Send(new ExtensionRequest("GAP", req));

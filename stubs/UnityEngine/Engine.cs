@@ -400,7 +400,15 @@ namespace UnityEngine
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
-                    if (f.IsInitOnly || f.GetValue(c) != null) continue;
+                    if (f.IsInitOnly) continue;
+                    // an array the constructor sized with no entries is replaced by the inspector's
+                    if (f.GetValue(c) is Array made && made.Length > 0 && made.Cast<object>().All(x => x == null)
+                        && f.FieldType.IsArray && IsEngineType(f.FieldType.GetElementType()))
+                    {
+                        for (int i = 0; i < made.Length; i++) made.SetValue(Blank(f.FieldType.GetElementType(), f.Name + "[" + i + "]", c.gameObject), i);
+                        continue;
+                    }
+                    if (f.GetValue(c) != null) continue;
                     object v = Blank(f.FieldType, f.Name, c.gameObject);
                     if (v != null) f.SetValue(c, v);
                 }
