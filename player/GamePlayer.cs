@@ -16,8 +16,10 @@ public static class GamePlayer
         Engine.RegisterPrefab("SplashScene", typeof(SplashSceneScript));
         Engine.RegisterPrefab("LoginScene", typeof(LoginSceneScript));
         Engine.RegisterPrefab("SilentScene", typeof(SilentLogin));
-        Engine.RegisterPrefab("LobbyView", typeof(LobbyScene), typeof(PagerScript), typeof(TuroialsScript), typeof(DynamicScrollView));
+        Engine.RegisterPrefab("LobbyView", typeof(LobbyScene), typeof(DynamicScrollView));
         Engine.RegisterPart("LobbyView", "titleBar", typeof(titleBarScript));
+        Engine.RegisterPart("LobbyView", "lobbyTutorialView", typeof(PagerScript));
+        Engine.RegisterPart("LobbyView", "tutorialView", typeof(TuroialsScript));
         Engine.RegisterPrefab("MapScene", typeof(GameControl), typeof(GameLevelSingletonSctipt), typeof(LevelControl));
         Engine.RegisterPart("MapScene", "titleBar", typeof(titleBarScript));
         Engine.RegisterPrefab("SingleModeScene", typeof(SingleModeScript));
