@@ -764,7 +764,8 @@ public class GlobalScript : MonoBehaviour {
 	}
 
 	public static void acceptChallenge(string cmd, int sid, int accept){
-        challengePanel.GetComponent<Animator>().Play("ReverseLikePopupShowing");
+        if (challengePanel != null)
+            challengePanel.GetComponent<Animator>().Play("ReverseLikePopupShowing");
 		print ("challenge reponse "+cmd);
 
 		if (accept == 1) {

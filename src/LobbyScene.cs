@@ -380,7 +380,7 @@ public class LobbyScene : MonoBehaviour {
 			print (" Retrieve dataaa " + GlobalScript.lon + " " + GlobalScript.lat);
 
 		
-			PlayerPrefs.SetString("locationLona",lon.ToString());
+			PlayerPrefs.SetString("locationLon",lon.ToString());
 			PlayerPrefs.SetString("locationLat",lat.ToString());
 			PlayerPrefs.Save();
 			
@@ -1326,15 +1326,13 @@ public class LobbyScene : MonoBehaviour {
 			GlobalScript.playerColorId = Obj.GetInt ("gcid");
 			if(!isSoloMode){
 				// The "Challenge accepted" toast is shown only when gcid is 1.
+				GlobalScript.player2Image = tmpObj2.GetUtfString ("av");
 				if (GlobalScript.playerColorId == 1) {
 					StartCoroutine (GlobalScript.coDownloadImage (GlobalScript.challengerImage, GlobalScript.player2Image, 2, GlobalScript.defaultMaleImage));
 					MessagesPopupsPanel.gameObject.SetActive (true);
 					Image toastApprovalObj1 = GlobalScript.showPopupToast (GlobalScript.currentLanguagesValues ["Key.ChallengeAccepted"]);
 					GlobalScript.removeWarningPopup (toastApprovalObj1);
 				}
-				// player2Image is overwritten after the download above has started, so that
-				// download uses the value left from before this message.
-				GlobalScript.player2Image = tmpObj2.GetUtfString ("av");
 				GlobalScript.player2Title = tmpObj2.GetUtfString ("ut");
 				StartCoroutine (goToGameScene (1));
 			}else{
@@ -1614,6 +1612,7 @@ public class LobbyScene : MonoBehaviour {
 		GlobalScript.sfs.Caller = null;
 		GlobalScript.sfs = null;
 		sfsFox = null;
+		disconnected = true;
 			Image toastApprovalObj = GlobalScript.showPopupToast(GlobalScript.currentLanguagesValues ["Key.ConnectionLost"]);
 			GlobalScript.removeWarningPopup (toastApprovalObj);
 			StartCoroutine(goConnectionIsLost());
@@ -1800,18 +1799,19 @@ public class LobbyScene : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Only the first matching variable is handled per event, checked in the order pt, scr, usl. A
+	/// Only the first changed variable is handled per event, checked in the order pt, scr, usl. A
 	/// single update that changes several of them shows only the first.
 	/// </summary>
 	void OnUSER_VARIABLES_UPDATE(BaseEvent evt) {
-		if (sfsFox.sfs.MySelf.ContainsVariable ("pt")) {
+		List<string> changedVars = (List<string>)evt.Params["changedVars"];
+		if (changedVars.Contains ("pt")) {
 			string newScore = sfsFox.sfs.MySelf.GetVariable("pt").GetIntValue().ToString();
 			print ("The updated poinst " + newScore);
 			GlobalScript.playerPoints = newScore;
 			titleBar.GetComponent<titleBarScript>().Coins.text = GlobalScript.formatString(newScore);
 			PlayerPrefs.SetString("playerPoints",GlobalScript.playerPoints);
 			PlayerPrefs.Save();
-		}else if(sfsFox.sfs.MySelf.ContainsVariable("scr")){
+		}else if(changedVars.Contains("scr")){
 			// playerScore must hold an integer string here, or int.Parse throws.
 			int oldScore = int.Parse(GlobalScript.playerScore);
 			string newScore = sfsFox.sfs.MySelf.GetVariable("scr").GetIntValue().ToString();
@@ -1819,7 +1819,7 @@ public class LobbyScene : MonoBehaviour {
 			// The reward amount is the score difference. For example, going from 120 to 150 shows
 			// +30.
 			GlobalScript.showRewardPanel (GlobalScript.sceneManager.toastsPanel,Instantiate (Resources.Load<Sprite> ("experience")) as Sprite, int.Parse(newScore) - oldScore);
-		} else if(sfsFox.sfs.MySelf.ContainsVariable ("usl")){
+		} else if(changedVars.Contains ("usl")){
 			int oldusl = GlobalScript.heartsCount;
 			int usl =sfsFox.sfs.MySelf.GetVariable ("usl").GetIntValue ();
 			GlobalScript.heartsCount = usl;

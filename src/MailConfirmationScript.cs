@@ -249,7 +249,7 @@ public class MailConfirmationScript : MonoBehaviour
 
     /// <summary>
     /// Blur is removed at once, but control returns to the lobby only after the half-second reverse
-    /// animation, when the panel is hidden.
+    /// animation, when the panel is removed.
     /// </summary>
     IEnumerator dismissPoup(Image popupObj)
     {
@@ -261,7 +261,7 @@ public class MailConfirmationScript : MonoBehaviour
         yield return new WaitForSeconds(.5f);
 
         setCallerToLobby();
-        popupObj.gameObject.SetActive(false);
+        Destroy(popupObj.gameObject);
         mailConfirmationPanel.gameObject.SetActive(false);
     }
 
