@@ -48,6 +48,11 @@ public static class GamePlayer
         Engine.RegisterPrefab("TutorialnewFeatures - Panel", typeof(pagerscriptfornewfeatures));
         Engine.RegisterPrefab("Tutorial - Panel (1)", typeof(TutorialScript));
         Engine.RegisterPrefab("leagueTutorial - Panel", typeof(TutorialScript));
+        Engine.RegisterChild("ChallengePanel", "0/4", "acceptButton", typeof(Button));
+        Engine.RegisterChild("ChallengePanel", "0/5", "rejectButton", typeof(Button));
+        Engine.RegisterChild("ChallengePanel", "0/6", "closeButton", typeof(Button));
+        Engine.RegisterChild("GiftRecievedAction - Panel", "0/4", "acceptButton", typeof(Button));
+        Engine.RegisterChild("GiftRecievedAction - Panel", "0/5", "rejectButton", typeof(Button));
         Engine.RegisterPrefab("HexaCell", typeof(HexaCell));
         Engine.RegisterPrefab("HexaCell-New", typeof(HexaCell_NEW));
     }

@@ -19,6 +19,7 @@ namespace UnityEngine
         static readonly List<Action> posted = new List<Action>();
         static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>();
         static readonly Dictionary<string, Type[]> parts = new Dictionary<string, Type[]>();
+        static readonly Dictionary<Tuple<string, string>, Tuple<string, Type[]>> inner = new Dictionary<Tuple<string, string>, Tuple<string, Type[]>>();
         static string building;
         public static float Time;
         public static int FrameCount;
@@ -47,10 +48,22 @@ namespace UnityEngine
         // a part of a prefab the inspector wired into a script's field, carrying scripts of its own
         public static void RegisterPart(string prefab, string field, params Type[] scripts) { parts[prefab + "/" + field] = scripts; }
 
+        // an inner object of a prefab that scripts reach by child indices ("0/4"), named, carrying
+        // these components (so that GetComponentsInChildren finds them in the prefab's order)
+        public static void RegisterChild(string prefab, string path, string name, params Type[] components) { inner[Tuple.Create(prefab, path)] = Tuple.Create(name, components); }
+
         internal static GameObject LoadPrefab(string name)
         {
             Type[] scripts;
-            return Build(name, prefabs.TryGetValue(name, out scripts) ? scripts : new Type[0]);
+            GameObject go = Build(name, prefabs.TryGetValue(name, out scripts) ? scripts : new Type[0]);
+            foreach (var c in inner.Where(c => c.Key.Item1 == name).OrderBy(c => c.Key.Item2))
+            {
+                Transform t = go.transform;
+                foreach (string i in c.Key.Item2.Split('/')) t = t.GetChild(int.Parse(i));
+                t.gameObject.name = c.Value.Item1;
+                foreach (Type type in c.Value.Item2) t.gameObject.AddComponent(type);
+            }
+            return go;
         }
 
         // an object of the one scene, built as the scene file would have it
