@@ -16,7 +16,7 @@ public static class GamePlayer
         Engine.RegisterPrefab("SplashScene", typeof(SplashSceneScript));
         Engine.RegisterPrefab("LoginScene", typeof(LoginSceneScript));
         Engine.RegisterPrefab("SilentScene", typeof(SilentLogin));
-        Engine.RegisterPrefab("LobbyView", typeof(LobbyScene), typeof(DynamicScrollView));
+        Engine.RegisterPrefab("LobbyView", typeof(LobbyScene), typeof(DynamicScrollView), typeof(Blur));
         Engine.RegisterPart("LobbyView", "titleBar", typeof(titleBarScript));
         Engine.RegisterPart("LobbyView", "lobbyTutorialView", typeof(PagerScript));
         Engine.RegisterPart("LobbyView", "tutorialView", typeof(TuroialsScript));
@@ -40,6 +40,7 @@ public static class GamePlayer
         Engine.RegisterPrefab("NewStoreScene", typeof(Store));
         Engine.RegisterPrefab("Free Coins - Panel", typeof(FreeCoinsScript));
         Engine.RegisterPrefab("Mail - Panel", typeof(MailConfirmationScript));
+        Engine.RegisterHiddenPart("Mail - Panel", "mailValidationMessageImage");
         Engine.RegisterPrefab("QuestionForm - Panel", typeof(QuestionFormScript));
         Engine.RegisterPrefab("GPS - Panel", typeof(GPSScript));
         Engine.RegisterPrefab("Congratulation - Panel", typeof(CongratzScript));
@@ -53,6 +54,10 @@ public static class GamePlayer
         Engine.RegisterChild("ChallengePanel", "0/6", "closeButton", typeof(Button));
         Engine.RegisterChild("GiftRecievedAction - Panel", "0/4", "acceptButton", typeof(Button));
         Engine.RegisterChild("GiftRecievedAction - Panel", "0/5", "rejectButton", typeof(Button));
+        Engine.RegisterChild("LanguageCell", "0", "Background", typeof(Image));
+        Engine.RegisterChild("LanguageCell", "0/0", "Checkmark", typeof(Image));
+        Engine.RegisterChild("LanguageCell", "1", "flag", typeof(Image));
+        Engine.RegisterChild("LanguageCell", "2", "Label", typeof(Text));
         Engine.RegisterPrefab("HexaCell", typeof(HexaCell));
         Engine.RegisterPrefab("HexaCell-New", typeof(HexaCell_NEW));
     }
@@ -64,6 +69,7 @@ public static class GamePlayer
         GlobalScript.sceneManager = null;
         Register();
         GameServer.Reset();
+        GoogleMobileAds.Api.RewardBasedVideoAd.Reset();
         if (serverScript != null)
             GameServer.Start(Firebase.RemoteConfig.FirebaseRemoteConfig.GetValue("HostIP").StringValue,
                 int.Parse(Firebase.RemoteConfig.FirebaseRemoteConfig.GetValue("ServerPort").StringValue), serverScript);
@@ -78,6 +84,8 @@ public static class GamePlayer
         GameObject camera = Engine.Spawn("Main Camera", typeof(Camera), typeof(AudioSource), typeof(Blur), typeof(VideoAdsScript),
             typeof(SceneManager), typeof(InviteFriendsScript));
         camera.tag = "MainCamera";
+        // the blur is off until a modal view switches it on (the lobby's buttons wait for it off)
+        camera.GetComponent<Blur>().enabled = false;
     }
 
     public static void Main(string[] args)

@@ -61,6 +61,14 @@ namespace GoogleMobileAds.Api
 
         RewardBasedVideoAd() { }
 
+        // a fresh process: no handlers from an earlier run's scene
+        public static void Reset()
+        {
+            Instance.loaded = false;
+            Instance.OnAdLoaded = null; Instance.OnAdFailedToLoad = null; Instance.OnAdOpening = null;
+            Instance.OnAdStarted = null; Instance.OnAdRewarded = null; Instance.OnAdClosed = null;
+        }
+
         public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
         public event EventHandler<EventArgs> OnAdOpening;

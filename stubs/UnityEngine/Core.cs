@@ -169,20 +169,22 @@ namespace UnityEngine
     {
         public static string Setting = Environment.GetEnvironmentVariable("GAME_LOCATION");
         public LocationServiceStatus status { get; private set; }
+        bool measured;
         public bool isEnabledByUser { get { return !string.IsNullOrEmpty(Setting); } }
         public LocationInfo lastData
         {
             get
             {
                 var info = new LocationInfo();
-                if (status != LocationServiceStatus.Running) return info;
+                // the last fix measured stays readable after Stop
+                if (!measured) return info;
                 string[] parts = Setting.Split(',');
                 info.latitude = float.Parse(parts[0], System.Globalization.CultureInfo.InvariantCulture);
                 info.longitude = float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture);
                 return info;
             }
         }
-        public void Start() { status = isEnabledByUser ? LocationServiceStatus.Running : LocationServiceStatus.Failed; }
+        public void Start() { status = isEnabledByUser ? LocationServiceStatus.Running : LocationServiceStatus.Failed; measured |= isEnabledByUser; }
         public void Start(float accuracy) { Start(); }
         public void Start(float accuracy, float distance) { Start(); }
         public void Stop() { status = LocationServiceStatus.Stopped; }

@@ -19,6 +19,7 @@ namespace UnityEngine
         static readonly List<Action> posted = new List<Action>();
         static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>();
         static readonly Dictionary<string, Type[]> parts = new Dictionary<string, Type[]>();
+        static readonly HashSet<string> hidden = new HashSet<string>();
         static readonly Dictionary<Tuple<string, string>, Tuple<string, Type[]>> inner = new Dictionary<Tuple<string, string>, Tuple<string, Type[]>>();
         static string building;
         public static float Time;
@@ -47,6 +48,8 @@ namespace UnityEngine
         public static void RegisterPrefab(string name, params Type[] scripts) { prefabs[name] = scripts; }
         // a part of a prefab the inspector wired into a script's field, carrying scripts of its own
         public static void RegisterPart(string prefab, string field, params Type[] scripts) { parts[prefab + "/" + field] = scripts; }
+        // a part the prefab holds switched off until a script shows it
+        public static void RegisterHiddenPart(string prefab, string field) { hidden.Add(prefab + "/" + field); }
 
         // an inner object of a prefab that scripts reach by child indices ("0/4"), named, carrying
         // these components (so that GetComponentsInChildren finds them in the prefab's order)
@@ -447,6 +450,7 @@ namespace UnityEngine
                 Type[] scripts;
                 if (building != null && parts.TryGetValue(building + "/" + name, out scripts))
                     foreach (Type t in scripts) go.AddComponent(t);
+                if (building != null && hidden.Contains(building + "/" + name)) go.SetActive(false);
                 if (type == typeof(GameObject)) return go;
                 return go.GetComponent(type);
             }
