@@ -16,8 +16,10 @@ public static class GamePlayer
         Engine.RegisterPrefab("SplashScene", typeof(SplashSceneScript));
         Engine.RegisterPrefab("LoginScene", typeof(LoginSceneScript));
         Engine.RegisterPrefab("SilentScene", typeof(SilentLogin));
-        Engine.RegisterPrefab("LobbyView", typeof(LobbyScene), typeof(PagerScript), typeof(TuroialsScript), typeof(DynamicScrollView));
+        Engine.RegisterPrefab("LobbyView", typeof(LobbyScene), typeof(DynamicScrollView), typeof(Blur));
         Engine.RegisterPart("LobbyView", "titleBar", typeof(titleBarScript));
+        Engine.RegisterPart("LobbyView", "lobbyTutorialView", typeof(PagerScript));
+        Engine.RegisterPart("LobbyView", "tutorialView", typeof(TuroialsScript));
         Engine.RegisterPrefab("MapScene", typeof(GameControl), typeof(GameLevelSingletonSctipt), typeof(LevelControl));
         Engine.RegisterPart("MapScene", "titleBar", typeof(titleBarScript));
         foreach (string pattern in new[] { "LevelsStartPattern1", "LevelsPattern1", "LevelsPattern2", "LevelsEndPattern2" })
@@ -49,6 +51,7 @@ public static class GamePlayer
         Engine.RegisterPrefab("NewStoreScene", typeof(Store));
         Engine.RegisterPrefab("Free Coins - Panel", typeof(FreeCoinsScript));
         Engine.RegisterPrefab("Mail - Panel", typeof(MailConfirmationScript));
+        Engine.RegisterHiddenPart("Mail - Panel", "mailValidationMessageImage");
         Engine.RegisterPrefab("QuestionForm - Panel", typeof(QuestionFormScript));
         foreach (string part in new[] { "categoryListPanel", "questionErrorImage", "answer1ErrorImage", "answer2ErrorImage", "answer3ErrorImage", "answer4ErrorImage", "categoriesErrorImage" })
             Engine.RegisterHiddenPart("QuestionForm - Panel", part);
@@ -60,7 +63,10 @@ public static class GamePlayer
         Engine.RegisterPrefab("Tutorial - Panel (1)", typeof(TutorialScript));
         Engine.RegisterPrefab("leagueTutorial - Panel", typeof(TutorialScript));
         // the "a friend asks for a heart" popup: accept and refuse buttons
-        Engine.RegisterPrefab("GiftRecievedAction - Panel", popup => { popup.transform.GetChild(0).GetChild(4).GetComponent<Button>(); popup.transform.GetChild(0).GetChild(5).GetComponent<Button>(); });
+        Engine.RegisterPrefab("GiftRecievedAction - Panel", popup => { Child(popup, "0/4", "acceptButton", typeof(Button)); Child(popup, "0/5", "rejectButton", typeof(Button)); });
+        // popups whose inner buttons and images the code reaches by child index
+        Engine.RegisterPrefab("ChallengePanel", popup => { Child(popup, "0/4", "acceptButton", typeof(Button)); Child(popup, "0/5", "rejectButton", typeof(Button)); Child(popup, "0/6", "closeButton", typeof(Button)); });
+        Engine.RegisterPrefab("LanguageCell", cell => { Child(cell, "0", "Background", typeof(Image)); Child(cell, "0/0", "Checkmark", typeof(Image)); Child(cell, "1", "flag", typeof(Image)); Child(cell, "2", "Label", typeof(Text)); });
         Engine.RegisterPrefab("HexaCell", typeof(HexaCell));
         Engine.RegisterPrefab("HexaCell-New", typeof(HexaCell_NEW));
     }
@@ -69,6 +75,15 @@ public static class GamePlayer
     static void LevelNodes(GameObject pattern)
     {
         for (int i = 0; i < 10; i++) pattern.transform.GetChild(0).GetChild(i).GetComponent<Button>();
+    }
+
+    // an inner object of a prefab that the code reaches by child indices ("0/4"), named, carrying these components
+    static void Child(GameObject root, string path, string name, params Type[] components)
+    {
+        Transform t = root.transform;
+        foreach (string i in path.Split('/')) t = t.GetChild(int.Parse(i));
+        t.gameObject.name = name;
+        foreach (Type type in components) t.gameObject.AddComponent(type);
     }
 
     // a field the inspector leaves empty: the code sets it at run time
@@ -85,6 +100,7 @@ public static class GamePlayer
         Register();
         GameServer.Reset();
         if (serverScript != null) ServerUp();
+        GoogleMobileAds.Api.RewardBasedVideoAd.Reset();
         BuildScene();
         Application.Reload = BuildScene;
     }

@@ -2,30 +2,36 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Reward popup: shows the amount and icon its opener set. The opener sets the values either
-/// before showing it (store) or right after instantiating it (GlobalScript.showRewardPanel), so
-/// they are drawn on enable and again on start.
+/// The reward popup: "You got" with the reward's picture and "+value". The caller sets
+/// rewardValue and rewardImage after creating the panel (GlobalScript.showRewardPanel) or before
+/// showing it (the store's panel), so both are drawn when it starts and each time it is shown.
 /// </summary>
 public class RewardScript : MonoBehaviour
 {
     public int rewardValue;
     public Sprite rewardImage;
-    public Text rewardValueText;
     public Image rewardIcon;
+    public Text titleText, rewardText;
 
-    void OnEnable()
-    {
-        showReward();
+    void Start () {
+        drawReward ();
     }
 
-    void Start()
-    {
-        showReward();
+    void OnEnable () {
+        drawReward ();
     }
 
-    void showReward()
-    {
-        rewardValueText.text = "+" + rewardValue;
-        rewardIcon.sprite = rewardImage;
+    private void drawReward () {
+        titleText.text = GlobalScript.currentLanguagesValues ["Key.YouGot"];
+        rewardText.text = "+" + rewardValue;
+        if (rewardImage != null) {
+            rewardIcon.sprite = rewardImage;
+        }
+        GetComponent<Animator> ().Play ("LikePopupShowing");
+    }
+
+    public void closeRewardPanel () {
+        GetComponent<Animator> ().Play ("ReverseLikePopupShowing");
+        gameObject.SetActive (false);
     }
 }

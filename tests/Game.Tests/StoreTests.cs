@@ -107,7 +107,7 @@ namespace Game.Tests
             Assert.Equal("points_2500", pur.Str("sbid"));
             Assert.Equal("pr", pur.Str("sbty"));
             Assert.StartsWith("T", pur.Str("sbt"));
-            Assert.Contains("rewardPanel/rewardValueText: +2500", screen);
+            Assert.Contains("rewardPanel/rewardText: +2500", screen);
             Assert.Contains("textVariableYouHave: Your coins: 2750", screen);
             Assert.Equal(string.Empty, PlayerPrefs.GetString("storeToken")); // accepted: nothing left to resend
             NoNewExceptions();
@@ -208,7 +208,7 @@ namespace Game.Tests
             Assert.Contains("Please fill in the field.", screen); // the first Send, on an empty field
             Assert.Equal("SPRING", Sent("PCR").Str("pc"));
             Assert.Contains("Promo code accepted", screen);
-            Assert.Contains("Reward - Panel(Clone)/rewardValueText: +150", screen);
+            Assert.Contains("Reward - Panel(Clone)/rewardText: +150", screen);
             Assert.Equal("400", GlobalScript.playerPoints);
             NoNewExceptions();
         }
@@ -223,14 +223,14 @@ namespace Game.Tests
             string like = game.Do("press FreeCoinsScript.likeSocialPage facebook", "wait 0.5", "screen");
             Assert.False(string.IsNullOrEmpty(Sent("LFP").Str("ft"))); // sent on return from the page
             Assert.Contains("Thanks for the like", like);
-            Assert.Contains("rewardValueText: +25", like);
+            Assert.Contains("rewardText: +25", like);
             string follow = game.Do("wait 4", "press FreeCoinsScript.likeSocialPage twitter", "wait 0.5", "screen");
             Assert.False(string.IsNullOrEmpty(Sent("FTA").Str("ts")));
             Assert.Contains("Thanks for following", follow);
             Assert.Equal("275", GlobalScript.playerPoints);
             string share = game.Do("wait 4", "press FreeCoinsScript.shareToSocial facebook", "wait 0.5", "screen");
             Assert.NotNull(Sent("sos"));
-            Assert.Contains("rewardValueText: +20", share);
+            Assert.Contains("rewardText: +20", share);
             NoNewExceptions();
         }
 
@@ -267,7 +267,7 @@ namespace Game.Tests
             Assert.Equal("A", usq.Str("ra"));
             Assert.Equal(5, usq.Int("sci")); // History, the category picked
             Assert.Contains("Thanks, your question was sent", screen);
-            Assert.Contains("Reward - Panel(Clone)/rewardValueText: +30", screen);
+            Assert.Contains("Reward - Panel(Clone)/rewardText: +30", screen);
             Assert.False(Shown("QuestionForm - Panel(Clone)"));
             NoNewExceptions();
         }
@@ -279,7 +279,7 @@ namespace Game.Tests
             game.Do("press LobbyScene.showcreateQuestionsPopup", "wait 1", "press FreeCoinsScript.openAddQuestionView", "wait 1.5",
                 "press QuestionFormScript.goToLobby", "wait 0.2");
             Assert.False(Shown("QuestionForm - Panel(Clone)"));
-            Assert.Contains("rewardValueText: +150", PromoCode("SPRING"));
+            Assert.Contains("rewardText: +150", PromoCode("SPRING"));
             NoNewExceptions();
         }
     }
