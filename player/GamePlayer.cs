@@ -16,7 +16,7 @@ public static class GamePlayer
         Engine.RegisterPrefab("SplashScene", typeof(SplashSceneScript));
         Engine.RegisterPrefab("LoginScene", typeof(LoginSceneScript));
         Engine.RegisterPrefab("SilentScene", typeof(SilentLogin));
-        Engine.RegisterPrefab("LobbyView", typeof(LobbyScene), typeof(PagerScript), typeof(TuroialsScript), typeof(DynamicScrollView));
+        Engine.RegisterPrefab("LobbyView", typeof(LobbyScene), typeof(PagerScript), typeof(TuroialsScript), typeof(DynamicScrollView), typeof(Blur));
         Engine.RegisterPart("LobbyView", "titleBar", typeof(titleBarScript));
         Engine.RegisterPrefab("MapScene", typeof(GameControl), typeof(GameLevelSingletonSctipt), typeof(LevelControl));
         Engine.RegisterPart("MapScene", "titleBar", typeof(titleBarScript));
@@ -28,7 +28,14 @@ public static class GamePlayer
         Engine.RegisterPart("MultiGameScene - Panel", "titleBar", typeof(titleBarScript));
         Engine.RegisterPart("MultiGameScene - Panel", "resultPanel", typeof(GameSceneResultScript));
         Engine.RegisterPrefab("WaitingView", typeof(WaitingScene));
-        Engine.RegisterPrefab("ChallengeView", typeof(ChallengeScene), typeof(InputFieldSimulator), typeof(androidInputReshaper));
+        Engine.RegisterPrefab("ChallengeView", typeof(ChallengeScene), typeof(InputFieldSimulator), typeof(androidInputReshaper), typeof(androidInputSwaper), typeof(ToggleGroup));
+        Engine.RegisterPart("ChallengeView", "textView", typeof(MBInputHelper));
+        Engine.RegisterWiring("ChallengeView", go =>
+        {
+            var view = go.GetComponent<ChallengeScene>();
+            Tabs(view, (view.GlobaleToggle, "OpenGlobaleList", view.hexaPanel), (view.FriendsToggle, "OpenFriendsList", view.friendsPanel),
+                (view.NearByToggle, "OpenNearByList", view.NearByPanel), (view.FacebookChallengeToggle, "challengeFBFriends", view.FBPanel));
+        });
         Engine.RegisterPrefab("Top-10View", typeof(Top10));
         Engine.RegisterPrefab("ProfileView", typeof(ProfileSceneSript));
         Engine.RegisterPrefab("NotificationView", typeof(NotificationsScript));
@@ -48,6 +55,26 @@ public static class GamePlayer
         Engine.RegisterPrefab("leagueTutorial - Panel", typeof(TutorialScript));
         Engine.RegisterPrefab("HexaCell", typeof(HexaCell));
         Engine.RegisterPrefab("HexaCell-New", typeof(HexaCell_NEW));
+    }
+
+    // a view's tab toggles, one group, each calling its handler with the object the inspector gave
+    static void Tabs(MonoBehaviour view, params (Toggle toggle, string method, UnityEngine.Object argument)[] tabs)
+    {
+        foreach (var (toggle, method, argument) in tabs)
+        {
+            toggle.group = view.GetComponent<ToggleGroup>();
+            toggle.onValueChanged.AddPersistentListener(view, method, argument);
+        }
+    }
+
+    static void Row(Component row, params (string name, Type type)[] children)
+    {
+        Engine.MakeAsset(row.gameObject);
+        for (int i = 0; i < children.Length; i++)
+        {
+            row.transform.GetChild(i).gameObject.name = children[i].name;
+            row.transform.GetChild(i).GetComponent(children[i].type);
+        }
     }
 
     // the one scene, as its file would build it
@@ -71,6 +98,13 @@ public static class GamePlayer
         GameObject camera = Engine.Spawn("Main Camera", typeof(Camera), typeof(AudioSource), typeof(Blur), typeof(VideoAdsScript),
             typeof(SceneManager), typeof(InviteFriendsScript));
         camera.tag = "MainCamera";
+        camera.GetComponent<Blur>().enabled = false; // the scene saves the effect switched off
+        // the list-row prefabs, laid out as the lists read them (Texts name, title; Buttons row, add, challenge)
+        SceneManager manager = camera.GetComponent<SceneManager>();
+        Row(manager.playersCellDataButton, ("avatar", typeof(Image)), ("name", typeof(Text)), ("title", typeof(Text)), ("score", typeof(Text)),
+            ("flag", typeof(Image)), ("addButton", typeof(Button)), ("challengeButton", typeof(Button)), ("badge", typeof(Image)), ("mask", typeof(Image)), ("rank", typeof(Text)));
+        Row(manager.NotificationCenterCell, ("unread", typeof(Image)), ("name", typeof(Text)), ("title", typeof(Text)), ("okButton", typeof(Button)),
+            ("avatar", typeof(Image)), ("cancelButton", typeof(Button)));
     }
 
     public static void Main(string[] args)

@@ -19,6 +19,7 @@ namespace UnityEngine
         static readonly List<Action> posted = new List<Action>();
         static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>();
         static readonly Dictionary<string, Type[]> parts = new Dictionary<string, Type[]>();
+        static readonly Dictionary<string, Action<GameObject>> wirings = new Dictionary<string, Action<GameObject>>();
         static string building;
         public static float Time;
         public static int FrameCount;
@@ -46,11 +47,15 @@ namespace UnityEngine
         public static void RegisterPrefab(string name, params Type[] scripts) { prefabs[name] = scripts; }
         // a part of a prefab the inspector wired into a script's field, carrying scripts of its own
         public static void RegisterPart(string prefab, string field, params Type[] scripts) { parts[prefab + "/" + field] = scripts; }
+        // the listeners the inspector wired into a prefab's events (AddPersistentListener)
+        public static void RegisterWiring(string prefab, Action<GameObject> wire) { wirings[prefab] = wire; }
 
         internal static GameObject LoadPrefab(string name)
         {
             Type[] scripts;
-            return Build(name, prefabs.TryGetValue(name, out scripts) ? scripts : new Type[0]);
+            GameObject go = Build(name, prefabs.TryGetValue(name, out scripts) ? scripts : new Type[0]);
+            if (wirings.TryGetValue(name, out Action<GameObject> wire)) wire(go);
+            return go;
         }
 
         // an object of the one scene, built as the scene file would have it
@@ -473,10 +478,17 @@ namespace UnityEngine
             return go;
         }
 
-        static void Unasset(GameObject go)
+        static void Unasset(GameObject go, bool asset = false)
         {
-            go.asset = false;
-            foreach (Transform c in go.transform.children) Unasset(c.gameObject);
+            go.asset = asset;
+            foreach (Transform c in go.transform.children) Unasset(c.gameObject, asset);
+        }
+
+        // a prefab that a field of a scene object refers to: an asset, out of the scene
+        public static void MakeAsset(GameObject go)
+        {
+            Unasset(go, true);
+            go.transform.SetParent(null, false);
         }
 
         static void CopyFields(Component from, Component to, Dictionary<object, object> map)

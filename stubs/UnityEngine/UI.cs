@@ -11,7 +11,26 @@ namespace UnityEngine.Events
 
     public abstract class UnityEventBase
     {
-        internal abstract UnityEventBase CloneFor(Dictionary<object, object> map);
+        // the inspector's listeners: a method of an object, with the argument set there (or the
+        // event's value); they are serialized, so a copy calls the copy's objects
+        readonly List<(Object target, string method, object argument)> persistent = new List<(Object, string, object)>();
+        public void AddPersistentListener(Object target, string method, object argument = null) { persistent.Add((target, method, argument)); }
+        protected void InvokePersistent(object[] value)
+        {
+            foreach (var (target, method, argument) in persistent.ToList())
+            {
+                var m = Engine.Method(target.GetType(), method, argument != null ? 1 : -1);
+                try { m.Invoke(target, argument != null ? new[] { argument } : m.GetParameters().Length == 0 ? new object[0] : value); }
+                catch (System.Reflection.TargetInvocationException ex) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(ex.InnerException).Throw(); }
+            }
+        }
+        internal UnityEventBase CloneFor(Dictionary<object, object> map)
+        {
+            var copy = (UnityEventBase)Activator.CreateInstance(GetType());
+            foreach (var (target, method, argument) in persistent)
+                copy.persistent.Add(((Object)(map.TryGetValue(target, out object t) ? t : target), method, argument != null && map.TryGetValue(argument, out object a) ? a : argument));
+            return copy;
+        }
     }
 
     // listeners added in code stay with their object, as in the engine (they are not serialized)
@@ -22,8 +41,7 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction a) { listeners.Remove(a); }
         public void RemoveAllListeners() { listeners.Clear(); }
         public int ListenerCount { get { return listeners.Count; } }
-        public void Invoke() { foreach (UnityAction a in listeners.ToList()) a(); }
-        internal override UnityEventBase CloneFor(Dictionary<object, object> map) { return (UnityEventBase)Activator.CreateInstance(GetType()); }
+        public void Invoke() { InvokePersistent(new object[0]); foreach (UnityAction a in listeners.ToList()) a(); }
     }
 
     public class UnityEvent<T0> : UnityEventBase
@@ -33,8 +51,7 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction<T0> a) { listeners.Remove(a); }
         public void RemoveAllListeners() { listeners.Clear(); }
         public int ListenerCount { get { return listeners.Count; } }
-        public void Invoke(T0 arg) { foreach (UnityAction<T0> a in listeners.ToList()) a(arg); }
-        internal override UnityEventBase CloneFor(Dictionary<object, object> map) { return (UnityEventBase)Activator.CreateInstance(GetType()); }
+        public void Invoke(T0 arg) { InvokePersistent(new object[] { arg }); foreach (UnityAction<T0> a in listeners.ToList()) a(arg); }
     }
 }
 
