@@ -407,7 +407,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 						// a second request.
 						if (buttons [1].image.sprite != pendingImage) {
 
-							GlobalScript.sendAnalyticsLog("Challenge: Player Challenged","friend challenged","friend challenged",string.Empty);
+							GlobalScript.sendAnalyticsLog("Challenge: Player Added","friend added","friend added",string.Empty);
                                 buttons[1].image.sprite = pendingImage;
                                 clickedId = id;
                                 GlobalScript.addFriend(clickedId.ToString());
@@ -433,7 +433,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 				buttons [2].onClick.AddListener (delegate {
 					if(!challengeButtonCliked){
 						challengeButtonCliked = true;
-						GlobalScript.sendAnalyticsLog("Challenge: Player Added","friend added","friend added",string.Empty);
+						GlobalScript.sendAnalyticsLog("Challenge: Player Challenged","friend challenged","friend challenged",string.Empty);
 						Image popupToast = GlobalScript.showPopupToast(GlobalScript.currentLanguagesValues["Key.ChallengeSent"]);						
 						StartCoroutine(removeToastPopup(popupToast));
 					buttons[2].image.sprite = challengeClickedSprite;
@@ -503,7 +503,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 					objOut.PutInt ("p", searchPageNo);
 
                     // Only name search sends the query text; every other list command is sent with
-                    // the stored coordinates.
+                    // the stored coordinates, and the Facebook list with its token as well.
                     if (lastCMD.Equals("SU"))
                     {
                         objOut.PutUtfString("q", searchName);
@@ -511,6 +511,10 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
                     else {
                         objOut.PutDouble("lon", GlobalScript.lon);
                         objOut.PutDouble("lat", GlobalScript.lat);
+                    }
+                    if (lastCMD.Equals("GFF"))
+                    {
+                        objOut.PutUtfString("ft", PlayerPrefs.GetString("FBAccessToken"));
                     }
                     
 					sfs.Send (new ExtensionRequest (lastCMD, objOut));
@@ -1085,12 +1089,8 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
                     ISFSObject param = (SFSObject)e.Params["params"];
                     print(" SU Obj is : " + param.GetDump());
                     SFSArray response = (SFSArray)param.GetSFSArray("rsp");
-                    // The search panel is cleared both before and after the layout reset.
-                    // cellsList is emptied so drawListItems starts a fresh first page.
-                    for (int i = 0; i < FBPanel.gameObject.transform.childCount; i++)
-                    {
-                        Destroy(FBPanel.gameObject.transform.GetChild(i).gameObject);
-                    }
+                    // searchForFriend cleared the panel for the first page, so a later page is
+                    // appended to the rows kept in cellsList.
                     FBChallengeLoading.gameObject.SetActive(true);
                     NearByPanel.gameObject.SetActive(false);
                     hexaPanel.gameObject.SetActive(false);
@@ -1099,15 +1099,9 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
                     //FB
                     Panel = FBPanel;
                     scrollRect.content = Panel.GetComponent<RectTransform>();
-                    searchPageNo = 1;
                     inviteFriendsButton.gameObject.SetActive(false);
                     LoadingObj.gameObject.SetActive(true);
                     FBChallengeLoading.gameObject.SetActive(true);
-                    cellsList.Clear();
-                    for (int i = 0; i < FBPanel.gameObject.transform.childCount; i++)
-                    {
-                        Destroy(FBPanel.gameObject.transform.GetChild(i).gameObject);
-                    }
                     drawListItems(response, param.GetBool("next"), FBPanel);
                     
                 }else if (e.Params["cmd"].Equals("GCU"))
