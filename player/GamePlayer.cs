@@ -36,7 +36,13 @@ public static class GamePlayer
             Tabs(view, (view.GlobaleToggle, "OpenGlobaleList", view.hexaPanel), (view.FriendsToggle, "OpenFriendsList", view.friendsPanel),
                 (view.NearByToggle, "OpenNearByList", view.NearByPanel), (view.FacebookChallengeToggle, "challengeFBFriends", view.FBPanel));
         });
-        Engine.RegisterPrefab("Top-10View", typeof(Top10));
+        Engine.RegisterPrefab("Top-10View", typeof(Top10), typeof(ToggleGroup));
+        Engine.RegisterWiring("Top-10View", go =>
+        {
+            var view = go.GetComponent<Top10>();
+            view.languagesToggle.isOn = true;
+            Tabs(view, (view.languagesToggle, "openLanguagesList", null), (view.hexaToggle, "openHexaFriendsList", null), (view.friendsToggle, "openMyFriendsList", null));
+        });
         Engine.RegisterPrefab("ProfileView", typeof(ProfileSceneSript));
         Engine.RegisterPrefab("NotificationView", typeof(NotificationsScript));
         Engine.RegisterPrefab("inviteFriendsView", typeof(InviteScene));

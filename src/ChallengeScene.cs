@@ -548,7 +548,8 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 		{
 				
 			// do disconnect here and show message
-			sfs.sfs.Disconnect ();
+			if (sfs != null)
+				sfs.sfs.Disconnect ();
 			Image popupToast = GlobalScript.showPopupToast(GlobalScript.currentLanguagesValues["Key.ConnectionLost"]);
 					
 			StartCoroutine(goConnectionIsLost());

@@ -99,7 +99,8 @@ public class NotificationsScript : MonoBehaviour {
 			sfsFox.sfs.ProcessEvents();
 		}
 		else if (!disconnected) {
-			sfsFox.sfs.Disconnect ();
+			if (sfsFox != null)
+				sfsFox.sfs.Disconnect ();
 			Image toast = GlobalScript.showPopupToast (GlobalScript.currentLanguagesValues ["Key.ConnectionLost"]);
 			GlobalScript.removeWarningPopup (toast);
 			StartCoroutine(goConnectionIsLost ());

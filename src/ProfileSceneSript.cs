@@ -201,7 +201,8 @@ public class ProfileSceneSript : MonoBehaviour {
         }
         else {
             if (!disconnected) {
-                sfs.sfs.Disconnect();
+                if (sfs != null)
+                    sfs.sfs.Disconnect();
                 Image toast = GlobalScript.showPopupToast(GlobalScript.currentLanguagesValues["ConnectionLost"]);
                 GlobalScript.removeWarningPopup(toast);
                 StartCoroutine(goConnectionIsLost());

@@ -383,7 +383,6 @@ public class Top10 : MonoBehaviour {
 		if (sfs != null) {
 			sfs.sfs.ProcessEvents ();
 		}else if (!disconnected && !GlobalScript.guestPopupAppeared) {
-			sfs.sfs.Disconnect ();
 			Image toastObj = GlobalScript.showPopupToast (GlobalScript.currentLanguagesValues ["Key.ConnectionLost"]);
 			GlobalScript.removeWarningPopup(toastObj);
 			StartCoroutine (goConnectionIsLost ());
