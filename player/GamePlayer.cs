@@ -44,7 +44,15 @@ public static class GamePlayer
             Tabs(view, (view.languagesToggle, "openLanguagesList", null), (view.hexaToggle, "openHexaFriendsList", null), (view.friendsToggle, "openMyFriendsList", null));
         });
         Engine.RegisterPrefab("ProfileView", typeof(ProfileSceneSript));
-        Engine.RegisterPrefab("NotificationView", typeof(NotificationsScript));
+        Engine.RegisterPrefab("NotificationView", typeof(NotificationsScript), typeof(ToggleGroup));
+        Engine.RegisterWiring("NotificationView", go =>
+        {
+            var view = go.GetComponent<NotificationsScript>();
+            view.systemToggleButton.isOn = true;
+            Tabs(view, (view.systemToggleButton, "getSystemNotificationList", view.systemNotificaionGrid),
+                (view.friendsToggleButton, "getFriendsNotificationList", view.friendsNotificationGrid),
+                (view.challengeToggleButton, "getChallengeNotificationList", view.challengeNotificationGrid));
+        });
         Engine.RegisterPrefab("inviteFriendsView", typeof(InviteScene));
         Engine.RegisterPrefab("newStore", typeof(newStoreScript));
         Engine.RegisterPart("newStore", "rewardPanel", typeof(RewardScript));

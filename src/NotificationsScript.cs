@@ -322,13 +322,13 @@ public class NotificationsScript : MonoBehaviour {
 
 						// ArrSize is shared by every closure on this page. It counts down once per
 						// answered row, and when the last row on the page is answered, the next
-						// page is requested with GN whatever tab is open.
+						// page of the open tab's list is requested.
 						ArrSize--;
 						if (ArrSize==0) {
 							pageNo++;
 							SFSObject obj1= new SFSObject ();
 							obj1.PutInt("p", pageNo);
-							sfsFox.Send (new ExtensionRequest ("GN", obj1));
+							sfsFox.Send (new ExtensionRequest (lastCMD, obj1));
 						}
 						responseToNotification (id, true, Obj);
 					}
@@ -346,7 +346,7 @@ public class NotificationsScript : MonoBehaviour {
 							pageNo++;
 							SFSObject obj1= new SFSObject ();
 							obj1.PutInt("p", pageNo);
-							sfsFox.Send (new ExtensionRequest ("GN", obj1));
+							sfsFox.Send (new ExtensionRequest (lastCMD, obj1));
 						}
 						responseToNotification (id, false, Obj);
 				});
