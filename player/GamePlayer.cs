@@ -43,7 +43,20 @@ public static class GamePlayer
             view.languagesToggle.isOn = true;
             Tabs(view, (view.languagesToggle, "openLanguagesList", null), (view.hexaToggle, "openHexaFriendsList", null), (view.friendsToggle, "openMyFriendsList", null));
         });
-        Engine.RegisterPrefab("ProfileView", typeof(ProfileSceneSript));
+        Engine.RegisterPrefab("ProfileView", typeof(ProfileSceneSript), typeof(ToggleGroup));
+        Engine.RegisterWiring("ProfileView", go =>
+        {
+            var view = go.GetComponent<ProfileSceneSript>();
+            view.rateLanguageToggle.isOn = true;
+            Tabs(view, (view.rateLanguageToggle, "getFriends", 1), (view.rateHexaToggle, "getFriends", 2), (view.rateFriendToggle, "getFriends", 3));
+        });
+        // the statistics cell: its rings (lose, draw, win, all) carry LifeBars
+        Engine.RegisterWiring("PointsCell", go =>
+        {
+            foreach (Transform ring in new[] { go.transform.GetChild(0).GetChild(0).GetChild(0), go.transform.GetChild(1).GetChild(0).GetChild(0),
+                go.transform.GetChild(2).GetChild(0).GetChild(0), go.transform.GetChild(4).GetChild(0) })
+                ring.gameObject.AddComponent<LifeBar>();
+        });
         Engine.RegisterPrefab("NotificationView", typeof(NotificationsScript), typeof(ToggleGroup));
         Engine.RegisterWiring("NotificationView", go =>
         {
@@ -72,7 +85,7 @@ public static class GamePlayer
     }
 
     // a view's tab toggles, one group, each calling its handler with the object the inspector gave
-    static void Tabs(MonoBehaviour view, params (Toggle toggle, string method, UnityEngine.Object argument)[] tabs)
+    static void Tabs(MonoBehaviour view, params (Toggle toggle, string method, object argument)[] tabs)
     {
         foreach (var (toggle, method, argument) in tabs)
         {

@@ -396,6 +396,7 @@ public class ProfileSceneSript : MonoBehaviour {
                 // before this response arrives.
                 GlobalScript.playerScore = responseObject.GetInt("scr").ToString();
                 GlobalScript.playerPoints = responseObject.GetInt("pt").ToString();
+                GlobalScript.playerTitle = responseObject.GetUtfString("ut");
                 PlayerPrefs.SetString("playerScore", GlobalScript.playerScore);
                 PlayerPrefs.SetString("playerPoints", GlobalScript.playerPoints);
                 PlayerPrefs.Save();
@@ -475,7 +476,6 @@ public class ProfileSceneSript : MonoBehaviour {
             } // END ELZ GlobalScript.profilesIds.Count==0
             LoadingObj.gameObject.SetActive(false);
             playerTitle.text = responseObject.GetUtfString("ut");
-            GlobalScript.playerTitle = responseObject.GetUtfString("ut");
             avatar = responseObject.GetUtfString("av");
             // A score of "0" always resets the title level, whatever was stored before.
             if (playerScore.text.Equals("0")) {
@@ -595,8 +595,10 @@ public class ProfileSceneSript : MonoBehaviour {
             LoadingObj.gameObject.SetActive(false);
             bool sucess = responseObject.GetBool("rsp");
             if (sucess) {
-                // The reward is added to the cached points only when the server confirms the link.
-                GlobalScript.playerPoints = (int.Parse(GlobalScript.playerPoints) + points).ToString();
+                // When the server confirms the link, its points ("pt" of your own user variables)
+                // already hold the reward.
+                GlobalScript.playerPoints = sfs.sfs.MySelf.GetVariable("pt").GetIntValue().ToString();
+                playerPoints.text = GlobalScript.formatString(GlobalScript.playerPoints);
                 // socialAccount is set by the add*Account methods: 1 is Facebook, 2 is Twitter and
                 // 3 is Google. It decides which button is marked as linked.
                 if (socialAccount == 1) {
@@ -844,6 +846,8 @@ public class ProfileSceneSript : MonoBehaviour {
     }
 
     private void login() {
+        // The plug-in answers receiveGooglePlusAccessToken on this object with the account's token.
+        BridgeClass.GooglePlusLogin(this.name);
     }
 
     private void login_callback(string token) {
@@ -1103,6 +1107,7 @@ public class ProfileSceneSript : MonoBehaviour {
     public void openMyFriendsList() {
         print("friends");
         lastCommand = "GMF";
+        friendsPageNo = 0;
         if (GlobalScript.profilesIds.Count == 0) {
             playerIdText.gameObject.SetActive(true);
             SFSObject obj = new SFSObject();
@@ -1375,9 +1380,6 @@ public class ProfileSceneSript : MonoBehaviour {
                             // send to analytics player added *************
                             GlobalScript.sendAnalyticsLog("Profile: Player Added", "friend added", "friend added", string.Empty);
                             buttons[1].image.sprite = pendingImage;
-                            // The tapped row's button becomes addButton, so later profile code
-                            // works on this row's button.
-                            addButton = buttons[1];
                             GlobalScript.addFriend(playerid);
                             buttons[1].interactable = false;
                         }
@@ -1552,10 +1554,10 @@ public class ProfileSceneSript : MonoBehaviour {
             Image playerPercent = cell.transform.GetChild(4).GetChild(0).GetComponent<Image>();
             if (i == 0) {
                 // Each bar is a percentage of the total, rounded up or down. For example, 1 out of
-                // 3 gives 33.3, which is 34 when rounded up.
-                win.GetComponent<LifeBar>().to = (int)Mathf.Ceil(((float)challengeLose / totalChallangeMatches) * 100);
-                draw.GetComponent<LifeBar>().to = (int)Mathf.Ceil(((float)challengeDraw / totalChallangeMatches) * 100);
-                lose.GetComponent<LifeBar>().to = (int)Mathf.Floor(((float)challengeWin / totalChallangeMatches) * 100);
+                // 3 gives 33.3, which is 34 when rounded up. No matches give empty bars.
+                win.GetComponent<LifeBar>().to = (int)Mathf.Ceil(((float)challengeLose / Mathf.Max(1, totalChallangeMatches)) * 100);
+                draw.GetComponent<LifeBar>().to = (int)Mathf.Ceil(((float)challengeDraw / Mathf.Max(1, totalChallangeMatches)) * 100);
+                lose.GetComponent<LifeBar>().to = (int)Mathf.Floor(((float)challengeWin / Mathf.Max(1, totalChallangeMatches)) * 100);
                 GlobalScript.setLocalizedText(cell.transform.GetChild(3).GetComponent<Text>(), "Key.TotalChallengeRounds", GlobalScript.currentLanguagesValues);
                 cell.transform.GetChild(3).GetComponent<Text>().text = cell.transform.GetChild(3).GetComponent<Text>().text + " : " + totalChallangeMatches;
 
@@ -1572,9 +1574,9 @@ public class ProfileSceneSript : MonoBehaviour {
                 }
             }
             else {
-                win.GetComponent<LifeBar>().to = (int)Mathf.Ceil(((float)randomLose / totalRandomMatches) * 100);
-                draw.GetComponent<LifeBar>().to = (int)Mathf.Ceil(((float)randomDraw / totalRandomMatches) * 100);
-                lose.GetComponent<LifeBar>().to = (int)Mathf.Floor(((float)randomWin / totalRandomMatches) * 100);
+                win.GetComponent<LifeBar>().to = (int)Mathf.Ceil(((float)randomLose / Mathf.Max(1, totalRandomMatches)) * 100);
+                draw.GetComponent<LifeBar>().to = (int)Mathf.Ceil(((float)randomDraw / Mathf.Max(1, totalRandomMatches)) * 100);
+                lose.GetComponent<LifeBar>().to = (int)Mathf.Floor(((float)randomWin / Mathf.Max(1, totalRandomMatches)) * 100);
                 GlobalScript.setLocalizedText(cell.transform.GetChild(3).GetComponent<Text>(), "Key.TotalRandomRounds", GlobalScript.currentLanguagesValues);
                 cell.transform.GetChild(3).GetComponent<Text>().text = cell.transform.GetChild(3).GetComponent<Text>().text + " : " + totalRandomMatches;
                 cell.transform.GetChild(0).GetChild(1).GetComponent<Text>().text = cell.transform.GetChild(0).GetChild(1).GetComponent<Text>().text + " : " + randomLose;
@@ -1633,7 +1635,7 @@ public class ProfileSceneSript : MonoBehaviour {
             // are shown in whole days.
             if (dif.Days == 0) {
                 if (dif.Hours == 0) {
-                    cell.transform.GetChild(4).GetComponent<Text>().text = (60 + dif.Minutes) + " " + GlobalScript.currentLanguagesValues["Key.Minute"];
+                    cell.transform.GetChild(4).GetComponent<Text>().text = dif.Minutes + " " + GlobalScript.currentLanguagesValues["Key.Minute"];
                 }
                 else {
                     cell.transform.GetChild(4).GetComponent<Text>().text = dif.Hours + " " + GlobalScript.currentLanguagesValues["Key.Hour"];

@@ -1,7 +1,7 @@
 // Stand-in for BridgeClass, the game's Android plug-in bridge (mail, local notifications, GPS
-// settings, native keyboard, store prices and purchases, app version, analytics). Requests are
-// recorded in public static lists; answers go, as the plug-in's did, to a named object's method on
-// the next engine frame. Purchases answer unpaid.
+// settings, native keyboard, store prices and purchases, app version, Google sign-in, analytics).
+// Requests are recorded in public static lists; answers go, as the plug-in's did, to a named
+// object's method on the next engine frame. Purchases answer unpaid.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -71,6 +71,7 @@ public static class BridgeClass
         KeyboardOpen = false;
         KeyboardObject = null;
         CurrentText = string.Empty;
+        GoogleToken = null;
     }
 
     // ---- mail ----
@@ -189,6 +190,18 @@ public static class BridgeClass
     {
         Purchases.Add(new PurchaseRequest { Sku = sku, Type = type, ObjectName = objectName, Screen = screen });
         Answer(objectName, "pluginCallBack", "Error: the purchase of " + sku + " was not completed");
+    }
+
+    // ---- Google sign-in ----
+
+    /// <summary>The token of the device's Google account: set here, else $GAME_GOOGLE_TOKEN, else
+    /// the test account's.</summary>
+    public static string GoogleToken;
+
+    /// <summary>Signs in with Google: answers receiveGooglePlusAccessToken(token) to the object.</summary>
+    public static void GooglePlusLogin(string objectName)
+    {
+        Answer(objectName, "receiveGooglePlusAccessToken", GoogleToken ?? Environment.GetEnvironmentVariable("GAME_GOOGLE_TOKEN") ?? "ya29.TestGoogleAccessToken0001");
     }
 
     // ---- analytics ----
