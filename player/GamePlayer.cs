@@ -81,6 +81,15 @@ public static class GamePlayer
         Engine.RegisterPrefab("Tutorial - Panel (1)", typeof(TutorialScript));
         Engine.RegisterPrefab("leagueTutorial - Panel", typeof(TutorialScript));
         Engine.RegisterPrefab("HexaCell", typeof(HexaCell));
+        // the challenge / friend-request popup (its close button shown only for requests) and the heart-request popup
+        Engine.RegisterWiring("ChallengePanel", go =>
+        {
+            Row(go.transform.GetChild(0), ("avatar", typeof(Image)), ("flag", typeof(Image)), ("message", typeof(Text)), ("name", typeof(Text)),
+                ("acceptButton", typeof(Button)), ("refuseButton", typeof(Button)), ("closeButton", typeof(Button)));
+            go.transform.GetChild(0).GetChild(6).gameObject.SetActive(false);
+        });
+        Engine.RegisterWiring("GiftRecievedAction - Panel", go => Row(go.transform.GetChild(0), ("avatar", typeof(Image)), ("flag", typeof(Image)),
+            ("message", typeof(Text)), ("name", typeof(Text)), ("acceptButton", typeof(Button)), ("refuseButton", typeof(Button))));
         Engine.RegisterPrefab("HexaCell-New", typeof(HexaCell_NEW));
     }
 
@@ -96,7 +105,6 @@ public static class GamePlayer
 
     static void Row(Component row, params (string name, Type type)[] children)
     {
-        Engine.MakeAsset(row.gameObject);
         for (int i = 0; i < children.Length; i++)
         {
             row.transform.GetChild(i).gameObject.name = children[i].name;
@@ -128,6 +136,8 @@ public static class GamePlayer
         camera.GetComponent<Blur>().enabled = false; // the scene saves the effect switched off
         // the list-row prefabs, laid out as the lists read them (Texts name, title; Buttons row, add, challenge)
         SceneManager manager = camera.GetComponent<SceneManager>();
+        Engine.MakeAsset(manager.playersCellDataButton.gameObject);
+        Engine.MakeAsset(manager.NotificationCenterCell.gameObject);
         Row(manager.playersCellDataButton, ("avatar", typeof(Image)), ("name", typeof(Text)), ("title", typeof(Text)), ("score", typeof(Text)),
             ("flag", typeof(Image)), ("addButton", typeof(Button)), ("challengeButton", typeof(Button)), ("badge", typeof(Image)), ("mask", typeof(Image)), ("rank", typeof(Text)));
         Row(manager.NotificationCenterCell, ("unread", typeof(Image)), ("name", typeof(Text)), ("title", typeof(Text)), ("okButton", typeof(Button)),
