@@ -234,9 +234,16 @@ public static class GamePlayer
         MethodInfo method = script.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
             .FirstOrDefault(m => m.Name == target[1] && m.GetParameters().Length == (parts.Length > 1 ? 1 : 0));
         if (method == null) { output.WriteLine("no method: " + parts[0]); return; }
-        object[] args = parts.Length > 1 ? new[] { Convert.ChangeType(parts[1], method.GetParameters()[0].ParameterType) } : new object[0];
+        object[] args = parts.Length > 1 ? new[] { Argument(script, parts[1], method.GetParameters()[0].ParameterType) } : new object[0];
         object result = method.Invoke(script, args);
         if (result is System.Collections.IEnumerator routine) script.StartCoroutine(routine);
+    }
+
+    // an inspector argument: the object in the script's field of that name; else the text converted
+    static object Argument(MonoBehaviour script, string text, Type type)
+    {
+        FieldInfo field = typeof(UnityEngine.Object).IsAssignableFrom(type) ? script.GetType().GetField(text) : null;
+        return field != null ? field.GetValue(script) : Convert.ChangeType(text, type);
     }
 
     static void Type(string rest, TextWriter output)

@@ -1,0 +1,428 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using Stubs.Server;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // the views opened from the lobby: ChallengeView, Top-10View, NotificationView, ProfileView
+    public class SocialViewsTests
+    {
+        // the sample script with these "on" entries put in place of its own
+        static string Script(string on)
+        {
+            var options = new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true };
+            JsonNode root = JsonNode.Parse(File.ReadAllText(Session.SampleScript), null, options);
+            foreach (var entry in JsonNode.Parse("{" + on + "}").AsObject().ToList())
+                root["on"][entry.Key] = entry.Value.DeepClone();
+            return root.ToJsonString();
+        }
+
+        // a returning player in the lobby; what happened before it does not count
+        static Session Lobby(string on = "")
+        {
+            // the profile stack and where it was opened from, as a fresh start has them
+            GlobalScript.profilesIds.Clear();
+            GlobalScript.fromTopTen = GlobalScript.fromChallengeScene = false;
+            var game = Session.ReturningPlayer(Script(on));
+            game.Do("wait 4");
+            Engine.ExceptionCount = 0;
+            Engine.Exceptions.Clear();
+            GameServer.Requests.Clear();
+            BridgeClass.LoggedEvents.Clear();
+            return game;
+        }
+
+        // a player row of the challenge lists
+        static string Player(int id, string name, int imf = 0)
+        {
+            return "{\"id\": " + id + ", \"imf\": " + imf + ", \"us\": \"1\", \"sid\": \"" + id + "\", \"im\": 0, \"fid\": \"1\", \"av\": \"\", \"ufn\": \"" + name
+                + "\", \"un\": \"x\", \"ut\": \"Novice\", \"an\": \"\", \"wc\": \"0\"}";
+        }
+
+        static string Page(string cmd, bool next, params string[] rows)
+        {
+            string key = cmd == "GFF" ? "friends" : "rsp";
+            return "[{\"cmd\": \"" + cmd + "\", \"params\": {\"next\": " + (next ? "true" : "false") + ", \"" + key + "\": [" + string.Join(", ", rows) + "]}}]";
+        }
+
+        static Sfs2X.Entities.Data.SFSObject Sent(string cmd) { return GameServer.Requests.Last(r => r.Cmd == cmd).Params; }
+        static int Count(string cmd) { return GameServer.Requests.Count(r => r.Cmd == cmd); }
+
+        static int Occurrences(string text, string part) { return (text.Length - text.Replace(part, "").Length) / part.Length; }
+
+        // ---- ChallengeView ----
+
+        [Fact]
+        public void ChallengeViewListsPlayersAndItsRowsAddChallengeAndOpenAProfile()
+        {
+            var game = Lobby();
+            string screen = game.Do("press LobbyScene.openChallengeScene", "wait 2", "screen");
+            Assert.Equal(1, Count("GOU"));
+            Assert.Contains("hexaPanel/playersCellDataButton(Clone)/name: Alice Quiz", screen);
+            Assert.Contains("hexaPanel/playersCellDataButton(Clone)/name: Bob Trivia", screen);
+
+            // the add button logs an added friend and the challenge button a challenge
+            game.Do("click addButton");
+            Assert.Equal("22", Sent("SFR").GetUtfString("oid"));
+            Assert.Contains("Challenge: Player Added", BridgeClass.LoggedEvents);
+            Assert.DoesNotContain("Challenge: Player Challenged", BridgeClass.LoggedEvents);
+            game.Do("click challengeButton", "wait 1");
+            Assert.Equal(22, Sent("CH").GetInt("oid"));
+            Assert.Equal(22, Sent("CH").GetInt("sid"));
+            Assert.Contains("Challenge sent", game.Screen());
+            Assert.Equal("Challenge: Player Challenged", BridgeClass.LoggedEvents.Last());
+
+            screen = game.Do("click playersCellDataButton(Clone)", "wait 2", "screen");
+            Assert.Contains("== ProfileView(Clone) ==", screen);
+            Assert.Equal("22", Sent("GPD").GetUtfString("oid"));
+            game.NoExceptions();
+        }
+
+        [Fact]
+        public void ChallengeViewTabsAskForFriendsNearbyAndFacebookPlayers()
+        {
+            var game = Lobby();
+            PlayerPrefs.SetString("FBAccessToken", "fb-token-1");
+            PlayerPrefs.SetString("locationLat", "48.5");
+            PlayerPrefs.SetString("locationLon", "2.25");
+            game.Do("press LobbyScene.openChallengeScene", "wait 2");
+
+            string screen = game.Do("click FriendsToggle", "wait 1", "screen");
+            Assert.Contains("friendsPanel/playersCellDataButton(Clone)/name: Carol Brain", screen);
+            Assert.Contains("friendsPanel/playersCellDataButton(Clone)/name: Dan Facts", screen);
+
+            screen = game.Do("click NearByToggle", "wait 1", "screen");
+            Assert.Equal(48.5, Sent("GNBU").GetDouble("lat"));
+            Assert.Equal(2.25, Sent("GNBU").GetDouble("lon"));
+            Assert.Contains("NearByPanel/playersCellDataButton(Clone)/name: Erin Near", screen);
+
+            screen = game.Do("click FacebookChallengeToggle", "wait 1", "screen");
+            Assert.Equal("fb-token-1", Sent("GFF").GetUtfString("ft"));
+            Assert.Contains("FBPanel/playersCellDataButton(Clone)/name: Gina Book", screen);
+            Assert.Contains("FBPanel/playersCellDataButton(Clone)/name: Hank Book", screen);
+
+            screen = game.Do("press ChallengeScene.inviteFriends", "wait 1", "screen");
+            Assert.Contains("== inviteFriendsView(Clone) ==", screen);
+            game.NoExceptions();
+        }
+
+        [Fact]
+        public void NearbyPlayersComeFromTheDeviceLocationWhenNoneIsStored()
+        {
+            var game = Lobby();
+            string saved = LocationService.Setting;
+            try
+            {
+                LocationService.Setting = null;
+                string screen = game.Do("press LobbyScene.openChallengeScene", "wait 2", "click NearByToggle", "wait 1", "screen");
+                Assert.Contains("gpsEnableText: Turn on location", screen);
+                Assert.Equal(0, Count("GNBU"));
+
+                // the person turns location on in the settings page the plug-in opens
+                LocationService.Setting = "40.5,-3.75";
+                screen = game.Do("press ChallengeScene.enableGPS", "wait 1", "screen");
+                Assert.Equal(1, BridgeClass.GpsSettingsOpened);
+                Assert.Equal(40.5, Sent("GNBU").GetDouble("lat"));
+                Assert.Contains("NearByPanel/playersCellDataButton(Clone)/name: Fred Near", screen);
+            }
+            finally { LocationService.Setting = saved; }
+            game.NoExceptions();
+        }
+
+        [Fact]
+        public void SearchThroughTheNativeKeyboardFindsPlayersAndLoadMoreAppendsTheNextPage()
+        {
+            var game = Lobby("\"SU\": [" + Page("SU", true, Player(21, "Alice Quiz"), Player(29, "Alina Quest")) + ", "
+                + Page("SU", false, Player(30, "Alix Round")) + "]");
+            game.Do("press LobbyScene.openChallengeScene", "wait 2", "press ChallengeScene.showSearchView", "press androidInputReshaper.ToggleKeyBoard");
+            Assert.True(BridgeClass.KeyboardOpen);
+            string screen = game.Do("type androidInputField ali", "wait 1", "screen");
+            Assert.Equal("ali", Sent("SU").GetUtfString("q"));
+            Assert.Equal(1, Sent("SU").GetInt("p"));
+            Assert.Contains("FBPanel/playersCellDataButton(Clone)/name: Alina Quest", screen);
+
+            screen = game.Do("click LoadMoreButton(Clone)", "wait 1", "screen");
+            Assert.Equal(2, Sent("SU").GetInt("p"));
+            Assert.Equal("ali", Sent("SU").GetUtfString("q"));
+            Assert.Contains("name: Alice Quiz", screen);
+            Assert.Contains("name: Alina Quest", screen);
+            Assert.Contains("name: Alix Round", screen);
+            Assert.Equal(2, Count("SU"));
+            game.NoExceptions();
+        }
+
+        [Fact]
+        public void LoadMorePagesAppendAndTheFacebookPageKeepsItsToken()
+        {
+            var game = Lobby("\"GOU\": [" + Page("GOU", true, Player(21, "Alice Quiz")) + ", " + Page("GOU", false, Player(22, "Bob Trivia")) + "], "
+                + "\"GFF\": [" + Page("GFF", true, Player(27, "Gina Book")) + ", " + Page("GFF", false, Player(28, "Hank Book")) + "]");
+            PlayerPrefs.SetString("FBAccessToken", "fb-token-2");
+            string screen = game.Do("press LobbyScene.openChallengeScene", "wait 2", "click LoadMoreButton(Clone)", "wait 1", "screen");
+            Assert.Equal(2, Sent("GOU").GetInt("p"));
+            Assert.Contains("name: Alice Quiz", screen);
+            Assert.Contains("name: Bob Trivia", screen);
+
+            game.Do("click FacebookChallengeToggle", "wait 1", "click LoadMoreButton(Clone)", "wait 1");
+            Assert.Equal(2, Sent("GFF").GetInt("p"));
+            Assert.Equal("fb-token-2", Sent("GFF").GetUtfString("ft"));
+            game.NoExceptions();
+        }
+
+        [Fact]
+        public void ChallengeViewAnswersAChallengeAndGoesToTheMatch()
+        {
+            var game = Lobby();
+            game.Do("press LobbyScene.openChallengeScene", "wait 2",
+                "server {\"cmd\":\"CH\",\"params\":{\"god\":{\"ufn\":\"Alice Quiz\",\"av\":\"\",\"sid\":21,\"fid\":1}}}", "wait 1");
+            Assert.Contains("name: Alice Quiz", game.Screen());
+            game.Do("click acceptButton", "wait 1");
+            Assert.Equal(21, Sent("RCH").GetInt("sid"));
+            Assert.Equal(1, Sent("RCH").GetInt("ac"));
+
+            string screen = game.Do("server {\"cmd\":\"SM\",\"params\":{\"god\":{\"ufn\":\"Alice Quiz\",\"ut\":\"Expert\",\"av\":\"\"},\"wps\":[],\"gcid\":2}}",
+                "wait 3", "screen");
+            Assert.Contains("== WaitingView(Clone) ==", screen);
+            Assert.Contains("player2Name: Alice Quiz", screen);
+            game.NoExceptions();
+        }
+
+        // ---- Top-10View ----
+
+        [Fact]
+        public void TopTenShowsTheLanguageGlobalAndFriendsBoards()
+        {
+            var game = Lobby();
+            string screen = game.Do("press LobbyScene.openTopTenScene", "wait 2", "screen");
+            Assert.False(Sent("GTL").GetBool("ig"));
+            Assert.Contains("name: Ivy Lang", screen);
+            Assert.Contains("rank: 2", screen);
+
+            screen = game.Do("click hexaToggle", "wait 1", "screen");
+            Assert.Contains("hexaPanel/playersCellDataButton(Clone)/name: Kim Hexa", screen);
+            game.Do("click addButton", "click challengeButton", "wait 1");
+            Assert.Equal("34", Sent("SFR").GetUtfString("oid"));
+            Assert.Equal(34, Sent("CH").GetInt("oid"));
+
+            screen = game.Do("click friendsToggle", "wait 1", "screen");
+            Assert.Contains("friendsPanel/playersCellDataButton(Clone)/name: Carol Brain", screen);
+            Assert.Contains("friendsPanel/playersCellDataButton(Clone)/title: Scholar", screen);
+
+            game.Do("click playersCellDataButton(Clone)", "wait 2");
+            Assert.Contains("== ProfileView(Clone) ==", game.Screen());
+            screen = game.Do("press ProfileSceneSript.goToLogin", "wait 2", "screen");
+            Assert.Contains("== Top-10View(Clone) ==", screen);
+            game.NoExceptions();
+        }
+
+        [Fact]
+        public void TopTenShowsEventsAndAdminMessages()
+        {
+            var game = Lobby();
+            string screen = game.Do("press LobbyScene.openTopTenScene", "wait 2",
+                "server {\"cmd\":\"NUL\",\"params\":{\"type\":\"start\",\"msg\":\"The weekly event has started\"}}",
+                "server {\"admin\":\"Server restart at noon\"}", "wait 1", "screen");
+            Assert.Contains("The weekly event has started", screen);
+            Assert.Contains("Server restart at noon", screen);
+            game.NoExceptions();
+        }
+
+        [Fact]
+        public void TopTenWithoutAConnectionShowsTheToastOnce()
+        {
+            var game = Lobby();
+            var connection = GlobalScript.sfs;
+            GlobalScript.sfs = null;
+            try { game.Do("press LobbyScene.openTopTenScene", "wait 1"); }
+            finally { GlobalScript.sfs = connection; }
+            // Start cannot take the connection; FixedUpdate then reports it once, every frame after is quiet
+            Assert.DoesNotContain(Engine.Exceptions, e => e.Contains("Top10.FixedUpdate"));
+            Assert.Equal(1, Occurrences(game.Screen(), "Connection lost"));
+        }
+
+        // ---- NotificationView ----
+
+        static string Note(int id, string name, string msg, string nt = "fr")
+        {
+            return "{\"id\": \"" + id + "\", \"isn\": \"false\", \"ufn\": \"" + name + "\", \"msg\": \"" + msg + "\", \"nt\": \"" + nt + "\", \"irp\": \"no\", \"av\": \"\"}";
+        }
+
+        static string Notes(string cmd, bool next, params string[] rows)
+        {
+            return "[{\"cmd\": \"" + cmd + "\", \"params\": {\"next\": " + (next ? "true" : "false") + ", \"untf\": [" + string.Join(", ", rows) + "]}}]";
+        }
+
+        [Fact]
+        public void NotificationsListAnswerAndLoadMore()
+        {
+            var game = Lobby("\"GN\": [" + Notes("GN", true, Note(51, "Alice Quiz", "Alice asks for a life", "gh"), Note(52, "Bob Trivia", "Bob asks for a life", "gh"))
+                + ", " + Notes("GN", false, Note(53, "Carol Brain", "Carol asks for a life", "gh")) + "]");
+            string screen = game.Do("press LobbyScene.openNotificaitonView", "wait 2", "screen");
+            Assert.Equal(1, Sent("GN").GetInt("p"));
+            Assert.Equal(1, Count("MNAR"));
+            Assert.Contains("title: Alice asks for a life", screen);
+            Assert.Contains("title: Bob asks for a life", screen);
+
+            screen = game.Do("click LoadMoreButton(Clone)", "wait 1", "screen");
+            Assert.Equal(2, Sent("GN").GetInt("p"));
+            Assert.Contains("title: Alice asks for a life", screen);
+            Assert.Contains("title: Carol asks for a life", screen);
+
+            screen = game.Do("click okButton", "wait 1", "screen");
+            Assert.Equal(53, Sent("RTN").GetInt("id"));
+            Assert.True(Sent("RTN").GetBool("nr"));
+            Assert.Contains("title: Request sent", screen);
+
+            screen = game.Do("click challengeToggleButton", "wait 1", "screen");
+            Assert.Contains("title: Carol Brain challenged you", screen);
+            game.Do("click cancelButton", "wait 1");
+            Assert.Equal(56, Sent("RTN").GetInt("id"));
+            Assert.False(Sent("RTN").GetBool("nr"));
+            game.NoExceptions();
+        }
+
+        [Fact]
+        public void AnsweringAFriendsPageAsksForTheNextFriendsPage()
+        {
+            var game = Lobby();
+            game.Do("press LobbyScene.openNotificaitonView", "wait 2", "click friendsToggleButton", "wait 1");
+            Assert.Equal(1, Sent("GFN").GetInt("p"));
+            int systemPages = Count("GN");
+            game.Do("click okButton", "click okButton", "wait 1");
+            Assert.Equal(2, Count("RTN"));
+            Assert.Equal(2, Sent("GFN").GetInt("p"));
+            Assert.Equal(systemPages, Count("GN"));
+            game.NoExceptions();
+        }
+
+        // ---- ProfileView ----
+
+        static string Friend(int id, string name, string title = "Novice")
+        {
+            return "{\"id\": " + id + ", \"ufn\": \"" + name + "\", \"un\": \"x\", \"av\": \"\", \"im\": 0, \"imf\": \"0\", \"ut\": \"" + title
+                + "\", \"fid\": 1, \"sid\": \"" + id + "\", \"us\": \"1\", \"scr\": 100, \"wc\": \"0\", \"an\": \"\"}";
+        }
+
+        static string Profile(int id, string name, string title)
+        {
+            return "{\"cmd\": \"GPD\", \"params\": {\"id\": " + id + ", \"sid\": " + id + ", \"ufn\": \"" + name + "\", \"pt\": 90, \"im\": false, \"imf\": 0, \"scr\": 700, "
+                + "\"fid\": 1, \"av\": \"\", \"wc\": \"0\", \"hr\": 4, \"fr\": 2, \"lr\": 9, \"ut\": \"" + title + "\"}}";
+        }
+
+        [Fact]
+        public void ProfileShowsFriendsRanksAndStatistics()
+        {
+            var game = Lobby();
+            string screen = game.Do("press LobbyScene.goToProfile", "wait 2", "screen");
+            Assert.Contains("playerName: Sam Player", screen);
+            Assert.Contains("playerIdText: ID: 7", screen);
+
+            screen = game.Do("press ProfileSceneSript.drawPanelUI 1", "wait 1", "screen");
+            Assert.Equal(0, Sent("GMF").GetInt("p"));
+            Assert.Contains("friendsVerticalGroup/playersCellDataButton(Clone)/name: Carol Brain", screen);
+
+            screen = game.Do("press ProfileSceneSript.drawPanelUI 2", "wait 1", "screen");
+            Assert.Equal(1, Count("GLAR"));
+            Assert.Contains("languageVerticalGroup/playersCellDataButton(Clone)/name: Ivy Lang", screen);
+            game.Do("click rateHexaToggle", "wait 1", "click rateFriendToggle", "wait 1");
+            Assert.Equal(1, Count("GHAR"));
+            Assert.Equal(1, Count("GFAR"));
+
+            screen = game.Do("press ProfileSceneSript.drawPanelUI 3", "wait 2", "screen");
+            Assert.Equal(3, Sent("GMS").GetInt("n"));
+            Assert.Contains("Total random rounds : 4", screen);
+            Assert.Contains("Won : 2", screen);
+            Assert.Contains(": Alice Quiz", screen);
+            // the rings fill to their share: 2 won of 4 random matches
+            var rings = Engine.AllObjects().SelectMany(g => g.GetComponents<LifeBar>()).ToList();
+            Assert.Equal(8, rings.Count);
+            Assert.Contains(rings, r => r.to == 50 && r.GetComponent<UnityEngine.UI.Image>().fillAmount == 0.5f);
+            game.NoExceptions();
+        }
+
+        [Fact]
+        public void AnotherPlayersProfileOpensAndBackReturnsToYours()
+        {
+            var game = Lobby("\"GPD\": [[" + Profile(23, "Carol Brain", "Expert") + "], [" + Profile(7, "Sam Player", "Scholar") + "]]");
+            game.Do("press LobbyScene.goToProfile", "wait 2", "press ProfileSceneSript.drawPanelUI 1", "wait 1");
+            string screen = game.Do("click playersCellDataButton(Clone)", "wait 2", "screen");
+            Assert.Equal("24", Sent("GPD").GetUtfString("oid"));
+            Assert.Contains("playerName: Carol Brain", screen);
+            Assert.Contains("playerTitle: Expert", screen);
+            // a viewed player's title is not taken as yours
+            Assert.Equal("Scholar", GlobalScript.playerTitle);
+
+            game.Do("press ProfileSceneSript.ChallangeFriend", "press ProfileSceneSript.AddFriend addButton", "wait 1");
+            Assert.Equal(23, Sent("CH").GetInt("oid"));
+
+            screen = game.Do("press ProfileSceneSript.goToLogin", "wait 2", "screen");
+            Assert.False(Sent("GPD").ContainsKey("oid"));
+            Assert.Contains("playerName: Sam Player", screen);
+            Assert.Contains("playerIdText: ID: 7", screen);
+            game.NoExceptions();
+        }
+
+        [Fact]
+        public void ProfileListsKeepTheirOwnButtonsAndStartAtTheFirstPage()
+        {
+            var game = Lobby("\"GMF\": [[{\"cmd\": \"GMF\", \"params\": {\"next\": true, \"rsp\": [" + Friend(61, "Friend A") + "]}}], "
+                + "[{\"cmd\": \"GMF\", \"params\": {\"next\": false, \"rsp\": [" + Friend(62, "Friend B") + "]}}]]");
+            game.Do("press LobbyScene.goToProfile", "wait 2", "press ProfileSceneSript.drawPanelUI 1", "wait 1", "click LoadMoreButton(Clone)", "wait 1");
+            Assert.Equal(1, Sent("GMF").GetInt("p"));
+            var profile = Engine.AllObjects().Select(g => g.GetComponent<ProfileSceneSript>()).First(p => p != null);
+            var ownAdd = profile.addButton;
+            game.Do("click addButton", "wait 1");
+            Assert.Equal("62", Sent("SFR").GetUtfString("oid"));
+            Assert.Same(ownAdd, profile.addButton);
+
+            // the friends tab opened again asks for its first page
+            game.Do("press ProfileSceneSript.drawPanelUI 3", "wait 1", "press ProfileSceneSript.drawPanelUI 1", "wait 1");
+            Assert.Equal(0, Sent("GMF").GetInt("p"));
+            game.NoExceptions();
+        }
+
+        [Fact]
+        public void RecentMatchesShowMinutesAndEmptyStatisticsShowEmptyRings()
+        {
+            string fiveMinutesAgo = DateTime.Now.AddMinutes(-5).ToString("yyyy-MM-ddTHH:mm:ss");
+            var game = Lobby("\"GMS\": [{\"cmd\": \"GMS\", \"params\": {\"rml\": 0, \"rmw\": 0, \"rmd\": 0, \"trm\": 0, \"cml\": 0, \"cmw\": 0, \"cmd\": 0, \"tcm\": 0, \"rm\": ["
+                + "{\"id\": 21, \"fid\": 1, \"sid\": 21, \"ufn\": \"Alice Quiz\", \"un\": \"alice\", \"av\": \"\", \"gisw\": 1, \"gisd\": 0, \"win\": 5, \"los\": 3, \"drw\": 0, \"ct\": \""
+                + fiveMinutesAgo + "\"}]}}]");
+            string screen = game.Do("press LobbyScene.goToProfile", "wait 2", "press ProfileSceneSript.drawPanelUI 3", "wait 2", "screen");
+            Assert.Matches(": [45] Minutes", screen);
+            Assert.All(Engine.AllObjects().SelectMany(g => g.GetComponents<LifeBar>()), r => Assert.Equal(0, r.to));
+            game.NoExceptions();
+        }
+
+        [Fact]
+        public void LinkingGoogleTwitterAndFacebookSendsTheirTokensAndShowsTheReward()
+        {
+            var game = Lobby();
+            BridgeClass.GoogleToken = "google-token-1";
+            try
+            {
+                string screen = game.Do("press LobbyScene.goToProfile", "wait 2", "press ProfileSceneSript.addGoogleAccount", "wait 1", "screen");
+                Assert.Equal("gplus", Sent("ASN").GetUtfString("s"));
+                Assert.Equal("google-token-1", Sent("ASN").GetUtfString("t"));
+                Assert.Contains("playerPoints: 300", screen);
+                Assert.Contains("rewadText: You got", screen);
+                Assert.Contains("googleButton [button, disabled]", screen);
+                Assert.Equal("300", GlobalScript.playerPoints);
+            }
+            finally { BridgeClass.GoogleToken = null; }
+
+            game.Do("press ProfileSceneSript.addTwitterAccount", "wait 1");
+            Assert.Equal("twitter", Sent("ASN").GetUtfString("s"));
+            Assert.True(Sent("ASN").ContainsKey("st"));
+            PlayerPrefs.SetString("social_facebook", "");
+            game.Do("press ProfileSceneSript.goToLogin", "wait 2", "press LobbyScene.goToProfile", "wait 2", "press ProfileSceneSript.addFacebookAccount", "wait 2");
+            Assert.Equal("facebook", Sent("ASN").GetUtfString("s"));
+            Assert.Equal(3, Count("ASN"));
+        }
+    }
+
+}
