@@ -299,6 +299,24 @@ namespace Game.Tests
             game.NoExceptions();
         }
 
+        [Fact]
+        public void NotificationViewAnswersFriendAndHeartRequests()
+        {
+            var game = Lobby();
+            game.Do("press LobbyScene.openNotificaitonView", "wait 2",
+                "server {\"cmd\":\"REFR\",\"params\":{\"ufn\":\"Bob Trivia\",\"av\":\"\",\"msg\":\"Bob Trivia wants to be your friend\",\"fid\":1,\"id\":22}}", "wait 1");
+            Assert.Contains("message: Bob Trivia wants to be your friend", game.Screen());
+            game.Do("click acceptButton", "wait 1");
+            Assert.Equal(22, Sent("RTN").GetInt("id"));
+            Assert.True(Sent("RTN").GetBool("nr"));
+
+            game.Do("server {\"cmd\":\"QG\",\"params\":{\"ufn\":\"Dan Facts\",\"av\":\"\",\"fid\":1,\"oid\":24}}", "wait 1");
+            Assert.Contains("name: Dan Facts", game.Screen());
+            game.Do("click acceptButton", "wait 1");
+            Assert.Equal(24, Sent("SH").GetInt("oid"));
+            game.NoExceptions();
+        }
+
         // ---- ProfileView ----
 
         static string Friend(int id, string name, string title = "Novice")
