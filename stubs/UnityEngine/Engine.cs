@@ -47,7 +47,8 @@ namespace UnityEngine
         public static void RegisterPrefab(string name, params Type[] scripts) { prefabs[name] = scripts; }
         // a part of a prefab the inspector wired into a script's field, carrying scripts of its own
         public static void RegisterPart(string prefab, string field, params Type[] scripts) { parts[prefab + "/" + field] = scripts; }
-        // the listeners the inspector wired into a prefab's events (AddPersistentListener)
+        // what a prefab file holds besides its scripts: the inspector's event listeners
+        // (AddPersistentListener) and the layout of its children
         public static void RegisterWiring(string prefab, Action<GameObject> wire) { wirings[prefab] = wire; }
 
         internal static GameObject LoadPrefab(string name)
