@@ -45,6 +45,44 @@ public static class GamePlayer
         Engine.RegisterPrefab("Top-10View", typeof(Top10));
         Engine.RegisterPrefab("ProfileView", typeof(ProfileSceneSript));
         Engine.RegisterPrefab("NotificationView", typeof(NotificationsScript));
+        Engine.RegisterPrefab("ChallengeView", typeof(ChallengeScene), typeof(InputFieldSimulator), typeof(androidInputReshaper), typeof(androidInputSwaper), typeof(ToggleGroup));
+        Engine.RegisterPart("ChallengeView", "textView", typeof(MBInputHelper));
+        Engine.RegisterPrefab("ChallengeView", go =>
+        {
+            var view = go.GetComponent<ChallengeScene>();
+            Tabs(view, (view.GlobaleToggle, "OpenGlobaleList", view.hexaPanel), (view.FriendsToggle, "OpenFriendsList", view.friendsPanel),
+                (view.NearByToggle, "OpenNearByList", view.NearByPanel), (view.FacebookChallengeToggle, "challengeFBFriends", view.FBPanel));
+        });
+        Engine.RegisterPrefab("Top-10View", typeof(Top10), typeof(ToggleGroup));
+        Engine.RegisterPrefab("Top-10View", go =>
+        {
+            var view = go.GetComponent<Top10>();
+            view.languagesToggle.isOn = true;
+            Tabs(view, (view.languagesToggle, "openLanguagesList", null), (view.hexaToggle, "openHexaFriendsList", null), (view.friendsToggle, "openMyFriendsList", null));
+        });
+        Engine.RegisterPrefab("ProfileView", typeof(ProfileSceneSript), typeof(ToggleGroup));
+        Engine.RegisterPrefab("ProfileView", go =>
+        {
+            var view = go.GetComponent<ProfileSceneSript>();
+            view.rateLanguageToggle.isOn = true;
+            Tabs(view, (view.rateLanguageToggle, "getFriends", 1), (view.rateHexaToggle, "getFriends", 2), (view.rateFriendToggle, "getFriends", 3));
+        });
+        // the statistics cell: its rings (lose, draw, win, all) carry LifeBars
+        Engine.RegisterPrefab("PointsCell", go =>
+        {
+            foreach (Transform ring in new[] { go.transform.GetChild(0).GetChild(0).GetChild(0), go.transform.GetChild(1).GetChild(0).GetChild(0),
+                go.transform.GetChild(2).GetChild(0).GetChild(0), go.transform.GetChild(4).GetChild(0) })
+                ring.gameObject.AddComponent<LifeBar>();
+        });
+        Engine.RegisterPrefab("NotificationView", typeof(NotificationsScript), typeof(ToggleGroup));
+        Engine.RegisterPrefab("NotificationView", go =>
+        {
+            var view = go.GetComponent<NotificationsScript>();
+            view.systemToggleButton.isOn = true;
+            Tabs(view, (view.systemToggleButton, "getSystemNotificationList", view.systemNotificaionGrid),
+                (view.friendsToggleButton, "getFriendsNotificationList", view.friendsNotificationGrid),
+                (view.challengeToggleButton, "getChallengeNotificationList", view.challengeNotificationGrid));
+        });
         Engine.RegisterPrefab("inviteFriendsView", typeof(InviteScene));
         Engine.RegisterPrefab("newStore", typeof(newStoreScript));
         Engine.RegisterHiddenPart("newStore", "rewardPanel", typeof(RewardScript));
@@ -63,11 +101,18 @@ public static class GamePlayer
         Engine.RegisterPrefab("Tutorial - Panel (1)", typeof(TutorialScript));
         Engine.RegisterPrefab("leagueTutorial - Panel", typeof(TutorialScript));
         // the "a friend asks for a heart" popup: accept and refuse buttons
-        Engine.RegisterPrefab("GiftRecievedAction - Panel", popup => { Child(popup, "0/4", "acceptButton", typeof(Button)); Child(popup, "0/5", "rejectButton", typeof(Button)); });
         // popups whose inner buttons and images the code reaches by child index
-        Engine.RegisterPrefab("ChallengePanel", popup => { Child(popup, "0/4", "acceptButton", typeof(Button)); Child(popup, "0/5", "rejectButton", typeof(Button)); Child(popup, "0/6", "closeButton", typeof(Button)); });
         Engine.RegisterPrefab("LanguageCell", cell => { Child(cell, "0", "Background", typeof(Image)); Child(cell, "0/0", "Checkmark", typeof(Image)); Child(cell, "1", "flag", typeof(Image)); Child(cell, "2", "Label", typeof(Text)); });
         Engine.RegisterPrefab("HexaCell", typeof(HexaCell));
+        // the challenge / friend-request popup (its close button shown only for requests) and the heart-request popup
+        Engine.RegisterPrefab("ChallengePanel", go =>
+        {
+            Row(go.transform.GetChild(0), ("avatar", typeof(Image)), ("flag", typeof(Image)), ("message", typeof(Text)), ("name", typeof(Text)),
+                ("acceptButton", typeof(Button)), ("rejectButton", typeof(Button)), ("closeButton", typeof(Button)));
+            go.transform.GetChild(0).GetChild(6).gameObject.SetActive(false);
+        });
+        Engine.RegisterPrefab("GiftRecievedAction - Panel", go => Row(go.transform.GetChild(0), ("avatar", typeof(Image)), ("flag", typeof(Image)),
+            ("message", typeof(Text)), ("name", typeof(Text)), ("acceptButton", typeof(Button)), ("rejectButton", typeof(Button))));
         Engine.RegisterPrefab("HexaCell-New", typeof(HexaCell_NEW));
     }
 
@@ -88,6 +133,25 @@ public static class GamePlayer
 
     // a field the inspector leaves empty: the code sets it at run time
     static void Unset(GameObject part) { UnityEngine.Object.DestroyImmediate(part); }
+
+    // a view's tab toggles, one group, each calling its handler with the object the inspector gave
+    static void Tabs(MonoBehaviour view, params (Toggle toggle, string method, object argument)[] tabs)
+    {
+        foreach (var (toggle, method, argument) in tabs)
+        {
+            toggle.group = view.GetComponent<ToggleGroup>();
+            toggle.onValueChanged.AddPersistentListener(view, method, argument);
+        }
+    }
+
+    static void Row(Component row, params (string name, Type type)[] children)
+    {
+        for (int i = 0; i < children.Length; i++)
+        {
+            row.transform.GetChild(i).gameObject.name = children[i].name;
+            row.transform.GetChild(i).GetComponent(children[i].type);
+        }
+    }
 
     // the one scene, as its file would build it
     static string script;
@@ -120,6 +184,14 @@ public static class GamePlayer
             typeof(SceneManager), typeof(InviteFriendsScript));
         camera.tag = "MainCamera";
         camera.GetComponent<Blur>().enabled = false; // off in the scene: src turns it on for popups
+        // the list-row prefabs, laid out as the lists read them (Texts name, title; Buttons row, add, challenge)
+        SceneManager manager = camera.GetComponent<SceneManager>();
+        Engine.MakeAsset(manager.playersCellDataButton.gameObject);
+        Engine.MakeAsset(manager.NotificationCenterCell.gameObject);
+        Row(manager.playersCellDataButton, ("avatar", typeof(Image)), ("name", typeof(Text)), ("title", typeof(Text)), ("score", typeof(Text)),
+            ("flag", typeof(Image)), ("addButton", typeof(Button)), ("challengeButton", typeof(Button)), ("badge", typeof(Image)), ("mask", typeof(Image)), ("rank", typeof(Text)));
+        Row(manager.NotificationCenterCell, ("unread", typeof(Image)), ("name", typeof(Text)), ("title", typeof(Text)), ("okButton", typeof(Button)),
+            ("avatar", typeof(Image)), ("cancelButton", typeof(Button)));
     }
 
     public static void Main(string[] args)
@@ -221,13 +293,20 @@ public static class GamePlayer
         MethodInfo method = script.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
             .FirstOrDefault(m => m.Name == target[1] && m.GetParameters().Length == (parts.Length > 1 ? 1 : 0));
         if (method == null) { output.WriteLine("no method: " + parts[0]); return; }
-        Type type = parts.Length > 1 ? method.GetParameters()[0].ParameterType : null;
-        // an object argument (a button, a node) is the active one of that name
-        object arg = type == null ? null : type == typeof(GameObject) ? Named<Transform>(parts[1])?.gameObject
-            : typeof(Component).IsAssignableFrom(type) ? Named<Component>(parts[1])?.GetComponent(type) : Convert.ChangeType(parts[1], type);
-        object[] args = type != null ? new[] { arg } : new object[0];
+        object[] args = parts.Length > 1 ? new[] { Argument(script, parts[1], method.GetParameters()[0].ParameterType) } : new object[0];
         object result = method.Invoke(script, args);
         if (result is System.Collections.IEnumerator routine) script.StartCoroutine(routine);
+    }
+
+    // an inspector argument: the object in the script's field of that name; else the text converted
+    // an object argument is the script's field of that name, else the active object of that name
+    static object Argument(MonoBehaviour script, string text, Type type)
+    {
+        FieldInfo field = typeof(UnityEngine.Object).IsAssignableFrom(type) ? script.GetType().GetField(text) : null;
+        if (field != null) return field.GetValue(script);
+        if (type == typeof(GameObject)) return Named<Transform>(text)?.gameObject;
+        if (typeof(Component).IsAssignableFrom(type)) return Named<Component>(text)?.GetComponent(type);
+        return Convert.ChangeType(text, type);
     }
 
     static void Type(string rest, TextWriter output)

@@ -528,10 +528,17 @@ namespace UnityEngine
             return go;
         }
 
-        static void Unasset(GameObject go)
+        static void Unasset(GameObject go, bool asset = false)
         {
-            go.asset = false;
-            foreach (Transform c in go.transform.children) Unasset(c.gameObject);
+            go.asset = asset;
+            foreach (Transform c in go.transform.children) Unasset(c.gameObject, asset);
+        }
+
+        // a prefab that a field of a scene object refers to: an asset, out of the scene
+        public static void MakeAsset(GameObject go)
+        {
+            Unasset(go, true);
+            go.transform.SetParent(null, false);
         }
 
         static void CopyFields(Component from, Component to, Dictionary<object, object> map)

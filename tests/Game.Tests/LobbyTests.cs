@@ -143,7 +143,7 @@ namespace Game.Tests
         {
             var game = Lobby();
             string screen = game.Do(@"server {""cmd"": ""CH"", ""params"": {""god"": {""ufn"": ""Alice Quiz"", ""av"": """", ""sid"": 21, ""fid"": 1}}}", "wait 1", "screen");
-            Assert.Contains("ChallengePanel[0][3]: Alice Quiz", screen);
+            Assert.Contains("ChallengePanel[0]/name: Alice Quiz", screen);
             game.Do("click acceptButton", "wait 1");
             Assert.Equal(1, Last("RCH").GetInt("ac"));
             Assert.Equal(21, Last("RCH").GetInt("sid"));
@@ -246,7 +246,7 @@ namespace Game.Tests
             game.Do(@"server {""cmd"": ""CH"", ""params"": {""god"": {""ufn"": ""Alice Quiz"", ""av"": """", ""sid"": 21, ""fid"": 1}}}", "wait 1", "click acceptButton", "wait 1");
             Assert.Equal(21, Last("RCH").GetInt("sid"));
             string screen = game.Do(@"server {""cmd"": ""CH"", ""params"": {""god"": {""ufn"": ""Bob"", ""av"": """", ""sid"": 22, ""fid"": 2}}}", "wait 1", "screen");
-            Assert.Contains("ChallengePanel[0][3]: Bob", screen);
+            Assert.Contains("ChallengePanel[0]/name: Bob", screen);
 
             game = Lobby(@"""GE"": [{""cmd"": ""GE"", ""params"": {""msg"": ""Check your mail""}}],",
                 prefs: ",\"TutorialShown\":1,\"MailPopupNextDate\":\"" + DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss") + "\"");
