@@ -22,18 +22,11 @@ namespace Game.Tests
             return root.ToJsonString();
         }
 
-        // a returning player in the lobby; what happened before it does not count
+        // a returning player in the lobby
         static Session Lobby(string on = "")
         {
-            // the profile stack and where it was opened from, as a fresh start has them
-            GlobalScript.profilesIds.Clear();
-            GlobalScript.fromTopTen = GlobalScript.fromChallengeScene = false;
             var game = Session.ReturningPlayer(Script(on));
             game.Do("wait 4");
-            Engine.ExceptionCount = 0;
-            Engine.Exceptions.Clear();
-            GameServer.Requests.Clear();
-            BridgeClass.LoggedEvents.Clear();
             return game;
         }
 
@@ -440,6 +433,7 @@ namespace Game.Tests
             game.Do("press ProfileSceneSript.goToLogin", "wait 2", "press LobbyScene.goToProfile", "wait 2", "press ProfileSceneSript.addFacebookAccount", "wait 2");
             Assert.Equal("facebook", Sent("ASN").GetUtfString("s"));
             Assert.Equal(3, Count("ASN"));
+            game.NoExceptions();
         }
     }
 
