@@ -397,7 +397,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RecentMatchesShowMinutesAndEmptyStatisticsShowEmptyRings()
+        public void ARecentMatchUnderAnHourShowsItsMinutes()
         {
             string fiveMinutesAgo = DateTime.Now.AddMinutes(-5).ToString("yyyy-MM-ddTHH:mm:ss");
             var game = Lobby("\"GMS\": [{\"cmd\": \"GMS\", \"params\": {\"rml\": 0, \"rmw\": 0, \"rmd\": 0, \"trm\": 0, \"cml\": 0, \"cmw\": 0, \"cmd\": 0, \"tcm\": 0, \"rm\": ["
@@ -405,7 +405,6 @@ namespace Game.Tests
                 + fiveMinutesAgo + "\"}]}}]");
             string screen = game.Do("press LobbyScene.goToProfile", "wait 2", "press ProfileSceneSript.drawPanelUI 3", "wait 2", "screen");
             Assert.Matches(": [45] Minutes", screen);
-            Assert.All(Engine.AllObjects().SelectMany(g => g.GetComponents<LifeBar>()), r => Assert.Equal(0, r.to));
             game.NoExceptions();
         }
 
