@@ -43,13 +43,7 @@ namespace Game.Tests
         {
             var options = new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true };
             JsonNode script = JsonNode.Parse(File.ReadAllText(Session.SampleScript), null, options);
-            script["on"]["RM"] = JsonNode.Parse("[{\"cmd\":\"RM\",\"params\":{\"rsp\":\"w\"}}]");
             foreach (var (cmd, answers) in on) script["on"][cmd] = JsonNode.Parse(answers);
-            // one process runs every test: the match's statics start as a fresh run has them
-            GlobalScript.player2Name = GlobalScript.player2Title = "";
-            GlobalScript.gameWasEnded = GlobalScript.isWaitingForAccept = GlobalScript.shouldOpenCoinsTab = GlobalScript.playerNowPlaying = false;
-            GlobalScript.isDefaultWaitingScene = true;
-            GlobalScript.roundNo = GlobalScript.challengerID = 0;
             string prefs = Directory.CreateTempSubdirectory("prefs").FullName;
             File.WriteAllText(Path.Combine(prefs, "playerprefs.json"),
                 "{\"isSilentLogin\":1,\"userDBID\":\"7\",\"playerName\":\"Sam Player\",\"playerScore\":\"1200\",\"playerPoints\":\"250\",\"playerTitle\":\"Scholar\","
@@ -73,14 +67,6 @@ namespace Game.Tests
 
         static int Count(string text, string part) { return text.Split('\n').Count(l => l.Contains(part)); }
 
-        // the lobby's tutorial pager throws in its Start until the lobby's own issue mends it;
-        // nothing else may throw
-        static void NoExceptions()
-        {
-            var others = Engine.Exceptions.Where(e => !e.Contains("TuroialsScript.Start")).ToList();
-            Assert.True(others.Count == 0, string.Join("\n", others));
-        }
-
         [Fact]
         public void SearchFindsAMatchAndTheBoardShowsItsQuestions()
         {
@@ -99,7 +85,7 @@ namespace Game.Tests
             Assert.Equal("1,2", Sent("GOS").Single().GetUtfString("gqi"));
             Assert.Contains("questionPanel/QuestionText: Question 7?", question);
             Assert.Contains("questionPanel/answersTexts[3]: D7", question);
-            NoExceptions();
+            game.NoExceptions();
         }
 
         [Fact]
@@ -118,7 +104,7 @@ namespace Game.Tests
             string again = game.Do("press WaitingScene.refreshSearch", "wait 1", "screen");
             Assert.Equal(2, Sent("RM").Count);
             Assert.DoesNotContain("No players found", again);
-            NoExceptions();
+            game.NoExceptions();
         }
 
         [Fact]
@@ -143,7 +129,7 @@ namespace Game.Tests
             game.Do("press HexaCell_NEW[12].OnCellClick", "wait 1.5", "press GameSceneQuestionScript.sendAnswer b", "wait 2");
             Assert.False(Sent("QA")[1].GetBool("gica"));
             Assert.Contains("turnPopupPanel/turnBlockButton [button]", game.Screen());
-            NoExceptions();
+            game.NoExceptions();
         }
 
         [Fact]
@@ -159,7 +145,7 @@ namespace Game.Tests
             var hit = GoogleAnalyticsV4.Hits.OfType<EventHitBuilder>().Last(h => h.EventCategory == "Weapon Used: Multi Game Mode");
             Assert.Equal("Remove two answers Clicked", hit.EventAction);
             Assert.Equal("20", hit.EventLabel);
-            NoExceptions();
+            game.NoExceptions();
         }
 
         [Fact]
@@ -169,7 +155,7 @@ namespace Game.Tests
             string refused = game.Do("press HexaCell_NEW[0].OnCellClick", "wait 1.5", "press GameSceneWeaponsScript.setWeapon 2", "wait 1", "screen");
             Assert.Contains("== WeaponStore - Panel(Clone) ==", refused);
             Assert.Equal(4, Count(refused, "questionPanel/answersButtons["));
-            NoExceptions();
+            game.NoExceptions();
         }
 
         [Fact]
@@ -192,7 +178,7 @@ namespace Game.Tests
             Assert.True(Sent("GUL").Single().GetBool("grv"));
             Assert.Contains("== WaitingView(Clone) ==", waiting);
             Assert.Equal(2, Sent("RM").Count);
-            NoExceptions();
+            game.NoExceptions();
         }
 
         [Fact]
@@ -205,12 +191,12 @@ namespace Game.Tests
             string lobby = game.Do("press GameSceneResultScript.goHome", "wait 1", "screen");
             Assert.Contains("== LobbyView(Clone) ==", lobby);
             Assert.DoesNotContain("MultiGameScene", lobby);
-            NoExceptions();
+            game.NoExceptions();
 
             game = OnTheBoard(("QA", $"[[{Qa(true, false, "0,0", "FINISHED", ",\"gisw\":false,\"gisd\":true")}]]"));
             string draw = game.Do("press HexaCell_NEW[0].OnCellClick", "wait 1.5", "press GameSceneQuestionScript.sendAnswer a", "wait 0.5", "screen");
             Assert.Contains("resultPanel/finalResultText: Draw", draw);
-            NoExceptions();
+            game.NoExceptions();
         }
 
         [Fact]
@@ -221,7 +207,7 @@ namespace Game.Tests
             Assert.Contains("turnPopupPanel/turnText: Your opponent left the game", result);
             Assert.Contains("resultPanel/finalResultText: You win!", result);
             Assert.DoesNotContain("questionPanel/", result);
-            NoExceptions();
+            game.NoExceptions();
         }
 
         [Fact]
@@ -238,7 +224,7 @@ namespace Game.Tests
             Assert.False(Sent("GUL").Single().GetBool("grv"));
             string lobby = game.Do("wait 1", "screen");
             Assert.Contains("== LobbyView(Clone) ==", lobby);
-            NoExceptions();
+            game.NoExceptions();
         }
 
         [Fact]
@@ -249,7 +235,7 @@ namespace Game.Tests
             Assert.False(Sent("GUL").Single().GetBool("grv"));
             Assert.Contains("== LobbyView(Clone) ==", lobby);
             Assert.DoesNotContain("MultiGameScene", lobby);
-            NoExceptions();
+            game.NoExceptions();
         }
 
         [Fact]
@@ -263,46 +249,50 @@ namespace Game.Tests
             // the opponent is gone before the match opens: it opens on the result
             string result = game.Do("server {\"cmd\":\"GODS\",\"params\":{}}", "server " + Sm(), "wait 5", "screen");
             Assert.Contains("resultPanel/finalResultText: You win!", result);
-            NoExceptions();
+            game.NoExceptions();
 
             game = Lobby();
             string lobby = game.Do("press LobbyScene.playGame", "wait 1", "server {\"cmd\":\"GOHL\",\"params\":{}}", "wait 1", "screen");
             Assert.Contains("Your opponent left the game", lobby);
             Assert.Contains("== LobbyView(Clone) ==", lobby);
-            NoExceptions();
+            game.NoExceptions();
         }
 
         [Fact]
-        public void TheInviteViewInvitesFacebookFriendsAndTakesAcceptedChallengesToTheWaitingRoom()
+        public void TheInviteViewInvitesFacebookFriendsAndShowsARefusedChallenge()
         {
-            int before = FacebookSettings.AppRequests.Count;
             Session game = Lobby(("GIFF", "[{\"cmd\":\"GIFF\",\"params\":{\"msg\":\"Thanks for inviting your friends\",\"rsp\":true}}]"));
             string invited = game.Do("press LobbyScene.goToInviteView", "wait 1", "press InviteScene.loginFacebook", "wait 1", "screen");
-            Assert.Equal(new[] { "100000000000002", "100000000000003" }, FacebookSettings.AppRequests.Last().To);
-            Assert.Equal(before + 1, FacebookSettings.AppRequests.Count);
+            Assert.Equal(new[] { "100000000000002", "100000000000003" }, FacebookSettings.AppRequests.Single().To);
             Assert.Single(Sent("GIFF"));
             Assert.Contains("Thanks for inviting your friends", invited);
             Assert.Contains("== Reward - Panel(Clone) ==", invited);
-
             string refused = game.Do("server {\"cmd\":\"CH\",\"params\":{\"rsp\":false,\"msg\":\"busy\"}}", "wait 0.5", "screen");
             Assert.Contains("is not available", refused);
-            string waiting = game.Do("server {\"cmd\":\"CH\",\"params\":{}}", "wait 2", "screen");
-            Assert.Contains("== WaitingView(Clone) ==", waiting);
-            Assert.DoesNotContain("== inviteFriendsView", waiting);
-            NoExceptions();
+            game.NoExceptions();
         }
 
         [Fact]
-        public void AMatchStartedOnTheInviteViewShowsTheOpponentThenTheBoard()
+        public void OnTheInviteViewALifeRequestIsAnsweredAndAnAcceptedChallengeOpensTheMatch()
         {
-            Session game = Lobby();
-            string waiting = game.Do("press LobbyScene.goToInviteView", "wait 1", "server " + Sm(), "wait 1.5", "screen");
+            Session game = Lobby(("RCH", "[" + Sm() + "]"));
+            string asked = game.Do("press LobbyScene.goToInviteView", "wait 1",
+                "server {\"cmd\":\"QG\",\"params\":{\"ufn\":\"Bob Trivia\",\"av\":\"\",\"fid\":2,\"oid\":9}}", "wait 0.5", "screen");
+            Assert.Contains("GiftRecievedAction - Panel[0]/name: Bob Trivia", asked);
+            game.Do("click GiftRecievedAction - Panel[0]/acceptButton", "wait 1");
+            Assert.Equal(9, Sent("SH").Single().GetInt("oid"));
+            Assert.DoesNotContain("GiftRecievedAction", game.Screen());
+
+            string challenged = game.Do("server {\"cmd\":\"CH\",\"params\":{\"god\":{\"ufn\":\"Alice Quiz\",\"av\":\"http://img.example/alice.png\",\"sid\":21,\"fid\":1}}}",
+                "wait 0.5", "screen");
+            Assert.Contains("ChallengePanel[0]/name: Alice Quiz", challenged);
+            string waiting = game.Do("click ChallengePanel[0]/acceptButton", "wait 1.5", "screen");
+            Assert.Equal(21, Sent("RCH").Single().GetInt("sid"));
+            Assert.Equal(1, Sent("RCH").Single().GetInt("ac"));
+            Assert.Contains("Your challenge was accepted!", waiting);
             Assert.Contains("WaitingView(Clone)/player2Name: Alice Quiz", waiting);
-            string board = game.Do("wait 3", "screen");
-            Assert.Contains("== MultiGameScene - Panel(Clone) ==", board);
-            Assert.DoesNotContain("== WaitingView", board);
-            // (InviteScene fetches the avatar into GlobalScript.challengerImage, which only a
-            // challenge popup sets: with none shown first, that download throws)
+            Assert.Contains("== MultiGameScene - Panel(Clone) ==", game.Do("wait 4", "screen"));
+            game.NoExceptions();
         }
 
         // ---- slips ----
@@ -315,7 +305,7 @@ namespace Game.Tests
             Assert.Contains("You left the game for too long.", kicked);
             Assert.False(Sent("GUL").Single().GetBool("grv"));
             Assert.DoesNotContain("questionPanel/", kicked);
-            NoExceptions();
+            game.NoExceptions();
         }
 
         [Fact]
@@ -327,7 +317,8 @@ namespace Game.Tests
                 GlobalScript.sfs = null; // as the lobby leaves it when the connection is lost
                 string screen = game.Do("press " + open, "wait 3", "screen");
                 Assert.Contains("== SilentScene(Clone) ==", screen);
-                Assert.DoesNotContain(Engine.Exceptions, e => e.Contains("FixedUpdate"));
+                // the view's Start reads the missing connection (as in the engine); its FixedUpdate no longer throws
+                Assert.Contains(".Start()", Assert.Single(Engine.Exceptions));
             }
         }
 
@@ -338,7 +329,7 @@ namespace Game.Tests
             game.Do("press LobbyScene.playGame", "wait 8", "server " + Sm(), "wait 4");
             Assert.Empty(Sent("GTW"));
             Assert.Contains("== MultiGameScene - Panel(Clone) ==", game.Screen());
-            NoExceptions();
+            game.NoExceptions();
         }
 
         [Fact]
@@ -347,10 +338,12 @@ namespace Game.Tests
             Session game = Lobby();
             WaitingScene.playerColorId = 2; // left from an earlier match
             GlobalScript.playerColorId = 1;
-            game.Do("press LobbyScene.goToInviteView", "wait 1", "server {\"cmd\":\"CH\",\"params\":{}}", "wait 2");
+            string waiting = game.Do("press LobbyScene.goToInviteView", "wait 1", "server {\"cmd\":\"CH\",\"params\":{}}", "wait 2", "screen");
+            Assert.Contains("== WaitingView(Clone) ==", waiting);
+            Assert.DoesNotContain("== inviteFriendsView", waiting);
             Assert.Equal(1, GlobalScript.playerColorId);
             Assert.Equal(1, WaitingScene.playerColorId);
-            NoExceptions();
+            game.NoExceptions();
         }
 
         [Fact]
@@ -363,7 +356,7 @@ namespace Game.Tests
             string later = game.Do("wait 3", "screen");
             Assert.Contains(timer, later);
             Assert.Contains("resultPanel/finalResultText: You win!", later);
-            NoExceptions();
+            game.NoExceptions();
         }
 
         [Fact]
@@ -374,7 +367,7 @@ namespace Game.Tests
             Assert.Single(Sent("GTW"));
             Assert.Contains("== LobbyView(Clone) ==", lobby);
             Assert.DoesNotContain("== WaitingView", lobby);
-            NoExceptions();
+            game.NoExceptions();
         }
     }
 }
