@@ -45,13 +45,6 @@ namespace Game.Tests
                 return Do("press HexaCell[" + (cell - 1) + "].OnCellClick", "wait 1.5", "press SingleModeScript.sendAnswer " + letter,
                     "press SingleModeScript.changeAnswerColor answersButtons[" + index + "]", "wait " + wait, "screen");
             }
-
-            // the lobby's tutorial pager fault (TuroialsScript.Start) is the lobby's
-            public void NoExceptions()
-            {
-                string[] mine = Engine.Exceptions.Where(e => !e.Contains("at TuroialsScript.Start()")).ToArray();
-                Assert.True(mine.Length == 0, string.Join("\n", mine));
-            }
         }
 
         static List<SFSObject> Sent(string cmd) { return GameServer.Requests.Where(r => r.Cmd == cmd).Select(r => r.Params).ToList(); }
@@ -78,7 +71,6 @@ namespace Game.Tests
         [Fact]
         public void MapShowsThePlayerFriendsGiftLivesCountdownsAndLeaderboard()
         {
-            BridgeClass.Reset();
             var run = new Run(("GLB", "[{\"cmd\": \"GLB\", \"params\": {\"mlb\": [{\"ufn\": \"Alice Quiz\", \"av\": \"\", \"id\": 21, \"mfa\": \"Cairo\", \"mfp\": 900, \"fid\": 1}]}}]"));
             string screen = run.Do("screen");
             Assert.Contains("/Node 05/OnlinePlayerImage(Clone) [button]", screen);
@@ -96,7 +88,7 @@ namespace Game.Tests
             Assert.Contains("Cairo", screen);
             screen = run.Do("press GameControl.goToLobby", "wait 2", "screen");
             Assert.Contains("== LobbyView(Clone) ==", screen);
-            run.NoExceptions();
+            run.Game.NoExceptions();
         }
 
         [Fact]
@@ -110,22 +102,16 @@ namespace Game.Tests
                 "server {\"cmd\": \"RFR\", \"params\": {\"fa\": true, \"msg\": \"Request accepted\"}}", "wait 0.5", "screen");
             Assert.Contains("Alice wants to be friends", screen);
             Assert.Contains("Request accepted", screen);
-            run.NoExceptions();
+            run.Game.NoExceptions();
         }
 
         [Fact]
-        public void LevelNodeStartsTheLevelOrOpensTheLivesPopup()
+        public void LevelNodeStartsTheLevel()
         {
             var run = new Run().Level();
             Assert.Contains("== SingleModeScene(Clone) ==", run.Do("screen"));
             Assert.Equal(5, Sent("GSM").Single().GetInt("umcp"));
-            run.NoExceptions();
-
-            run = new Run(("HTS", "[" + NoLives + "]")).Level();
-            string screen = run.Do("screen");
-            Assert.Contains("Gift Timer - Panel(Clone)/timerPopupNoLivesText", screen);
-            Assert.DoesNotContain("SingleModeScene", screen);
-            run.NoExceptions();
+            run.Game.NoExceptions();
         }
 
         [Fact]
@@ -139,7 +125,7 @@ namespace Game.Tests
             Assert.Contains("titleBar/Lives: 4", screen);
             Assert.Contains("heartTimerText: 04 : 5", screen);
             Assert.Single(Sent("GRH"));
-            run.NoExceptions();
+            run.Game.NoExceptions();
         }
 
         [Fact]
@@ -153,7 +139,7 @@ namespace Game.Tests
             Assert.Contains("rankText: ", screen);
             Assert.Contains("levelsText: ", screen);
             Assert.Contains("infoText: ", screen);
-            run.NoExceptions();
+            run.Game.NoExceptions();
         }
 
         [Fact]
@@ -163,6 +149,7 @@ namespace Game.Tests
             string screen = run.Do("server {\"lost\": \"idle\"}", "wait 0.3", "screen");
             Assert.Single(System.Text.RegularExpressions.Regex.Matches(screen, "== Toast Image\\(Clone\\) =="));
             Assert.Contains("== SilentScene(Clone) ==", run.Do("wait 2", "screen"));
+            run.Game.NoExceptions();
         }
 
         [Fact]
@@ -185,13 +172,12 @@ namespace Game.Tests
             Assert.False(wrong.GetBool("gica"));
             Assert.Equal("a", wrong.GetUtfString("yqa"));
             Assert.False(Cell("4,3").GetComponent<Button>().interactable);
-            run.NoExceptions();
+            run.Game.NoExceptions();
         }
 
         [Fact]
         public void WeaponsSpendACountOrOpenTheWeaponStore()
         {
-            Firebase.Analytics.FirebaseAnalytics.Events.Clear();
             var run = new Run(("QASM", "[[" + Qasm("PLAYING", "4,4", false, ("4,4", false)) + "], [{\"cmd\": \"QASM\", \"params\": {\"rsp\": false, \"msg\": \"not_allowed\"}}]]")).Level();
             string screen = run.Do("press HexaCell[24].OnCellClick", "wait 1.5", "press SingleModeScript.setWeapon 1", "wait 0.5", "screen");
             Assert.Equal(1, Sent("QASM")[0].GetInt("wp"));
@@ -206,7 +192,7 @@ namespace Game.Tests
             // each weapon's own price is logged
             Assert.Equal(new[] { "20", "30", "40" }, Firebase.Analytics.FirebaseAnalytics.Events.Where(e => e.Name == "Weapon Used: Multi Game Mode")
                 .Select(e => e.Parameters.Single(p => p.Name == "EventValue").Value));
-            run.NoExceptions();
+            run.Game.NoExceptions();
         }
 
         [Fact]
@@ -226,7 +212,7 @@ namespace Game.Tests
 
             run.Do("press SingleModeScript.playNextLevel", "wait 7");
             Assert.Equal(new[] { 5, 6 }, Sent("GSM").Select(o => o.GetInt("umcp")));
-            run.NoExceptions();
+            run.Game.NoExceptions();
         }
 
         [Fact]
@@ -243,7 +229,7 @@ namespace Game.Tests
             Assert.Equal(new[] { 5, 5 }, Sent("GSM").Select(o => o.GetInt("umcp")));
             run.Answer(25, "a", 4);
             Assert.Contains("== Gift Timer - Panel(Clone) ==", run.Do("press SingleModeScript.playAgain", "wait 1", "screen"));
-            run.NoExceptions();
+            run.Game.NoExceptions();
         }
 
         [Fact]
@@ -262,7 +248,7 @@ namespace Game.Tests
             Assert.Contains("warningText: Time is up!", run.Do("server {\"cmd\": \"GKP\", \"params\": {}}", "wait 0.5", "screen"));
             run.Do("press SingleModeScript.confirmExit 1", "wait 0.5");
             Assert.Equal(2, Sent("HTS").Count);
-            run.NoExceptions();
+            run.Game.NoExceptions();
         }
 
         [Fact]
@@ -275,7 +261,7 @@ namespace Game.Tests
             screen = run.Do("server {\"uservars\": {\"uml\": 1}}", "wait 1", "screen");
             Assert.DoesNotContain("Gift Timer", screen);
             Assert.Contains("giftRewardValueText: 1", screen);
-            run.NoExceptions();
+            run.Game.NoExceptions();
         }
 
         [Fact]
@@ -286,22 +272,21 @@ namespace Game.Tests
             run.Do("press SingleModeScript.goToLobby", "wait 2");
             Assert.False(Sent("GUL").Single().GetBool("grv"));
             Assert.Contains("== LobbyView(Clone) ==", run.Do("screen"));
-            run.NoExceptions();
+            run.Game.NoExceptions();
 
             run = new Run(("GUL", gul)).Level();
             Assert.Contains("warningText: Do you want to leave the game?", run.Do("press SingleModeScript.goToMapScene", "screen"));
             Assert.Contains("== MapScene(Clone) ==", run.Do("press SingleModeScript.confirmExit 1", "wait 4", "screen"));
-            run.NoExceptions();
+            run.Game.NoExceptions();
         }
 
         [Fact]
         public void ShareQuestionFormAndSettings()
         {
             var run = new Run().Level();
-            int shares = Facebook.Unity.FacebookSettings.Shares.Count, tweets = TwitterKit.Internal.TestAccountTwitter.Tweets.Count;
             run.Do("press SingleModeScript.shareToFacebook", "wait 0.5", "press SingleModeScript.shareToTwitter", "wait 0.5");
-            Assert.Contains("level.php?l=5", Facebook.Unity.FacebookSettings.Shares.Skip(shares).Single().PhotoUrl.ToString());
-            Assert.Single(TwitterKit.Internal.TestAccountTwitter.Tweets.Skip(tweets));
+            Assert.Contains("level.php?l=5", Facebook.Unity.FacebookSettings.Shares.Single().PhotoUrl.ToString());
+            Assert.Single(TwitterKit.Internal.TestAccountTwitter.Tweets);
 
             run.Do("press SingleModeScript.openQuestionForm", "wait 0.5");
             Assert.NotNull(Find<QuestionFormScript>("QuestionForm - Panel(Clone)").singleModeScipt);
@@ -309,7 +294,7 @@ namespace Game.Tests
             Assert.Equal(1, PlayerPrefs.GetInt("effectSound"));
             Assert.Equal(1, PlayerPrefs.GetInt("musicSound"));
             Assert.False(Camera.main.GetComponent<AudioSource>().enabled);
-            run.NoExceptions();
+            run.Game.NoExceptions();
         }
 
         [Fact]
@@ -320,7 +305,7 @@ namespace Game.Tests
             GlobalScript.playerImageString = "http://img.example/sam.png";
             run.Level();
             Assert.Equal("https://img.example/sam.png", Find<SingleModeScript>("SingleModeScene(Clone)").playerImage.sprite.name);
-            run.NoExceptions();
+            run.Game.NoExceptions();
         }
 
         [Fact]
@@ -332,7 +317,7 @@ namespace Game.Tests
             Assert.False(Cell("4,4").GetComponent<Animator>().enabled);
             Assert.Equal(Cell("4,4").whiteCellSprite, Cell("4,4").ColorImage.sprite);
             Assert.True(Cell("4,3").GetComponent<Animator>().enabled);
-            run.NoExceptions();
+            run.Game.NoExceptions();
         }
 
         [Fact]
@@ -344,14 +329,17 @@ namespace Game.Tests
             Assert.Contains("coinsCountText: 350", screen);
             Assert.Equal("350", GlobalScript.playerPoints);
             Assert.Equal("350", PlayerPrefs.GetString("playerPoints"));
-            run.NoExceptions();
+            run.Game.NoExceptions();
         }
 
         [Fact]
         public void LivesPopupCountsDownWithHoursSharesForLivesAndOpensTheStore()
         {
+            // a level node with no lives left opens the popup instead of the level
             var run = new Run(("HTS", "[" + NoLives + "]")).Level();
-            Assert.Contains("Gift Timer - Panel(Clone)/timerPopupHoursNumberText: 61 : 5", run.Do("screen"));
+            string screen = run.Do("screen");
+            Assert.Contains("Gift Timer - Panel(Clone)/timerPopupHoursNumberText: 61 : 5", screen);
+            Assert.DoesNotContain("SingleModeScene", screen);
             run.Do("press HeartTimerScript.shareToFacebook", "wait 0.5");
             Assert.Single(Sent("soh"));
             run.Do("press HeartTimerScript.shareToTwitter", "wait 0.5");
@@ -359,17 +347,16 @@ namespace Game.Tests
             Engine.Pause(true);
             Engine.Pause(false);
             Assert.Equal(2, Sent("soh").Count);
-            run.NoExceptions();
-            // the store's own faults are the store's
             Assert.Contains("== newStore(Clone) ==", run.Do("press HeartTimerScript.goToStore", "wait 1", "screen"));
             Assert.True(HeartTimerScript.fromMap);
+            run.Game.NoExceptions();
 
             run = new Run(("GSOM", "[{\"cmd\": \"GSOM\", \"params\": {\"uml\": 0, \"cd\": \"2099-05-01 10:00:00\", \"me\": \"2099-05-03 12:30:00\"," +
                 " \"hrt\": \"2099-05-01 10:00:03\", \"mtl\": 30, \"umcp\": 5, \"ufm\": [], \"gif\": [], \"fb_heart\": 1, \"tw_heart\": 1}}]"));
             Assert.Contains("Gift Timer - Panel(Clone)/timerPopupNoLivesText", run.Do("screen"));
             run.Do("wait 4");
             Assert.Equal(2, Sent("GRH").Count);
-            run.NoExceptions();
+            run.Game.NoExceptions();
         }
     }
 }
