@@ -101,7 +101,10 @@ namespace Game.Tests
                 "server {\"cmd\": \"QG\", \"params\": {\"ufn\": \"Bob Trivia\", \"av\": \"\", \"fid\": 2, \"oid\": 9}}",
                 "server {\"cmd\": \"RFR\", \"params\": {\"fa\": true, \"msg\": \"Request accepted\"}}", "wait 0.5", "screen");
             Assert.Contains("Alice wants to be friends", screen);
+            Assert.Contains("GiftRecieve - Panel (Clone)[3]: Bob Trivia", screen);
             Assert.Contains("Request accepted", screen);
+            run.Do("click GiftRecievedAction - Panel[0]/acceptButton", "wait 1");
+            Assert.Equal(9, Sent("SH").Single().GetInt("oid"));
             run.Game.NoExceptions();
         }
 
