@@ -20,6 +20,14 @@ public static class GamePlayer
         Engine.RegisterPart("LobbyView", "titleBar", typeof(titleBarScript));
         Engine.RegisterPart("LobbyView", "lobbyTutorialView", typeof(PagerScript));
         Engine.RegisterPart("LobbyView", "tutorialView", typeof(TuroialsScript));
+        // the guest language picker: shown by the code, holding its list, loader and title
+        Engine.RegisterHiddenPart("LobbyView", "languageView");
+        Engine.RegisterPrefab("LobbyView", go =>
+        {
+            var view = go.GetComponent<LobbyScene>();
+            foreach (Component part in new Component[] { view.languageLoading, view.languageCellsPanel, view.selectLanguageText })
+                part.transform.SetParent(view.languageView.transform, false);
+        });
         Engine.RegisterPrefab("MapScene", typeof(GameControl), typeof(GameLevelSingletonSctipt), typeof(LevelControl));
         Engine.RegisterPart("MapScene", "titleBar", typeof(titleBarScript));
         foreach (string pattern in new[] { "LevelsStartPattern1", "LevelsPattern1", "LevelsPattern2", "LevelsEndPattern2" })

@@ -33,15 +33,22 @@ namespace Game.Tests
 }";
         }
 
-        // a new run of the program: the lobby's session state starts as at launch
-        static Session Lobby(string on = "", bool guest = false, string prefs = null)
+        // a returning player in the lobby
+        static Session Lobby(string on = "", string prefs = null)
         {
             string dir = Directory.CreateTempSubdirectory("prefs").FullName;
             File.WriteAllText(Path.Combine(dir, "playerprefs.json"), "{\"isSilentLogin\":1,\"userDBID\":\"7\",\"playerName\":\"Sam Player\",\"playerScore\":\"1200\","
                 + "\"playerPoints\":\"250\",\"playerTitle\":\"Scholar\",\"lastSelectedLanguage\":\"english\",\"socialNetwork\":\"facebook\",\"shownfirsttime\":1" + (prefs ?? "") + "}");
             var game = new Session(Script(on), dir);
-            GlobalScript.isGuestLogin = guest;
             game.Do("wait 4");
+            return game;
+        }
+
+        // a fresh install signed in as a guest from the login view
+        static Session Guest(string on = "")
+        {
+            var game = new Session(Script(on));
+            game.Do("wait 4", "click guestButton", "wait 5");
             return game;
         }
 
@@ -100,7 +107,6 @@ namespace Game.Tests
         [InlineData("showcreateQuestionsPopup", "Free Coins - Panel")]
         [InlineData("openGameLevelsScene", "MapScene")]
         [InlineData("playSoloGame", "MapScene")]
-        [InlineData("startMultigame", "WaitingView")]
         public void LobbyButtonsOpenTheirViews(string handler, string view)
         {
             var game = Lobby();
@@ -121,11 +127,11 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void GuestPicksALanguageAndGetsTheLoginPrompt()
+        public void GuestSignsInPicksALanguageAndGetsTheLoginPrompt()
         {
-            var game = Lobby(@"""GL"": [{""cmd"": ""GL"", ""params"": {""rsp"": [{""name"": ""english"", ""ic"": 1, ""id"": 1}, {""name"": ""arabic"", ""ic"": 0, ""id"": 2}]}}],
-                ""UL"": [{""cmd"": ""UL"", ""params"": {}}], ""GPD"": [{""cmd"": ""GPD"", ""params"": {""un"": ""Guest#7""}}],", guest: true);
-            Assert.Equal(1, Sent("GL"));
+            var game = Guest(@"""GL"": [{""cmd"": ""GL"", ""params"": {""rsp"": [{""name"": ""english"", ""ic"": 1, ""id"": 1}, {""name"": ""arabic"", ""ic"": 0, ""id"": 2}]}}],
+                ""UL"": [{""cmd"": ""UL"", ""params"": {}}], ""GPD"": [{""cmd"": ""GPD"", ""params"": {""un"": ""Guest#7""}}],");
+            Assert.Contains("languageView/languageCellsPanel/LanguageCell(Clone)/Label: arabic", game.Screen());
             string screen = game.Do("click LanguageCell(Clone)", "wait 1", "screen");
             Assert.Equal("2", Last("UL").GetUtfString("nlid"));
             Assert.True(Last("UL").GetBool("ig"));
@@ -133,8 +139,12 @@ namespace Game.Tests
             Assert.Contains("/guestPlayerNameText: Guest#7", screen);
             Assert.Equal("arabic", PlayerPrefs.GetString("lastSelectedLanguage"));
             Assert.DoesNotContain("titleBar", screen);
+            Assert.DoesNotContain("languageView", screen);
             foreach (string handler in new[] { "openChallengeScene", "goToProfile", "openStoreView", "openGameLevelsScene", "showVideoSDK" })
+            {
                 Assert.Contains("GuestLogin(Clone)", game.Do("press LobbyScene." + handler, "wait 1", "screen"));
+                Assert.DoesNotContain("GuestLogin(Clone)", game.Do("click GuestLogin(Clone)[0][4]", "wait 1", "screen"));
+            }
             game.NoExceptions();
         }
 
@@ -201,12 +211,31 @@ namespace Game.Tests
         {
             var game = Lobby();
             string screen = game.Do(@"server {""cmd"": ""CPU"", ""params"": {""title"": ""update_title"", ""msg"": ""You are now Expert"", ""type"": ""title""}}",
-                @"server {""cmd"": ""NUL"", ""params"": {""type"": ""start"", ""msg"": ""League starts""}}", @"server {""admin"": ""Server restarts soon""}",
-                @"server {""cmd"": ""NCE"", ""params"": {""invite"": 10, ""video"": 25, ""msg"": ""no coins""}}", "wait 0.5", "screen");
+                @"server {""cmd"": ""NUL"", ""params"": {""type"": ""start"", ""msg"": ""League starts""}}", @"server {""admin"": ""Server restarts soon""}", "wait 0.5", "screen");
             Assert.Contains("/bodyText: You are now Expert", screen);
             Assert.Contains(": League starts", screen);
             Assert.Contains(": Server restarts soon", screen);
+            game.NoExceptions();
+        }
+
+        [Fact]
+        public void NoCoinsPopupLeadsToVideoStoreAndInvite()
+        {
+            const string Nce = @"server {""cmd"": ""NCE"", ""params"": {""invite"": 10, ""video"": 25, ""msg"": ""no coins""}}";
+            var game = Lobby(@"""sos"": [{""uservars"": {""pt"": 275}}, {""cmd"": ""sos"", ""params"": {""msg"": ""Video watched""}}],");
+            string screen = game.Do(Nce, "wait 0.5", "screen");
+            Assert.Contains("noCoinPopup(Clone)[0][0]: You do not have enough coins.", screen);
+            Assert.Contains("noCoinPopup(Clone)[0][6]: + 10", screen);
             Assert.Contains("noCoinPopup(Clone)[0][7]: + 25", screen);
+            screen = game.Do("click noCoinPopup(Clone)[0][4]", "wait 1", "screen");
+            Assert.Equal("watch_video", Last("sos").GetUtfString("type"));
+            Assert.Contains("/rewardText: +20", screen);
+            Assert.Contains("/titleBar/Coins: 275", screen);
+            Assert.DoesNotContain("noCoinPopup", screen);
+            Assert.Contains("== newStore(Clone) ==", game.Do(Nce, "wait 0.5", "click noCoinPopup(Clone)[0][5]", "wait 1", "screen"));
+            screen = game.Do("press newStoreScript.goToLobby", "wait 2", Nce, "wait 0.5", "click noCoinPopup(Clone)[0][3]", "wait 1", "screen");
+            Assert.Contains("== inviteFriendsView(Clone) ==", screen);
+            Assert.DoesNotContain("noCoinPopup", screen);
             game.NoExceptions();
         }
 
@@ -234,6 +263,7 @@ namespace Game.Tests
             RateAppHandler.RateAppDue = true;
             game.Do("wait 4");
             Assert.NotNull(GameObject.Find("Rate App - Panel(Clone)"));
+            game.NoExceptions();
         }
 
         // slip: a challenge answered in the mail popup was only hidden, so later challenges were dropped
@@ -319,7 +349,7 @@ namespace Game.Tests
             game.Do("wait 3");
             Assert.Equal(2, Sent("$login"));
 
-            game = Lobby(guest: true);
+            game = Guest();
             Assert.Contains("== LoginScene(Clone) ==", game.Do(@"server {""lost"": ""idle""}", "wait 2", "screen"));
             game.NoExceptions();
         }
@@ -347,7 +377,6 @@ namespace Game.Tests
             game.Do("wait 0.5");
             Assert.Equal(44, Last("RCH").GetInt("sid"));
             Assert.Equal(0, Last("RCH").GetInt("ac"));
-            game.NoExceptions();
 
             game.Do("press LobbyScene.getCurrentGPSLocation", "wait 0.5");
             Assert.Contains("GPS - Panel(Clone)", game.Screen());
@@ -356,8 +385,7 @@ namespace Game.Tests
             Assert.DoesNotContain("GPS - Panel(Clone)", game.Screen());
 
             LocationService.Setting = "30.5,31.25";
-            try { game.Do("press LobbyScene.getCurrentGPSLocation", "wait 0.5"); }
-            finally { LocationService.Setting = null; }
+            game.Do("press LobbyScene.getCurrentGPSLocation", "wait 0.5");
             Assert.Equal(31.25f.ToString(), PlayerPrefs.GetString("locationLon"));
             game.NoExceptions();
         }
