@@ -15,26 +15,18 @@ namespace Game.Tests
         const string PromoField = "popupPanel(Clone)[0][2]";
 
         Session game;
-        int lobbyExceptions;
 
         // a returning player in the lobby, on the start's script with these commands added
         void InLobby(string commands = "")
         {
             game = Session.ReturningPlayer(File.ReadAllText(Session.SampleScript).Replace("\"on\": {", "\"on\": {" + commands));
             game.Do("wait 4");
-            lobbyExceptions = Engine.ExceptionCount; // the lobby's own faults are not this file's
         }
 
         void BackToLobby()
         {
             game.Do("press newStoreScript.goToLobby", "wait 2");
             Assert.True(Shown("LobbyView(Clone)"));
-            lobbyExceptions = Engine.ExceptionCount;
-        }
-
-        void NoNewExceptions()
-        {
-            Assert.True(Engine.ExceptionCount == lobbyExceptions, string.Join("\n", Engine.Exceptions.Skip(lobbyExceptions)));
         }
 
         static bool Shown(string name)
@@ -42,19 +34,9 @@ namespace Game.Tests
             return Engine.AllObjects().Any(g => g.name == name && g.activeInHierarchy);
         }
 
-        static SFSObjectView Sent(string cmd)
+        static Sfs2X.Entities.Data.SFSObject Sent(string cmd)
         {
-            var request = GameServer.Requests.LastOrDefault(r => r.Cmd == cmd);
-            return request.Params == null ? null : new SFSObjectView(request.Params);
-        }
-
-        class SFSObjectView
-        {
-            readonly Sfs2X.Entities.Data.SFSObject o;
-            public SFSObjectView(Sfs2X.Entities.Data.SFSObject o) { this.o = o; }
-            public string Str(string key) { return o.GetUtfString(key); }
-            public int Int(string key) { return o.GetInt(key); }
-            public bool Bool(string key) { return o.GetBool(key); }
+            return GameServer.Requests.LastOrDefault(r => r.Cmd == cmd).Params;
         }
 
         // ---- the store ----
@@ -78,7 +60,7 @@ namespace Game.Tests
             Assert.Contains(Row + "[2]: 2500", coins);
             Assert.Contains("textVariableYouHave: Your coins: 250", coins);
             Assert.False(Shown("LoadingObj")); // the coins tab no longer stays under the loading overlay
-            NoNewExceptions();
+            game.NoExceptions();
         }
 
         [Fact]
@@ -91,7 +73,7 @@ namespace Game.Tests
             Assert.Null(Sent("PUR"));
             Assert.False(Shown("rewardPanel"));
             Assert.False(Shown("LoadingObj"));
-            NoNewExceptions();
+            game.NoExceptions();
         }
 
         [Fact]
@@ -102,15 +84,15 @@ namespace Game.Tests
             string screen = game.Do("press LobbyScene.openStoreView", "wait 1", "click coinToggle", "press newStoreScript.openCoinList",
                 "click " + Row, "wait 0.5", "screen");
             var pur = Sent("PUR");
-            Assert.Equal(2, pur.Int("prv"));
-            Assert.Equal(2, pur.Int("pid"));
-            Assert.Equal("points_2500", pur.Str("sbid"));
-            Assert.Equal("pr", pur.Str("sbty"));
-            Assert.StartsWith("T", pur.Str("sbt"));
+            Assert.Equal(2, pur.GetInt("prv"));
+            Assert.Equal(2, pur.GetInt("pid"));
+            Assert.Equal("points_2500", pur.GetUtfString("sbid"));
+            Assert.Equal("pr", pur.GetUtfString("sbty"));
+            Assert.StartsWith("T", pur.GetUtfString("sbt"));
             Assert.Contains("rewardPanel/rewardText: +2500", screen);
             Assert.Contains("textVariableYouHave: Your coins: 2750", screen);
             Assert.Equal(string.Empty, PlayerPrefs.GetString("storeToken")); // accepted: nothing left to resend
-            NoNewExceptions();
+            game.NoExceptions();
         }
 
         [Fact]
@@ -122,7 +104,7 @@ namespace Game.Tests
             var purchaser = GameObject.Find("InApp - Payment").GetComponent<CompleteProject.Purchaser>();
             Assert.Equal(2, GameServer.Requests.Count(r => r.Cmd == "GAP"));
             Assert.Equal(8, purchaser.productsIDS.Count);
-            NoNewExceptions();
+            game.NoExceptions();
         }
 
         [Fact]
@@ -131,15 +113,15 @@ namespace Game.Tests
             InLobby("\"PUR\": [{\"cmd\": \"PUR\", \"params\": {\"rsp\": false}}],");
             UnityPurchasing.ApproveNextPurchaseForTest();
             game.Do("press LobbyScene.openStoreView", "wait 1", "press newStoreScript.openCoinList", "click " + Row, "wait 0.5");
-            string token = Sent("PUR").Str("sbt");
+            string token = Sent("PUR").GetUtfString("sbt");
             BackToLobby();
             game.Do("press LobbyScene.sendOldInapp", "wait 0.2");
             Assert.Equal(2, GameServer.Requests.Count(r => r.Cmd == "PUR"));
             var resent = Sent("PUR");
-            Assert.Equal("points_2500", resent.Str("sbid"));
-            Assert.Equal("pr", resent.Str("sbty"));
-            Assert.Equal(token, resent.Str("sbt"));
-            NoNewExceptions();
+            Assert.Equal("points_2500", resent.GetUtfString("sbid"));
+            Assert.Equal("pr", resent.GetUtfString("sbty"));
+            Assert.Equal(token, resent.GetUtfString("sbt"));
+            game.NoExceptions();
         }
 
         // ---- purchases from a game: the native plug-in and the weapon store ----
@@ -161,11 +143,11 @@ namespace Game.Tests
             PlayerPrefs.SetString("inappDone", "1");
             game.Do("wait 0.2");
             var pur = Sent("PUR");
-            Assert.Equal(2, pur.Int("prv"));
-            Assert.Equal("points_1000", pur.Str("sbid"));
-            Assert.Equal("token-77", pur.Str("sbt"));
+            Assert.Equal(2, pur.GetInt("prv"));
+            Assert.Equal("points_1000", pur.GetUtfString("sbid"));
+            Assert.Equal("token-77", pur.GetUtfString("sbt"));
             Assert.Equal("-1", PlayerPrefs.GetString("inappDone"));
-            NoNewExceptions();
+            game.NoExceptions();
         }
 
         [Fact]
@@ -179,11 +161,10 @@ namespace Game.Tests
             Assert.Equal("POINTS_400", BridgeClass.Purchases.Last().Sku);
             Assert.Null(Sent("PUR")); // billing answered unpaid
             game.Do("click WeaponStore - Panel(Clone)[0][2]", "wait 0.2");
-            Assert.False(Sent("GUL").Bool("grv"));
+            Assert.False(Sent("GUL").GetBool("grv"));
             Assert.True(LobbyScene.openStore);
             Assert.False(Shown("WeaponStore - Panel(Clone)"));
-            LobbyScene.openStore = false;
-            NoNewExceptions();
+            game.NoExceptions();
         }
 
         // ---- free coins ----
@@ -206,11 +187,11 @@ namespace Game.Tests
             Assert.Contains("watchCoinsCountText: +20", screen);
             screen = PromoCode("SPRING");
             Assert.Contains("Please fill in the field.", screen); // the first Send, on an empty field
-            Assert.Equal("SPRING", Sent("PCR").Str("pc"));
+            Assert.Equal("SPRING", Sent("PCR").GetUtfString("pc"));
             Assert.Contains("Promo code accepted", screen);
             Assert.Contains("Reward - Panel(Clone)/rewardText: +150", screen);
             Assert.Equal("400", GlobalScript.playerPoints);
-            NoNewExceptions();
+            game.NoExceptions();
         }
 
         [Fact]
@@ -221,17 +202,17 @@ namespace Game.Tests
                     "\"sos\": [{\"cmd\": \"sos\", \"params\": {\"msg\": \"ok\"}}],");
             game.Do("press LobbyScene.showcreateQuestionsPopup", "wait 1");
             string like = game.Do("press FreeCoinsScript.likeSocialPage facebook", "wait 0.5", "screen");
-            Assert.False(string.IsNullOrEmpty(Sent("LFP").Str("ft"))); // sent on return from the page
+            Assert.False(string.IsNullOrEmpty(Sent("LFP").GetUtfString("ft"))); // sent on return from the page
             Assert.Contains("Thanks for the like", like);
             Assert.Contains("rewardText: +25", like);
             string follow = game.Do("wait 4", "press FreeCoinsScript.likeSocialPage twitter", "wait 0.5", "screen");
-            Assert.False(string.IsNullOrEmpty(Sent("FTA").Str("ts")));
+            Assert.False(string.IsNullOrEmpty(Sent("FTA").GetUtfString("ts")));
             Assert.Contains("Thanks for following", follow);
             Assert.Equal("275", GlobalScript.playerPoints);
             string share = game.Do("wait 4", "press FreeCoinsScript.shareToSocial facebook", "wait 0.5", "screen");
             Assert.NotNull(Sent("sos"));
             Assert.Contains("rewardText: +20", share);
-            NoNewExceptions();
+            game.NoExceptions();
         }
 
         [Fact]
@@ -241,9 +222,9 @@ namespace Game.Tests
             game.Do("press LobbyScene.showcreateQuestionsPopup", "wait 1");
             Assert.True(Shown("videoLoadingBar"));
             game.Do("press FreeCoinsScript.showVideoSDK", "wait 0.5");
-            Assert.Equal("watch_video", Sent("sos").Str("type"));
+            Assert.Equal("watch_video", Sent("sos").GetUtfString("type"));
             Assert.False(Shown("videoLoadingBar"));
-            NoNewExceptions();
+            game.NoExceptions();
         }
 
         // ---- the question form ----
@@ -261,15 +242,15 @@ namespace Game.Tests
                 "type questionAnswerC Nice", "type questionAnswerD Lille", "press QuestionFormScript.showCategoryList", "wait 0.2",
                 "click Category Cell - Image(Clone)[0]", "wait 1", "press QuestionFormScript.sendQuestionForm", "wait 0.5", "screen");
             var usq = Sent("usq");
-            Assert.Equal("What is the capital of France?", usq.Str("qc"));
-            Assert.Equal("Paris", usq.Str("aa"));
-            Assert.Equal("Lille", usq.Str("ad"));
-            Assert.Equal("A", usq.Str("ra"));
-            Assert.Equal(5, usq.Int("sci")); // History, the category picked
+            Assert.Equal("What is the capital of France?", usq.GetUtfString("qc"));
+            Assert.Equal("Paris", usq.GetUtfString("aa"));
+            Assert.Equal("Lille", usq.GetUtfString("ad"));
+            Assert.Equal("A", usq.GetUtfString("ra"));
+            Assert.Equal(5, usq.GetInt("sci")); // History, the category picked
             Assert.Contains("Thanks, your question was sent", screen);
             Assert.Contains("Reward - Panel(Clone)/rewardText: +30", screen);
             Assert.False(Shown("QuestionForm - Panel(Clone)"));
-            NoNewExceptions();
+            game.NoExceptions();
         }
 
         [Fact]
@@ -280,7 +261,7 @@ namespace Game.Tests
                 "press QuestionFormScript.goToLobby", "wait 0.2");
             Assert.False(Shown("QuestionForm - Panel(Clone)"));
             Assert.Contains("rewardText: +150", PromoCode("SPRING"));
-            NoNewExceptions();
+            game.NoExceptions();
         }
     }
 }
