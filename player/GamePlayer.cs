@@ -18,8 +18,8 @@ public static class GamePlayer
         Engine.RegisterPrefab("SilentScene", typeof(SilentLogin));
         Engine.RegisterPrefab("LobbyView", typeof(LobbyScene), typeof(DynamicScrollView), typeof(Blur));
         Engine.RegisterPart("LobbyView", "titleBar", typeof(titleBarScript));
-        Engine.RegisterPart("LobbyView", "lobbyTutorialView", typeof(PagerScript));
-        Engine.RegisterPart("LobbyView", "tutorialView", typeof(TuroialsScript));
+        Engine.RegisterHiddenPart("LobbyView", "lobbyTutorialView", typeof(PagerScript));
+        Engine.RegisterHiddenPart("LobbyView", "tutorialView", typeof(TuroialsScript));
         // the guest language picker: shown by the code, holding its list, loader and title
         Engine.RegisterHiddenPart("LobbyView", "languageView");
         Engine.RegisterPrefab("LobbyView", go =>
@@ -98,6 +98,17 @@ public static class GamePlayer
         Engine.RegisterPrefab("Free Coins - Panel", typeof(FreeCoinsScript));
         Engine.RegisterPrefab("Mail - Panel", typeof(MailConfirmationScript));
         Engine.RegisterHiddenPart("Mail - Panel", "mailValidationMessageImage");
+        // its two panels in the popup, each holding its own texts and fields
+        Engine.RegisterPrefab("Mail - Panel", go =>
+        {
+            var mail = go.GetComponent<MailConfirmationScript>();
+            foreach (Component part in new Component[] { mail.mailNotificationText, mail.descriptionText, mail.inputField, mail.warningImage })
+                part.transform.SetParent(mail.mailInsertPanel.transform, false);
+            foreach (Component part in new Component[] { mail.resetInputField, mail.resetWarningImage, mail.resetButtonText, mail.resendButtonText })
+                part.transform.SetParent(mail.mailValidationMessageImage.transform, false);
+            foreach (Component part in new Component[] { mail.mailInsertPanel, mail.mailValidationMessageImage, mail.mailValidationText })
+                part.transform.SetParent(mail.mailConfirmationPanel.transform, false);
+        });
         Engine.RegisterPrefab("QuestionForm - Panel", typeof(QuestionFormScript));
         foreach (string part in new[] { "categoryListPanel", "questionErrorImage", "answer1ErrorImage", "answer2ErrorImage", "answer3ErrorImage", "answer4ErrorImage", "categoriesErrorImage" })
             Engine.RegisterHiddenPart("QuestionForm - Panel", part);

@@ -120,7 +120,9 @@ namespace Game.Tests
         public void FirstPlayShowsTheMultiplayerTutorialThenWaits()
         {
             var game = Lobby();
-            Assert.Contains("== LobbyView(Clone) ==", game.Do("press LobbyScene.playGame", "wait 1", "screen"));
+            string screen = game.Do("press LobbyScene.playGame", "wait 1", "press TuroialsScript.drawNextTutorialItem", "press TuroialsScript.drawNextTutorialItem", "screen");
+            Assert.Contains("/tutorialView/tutorialMessage: Challenge your friends or any player to a match.", screen);
+            Assert.Contains("/tutorialView/backButton [button]", screen);
             Assert.Equal(1, PlayerPrefs.GetInt("MultiGameTutorial"));
             Assert.Contains("== WaitingView(Clone) ==", game.Do("press LobbyScene.playGame", "wait 1", "screen"));
             game.NoExceptions();
@@ -284,6 +286,7 @@ namespace Game.Tests
             Assert.Equal(0, Sent("GE"));
             game.Do("type inputField sam@example.com", "press MailConfirmationScript.sendMailNotification", "wait 1");
             Assert.Equal("sam@example.com", Last("GE").GetUtfString("em"));
+            Assert.DoesNotContain("mailInsertPanel", game.Screen());
             game.Do("wait 1", @"server {""cmd"": ""GNC"", ""params"": {""nc"": 9}}", "wait 0.5");
             Assert.Contains("/NotificaitonText: 9", game.Screen());
             game.NoExceptions();
@@ -293,9 +296,8 @@ namespace Game.Tests
         public void TutorialsPageAndClose()
         {
             var game = Lobby();
-            string screen = game.Do("press TuroialsScript.drawNextTutorialItem", "press TuroialsScript.drawNextTutorialItem", "screen");
-            Assert.Contains("/tutorialView/tutorialMessage: Challenge your friends or any player to a match.", screen);
-            Assert.Contains("/tutorialView/backButton [button]", screen);
+            Assert.Contains("/lobbyTutorialView/texts[0]: Play a match", game.Screen());
+            Assert.Equal(1, PlayerPrefs.GetInt("TutorialShown"));
             game.Do("press PagerScript.closeTutorialView", "wait 0.5");
             Assert.DoesNotContain("lobbyTutorialView", game.Screen());
 
