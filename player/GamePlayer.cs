@@ -92,7 +92,14 @@ public static class GamePlayer
                 (view.challengeToggleButton, "getChallengeNotificationList", view.challengeNotificationGrid));
         });
         Engine.RegisterPrefab("inviteFriendsView", typeof(InviteScene));
-        Engine.RegisterPrefab("newStore", typeof(newStoreScript));
+        Engine.RegisterPrefab("newStore", typeof(newStoreScript), typeof(ToggleGroup));
+        Engine.RegisterPrefab("newStore", go =>
+        {
+            var view = go.GetComponent<newStoreScript>();
+            view.featuredToggle.isOn = true;
+            Tabs(view, (view.featuredToggle, "openFeaturedList", null), (view.liveToggle, "openliveList", null),
+                (view.doubleToggle, "opendoubleList", null), (view.coinToggle, "openCoinList", null));
+        });
         Engine.RegisterHiddenPart("newStore", "rewardPanel", typeof(RewardScript));
         Engine.RegisterPrefab("NewStoreScene", typeof(Store));
         Engine.RegisterPrefab("Free Coins - Panel", typeof(FreeCoinsScript));

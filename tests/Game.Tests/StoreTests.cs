@@ -49,13 +49,13 @@ namespace Game.Tests
             Assert.Contains("== newStore(Clone) ==", featured);
             Assert.Contains("featurePanel/StoreCoinsCell(Clone)/" + Row + "/" + Row + "[1]: Starter pack", featured);
             Assert.Contains(Row + "[1]: Full hearts", featured);
-            string lives = game.Do("press newStoreScript.openliveList", "wait 0.2", "screen");
+            string lives = game.Do("click liveToggle", "wait 0.2", "screen");
             Assert.Contains(Row + "[1]: Heart box", lives);
             Assert.Contains("textVariableYouHave: Your lives: 5", lives);
-            string experience = game.Do("press newStoreScript.opendoubleList", "wait 0.2", "screen");
+            string experience = game.Do("click doubleToggle", "wait 0.2", "screen");
             Assert.Contains(Row + "[1]: Double XP", experience);
             Assert.Contains(Row + "[1]: Triple XP", experience);
-            string coins = game.Do("press newStoreScript.openCoinList", "wait 0.2", "screen");
+            string coins = game.Do("click coinToggle", "wait 0.2", "screen");
             Assert.Contains(Row + "[1]: Coin bag", coins);
             Assert.Contains(Row + "[2]: 2500", coins);
             Assert.Contains("textVariableYouHave: Your coins: 250", coins);
@@ -67,7 +67,7 @@ namespace Game.Tests
         public void PurchaseEndsUnpaidWithItsMessage()
         {
             InLobby();
-            string screen = game.Do("press LobbyScene.openStoreView", "wait 1", "press newStoreScript.openCoinList",
+            string screen = game.Do("press LobbyScene.openStoreView", "wait 1", "click coinToggle",
                 "click " + Row, "wait 0.3", "screen");
             Assert.Contains("Error: points_2500 was not purchased (PaymentDeclined)", screen);
             Assert.Null(Sent("PUR"));
@@ -81,7 +81,7 @@ namespace Game.Tests
         {
             InLobby("\"PUR\": [{\"uservars\": {\"pt\": 2750}}, {\"cmd\": \"PUR\", \"params\": {\"rsp\": true}}],");
             UnityPurchasing.ApproveNextPurchaseForTest();
-            string screen = game.Do("press LobbyScene.openStoreView", "wait 1", "click coinToggle", "press newStoreScript.openCoinList",
+            string screen = game.Do("press LobbyScene.openStoreView", "wait 1", "click coinToggle",
                 "click " + Row, "wait 0.5", "screen");
             var pur = Sent("PUR");
             Assert.Equal(2, pur.GetInt("prv"));
@@ -112,7 +112,7 @@ namespace Game.Tests
         {
             InLobby("\"PUR\": [{\"cmd\": \"PUR\", \"params\": {\"rsp\": false}}],");
             UnityPurchasing.ApproveNextPurchaseForTest();
-            game.Do("press LobbyScene.openStoreView", "wait 1", "press newStoreScript.openCoinList", "click " + Row, "wait 0.5");
+            game.Do("press LobbyScene.openStoreView", "wait 1", "click coinToggle", "click " + Row, "wait 0.5");
             string token = Sent("PUR").GetUtfString("sbt");
             BackToLobby();
             game.Do("press LobbyScene.sendOldInapp", "wait 0.2");
