@@ -18,8 +18,16 @@ public static class GamePlayer
         Engine.RegisterPrefab("SilentScene", typeof(SilentLogin));
         Engine.RegisterPrefab("LobbyView", typeof(LobbyScene), typeof(DynamicScrollView), typeof(Blur));
         Engine.RegisterPart("LobbyView", "titleBar", typeof(titleBarScript));
-        Engine.RegisterPart("LobbyView", "lobbyTutorialView", typeof(PagerScript));
-        Engine.RegisterPart("LobbyView", "tutorialView", typeof(TuroialsScript));
+        Engine.RegisterHiddenPart("LobbyView", "lobbyTutorialView", typeof(PagerScript));
+        Engine.RegisterHiddenPart("LobbyView", "tutorialView", typeof(TuroialsScript));
+        // the guest language picker: shown by the code, holding its list, loader and title
+        Engine.RegisterHiddenPart("LobbyView", "languageView");
+        Engine.RegisterPrefab("LobbyView", go =>
+        {
+            var view = go.GetComponent<LobbyScene>();
+            foreach (Component part in new Component[] { view.languageLoading, view.languageCellsPanel, view.selectLanguageText })
+                part.transform.SetParent(view.languageView.transform, false);
+        });
         Engine.RegisterPrefab("MapScene", typeof(GameControl), typeof(GameLevelSingletonSctipt), typeof(LevelControl));
         Engine.RegisterPart("MapScene", "titleBar", typeof(titleBarScript));
         foreach (string pattern in new[] { "LevelsStartPattern1", "LevelsPattern1", "LevelsPattern2", "LevelsEndPattern2" })
@@ -84,12 +92,30 @@ public static class GamePlayer
                 (view.challengeToggleButton, "getChallengeNotificationList", view.challengeNotificationGrid));
         });
         Engine.RegisterPrefab("inviteFriendsView", typeof(InviteScene));
-        Engine.RegisterPrefab("newStore", typeof(newStoreScript));
+        Engine.RegisterPrefab("newStore", typeof(newStoreScript), typeof(ToggleGroup));
+        Engine.RegisterPrefab("newStore", go =>
+        {
+            var view = go.GetComponent<newStoreScript>();
+            view.featuredToggle.isOn = true;
+            Tabs(view, (view.featuredToggle, "openFeaturedList", null), (view.liveToggle, "openliveList", null),
+                (view.doubleToggle, "opendoubleList", null), (view.coinToggle, "openCoinList", null));
+        });
         Engine.RegisterHiddenPart("newStore", "rewardPanel", typeof(RewardScript));
         Engine.RegisterPrefab("NewStoreScene", typeof(Store));
         Engine.RegisterPrefab("Free Coins - Panel", typeof(FreeCoinsScript));
         Engine.RegisterPrefab("Mail - Panel", typeof(MailConfirmationScript));
         Engine.RegisterHiddenPart("Mail - Panel", "mailValidationMessageImage");
+        // its two panels in the popup, each holding its own texts and fields
+        Engine.RegisterPrefab("Mail - Panel", go =>
+        {
+            var mail = go.GetComponent<MailConfirmationScript>();
+            foreach (Component part in new Component[] { mail.mailNotificationText, mail.descriptionText, mail.inputField, mail.warningImage })
+                part.transform.SetParent(mail.mailInsertPanel.transform, false);
+            foreach (Component part in new Component[] { mail.resetInputField, mail.resetWarningImage, mail.resetButtonText, mail.resendButtonText })
+                part.transform.SetParent(mail.mailValidationMessageImage.transform, false);
+            foreach (Component part in new Component[] { mail.mailInsertPanel, mail.mailValidationMessageImage, mail.mailValidationText })
+                part.transform.SetParent(mail.mailConfirmationPanel.transform, false);
+        });
         Engine.RegisterPrefab("QuestionForm - Panel", typeof(QuestionFormScript));
         foreach (string part in new[] { "categoryListPanel", "questionErrorImage", "answer1ErrorImage", "answer2ErrorImage", "answer3ErrorImage", "answer4ErrorImage", "categoriesErrorImage" })
             Engine.RegisterHiddenPart("QuestionForm - Panel", part);
