@@ -84,7 +84,7 @@ public class LoginSceneScript : MonoBehaviour
     public void loginWithGoogle()
     {
         LoadingObj.gameObject.SetActive(true);
-        BridgeClass.googleSignIn(gameObject.name);
+        BridgeClass.GooglePlusLogin(gameObject.name);
     }
 
     public void receiveGooglePlusAccessToken(string token)

@@ -158,17 +158,6 @@ public static class BridgeClass
         return true;
     }
 
-    // ---- Google sign-in ----
-
-    /// <summary>The token of the Google test account the sign-in gives.</summary>
-    public static string GoogleAccessToken = "ya29.TestGoogleAccessToken";
-
-    /// <summary>Signs in with Google: answers receiveGooglePlusAccessToken(token) to the object.</summary>
-    public static void googleSignIn(string objectName)
-    {
-        Answer(objectName, "receiveGooglePlusAccessToken", GoogleAccessToken);
-    }
-
     // ---- app and store ----
 
     /// <summary>Asks the store for its version of the app: answers StoreVersion to the object's method.</summary>

@@ -48,7 +48,7 @@ namespace Game.Tests
             game = new Session(File.ReadAllText(Session.SampleScript));
             game.Do("wait 3", "click googleButton", "wait 0.5");
             Assert.Equal("gplus", LastLogin().GetUtfString("s"));
-            Assert.Equal("ya29.TestGoogleAccessToken", LastLogin().GetUtfString("gt"));
+            Assert.Equal("ya29.TestGoogleAccessToken0001", LastLogin().GetUtfString("gt"));
 
             game = new Session(File.ReadAllText(Session.SampleScript));
             game.Do("wait 3", "click guestButton", "wait 0.5");
