@@ -49,10 +49,6 @@ public static class GamePlayer
         Engine.RegisterPrefab("WaitingView", typeof(WaitingScene));
         Engine.RegisterHiddenPart("WaitingView", "soloButton");
         Engine.RegisterHiddenPart("WaitingView", "noPlayersFoundText");
-        Engine.RegisterPrefab("ChallengeView", typeof(ChallengeScene), typeof(InputFieldSimulator), typeof(androidInputReshaper));
-        Engine.RegisterPrefab("Top-10View", typeof(Top10));
-        Engine.RegisterPrefab("ProfileView", typeof(ProfileSceneSript));
-        Engine.RegisterPrefab("NotificationView", typeof(NotificationsScript));
         Engine.RegisterPrefab("ChallengeView", typeof(ChallengeScene), typeof(InputFieldSimulator), typeof(androidInputReshaper), typeof(androidInputSwaper), typeof(ToggleGroup));
         Engine.RegisterPart("ChallengeView", "textView", typeof(MBInputHelper));
         Engine.RegisterPrefab("ChallengeView", go =>
@@ -126,10 +122,8 @@ public static class GamePlayer
         Engine.RegisterPrefab("TutorialnewFeatures - Panel", typeof(pagerscriptfornewfeatures));
         Engine.RegisterPrefab("Tutorial - Panel (1)", typeof(TutorialScript));
         Engine.RegisterPrefab("leagueTutorial - Panel", typeof(TutorialScript));
-        // the "a friend asks for a heart" popup: accept and refuse buttons
-        // popups whose inner buttons and images the code reaches by child index
+        // the guest language picker's cell: its images and label, reached by child index
         Engine.RegisterPrefab("LanguageCell", cell => { Child(cell, "0", "Background", typeof(Image)); Child(cell, "0/0", "Checkmark", typeof(Image)); Child(cell, "1", "flag", typeof(Image)); Child(cell, "2", "Label", typeof(Text)); });
-        Engine.RegisterPrefab("HexaCell", typeof(HexaCell));
         // the challenge / friend-request popup (its close button shown only for requests) and the heart-request popup
         Engine.RegisterPrefab("ChallengePanel", go =>
         {
@@ -139,6 +133,7 @@ public static class GamePlayer
         });
         Engine.RegisterPrefab("GiftRecievedAction - Panel", go => Row(go.transform.GetChild(0), ("avatar", typeof(Image)), ("flag", typeof(Image)),
             ("message", typeof(Text)), ("name", typeof(Text)), ("acceptButton", typeof(Button)), ("rejectButton", typeof(Button))));
+        Engine.RegisterPrefab("HexaCell", typeof(HexaCell));
         Engine.RegisterPrefab("HexaCell-New", typeof(HexaCell_NEW));
     }
 
