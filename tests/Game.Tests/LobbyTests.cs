@@ -34,12 +34,9 @@ namespace Game.Tests
         }
 
         // a returning player in the lobby
-        static Session Lobby(string on = "", string prefs = null)
+        static Session Lobby(string on = "", string prefs = "")
         {
-            string dir = Directory.CreateTempSubdirectory("prefs").FullName;
-            File.WriteAllText(Path.Combine(dir, "playerprefs.json"), "{\"isSilentLogin\":1,\"userDBID\":\"7\",\"playerName\":\"Sam Player\",\"playerScore\":\"1200\","
-                + "\"playerPoints\":\"250\",\"playerTitle\":\"Scholar\",\"lastSelectedLanguage\":\"english\",\"socialNetwork\":\"facebook\",\"shownfirsttime\":1" + (prefs ?? "") + "}");
-            var game = new Session(Script(on), dir);
+            var game = Session.ReturningPlayer(Script(on), ",\"shownfirsttime\":1" + prefs);
             game.Do("wait 4");
             return game;
         }

@@ -44,11 +44,7 @@ namespace Game.Tests
             var options = new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true };
             JsonNode script = JsonNode.Parse(File.ReadAllText(Session.SampleScript), null, options);
             foreach (var (cmd, answers) in on) script["on"][cmd] = JsonNode.Parse(answers);
-            string prefs = Directory.CreateTempSubdirectory("prefs").FullName;
-            File.WriteAllText(Path.Combine(prefs, "playerprefs.json"),
-                "{\"isSilentLogin\":1,\"userDBID\":\"7\",\"playerName\":\"Sam Player\",\"playerScore\":\"1200\",\"playerPoints\":\"250\",\"playerTitle\":\"Scholar\","
-                + "\"lastSelectedLanguage\":\"english\",\"socialNetwork\":\"facebook\",\"shownfirsttime\":1,\"MultiGameTutorial\":1}");
-            var game = new Session(script.ToJsonString(), prefs);
+            var game = Session.ReturningPlayer(script.ToJsonString(), ",\"shownfirsttime\":1,\"MultiGameTutorial\":1");
             game.Do("wait 4");
             return game;
         }

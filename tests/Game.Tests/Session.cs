@@ -60,12 +60,13 @@ namespace Game.Tests
         }
 
         // a returning player: the profile a previous sign-in saved, so the start goes through the
-        // silent login (the sample server script's profile, unless another is given)
-        public static Session ReturningPlayer(string serverScript = null)
+        // silent login (the sample server script's profile, unless another is given), with these
+        // saved prefs besides (",\"key\":value...")
+        public static Session ReturningPlayer(string serverScript = null, string morePrefs = "")
         {
             string prefs = Directory.CreateTempSubdirectory("prefs").FullName;
             File.WriteAllText(Path.Combine(prefs, "playerprefs.json"),
-                "{\"isSilentLogin\":1,\"userDBID\":\"7\",\"playerName\":\"Sam Player\",\"playerScore\":\"1200\",\"playerPoints\":\"250\",\"playerTitle\":\"Scholar\",\"lastSelectedLanguage\":\"english\",\"socialNetwork\":\"facebook\"}");
+                "{\"isSilentLogin\":1,\"userDBID\":\"7\",\"playerName\":\"Sam Player\",\"playerScore\":\"1200\",\"playerPoints\":\"250\",\"playerTitle\":\"Scholar\",\"lastSelectedLanguage\":\"english\",\"socialNetwork\":\"facebook\"" + morePrefs + "}");
             return new Session(serverScript ?? File.ReadAllText(SampleScript), prefs);
         }
 

@@ -26,11 +26,7 @@ namespace Game.Tests
                     new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip });
                 script["login"]["variables"]["uml"] = 3;
                 foreach (var (cmd, answers) in on) script["on"][cmd] = JsonNode.Parse(answers);
-                string prefs = Directory.CreateTempSubdirectory("prefs").FullName;
-                File.WriteAllText(Path.Combine(prefs, "playerprefs.json"),
-                    "{\"isSilentLogin\":1,\"userDBID\":\"7\",\"playerName\":\"Sam Player\",\"playerScore\":\"1200\",\"playerPoints\":\"250\"," +
-                    "\"playerTitle\":\"Scholar\",\"lastSelectedLanguage\":\"english\",\"socialNetwork\":\"facebook\",\"shownfirsttime\":1,\"TutorialShown\":1}");
-                Game = new Session(script.ToJsonString(), prefs);
+                Game = Session.ReturningPlayer(script.ToJsonString(), ",\"shownfirsttime\":1,\"TutorialShown\":1");
                 Game.Do("wait 4", "press LobbyScene.openGameLevelsScene", "wait 3");
             }
 
