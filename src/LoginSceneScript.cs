@@ -26,6 +26,7 @@ public class LoginSceneScript : MonoBehaviour
 
     void Start()
     {
+        connectionFailed = false;
         LoadingObj.gameObject.SetActive(false);
         errorText.gameObject.SetActive(false);
         facebookButton.onClick.AddListener(loginWithFacebook);
@@ -49,6 +50,7 @@ public class LoginSceneScript : MonoBehaviour
         {
             showError(GlobalScript.errorMessage);
             sfs = null;
+            GlobalScript.sfs = null;
             connectionFailed = false;
         }
     }
@@ -70,6 +72,7 @@ public class LoginSceneScript : MonoBehaviour
             LoadingObj.gameObject.SetActive(false);
             return;
         }
+        PlayerPrefs.SetString("FBAccessToken", AccessToken.CurrentAccessToken.TokenString);
         connect("facebook", AccessToken.CurrentAccessToken.TokenString, AccessToken.CurrentAccessToken.UserId, string.Empty);
     }
 
@@ -163,6 +166,8 @@ public class LoginSceneScript : MonoBehaviour
             PlayerPrefs.SetString("playerScore", rdyObj.GetInt("scr").ToString());
             PlayerPrefs.SetString("playerPoints", rdyObj.GetInt("pt").ToString());
             PlayerPrefs.Save();
+            GlobalScript.firstUse = rdyObj.GetBool("inu");
+            GlobalScript.gratzPoints = rdyObj.GetInt("ipts");
             sfs.sfs.Disconnect();
             sfs = null;
             GlobalScript.sfs = null;

@@ -376,8 +376,12 @@ public class SilentLogin : MonoBehaviour
             GlobalScript.facebookLikesPoints = rdyObj.GetInt("fbp");
             GlobalScript.twitterLiked = rdyObj.GetBool("tw");
             GlobalScript.twitterLikesPoints = rdyObj.GetInt("twp");
-            GlobalScript.firstUse = rdyObj.GetBool("inu");
-            GlobalScript.gratzPoints = rdyObj.GetInt("ipts");
+            // A welcome the first sign-in's RDY left for the lobby is kept.
+            if (!GlobalScript.firstUse)
+            {
+                GlobalScript.firstUse = rdyObj.GetBool("inu");
+                GlobalScript.gratzPoints = rdyObj.GetInt("ipts");
+            }
             GlobalScript.playerEmail = rdyObj.GetUtfString("em");
             GlobalScript.selectedLanguage = rdyObj.GetUtfString("lg");
             // The id comes back as an int but is kept and stored as a string.

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The splash view loads the last language chosen; a returning player (isSilentLogin saved by
-/// SilentLogin) goes to the silent login, anyone else to the login view.
+/// SilentLogin) goes to the silent login, a guest or anyone else to the login view.
 /// </summary>
 public class SplashSceneScript : MonoBehaviour
 {
@@ -13,7 +13,7 @@ public class SplashSceneScript : MonoBehaviour
 
     void Start()
     {
-        if (PlayerPrefs.GetInt("isSilentLogin") == 1)
+        if (PlayerPrefs.GetInt("isSilentLogin") == 1 && !PlayerPrefs.GetString("socialNetwork").Equals("guest"))
         {
             GlobalScript.sceneManager.drawViewAsParent(GlobalScript.SceneNames.SilentScene.ToString());
         }

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Stubs.Server;
 using UnityEngine;
 using Xunit;
@@ -13,12 +14,21 @@ namespace Game.Tests
             return GameServer.Requests.Last(r => r.Cmd == "$login").Params;
         }
 
-        [Fact]
-        public void FacebookSignInReachesTheLobbyAndTheNextStartIsSilent()
+        // the sample script whose first login answers a new account's RDY (inu, 75 points), later ones the sample's
+        static string NewAccountScript()
         {
-            var game = new Session(File.ReadAllText(Session.SampleScript));
+            string sample = File.ReadAllText(Session.SampleScript);
+            string rdy = Regex.Match(sample, "\\[\\{\"cmd\": \"RDY\".*?\\}\\}\\]", RegexOptions.Singleline).Value;
+            return sample.Replace(rdy, "[" + rdy.Replace("\"inu\": false, \"ipts\": 0", "\"inu\": true, \"ipts\": 75") + ", " + rdy + "]");
+        }
+
+        [Fact]
+        public void FacebookSignInReachesTheLobbyWithTheWelcomeAndTheNextStartIsSilent()
+        {
+            var game = new Session(NewAccountScript());
             string lobby = game.Do("wait 3", "click facebookButton", "wait 5", "screen");
             Assert.Contains("== LobbyView(Clone) ==", lobby);
+            Assert.Contains("balancePointsText: 75", lobby);
             Assert.Contains("playerName: Sam Player", lobby);
             Assert.Contains("playerTitle: Scholar", lobby);
             Assert.Contains("playerScore: 1,200", lobby);
@@ -28,13 +38,36 @@ namespace Game.Tests
             Assert.Equal("EAATestFacebookAccessToken0001", first.GetUtfString("ft"));
             Assert.Equal("100000000000001", first.GetUtfString("sid"));
             Assert.Equal("100000000000001", PlayerPrefs.GetString("socailId"));
+            game.NoExceptions();
 
             var again = new Session(File.ReadAllText(Session.SampleScript), game.Prefs);
             string silent = again.Do("wait 0.5", "screen");
             Assert.Contains("== SilentScene(Clone) ==", silent);
             Assert.Contains("SilentScene(Clone)/playerName: Sam Player", silent);
-            Assert.Contains("== LobbyView(Clone) ==", again.Do("wait 4", "screen"));
+            string next = again.Do("wait 4", "screen");
+            Assert.Contains("== LobbyView(Clone) ==", next);
+            Assert.DoesNotContain("balancePointsText", next);
             Assert.Equal(7, LastLogin().GetInt("id"));
+            again.NoExceptions();
+        }
+
+        [Fact]
+        public void AFacebookSignInGivesTheFacebookFriendsListItsToken()
+        {
+            var game = new Session(File.ReadAllText(Session.SampleScript));
+            game.Do("wait 3", "click facebookButton", "wait 5", "press LobbyScene.openChallengeScene", "wait 2", "click FacebookChallengeToggle", "wait 1");
+            Assert.Equal("EAATestFacebookAccessToken0001", GameServer.Requests.Last(r => r.Cmd == "GFF").Params.GetUtfString("ft"));
+            game.NoExceptions();
+        }
+
+        [Fact]
+        public void AReturningGuestStartsAtTheLoginView()
+        {
+            var game = new Session(File.ReadAllText(Session.SampleScript));
+            Assert.Contains("== LobbyView(Clone) ==", game.Do("wait 3", "click guestButton", "wait 5", "screen"));
+            var again = new Session(File.ReadAllText(Session.SampleScript), game.Prefs);
+            Assert.Contains("== LoginScene(Clone) ==", again.Do("wait 3", "screen"));
+            again.NoExceptions();
         }
 
         [Fact]
