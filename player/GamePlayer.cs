@@ -51,9 +51,12 @@ public static class GamePlayer
         Engine.RegisterHiddenPart("WaitingView", "noPlayersFoundText");
         Engine.RegisterPrefab("ChallengeView", typeof(ChallengeScene), typeof(InputFieldSimulator), typeof(androidInputReshaper), typeof(androidInputSwaper), typeof(ToggleGroup));
         Engine.RegisterPart("ChallengeView", "textView", typeof(MBInputHelper));
+        Engine.RegisterHiddenPart("ChallengeView", "gpsViewGameObject");
         Engine.RegisterPrefab("ChallengeView", go =>
         {
             var view = go.GetComponent<ChallengeScene>();
+            // the "turn on location" prompt: its text inside it
+            view.gpsEnableText.transform.SetParent(view.gpsViewGameObject.transform, false);
             Tabs(view, (view.GlobaleToggle, "OpenGlobaleList", view.hexaPanel), (view.FriendsToggle, "OpenFriendsList", view.friendsPanel),
                 (view.NearByToggle, "OpenNearByList", view.NearByPanel), (view.FacebookChallengeToggle, "challengeFBFriends", view.FBPanel));
         });

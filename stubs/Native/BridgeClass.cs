@@ -50,10 +50,6 @@ public static class BridgeClass
         set => storeVersion = value;
     }
 
-    /// <summary>What the GPS settings page answers when the person comes back: "cancel" keeps
-    /// location off; anything else means it was switched on.</summary>
-    public static string GpsSettingsAnswer = "enabled";
-
     /// <summary>Store prices by SKU that getPricesList reports; SKUs without one get no price.</summary>
     public static readonly Dictionary<string, string> StorePrices = new Dictionary<string, string>();
 
@@ -66,7 +62,6 @@ public static class BridgeClass
         LoggedEvents.Clear();
         GpsSettingsOpened = 0;
         storeVersion = null;
-        GpsSettingsAnswer = "enabled";
         StorePrices.Clear();
         KeyboardOpen = false;
         KeyboardObject = null;
@@ -104,14 +99,13 @@ public static class BridgeClass
 
     // ---- GPS ----
 
-    /// <summary>Opens the location settings; on the way back the page answers
-    /// gpsPluginCallback(GpsSettingsAnswer) to the object.</summary>
+    /// <summary>Opens the location settings; on the way back the page answers gpsPluginCallback to
+    /// the object: "enabled" when the device's location is on (GAME_LOCATION), else "cancel".</summary>
     public static void OpenGPSSettingsView(string objectName)
     {
         GpsSettingsOpened++;
         Debug.Log("BridgeClass: location settings opened");
-        var answer = GpsSettingsAnswer;
-        Answer(objectName, "gpsPluginCallback", answer);
+        Answer(objectName, "gpsPluginCallback", Input.location.isEnabledByUser ? "enabled" : "cancel");
     }
 
     // ---- native keyboard ----

@@ -379,11 +379,12 @@ namespace Game.Tests
 
             game.Do("press LobbyScene.getCurrentGPSLocation", "wait 0.5");
             Assert.Contains("GPS - Panel(Clone)", game.Screen());
+            // the person turns location on in the settings page the plug-in opens
+            LocationService.Setting = "30.5,31.25";
             game.Do("press GPSScript.openGPSWindow", "wait 0.5");
             Assert.Equal(1, BridgeClass.GpsSettingsOpened);
             Assert.DoesNotContain("GPS - Panel(Clone)", game.Screen());
 
-            LocationService.Setting = "30.5,31.25";
             game.Do("press LobbyScene.getCurrentGPSLocation", "wait 0.5");
             Assert.Equal(31.25f.ToString(), PlayerPrefs.GetString("locationLon"));
             game.NoExceptions();
