@@ -1823,8 +1823,8 @@ public class LobbyScene : MonoBehaviour {
 			int oldusl = GlobalScript.heartsCount;
 			int usl =sfsFox.sfs.MySelf.GetVariable ("usl").GetIntValue ();
 			GlobalScript.heartsCount = usl;
-			// This amount is old minus new. For example, 5 hearts dropping to 3 shows 2.
-			GlobalScript.showRewardPanel (GlobalScript.sceneManager.toastsPanel,Instantiate (Resources.Load<Sprite> ("hearts")) as Sprite, oldusl - usl);
+			titleBar.GetComponent<titleBarScript>().Lives.text = usl.ToString();
+			GlobalScript.showRewardPanel (GlobalScript.sceneManager.toastsPanel,Instantiate (Resources.Load<Sprite> ("hearts")) as Sprite, usl - oldusl);
 		}
 	}
 	

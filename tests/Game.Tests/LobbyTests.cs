@@ -249,9 +249,10 @@ namespace Game.Tests
             screen = game.Do(@"server {""uservars"": {""scr"": 1250}}", "wait 0.5", "screen");
             Assert.Contains("/rewardText: +50", screen);
             Assert.Equal("1250", GlobalScript.playerScore);
-            GlobalScript.heartsCount = 5;
-            game.Do(@"server {""uservars"": {""usl"": 3}}", "wait 0.5");
-            Assert.Equal(3, GlobalScript.heartsCount);
+            // hearts: new minus old, and the title bar shows the new count
+            screen = game.Do(@"server {""uservars"": {""usl"": 5}}", "wait 0.5", "screen");
+            Assert.Contains("/rewardText: +5", screen);
+            Assert.Contains("/titleBar/Lives: 5", screen);
             game.NoExceptions();
         }
 
