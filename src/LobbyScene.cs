@@ -471,7 +471,7 @@ public class LobbyScene : MonoBehaviour {
 								if(nextDate.Day == currentDate.Day && PlayerPrefs.GetInt("mailPopupAppeared") == 0){
 									DateTime newDate = currentDate.AddDays(7);
 									print("newdatetime " + newDate);
-									string convertedDate = newDate.ToString("yyMMdd hh:mm:ss");
+									string convertedDate = newDate.ToString("MM/dd/yyyy hh:mm:ss");
 									print ("date " + convertedDate);
 									PlayerPrefs.SetString("MailPopupNextDate",convertedDate);
 									PlayerPrefs.SetInt("mailPopupAppeared",1);
