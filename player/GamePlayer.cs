@@ -100,8 +100,9 @@ public static class GamePlayer
         Engine.RegisterPrefab("NewStoreScene", typeof(Store));
         Engine.RegisterPrefab("Free Coins - Panel", typeof(FreeCoinsScript));
         Engine.RegisterPrefab("Mail - Panel", typeof(MailConfirmationScript));
+        Engine.RegisterHiddenPart("Mail - Panel", "mailInsertPanel");
         Engine.RegisterHiddenPart("Mail - Panel", "mailValidationMessageImage");
-        // its two panels in the popup, each holding its own texts and fields
+        // its two panels in the popup (mailConfirmationPanel is the popup's own object), each holding its own texts and fields
         Engine.RegisterPrefab("Mail - Panel", go =>
         {
             var mail = go.GetComponent<MailConfirmationScript>();
@@ -109,8 +110,8 @@ public static class GamePlayer
                 part.transform.SetParent(mail.mailInsertPanel.transform, false);
             foreach (Component part in new Component[] { mail.resetInputField, mail.resetWarningImage, mail.resetButtonText, mail.resendButtonText })
                 part.transform.SetParent(mail.mailValidationMessageImage.transform, false);
-            foreach (Component part in new Component[] { mail.mailInsertPanel, mail.mailValidationMessageImage, mail.mailValidationText })
-                part.transform.SetParent(mail.mailConfirmationPanel.transform, false);
+            UnityEngine.Object.DestroyImmediate(mail.mailConfirmationPanel.gameObject);
+            mail.mailConfirmationPanel = go.GetComponent<Image>();
         });
         Engine.RegisterPrefab("QuestionForm - Panel", typeof(QuestionFormScript));
         foreach (string part in new[] { "categoryListPanel", "questionErrorImage", "answer1ErrorImage", "answer2ErrorImage", "answer3ErrorImage", "answer4ErrorImage", "categoriesErrorImage" })

@@ -287,6 +287,15 @@ namespace Game.Tests
             Assert.DoesNotContain("mailInsertPanel", game.Screen());
             game.Do("wait 1", @"server {""cmd"": ""GNC"", ""params"": {""nc"": 9}}", "wait 0.5");
             Assert.Contains("/NotificaitonText: 9", game.Screen());
+            // slip: the dismissed popup still handled a lost connection beside the lobby
+            Assert.Equal(1, Count(game.Do(@"server {""lost"": ""idle""}", "wait 0.5", "screen"), ": Connection lost"));
+            Assert.Equal(1, Count(game.Do("wait 6", "screen"), "== LobbyView(Clone) =="));
+            Assert.Equal(2, Sent("$login"));
+            game.NoExceptions();
+
+            // slip: the next reminder date was saved in a form a later session could not read
+            game = new Session(Script(), game.Prefs);
+            game.Do("wait 8");
             game.NoExceptions();
         }
 
