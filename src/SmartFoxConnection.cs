@@ -27,6 +27,8 @@ public class SmartFoxConnection
     {
         
             sfs = new SmartFox();
+            // A new connection is in no room yet: the room of a lost one is gone with it.
+            GlobalScript.room = null;
 
             sfs.Debug = true;
             Debug.Log("sfs version : " + sfs.Version);

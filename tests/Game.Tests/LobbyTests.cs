@@ -357,6 +357,9 @@ namespace Game.Tests
             Assert.Contains("== SilentScene(Clone) ==", game.Do("wait 1.5", "screen"));
             game.Do("wait 3");
             Assert.Equal(2, Sent("$login"));
+            // slip: the old room was kept, so the lobby did not join its room again
+            Assert.Equal(2, Sent("$join"));
+            Assert.Contains("/gridLayout/Carol [button]", game.Do(@"server {""enter"": {""room"": ""lobby"", ""user"": {""name"": ""23"", ""id"": 23, ""variables"": {""dbid"": 23, ""ufn"": ""Carol""}}}}", "wait 0.5", "screen"));
 
             game = Guest();
             Assert.Contains("== LoginScene(Clone) ==", game.Do(@"server {""lost"": ""idle""}", "wait 2", "screen"));
