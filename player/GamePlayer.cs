@@ -88,6 +88,7 @@ public static class GamePlayer
                 (view.challengeToggleButton, "getChallengeNotificationList", view.challengeNotificationGrid));
         });
         Engine.RegisterPrefab("inviteFriendsView", typeof(InviteScene));
+        Engine.RegisterPrefab("SettingsView", typeof(SettingsScript));
         Engine.RegisterPrefab("newStore", typeof(newStoreScript), typeof(ToggleGroup));
         Engine.RegisterPrefab("newStore", go =>
         {

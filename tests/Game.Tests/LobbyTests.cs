@@ -114,6 +114,14 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SettingsGoBackToTheLobby()
+        {
+            var game = Lobby();
+            Assert.Contains("== LobbyView(Clone) ==", game.Do("press LobbyScene.goToSettings", "wait 2", "click backButton", "wait 2", "screen"));
+            game.NoExceptions();
+        }
+
+        [Fact]
         public void FirstPlayShowsTheMultiplayerTutorialThenWaits()
         {
             var game = Lobby();
