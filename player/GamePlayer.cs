@@ -22,11 +22,23 @@ public static class GamePlayer
         Engine.RegisterHiddenPart("LobbyView", "tutorialView", typeof(TuroialsScript));
         // the guest language picker: shown by the code, holding its list, loader and title
         Engine.RegisterHiddenPart("LobbyView", "languageView");
+        Engine.RegisterHiddenPart("LobbyView", "onlinePlayerPopupImage");
         Engine.RegisterPrefab("LobbyView", go =>
         {
             var view = go.GetComponent<LobbyScene>();
             foreach (Component part in new Component[] { view.languageLoading, view.languageCellsPanel, view.selectLanguageText })
                 part.transform.SetParent(view.languageView.transform, false);
+            // the online player popup holds its picture, flag, name and buttons
+            foreach (Component part in new Component[] { view.onlinePopupPlayerImage, view.onlinePopupFlagImage, view.onlinePopupText, view.onlinePopupChallengeButton, view.onlinePopupAddButton })
+                part.transform.SetParent(view.onlinePlayerPopupImage.transform, false);
+            // the XP bar's text and filling are the title bar's own
+            var bar = view.titleBar.GetComponent<titleBarScript>();
+            UnityEngine.Object.DestroyImmediate(view.progressBarText.gameObject);
+            UnityEngine.Object.DestroyImmediate(view.progressBarImageFilling.gameObject);
+            view.progressBarText = bar.progressBar;
+            view.progressBarImageFilling = bar.filling;
+            // the multiplayer tutorial opens on its first page, with no way back
+            view.tutorialView.GetComponent<TuroialsScript>().backButton.gameObject.SetActive(false);
         });
         Engine.RegisterPrefab("MapScene", typeof(GameControl), typeof(GameLevelSingletonSctipt), typeof(LevelControl));
         Engine.RegisterPart("MapScene", "titleBar", typeof(titleBarScript));
