@@ -22,11 +22,23 @@ public static class GamePlayer
         Engine.RegisterHiddenPart("LobbyView", "tutorialView", typeof(TuroialsScript));
         // the guest language picker: shown by the code, holding its list, loader and title
         Engine.RegisterHiddenPart("LobbyView", "languageView");
+        Engine.RegisterHiddenPart("LobbyView", "onlinePlayerPopupImage");
         Engine.RegisterPrefab("LobbyView", go =>
         {
             var view = go.GetComponent<LobbyScene>();
             foreach (Component part in new Component[] { view.languageLoading, view.languageCellsPanel, view.selectLanguageText })
                 part.transform.SetParent(view.languageView.transform, false);
+            // the online player popup holds its picture, flag, name and buttons
+            foreach (Component part in new Component[] { view.onlinePopupPlayerImage, view.onlinePopupFlagImage, view.onlinePopupText, view.onlinePopupChallengeButton, view.onlinePopupAddButton })
+                part.transform.SetParent(view.onlinePlayerPopupImage.transform, false);
+            // the XP bar's text and filling are the title bar's own
+            var bar = view.titleBar.GetComponent<titleBarScript>();
+            UnityEngine.Object.DestroyImmediate(view.progressBarText.gameObject);
+            UnityEngine.Object.DestroyImmediate(view.progressBarImageFilling.gameObject);
+            view.progressBarText = bar.progressBar;
+            view.progressBarImageFilling = bar.filling;
+            // the multiplayer tutorial opens on its first page, with no way back
+            view.tutorialView.GetComponent<TuroialsScript>().backButton.gameObject.SetActive(false);
         });
         Engine.RegisterPrefab("MapScene", typeof(GameControl), typeof(GameLevelSingletonSctipt), typeof(LevelControl));
         Engine.RegisterPart("MapScene", "titleBar", typeof(titleBarScript));
@@ -91,6 +103,7 @@ public static class GamePlayer
                 (view.challengeToggleButton, "getChallengeNotificationList", view.challengeNotificationGrid));
         });
         Engine.RegisterPrefab("inviteFriendsView", typeof(InviteScene));
+        Engine.RegisterPrefab("SettingsView", typeof(SettingsScript));
         Engine.RegisterPrefab("newStore", typeof(newStoreScript), typeof(ToggleGroup));
         Engine.RegisterPrefab("newStore", go =>
         {
@@ -103,8 +116,9 @@ public static class GamePlayer
         Engine.RegisterPrefab("NewStoreScene", typeof(Store));
         Engine.RegisterPrefab("Free Coins - Panel", typeof(FreeCoinsScript));
         Engine.RegisterPrefab("Mail - Panel", typeof(MailConfirmationScript));
+        Engine.RegisterHiddenPart("Mail - Panel", "mailInsertPanel");
         Engine.RegisterHiddenPart("Mail - Panel", "mailValidationMessageImage");
-        // its two panels in the popup, each holding its own texts and fields
+        // its two panels in the popup (mailConfirmationPanel is the popup's own object), each holding its own texts and fields
         Engine.RegisterPrefab("Mail - Panel", go =>
         {
             var mail = go.GetComponent<MailConfirmationScript>();
@@ -112,8 +126,8 @@ public static class GamePlayer
                 part.transform.SetParent(mail.mailInsertPanel.transform, false);
             foreach (Component part in new Component[] { mail.resetInputField, mail.resetWarningImage, mail.resetButtonText, mail.resendButtonText })
                 part.transform.SetParent(mail.mailValidationMessageImage.transform, false);
-            foreach (Component part in new Component[] { mail.mailInsertPanel, mail.mailValidationMessageImage, mail.mailValidationText })
-                part.transform.SetParent(mail.mailConfirmationPanel.transform, false);
+            UnityEngine.Object.DestroyImmediate(mail.mailConfirmationPanel.gameObject);
+            mail.mailConfirmationPanel = go.GetComponent<Image>();
         });
         Engine.RegisterPrefab("QuestionForm - Panel", typeof(QuestionFormScript));
         foreach (string part in new[] { "categoryListPanel", "questionErrorImage", "answer1ErrorImage", "answer2ErrorImage", "answer3ErrorImage", "answer4ErrorImage", "categoriesErrorImage" })

@@ -114,6 +114,14 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SettingsGoBackToTheLobby()
+        {
+            var game = Lobby();
+            Assert.Contains("== LobbyView(Clone) ==", game.Do("press LobbyScene.goToSettings", "wait 2", "click backButton", "wait 2", "screen"));
+            game.NoExceptions();
+        }
+
+        [Fact]
         public void FirstPlayShowsTheMultiplayerTutorialThenWaits()
         {
             var game = Lobby();
@@ -249,9 +257,10 @@ namespace Game.Tests
             screen = game.Do(@"server {""uservars"": {""scr"": 1250}}", "wait 0.5", "screen");
             Assert.Contains("/rewardText: +50", screen);
             Assert.Equal("1250", GlobalScript.playerScore);
-            GlobalScript.heartsCount = 5;
-            game.Do(@"server {""uservars"": {""usl"": 3}}", "wait 0.5");
-            Assert.Equal(3, GlobalScript.heartsCount);
+            // hearts: new minus old, and the title bar shows the new count
+            screen = game.Do(@"server {""uservars"": {""usl"": 5}}", "wait 0.5", "screen");
+            Assert.Contains("/rewardText: +5", screen);
+            Assert.Contains("/titleBar/Lives: 5", screen);
             game.NoExceptions();
         }
 
@@ -286,6 +295,15 @@ namespace Game.Tests
             Assert.DoesNotContain("mailInsertPanel", game.Screen());
             game.Do("wait 1", @"server {""cmd"": ""GNC"", ""params"": {""nc"": 9}}", "wait 0.5");
             Assert.Contains("/NotificaitonText: 9", game.Screen());
+            // slip: the dismissed popup still handled a lost connection beside the lobby
+            Assert.Equal(1, Count(game.Do(@"server {""lost"": ""idle""}", "wait 0.5", "screen"), ": Connection lost"));
+            Assert.Equal(1, Count(game.Do("wait 6", "screen"), "== LobbyView(Clone) =="));
+            Assert.Equal(2, Sent("$login"));
+            game.NoExceptions();
+
+            // slip: the next reminder date was saved in a form a later session could not read
+            game = new Session(Script(), game.Prefs);
+            game.Do("wait 8");
             game.NoExceptions();
         }
 
@@ -347,6 +365,9 @@ namespace Game.Tests
             Assert.Contains("== SilentScene(Clone) ==", game.Do("wait 1.5", "screen"));
             game.Do("wait 3");
             Assert.Equal(2, Sent("$login"));
+            // slip: the old room was kept, so the lobby did not join its room again
+            Assert.Equal(2, Sent("$join"));
+            Assert.Contains("/gridLayout/Carol [button]", game.Do(@"server {""enter"": {""room"": ""lobby"", ""user"": {""name"": ""23"", ""id"": 23, ""variables"": {""dbid"": 23, ""ufn"": ""Carol""}}}}", "wait 0.5", "screen"));
 
             game = Guest();
             Assert.Contains("== LoginScene(Clone) ==", game.Do(@"server {""lost"": ""idle""}", "wait 2", "screen"));
