@@ -431,6 +431,7 @@ public class SingleModeScript : MonoBehaviour {
     }
 
     titleBar.gameObject.GetComponent<titleBarScript>().livesCalculations();
+    userLivesCount = GlobalScript.heartsCount;
   }
 
   private void Start() {
@@ -1465,7 +1466,8 @@ public class SingleModeScript : MonoBehaviour {
         "ReverseLikePopupShowing");
     yield return new WaitForSeconds(0.5f);
     giftRewardLayoutPanel.gameObject.SetActive(false);
-    // Hearts are synced to the last server "uml" value only after the reward popup closes.
+    // Hearts are synced to the last server "usl" value (or the lives the level began with) only
+    // after the reward popup closes.
     GlobalScript.heartsCount = userLivesCount;
   }
 
@@ -2276,8 +2278,8 @@ public class SingleModeScript : MonoBehaviour {
 
     if (GlobalScript.isMapGame) {
       Debug.Log("hereeeeeeee is the global" + GlobalScript.heartsCount);
-      if (SFox.sfs.MySelf.ContainsVariable("uml")) {
-        var heartVar = SFox.sfs.MySelf.GetVariable("uml").GetIntValue();
+      if (SFox.sfs.MySelf.ContainsVariable("usl")) {
+        var heartVar = SFox.sfs.MySelf.GetVariable("usl").GetIntValue();
         userLivesCount = heartVar;
         print("update hearts : " + userLivesCount);
         // heartPopupCalled ensures HTS is sent only once when lives reach 0. Later updates go

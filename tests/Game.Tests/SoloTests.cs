@@ -209,8 +209,10 @@ namespace Game.Tests
             Assert.Contains("Level 6 unlocked", screen);
             Assert.Matches("titleBar/progressBar: [0-9]+ / 2000", run.Do("wait 3", "screen"));
 
-            run.Do("press SingleModeScript.playNextLevel", "wait 7");
+            string next = run.Do("press SingleModeScript.playNextLevel", "wait 7", "screen");
             Assert.Equal(new[] { 5, 6 }, Sent("GSM").Select(o => o.GetInt("umcp")));
+            // the gift popup closed on the lives the level began with
+            Assert.Contains("SingleModeScene(Clone)/titleBar/Lives: 3", next);
             run.Game.NoExceptions();
         }
 
@@ -254,10 +256,10 @@ namespace Game.Tests
         public void RunningOutOfLivesMidLevelOpensThePopupUntilALifeComes()
         {
             var run = new Run(("HTS", "[[" + Lives + "], [" + NoLives + "]]")).Level();
-            string screen = run.Do("server {\"uservars\": {\"uml\": 0}}", "wait 1", "screen");
+            string screen = run.Do("server {\"uservars\": {\"usl\": 0}}", "wait 1", "screen");
             Assert.Equal(2, Sent("HTS").Count);
             Assert.Contains("== Gift Timer - Panel(Clone) ==", screen);
-            screen = run.Do("server {\"uservars\": {\"uml\": 1}}", "wait 1", "screen");
+            screen = run.Do("server {\"uservars\": {\"usl\": 1}}", "wait 1", "screen");
             Assert.DoesNotContain("Gift Timer", screen);
             Assert.Contains("giftRewardValueText: 1", screen);
             run.Game.NoExceptions();
