@@ -32,7 +32,7 @@ public static class GamePlayer
         Engine.RegisterPart("MapScene", "titleBar", typeof(titleBarScript));
         foreach (string pattern in new[] { "LevelsStartPattern1", "LevelsPattern1", "LevelsPattern2", "LevelsEndPattern2" })
             Engine.RegisterPart("MapScene", pattern, LevelNodes);
-        Engine.RegisterPart("MapScene", "tutorialView", typeof(TutorialScript));
+        Engine.RegisterHiddenPart("MapScene", "tutorialView", typeof(TutorialScript));
         Engine.RegisterPart("MapScene", "heartPopup", Unset);
         Engine.RegisterPrefab("SingleModeScene", typeof(SingleModeScript));
         Engine.RegisterPart("SingleModeScene", "titleBar", typeof(titleBarScript));
@@ -137,10 +137,10 @@ public static class GamePlayer
         Engine.RegisterPrefab("HexaCell-New", typeof(HexaCell_NEW));
     }
 
-    // a map section: a row of ten level nodes, each a Button with its number Text
+    // a map section: a row of ten level nodes, each a Button with its number Text, locked until the map unlocks it
     static void LevelNodes(GameObject pattern)
     {
-        for (int i = 0; i < 10; i++) pattern.transform.GetChild(0).GetChild(i).GetComponent<Button>();
+        for (int i = 0; i < 10; i++) pattern.transform.GetChild(0).GetChild(i).GetComponent<Button>().interactable = false;
     }
 
     // an inner object of a prefab that the code reaches by child indices ("0/4"), named, carrying these components

@@ -72,12 +72,16 @@ namespace Game.Tests
             Assert.Contains("/Node 05/OnlinePlayerImage(Clone) [button]", screen);
             Assert.Contains("/Node 03/OnlinePlayerImage(Clone) [button, disabled]", screen);
             Assert.Contains("/Node 07/OnlinePlayerImage(Clone) [button, disabled]", screen);
+            Assert.Contains("/Node 05 [button]", screen);
+            Assert.Contains("/Node 06 [button, disabled]", screen);
             Assert.Contains("/giftInformationImage(Clone)[1]: 50", screen);
             Assert.Contains("titleBar/Lives: 3", screen);
             Assert.Contains("heartTimerText: 04 : 2", screen);
             Assert.Contains("numberOfDaysText: 2", screen);
             Assert.Equal(new[] { "hearts", "map" }, BridgeClass.Notifications.Select(n => n.Kind));
-            Assert.True(Find<TutorialScript>("tutorialView").drawLeagueTutorial);
+            TutorialScript tutorial = Find<TutorialScript>("tutorialView");
+            Assert.True(tutorial.leagueTutorialPanel.gameObject.activeSelf);
+            Assert.False(tutorial.multiplayerTutorialPanel.gameObject.activeSelf);
 
             screen = run.Do("press GameControl.showLeaderboardLayout", "wait 1", "screen");
             Assert.Contains("Alice Quiz", screen);
