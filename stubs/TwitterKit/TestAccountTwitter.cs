@@ -1,6 +1,7 @@
 // Stand-in for Twitter Kit's native platform (an implementation of src/TwitterKit/Internal/
 // ITwitter.cs): sign-in gives the test account of stubs/TwitterKit/account.json, and Compose
-// posts nothing but keeps the tweet in Tweets. Answers arrive on the next engine frame.
+// posts nothing but keeps the tweet in Tweets. Answers arrive on the next engine frame; the
+// composer, a native screen, takes the app to the background and back a frame later.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -113,6 +114,8 @@ namespace TwitterKit.Internal
         {
             Engine.Post(() =>
             {
+                Engine.Pause(true);
+                Engine.Post(() => Engine.Pause(false));
                 if (session == null || session.authToken == null)
                 {
                     Twitter.TweetFailed(new ApiError { code = 89, message = "Invalid or expired token" });

@@ -348,9 +348,6 @@ namespace Game.Tests
             run.Do("press HeartTimerScript.shareToFacebook", "wait 0.5");
             Assert.Single(Sent("soh"));
             run.Do("press HeartTimerScript.shareToTwitter", "wait 0.5");
-            // the person leaves for the composer and comes back
-            Engine.Pause(true);
-            Engine.Pause(false);
             Assert.Equal(2, Sent("soh").Count);
             Assert.Contains("== newStore(Clone) ==", run.Do("press HeartTimerScript.goToStore", "wait 1", "screen"));
             Assert.True(HeartTimerScript.fromMap);
