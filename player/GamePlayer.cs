@@ -45,8 +45,16 @@ public static class GamePlayer
         foreach (string shared in new[] { "gameScenePanel", "loadingView", "blueTimerText" })
             Engine.RegisterPart("MultiGameScene - Panel", shared);
         Engine.RegisterHiddenPart("MultiGameScene - Panel", "questionPanel", typeof(GameSceneQuestionScript));
+        // the question's intro overlay: the panel's child 7, which the code hides once the intro has played
+        Engine.RegisterPart("MultiGameScene - Panel", "questionPanel", panel =>
+        {
+            Transform intro = new GameObject("introImage").transform;
+            intro.SetParent(panel.transform, false);
+            intro.SetSiblingIndex(7);
+        });
         Engine.RegisterHiddenPart("MultiGameScene - Panel", "resultPanel", typeof(GameSceneResultScript), typeof(MGParicleSystem));
         Engine.RegisterPrefab("WaitingView", typeof(WaitingScene));
+        Engine.RegisterHiddenPart("WaitingView", "searchButton");
         Engine.RegisterHiddenPart("WaitingView", "soloButton");
         Engine.RegisterHiddenPart("WaitingView", "noPlayersFoundText");
         Engine.RegisterPrefab("ChallengeView", typeof(ChallengeScene), typeof(InputFieldSimulator), typeof(androidInputReshaper), typeof(androidInputSwaper), typeof(ToggleGroup));

@@ -37,7 +37,7 @@ public class GameSceneResultScript : MonoBehaviour {
 	// The USI reply that ends a match comes with the last answer, so the bar waits for it.
 	IEnumerator showTitleBar() {
 		yield return new WaitForSeconds (1.5f);
-		if (!GameScenePlayScript.isGuestBar) {
+		if (!GlobalScript.isGuestLogin) {
 			gamePlayScript.titleBar.GetComponent<titleBarScript> ().detailsProgressBar (GameScenePlayScript.barMin, GameScenePlayScript.barMax,
 				GameScenePlayScript.barScore, 0.0f, 1.0f, GameScenePlayScript.newTitle);
 		}

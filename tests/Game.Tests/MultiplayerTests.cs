@@ -137,6 +137,7 @@ namespace Game.Tests
             Assert.Equal(2, Count(used, "questionPanel/answersButtons["));
             Assert.Contains("answersButtons[0] [button]", used);
             Assert.Contains("questionPanel/RemoveTwoText: 1", used);
+            Assert.Contains("questionPanel/PassQuestionText: 1", used);
             Assert.Contains("questionPanel/RemoveTwoButton [button, disabled]", used);
             var hit = GoogleAnalyticsV4.Hits.OfType<EventHitBuilder>().Last(h => h.EventCategory == "Weapon Used: Multi Game Mode");
             Assert.Equal("Remove two answers Clicked", hit.EventAction);
