@@ -44,7 +44,7 @@ public static class GamePlayer
         Engine.RegisterPart("MapScene", "titleBar", typeof(titleBarScript));
         foreach (string pattern in new[] { "LevelsStartPattern1", "LevelsPattern1", "LevelsPattern2", "LevelsEndPattern2" })
             Engine.RegisterPart("MapScene", pattern, LevelNodes);
-        Engine.RegisterPart("MapScene", "tutorialView", typeof(TutorialScript));
+        Engine.RegisterHiddenPart("MapScene", "tutorialView", typeof(TutorialScript));
         Engine.RegisterPart("MapScene", "heartPopup", Unset);
         Engine.RegisterPrefab("SingleModeScene", typeof(SingleModeScript));
         Engine.RegisterPart("SingleModeScene", "titleBar", typeof(titleBarScript));
@@ -57,8 +57,16 @@ public static class GamePlayer
         foreach (string shared in new[] { "gameScenePanel", "loadingView", "blueTimerText" })
             Engine.RegisterPart("MultiGameScene - Panel", shared);
         Engine.RegisterHiddenPart("MultiGameScene - Panel", "questionPanel", typeof(GameSceneQuestionScript));
+        // the question's intro overlay: the panel's child 7, which the code hides once the intro has played
+        Engine.RegisterPart("MultiGameScene - Panel", "questionPanel", panel =>
+        {
+            Transform intro = new GameObject("introImage").transform;
+            intro.SetParent(panel.transform, false);
+            intro.SetSiblingIndex(7);
+        });
         Engine.RegisterHiddenPart("MultiGameScene - Panel", "resultPanel", typeof(GameSceneResultScript), typeof(MGParicleSystem));
         Engine.RegisterPrefab("WaitingView", typeof(WaitingScene));
+        Engine.RegisterHiddenPart("WaitingView", "searchButton");
         Engine.RegisterHiddenPart("WaitingView", "soloButton");
         Engine.RegisterHiddenPart("WaitingView", "noPlayersFoundText");
         Engine.RegisterPrefab("ChallengeView", typeof(ChallengeScene), typeof(InputFieldSimulator), typeof(androidInputReshaper), typeof(androidInputSwaper), typeof(ToggleGroup));
@@ -154,10 +162,10 @@ public static class GamePlayer
         Engine.RegisterPrefab("HexaCell-New", typeof(HexaCell_NEW));
     }
 
-    // a map section: a row of ten level nodes, each a Button with its number Text
+    // a map section: a row of ten level nodes, each a Button with its number Text, locked until the map unlocks it
     static void LevelNodes(GameObject pattern)
     {
-        for (int i = 0; i < 10; i++) pattern.transform.GetChild(0).GetChild(i).GetComponent<Button>();
+        for (int i = 0; i < 10; i++) pattern.transform.GetChild(0).GetChild(i).GetComponent<Button>().interactable = false;
     }
 
     // an inner object of a prefab that the code reaches by child indices ("0/4"), named, carrying these components

@@ -72,12 +72,16 @@ namespace Game.Tests
             Assert.Contains("/Node 05/OnlinePlayerImage(Clone) [button]", screen);
             Assert.Contains("/Node 03/OnlinePlayerImage(Clone) [button, disabled]", screen);
             Assert.Contains("/Node 07/OnlinePlayerImage(Clone) [button, disabled]", screen);
+            Assert.Contains("/Node 05 [button]", screen);
+            Assert.Contains("/Node 06 [button, disabled]", screen);
             Assert.Contains("/giftInformationImage(Clone)[1]: 50", screen);
             Assert.Contains("titleBar/Lives: 3", screen);
             Assert.Contains("heartTimerText: 04 : 2", screen);
             Assert.Contains("numberOfDaysText: 2", screen);
             Assert.Equal(new[] { "hearts", "map" }, BridgeClass.Notifications.Select(n => n.Kind));
-            Assert.True(Find<TutorialScript>("tutorialView").drawLeagueTutorial);
+            TutorialScript tutorial = Find<TutorialScript>("tutorialView");
+            Assert.True(tutorial.leagueTutorialPanel.gameObject.activeSelf);
+            Assert.False(tutorial.multiplayerTutorialPanel.gameObject.activeSelf);
 
             screen = run.Do("press GameControl.showLeaderboardLayout", "wait 1", "screen");
             Assert.Contains("Alice Quiz", screen);
@@ -209,8 +213,10 @@ namespace Game.Tests
             Assert.Contains("Level 6 unlocked", screen);
             Assert.Matches("titleBar/progressBar: [0-9]+ / 2000", run.Do("wait 3", "screen"));
 
-            run.Do("press SingleModeScript.playNextLevel", "wait 7");
+            string next = run.Do("press SingleModeScript.playNextLevel", "wait 7", "screen");
             Assert.Equal(new[] { 5, 6 }, Sent("GSM").Select(o => o.GetInt("umcp")));
+            // the gift popup closed on the lives the level began with
+            Assert.Contains("SingleModeScene(Clone)/titleBar/Lives: 3", next);
             run.Game.NoExceptions();
         }
 
@@ -254,10 +260,10 @@ namespace Game.Tests
         public void RunningOutOfLivesMidLevelOpensThePopupUntilALifeComes()
         {
             var run = new Run(("HTS", "[[" + Lives + "], [" + NoLives + "]]")).Level();
-            string screen = run.Do("server {\"uservars\": {\"uml\": 0}}", "wait 1", "screen");
+            string screen = run.Do("server {\"uservars\": {\"usl\": 0}}", "wait 1", "screen");
             Assert.Equal(2, Sent("HTS").Count);
             Assert.Contains("== Gift Timer - Panel(Clone) ==", screen);
-            screen = run.Do("server {\"uservars\": {\"uml\": 1}}", "wait 1", "screen");
+            screen = run.Do("server {\"uservars\": {\"usl\": 1}}", "wait 1", "screen");
             Assert.DoesNotContain("Gift Timer", screen);
             Assert.Contains("giftRewardValueText: 1", screen);
             run.Game.NoExceptions();
@@ -342,9 +348,6 @@ namespace Game.Tests
             run.Do("press HeartTimerScript.shareToFacebook", "wait 0.5");
             Assert.Single(Sent("soh"));
             run.Do("press HeartTimerScript.shareToTwitter", "wait 0.5");
-            // the person leaves for the composer and comes back
-            Engine.Pause(true);
-            Engine.Pause(false);
             Assert.Equal(2, Sent("soh").Count);
             Assert.Contains("== newStore(Clone) ==", run.Do("press HeartTimerScript.goToStore", "wait 1", "screen"));
             Assert.True(HeartTimerScript.fromMap);
