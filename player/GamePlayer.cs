@@ -65,6 +65,9 @@ public static class GamePlayer
             Tabs(view, (view.languagesToggle, "openLanguagesList", null), (view.hexaToggle, "openHexaFriendsList", null), (view.friendsToggle, "openMyFriendsList", null));
         });
         Engine.RegisterPrefab("ProfileView", typeof(ProfileSceneSript), typeof(ToggleGroup));
+        // shown by the code for another player's profile
+        foreach (string button in new[] { "challengeButton", "addButton" })
+            Engine.RegisterHiddenPart("ProfileView", button);
         Engine.RegisterPrefab("ProfileView", go =>
         {
             var view = go.GetComponent<ProfileSceneSript>();

@@ -304,6 +304,7 @@ public class ProfileSceneSript : MonoBehaviour {
         if (e.Params["cmd"].Equals("GPD")) {
             playerImage.sprite = defaultImage;
             profileChallengeClicked = false;
+            rankTabOpened = friendsTabOpened = pointsTabOpened = false;
             SFSObject responseObject = (SFSObject)e.Params["params"];
             print("Obj is GPD DDDDD " + responseObject.GetDump() + " Count " + GlobalScript.profilesIds.Count);
             if (GlobalScript.profilesIds.Count > 0) {
@@ -402,7 +403,6 @@ public class ProfileSceneSript : MonoBehaviour {
                 PlayerPrefs.Save();
             }
             else {
-                rankTabOpened = false;
                 StartCoroutine(GlobalScript.coDownloadImage(playerImage, img, 0, GlobalScript.defaultMaleImage));
                 
                 playerPoints.gameObject.SetActive(false);

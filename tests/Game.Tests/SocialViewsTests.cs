@@ -331,6 +331,7 @@ namespace Game.Tests
             string screen = game.Do("press LobbyScene.goToProfile", "wait 2", "screen");
             Assert.Contains("playerName: Sam Player", screen);
             Assert.Contains("playerIdText: ID: 7", screen);
+            Assert.DoesNotContain("ProfileView(Clone)/challengeButton", screen);
 
             screen = game.Do("press ProfileSceneSript.drawPanelUI 1", "wait 1", "screen");
             Assert.Equal(0, Sent("GMF").GetInt("p"));
@@ -374,6 +375,22 @@ namespace Game.Tests
             Assert.False(Sent("GPD").ContainsKey("oid"));
             Assert.Contains("playerName: Sam Player", screen);
             Assert.Contains("playerIdText: ID: 7", screen);
+            game.NoExceptions();
+        }
+
+        [Fact]
+        public void EachProfileAsksForItsOwnFriendsAndStatistics()
+        {
+            var game = Lobby("\"GMF\": [" + Page("GMF", false, Friend(23, "Carol Brain")) + ", " + Page("GMF", false, Friend(31, "Finn Carol")) + "]");
+            game.Do("press LobbyScene.goToProfile", "wait 2", "press ProfileSceneSript.drawPanelUI 1", "wait 1", "click playersCellDataButton(Clone)", "wait 2");
+            string screen = game.Do("press ProfileSceneSript.drawPanelUI 1", "wait 1", "screen");
+            Assert.Equal("23", Sent("GMF").GetUtfString("oid"));
+            Assert.Contains("friendsVerticalGroup/playersCellDataButton(Clone)/name: Finn Carol", screen);
+            Assert.DoesNotContain("friendsVerticalGroup/playersCellDataButton(Clone)/name: Carol Brain", screen);
+
+            game.Do("press ProfileSceneSript.drawPanelUI 3", "wait 2", "press ProfileSceneSript.goToLogin", "wait 2", "press ProfileSceneSript.drawPanelUI 3", "wait 2");
+            Assert.Equal(2, Count("GMS"));
+            Assert.False(Sent("GMS").ContainsKey("oid"));
             game.NoExceptions();
         }
 
