@@ -1016,12 +1016,12 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 								yes.onClick.AddListener (delegate {
 									print ("challenge accepted ");
 									GlobalScript.acceptChallenge (sentCmd, activeData, 1);
-									Destroy (GlobalScript.challengePanel, 0.5f);
+									StartCoroutine (removeToastPopup (GlobalScript.challengePanel));
 								});
 								no.onClick.AddListener (delegate {
 									print ("challenge rejected ");
 									GlobalScript.acceptChallenge (sentCmd, activeData, 0);
-									Destroy (GlobalScript.challengePanel, 0.5f);
+									StartCoroutine (removeToastPopup (GlobalScript.challengePanel));
 								});
 							}
                         }

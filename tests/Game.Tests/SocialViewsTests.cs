@@ -176,6 +176,9 @@ namespace Game.Tests
             game.Do("click acceptButton", "wait 1");
             Assert.Equal(21, Sent("RCH").GetInt("sid"));
             Assert.Equal(1, Sent("RCH").GetInt("ac"));
+            // the answered popup goes: no second answer
+            Assert.Contains("no active button", game.Do("wait 2", "click acceptButton"));
+            Assert.Equal(1, Count("RCH"));
 
             string screen = game.Do("server {\"cmd\":\"SM\",\"params\":{\"god\":{\"ufn\":\"Alice Quiz\",\"ut\":\"Expert\",\"av\":\"\"},\"wps\":[],\"gcid\":2}}",
                 "wait 3", "screen");
