@@ -289,7 +289,7 @@ public class FreeCoinsScript : MonoBehaviour
 
         var uri = new System.Uri(realativeImagePath);
 
-        var myUriBuilder = new System.UriBuilder(realativeImagePath);
+        var myUriBuilder = new System.UriBuilder(uri);
 
         var uri1 = myUriBuilder.Uri;
 

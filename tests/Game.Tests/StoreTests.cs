@@ -212,6 +212,9 @@ namespace Game.Tests
             string share = game.Do("wait 4", "press FreeCoinsScript.shareToSocial facebook", "wait 0.5", "screen");
             Assert.NotNull(Sent("sos"));
             Assert.Contains("rewardText: +20", share);
+            share = game.Do("wait 4", "press FreeCoinsScript.shareToSocial twitter", "wait 1", "screen");
+            Assert.Equal(2, GameServer.Requests.Count(r => r.Cmd == "sos"));
+            Assert.Contains("rewardText: +20", share);
             game.NoExceptions();
         }
 
