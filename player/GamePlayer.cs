@@ -136,6 +136,9 @@ public static class GamePlayer
         });
         Engine.RegisterPrefab("GiftRecievedAction - Panel", go => Row(go.transform.GetChild(0), ("avatar", typeof(Image)), ("flag", typeof(Image)),
             ("message", typeof(Text)), ("name", typeof(Text)), ("acceptButton", typeof(Button)), ("rejectButton", typeof(Button))));
+        // the promo-code popup: its text, Send button, code field and cancel button
+        Engine.RegisterPrefab("popupPanel", go => Row(go.transform.GetChild(0), ("popupText", typeof(Text)), ("doneButton", typeof(Button)),
+            ("codeInputField", typeof(InputField)), ("cancelButton", typeof(Button))));
         Engine.RegisterPrefab("HexaCell", typeof(HexaCell));
         Engine.RegisterPrefab("HexaCell-New", typeof(HexaCell_NEW));
     }

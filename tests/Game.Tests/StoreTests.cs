@@ -11,8 +11,8 @@ namespace Game.Tests
     public class StoreTests
     {
         const string Row = "StoreCoinsCell(Clone)[0]"; // a store row; click takes the tab's last one
-        const string PromoSend = "popupPanel(Clone)[0][1]";
-        const string PromoField = "popupPanel(Clone)[0][2]";
+        const string PromoSend = "doneButton";
+        const string PromoField = "codeInputField";
 
         Session game;
 
