@@ -1,7 +1,8 @@
 // Stand-in for BridgeClass, the game's Android plug-in bridge (mail, local notifications, GPS
 // settings, native keyboard, store prices and purchases, app version, Google sign-in, analytics).
 // Requests are recorded in public static lists; answers go, as the plug-in's did, to a named
-// object's method on the next engine frame. Purchases answer unpaid.
+// object's method on the next engine frame. Store prices come from the store's catalogue
+// (stubs/UnityEngine/store_catalogue.json, read by the billing stand-in); purchases answer unpaid.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -54,9 +55,6 @@ public static class BridgeClass
     /// location off; anything else means it was switched on.</summary>
     public static string GpsSettingsAnswer = "enabled";
 
-    /// <summary>Store prices by SKU that getPricesList reports; SKUs without one get no price.</summary>
-    public static readonly Dictionary<string, string> StorePrices = new Dictionary<string, string>();
-
     /// <summary>Empties the records and puts the settings and the keyboard back as they start.</summary>
     public static void Reset()
     {
@@ -67,7 +65,6 @@ public static class BridgeClass
         GpsSettingsOpened = 0;
         storeVersion = null;
         GpsSettingsAnswer = "enabled";
-        StorePrices.Clear();
         KeyboardOpen = false;
         KeyboardObject = null;
         CurrentText = string.Empty;
@@ -173,12 +170,12 @@ public static class BridgeClass
     }
 
     /// <summary>Answers recieve_product("sku,price") for each SKU of the comma-separated list
-    /// that has a price in StorePrices, then recieve_product("finish").</summary>
+    /// that has a price in the store's catalogue, then recieve_product("finish").</summary>
     public static void getPricesList(string skus, string objectName)
     {
         foreach (var sku in (skus ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
         {
-            if (StorePrices.TryGetValue(sku.Trim(), out var price))
+            if (UnityEngine.Purchasing.UnityPurchasing.Catalogue.TryGetValue(sku.Trim(), out var price))
                 Answer(objectName, "recieve_product", sku.Trim() + "," + price);
         }
         Answer(objectName, "recieve_product", "finish");

@@ -1,8 +1,12 @@
 // Stand-in for the engine's in-app purchasing (UnityEngine.Purchasing): the store knows the
-// products it was initialised with and answers every purchase unpaid. Only a test's own call
-// (ApproveNextPurchaseForTest) makes the next purchase go through.
+// products it was initialised with, prices them from its catalogue (store_catalogue.json beside
+// this file: each product id's local price) and answers every purchase unpaid. Only a test's own
+// call (ApproveNextPurchaseForTest) makes the next purchase go through.
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
 
 namespace UnityEngine.Purchasing
 {
@@ -85,6 +89,10 @@ namespace UnityEngine.Purchasing
     {
         static int approved;
 
+        // the store's catalogue: each product id's local price (the native plug-in's store reads it too)
+        internal static readonly Dictionary<string, string> Catalogue = new Dictionary<string, string>(JsonSerializer.Deserialize<Dictionary<string, string>>(
+            File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "stubs", "UnityEngine", "store_catalogue.json"))), StringComparer.OrdinalIgnoreCase);
+
         // tests only: the billing service pays for the next purchase
         public static void ApproveNextPurchaseForTest() { approved++; }
 
@@ -92,7 +100,7 @@ namespace UnityEngine.Purchasing
         {
             var store = new Store(listener);
             foreach (ProductDefinition d in builder.definitions)
-                store.products.products.Add(new Product { definition = d });
+                store.products.products.Add(new Product { definition = d, metadata = new ProductMetadata { localizedPriceString = Catalogue.GetValueOrDefault(d.id, "") } });
             Engine.Post(() => listener.OnInitialized(store, store));
         }
 

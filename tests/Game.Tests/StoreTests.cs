@@ -58,6 +58,7 @@ namespace Game.Tests
             string coins = game.Do("click coinToggle", "wait 0.2", "screen");
             Assert.Contains(Row + "[1]: Coin bag", coins);
             Assert.Contains(Row + "[2]: 2500", coins);
+            Assert.Contains(Row + "[3]/" + Row + "[3][0]: $4.99", coins); // the billing store's price
             Assert.Contains("textVariableYouHave: Your coins: 250", coins);
             Assert.False(Shown("LoadingObj")); // the coins tab no longer stays under the loading overlay
             game.NoExceptions();
