@@ -317,6 +317,8 @@ public static class GamePlayer
             .SelectMany(g => g.GetComponents<MonoBehaviour>()).Where(m => m.GetType().Name == indexed[0] && m.enabled).ToList();
         MonoBehaviour script = indexed.Length > 1 ? scripts.ElementAtOrDefault(int.Parse(indexed[1])) : scripts.LastOrDefault();
         if (script == null) { output.WriteLine("no active script: " + target[0]); return; }
+        // billing and native answers are the stand-ins' to give, not a button's
+        if (new[] { "pluginCallBack", "Purchased", "ProcessPurchase", "OnPurchaseFailed" }.Contains(target[1])) { output.WriteLine("not a button's handler: " + parts[0]); return; }
         MethodInfo method = script.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
             .FirstOrDefault(m => m.Name == target[1] && m.GetParameters().Length == (parts.Length > 1 ? 1 : 0));
         if (method == null) { output.WriteLine("no method: " + parts[0]); return; }

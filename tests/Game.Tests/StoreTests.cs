@@ -72,6 +72,9 @@ namespace Game.Tests
                 "click " + Row, "wait 0.3", "screen");
             Assert.Contains("Error: points_2500 was not purchased (PaymentDeclined)", screen);
             Assert.Null(Sent("PUR"));
+            // billing's answers are not the console's to give
+            game.Do("press newStoreScript.pluginCallBack T77,points_2500", "press newStoreScript.Purchased R1", "wait 0.5");
+            Assert.Null(Sent("PUR"));
             Assert.False(Shown("rewardPanel"));
             Assert.False(Shown("LoadingObj"));
             game.NoExceptions();
