@@ -88,6 +88,9 @@ public static class GamePlayer
             Tabs(view, (view.languagesToggle, "openLanguagesList", null), (view.hexaToggle, "openHexaFriendsList", null), (view.friendsToggle, "openMyFriendsList", null));
         });
         Engine.RegisterPrefab("ProfileView", typeof(ProfileSceneSript), typeof(ToggleGroup));
+        // shown by the code for another player's profile
+        foreach (string button in new[] { "challengeButton", "addButton" })
+            Engine.RegisterHiddenPart("ProfileView", button);
         Engine.RegisterPrefab("ProfileView", go =>
         {
             var view = go.GetComponent<ProfileSceneSript>();
@@ -158,6 +161,9 @@ public static class GamePlayer
         });
         Engine.RegisterPrefab("GiftRecievedAction - Panel", go => Row(go.transform.GetChild(0), ("avatar", typeof(Image)), ("flag", typeof(Image)),
             ("message", typeof(Text)), ("name", typeof(Text)), ("acceptButton", typeof(Button)), ("rejectButton", typeof(Button))));
+        // the promo-code popup: its text, Send button, code field and cancel button
+        Engine.RegisterPrefab("popupPanel", go => Row(go.transform.GetChild(0), ("popupText", typeof(Text)), ("doneButton", typeof(Button)),
+            ("codeInputField", typeof(InputField)), ("cancelButton", typeof(Button))));
         Engine.RegisterPrefab("HexaCell", typeof(HexaCell));
         Engine.RegisterPrefab("HexaCell-New", typeof(HexaCell_NEW));
     }
@@ -336,6 +342,8 @@ public static class GamePlayer
             .SelectMany(g => g.GetComponents<MonoBehaviour>()).Where(m => m.GetType().Name == indexed[0] && m.enabled).ToList();
         MonoBehaviour script = indexed.Length > 1 ? scripts.ElementAtOrDefault(int.Parse(indexed[1])) : scripts.LastOrDefault();
         if (script == null) { output.WriteLine("no active script: " + target[0]); return; }
+        // billing and native answers are the stand-ins' to give, not a button's
+        if (new[] { "pluginCallBack", "Purchased", "ProcessPurchase", "OnPurchaseFailed" }.Contains(target[1])) { output.WriteLine("not a button's handler: " + parts[0]); return; }
         MethodInfo method = script.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
             .FirstOrDefault(m => m.Name == target[1] && m.GetParameters().Length == (parts.Length > 1 ? 1 : 0));
         if (method == null) { output.WriteLine("no method: " + parts[0]); return; }

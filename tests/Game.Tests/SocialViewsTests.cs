@@ -176,6 +176,9 @@ namespace Game.Tests
             game.Do("click acceptButton", "wait 1");
             Assert.Equal(21, Sent("RCH").GetInt("sid"));
             Assert.Equal(1, Sent("RCH").GetInt("ac"));
+            // the answered popup goes: no second answer
+            Assert.Contains("no active button", game.Do("wait 2", "click acceptButton"));
+            Assert.Equal(1, Count("RCH"));
 
             string screen = game.Do("server {\"cmd\":\"SM\",\"params\":{\"god\":{\"ufn\":\"Alice Quiz\",\"ut\":\"Expert\",\"av\":\"\"},\"wps\":[],\"gcid\":2}}",
                 "wait 3", "screen");
@@ -331,6 +334,7 @@ namespace Game.Tests
             string screen = game.Do("press LobbyScene.goToProfile", "wait 2", "screen");
             Assert.Contains("playerName: Sam Player", screen);
             Assert.Contains("playerIdText: ID: 7", screen);
+            Assert.DoesNotContain("ProfileView(Clone)/challengeButton", screen);
 
             screen = game.Do("press ProfileSceneSript.drawPanelUI 1", "wait 1", "screen");
             Assert.Equal(0, Sent("GMF").GetInt("p"));
@@ -374,6 +378,22 @@ namespace Game.Tests
             Assert.False(Sent("GPD").ContainsKey("oid"));
             Assert.Contains("playerName: Sam Player", screen);
             Assert.Contains("playerIdText: ID: 7", screen);
+            game.NoExceptions();
+        }
+
+        [Fact]
+        public void EachProfileAsksForItsOwnFriendsAndStatistics()
+        {
+            var game = Lobby("\"GMF\": [" + Page("GMF", false, Friend(23, "Carol Brain")) + ", " + Page("GMF", false, Friend(31, "Finn Carol")) + "]");
+            game.Do("press LobbyScene.goToProfile", "wait 2", "press ProfileSceneSript.drawPanelUI 1", "wait 1", "click playersCellDataButton(Clone)", "wait 2");
+            string screen = game.Do("press ProfileSceneSript.drawPanelUI 1", "wait 1", "screen");
+            Assert.Equal("23", Sent("GMF").GetUtfString("oid"));
+            Assert.Contains("friendsVerticalGroup/playersCellDataButton(Clone)/name: Finn Carol", screen);
+            Assert.DoesNotContain("friendsVerticalGroup/playersCellDataButton(Clone)/name: Carol Brain", screen);
+
+            game.Do("press ProfileSceneSript.drawPanelUI 3", "wait 2", "press ProfileSceneSript.goToLogin", "wait 2", "press ProfileSceneSript.drawPanelUI 3", "wait 2");
+            Assert.Equal(2, Count("GMS"));
+            Assert.False(Sent("GMS").ContainsKey("oid"));
             game.NoExceptions();
         }
 

@@ -11,8 +11,8 @@ namespace Game.Tests
     public class StoreTests
     {
         const string Row = "StoreCoinsCell(Clone)[0]"; // a store row; click takes the tab's last one
-        const string PromoSend = "popupPanel(Clone)[0][1]";
-        const string PromoField = "popupPanel(Clone)[0][2]";
+        const string PromoSend = "doneButton";
+        const string PromoField = "codeInputField";
 
         Session game;
 
@@ -58,6 +58,7 @@ namespace Game.Tests
             string coins = game.Do("click coinToggle", "wait 0.2", "screen");
             Assert.Contains(Row + "[1]: Coin bag", coins);
             Assert.Contains(Row + "[2]: 2500", coins);
+            Assert.Contains(Row + "[3]/" + Row + "[3][0]: $4.99", coins); // the billing store's price
             Assert.Contains("textVariableYouHave: Your coins: 250", coins);
             Assert.False(Shown("LoadingObj")); // the coins tab no longer stays under the loading overlay
             game.NoExceptions();
@@ -70,6 +71,9 @@ namespace Game.Tests
             string screen = game.Do("press LobbyScene.openStoreView", "wait 1", "click coinToggle",
                 "click " + Row, "wait 0.3", "screen");
             Assert.Contains("Error: points_2500 was not purchased (PaymentDeclined)", screen);
+            Assert.Null(Sent("PUR"));
+            // billing's answers are not the console's to give
+            game.Do("press newStoreScript.pluginCallBack T77,points_2500", "press newStoreScript.Purchased R1", "wait 0.5");
             Assert.Null(Sent("PUR"));
             Assert.False(Shown("rewardPanel"));
             Assert.False(Shown("LoadingObj"));
@@ -211,6 +215,9 @@ namespace Game.Tests
             Assert.Equal("275", GlobalScript.playerPoints);
             string share = game.Do("wait 4", "press FreeCoinsScript.shareToSocial facebook", "wait 0.5", "screen");
             Assert.NotNull(Sent("sos"));
+            Assert.Contains("rewardText: +20", share);
+            share = game.Do("wait 4", "press FreeCoinsScript.shareToSocial twitter", "wait 1", "screen");
+            Assert.Equal(2, GameServer.Requests.Count(r => r.Cmd == "sos"));
             Assert.Contains("rewardText: +20", share);
             game.NoExceptions();
         }
