@@ -27,8 +27,6 @@ public class SmartFoxConnection
     {
         
             sfs = new SmartFox();
-            // A new connection is in no room yet: the room of a lost one is gone with it.
-            GlobalScript.room = null;
 
             sfs.Debug = true;
             Debug.Log("sfs version : " + sfs.Version);
@@ -302,6 +300,7 @@ public class SmartFoxConnection
     {
         
             Debug.Log("Connection was lost, Reason: ");
+            GlobalScript.room = null;
             Caller.SendMessage("OnConnectionLost", e);
         
     }
