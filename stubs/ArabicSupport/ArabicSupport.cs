@@ -1,18 +1,11 @@
 // Stand-in for the Arabic Support package and the project's Arabic text-fixing components
-// (ArabicFixer in namespace ArabicSupport; ArabicText, FixArabicText, FixTextInput and
+// (the namespace ArabicSupport, which src imports; ArabicText, FixArabicText, FixTextInput and
 // FixGUITextCS in the global namespace, where src looks them up). Shaping Arabic text for
 // display belongs to the renderer, so every text is left as it is.
 using UnityEngine;
 
 namespace ArabicSupport
 {
-    public static class ArabicFixer
-    {
-        public static string Fix(string text)
-        {
-            return text;
-        }
-    }
 }
 
 /// <summary>Holds an Arabic text for display (src only declares fields of this type).</summary>

@@ -16,7 +16,7 @@ namespace Facebook.Unity
 
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
-    public enum HttpMethod { GET, POST, DELETE }
+    public enum HttpMethod { GET }
 
     public interface IResult
     {
@@ -36,7 +36,6 @@ namespace Facebook.Unity
 
     public interface IAppRequestResult : IResult
     {
-        string RequestID { get; }
         IEnumerable<string> To { get; }
     }
 
@@ -67,7 +66,6 @@ namespace Facebook.Unity
     {
         public string Id { get; set; }
         public string Name { get; set; }
-        public string Email { get; set; }
         public string Token { get; set; }
         public List<Dictionary<string, object>> Friends { get; set; } = new List<Dictionary<string, object>>();
     }
@@ -92,14 +90,7 @@ namespace Facebook.Unity
                 }
                 return account;
             }
-            set { account = value; }
         }
-
-        /// <summary>When true, sign-in answers as if the person closed the dialog.</summary>
-        public static bool CancelLogin;
-
-        /// <summary>When true, the share dialog answers cancelled.</summary>
-        public static bool CancelShare;
 
         /// <summary>Every link shared, in order.</summary>
         public static readonly List<SharedLink> Shares = new List<SharedLink>();
@@ -110,11 +101,7 @@ namespace Facebook.Unity
 
     public sealed class SharedLink
     {
-        public Uri ContentUrl;
-        public string Title;
-        public string Description;
         public Uri PhotoUrl;
-        public string PostId;
     }
 
     public static class FB
@@ -144,23 +131,15 @@ namespace Facebook.Unity
             Engine.Post(() =>
             {
                 var result = new FacebookResult();
-                if (FacebookSettings.CancelLogin)
+                var account = FacebookSettings.Account;
+                AccessToken.CurrentAccessToken = new AccessToken(account.Token, account.Id);
+                IsLoggedIn = true;
+                result.RawResult = JsonSerializer.Serialize(new Dictionary<string, object>
                 {
-                    result.Cancelled = true;
-                    result.RawResult = "{\"cancelled\":true}";
-                }
-                else
-                {
-                    var account = FacebookSettings.Account;
-                    AccessToken.CurrentAccessToken = new AccessToken(account.Token, account.Id);
-                    IsLoggedIn = true;
-                    result.RawResult = JsonSerializer.Serialize(new Dictionary<string, object>
-                    {
-                        ["user_id"] = account.Id,
-                        ["access_token"] = account.Token,
-                        ["granted_permissions"] = granted,
-                    });
-                }
+                    ["user_id"] = account.Id,
+                    ["access_token"] = account.Token,
+                    ["granted_permissions"] = granted,
+                });
                 callback?.Invoke(result);
             });
         }
@@ -171,10 +150,7 @@ namespace Facebook.Unity
             AccessToken.CurrentAccessToken = null;
         }
 
-        /// <summary>
-        /// Answers "me" (id and name), "me?fields=a,b" (those fields of the account) and
-        /// "me/friends" (the account's friend list); other paths answer an error.
-        /// </summary>
+        /// <summary>Answers "me" (id and name); other paths answer an error.</summary>
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
         {
             RequireInit();
@@ -187,22 +163,10 @@ namespace Facebook.Unity
             Engine.Post(() =>
             {
                 var result = new FacebookResult();
-                if (FacebookSettings.CancelShare)
-                {
-                    result.Cancelled = true;
-                    result.RawResult = "{\"cancelled\":true}";
-                }
-                else
-                {
-                    var postId = FacebookSettings.Account.Id + "_" + (FacebookSettings.Shares.Count + 1);
-                    FacebookSettings.Shares.Add(new SharedLink
-                    {
-                        ContentUrl = contentURL, Title = contentTitle, Description = contentDescription,
-                        PhotoUrl = photoURL, PostId = postId,
-                    });
-                    result.PostId = postId;
-                    result.RawResult = "{\"postId\":\"" + postId + "\"}";
-                }
+                var postId = FacebookSettings.Account.Id + "_" + (FacebookSettings.Shares.Count + 1);
+                FacebookSettings.Shares.Add(new SharedLink { PhotoUrl = photoURL });
+                result.PostId = postId;
+                result.RawResult = "{\"postId\":\"" + postId + "\"}";
                 callback?.Invoke(result);
             });
         }
@@ -243,44 +207,9 @@ namespace Facebook.Unity
             if (!IsLoggedIn)
                 return GraphError("An active access token must be used to query information about the current user.");
             var account = FacebookSettings.Account;
-            var parts = (query ?? "").Trim().TrimStart('/').Split('?', 2);
-            var path = parts[0].TrimEnd('/');
-            string fields = null;
-            if (parts.Length > 1)
-            {
-                foreach (var pair in parts[1].Split('&'))
-                {
-                    var kv = pair.Split('=', 2);
-                    if (kv[0] == "fields" && kv.Length > 1) fields = Uri.UnescapeDataString(kv[1]);
-                }
-            }
-
-            object body;
-            if (path == "me" || path == account.Id)
-            {
-                var all = new Dictionary<string, object> { ["id"] = account.Id, ["name"] = account.Name, ["email"] = account.Email };
-                var wanted = fields == null ? new[] { "id", "name" } : fields.Split(',').Select(f => f.Trim());
-                var answer = new Dictionary<string, object>();
-                foreach (var f in wanted)
-                {
-                    if (all.TryGetValue(f, out var v) && v != null) answer[f] = v;
-                }
-                if (!answer.ContainsKey("id")) answer["id"] = account.Id;
-                body = answer;
-            }
-            else if (path == "me/friends" || path == account.Id + "/friends")
-            {
-                var friends = account.Friends ?? new List<Dictionary<string, object>>();
-                body = new Dictionary<string, object>
-                {
-                    ["data"] = friends,
-                    ["summary"] = new Dictionary<string, object> { ["total_count"] = friends.Count },
-                };
-            }
-            else
-            {
+            if (query != "me")
                 return GraphError("Unsupported get request: " + query);
-            }
+            var body = new Dictionary<string, object> { ["id"] = account.Id, ["name"] = account.Name };
             return new FacebookResult { RawResult = JsonSerializer.Serialize(body) };
         }
 

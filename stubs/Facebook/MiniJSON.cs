@@ -1,8 +1,7 @@
 // Stand-in for Facebook.MiniJSON (the JSON helper shipped with the Facebook SDK for Unity):
-// Json.Deserialize / Serialize handed on to System.Text.Json. Objects come back as
+// Json.Deserialize handed on to System.Text.Json. Objects come back as
 // Dictionary<string,object>, arrays as List<object>, whole numbers as long, others as double.
 using System.Collections.Generic;
-using System.Text.Encodings.Web;
 using System.Text.Json;
 
 namespace Facebook.MiniJSON
@@ -25,16 +24,6 @@ namespace Facebook.MiniJSON
                 return null;
             }
         }
-
-        public static string Serialize(object obj)
-        {
-            return JsonSerializer.Serialize(obj, obj?.GetType() ?? typeof(object), Options);
-        }
-
-        static readonly JsonSerializerOptions Options = new JsonSerializerOptions
-        {
-            Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping,
-        };
 
         static object ToObject(JsonElement e)
         {

@@ -10,9 +10,6 @@ public class GoogleAnalyticsV4
     /// <summary>Every hit logged, in order: EventHitBuilder, ItemHitBuilder or AppViewHitBuilder.</summary>
     public static readonly List<object> Hits = new List<object>();
 
-    /// <summary>How many times StopSession was called.</summary>
-    public static int SessionsStopped;
-
     public void LogEvent(EventHitBuilder builder)
     {
         Hits.Add(builder);
@@ -35,6 +32,5 @@ public class GoogleAnalyticsV4
 
     public void StopSession()
     {
-        SessionsStopped++;
     }
 }

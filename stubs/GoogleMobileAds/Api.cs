@@ -47,16 +47,6 @@ namespace GoogleMobileAds.Api
     {
         public static RewardBasedVideoAd Instance { get; } = new RewardBasedVideoAd();
 
-        /// <summary>The reward an ad gives when watched.</summary>
-        public static string RewardType = "coins";
-        public static double RewardAmount = 1;
-
-        /// <summary>When set, loading fails with this message (no fill, no network...).</summary>
-        public static string LoadError;
-
-        /// <summary>How many ads have been shown.</summary>
-        public static int AdsShown;
-
         bool loaded;
 
         RewardBasedVideoAd() { }
@@ -80,16 +70,8 @@ namespace GoogleMobileAds.Api
         {
             Engine.Post(() =>
             {
-                if (LoadError != null)
-                {
-                    loaded = false;
-                    OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = LoadError });
-                }
-                else
-                {
-                    loaded = true;
-                    OnAdLoaded?.Invoke(this, EventArgs.Empty);
-                }
+                loaded = true;
+                OnAdLoaded?.Invoke(this, EventArgs.Empty);
             });
         }
 
@@ -101,8 +83,7 @@ namespace GoogleMobileAds.Api
                 return;
             }
             loaded = false;
-            AdsShown++;
-            var reward = new Reward { Type = RewardType, Amount = RewardAmount };
+            var reward = new Reward { Type = "coins", Amount = 1 };
             Engine.Post(() =>
             {
                 OnAdOpening?.Invoke(this, EventArgs.Empty);

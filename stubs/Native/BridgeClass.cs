@@ -11,7 +11,7 @@ public static class BridgeClass
 {
     public sealed class Mail
     {
-        public string To, Language, Text, Screen;
+        public string To;
     }
 
     public sealed class Notification
@@ -21,13 +21,11 @@ public static class BridgeClass
         /// <summary>When it fires, as the caller gave it (days for reminders; minutes or seconds
         /// for hearts and map, depending on the caller).</summary>
         public int Delay;
-        public string Message;
-        public string ObjectName;
     }
 
     public sealed class PurchaseRequest
     {
-        public string Sku, Type, ObjectName, Screen;
+        public string Sku;
     }
 
     // ---- records ----
@@ -42,35 +40,14 @@ public static class BridgeClass
 
     // ---- settings ----
 
-    static string storeVersion;
-
-    /// <summary>The version the store has: set here, else $GAME_STORE_VERSION, else Application.version.</summary>
-    public static string StoreVersion
-    {
-        get => storeVersion ?? Environment.GetEnvironmentVariable("GAME_STORE_VERSION") ?? Application.version;
-        set => storeVersion = value;
-    }
-
-    /// <summary>Empties the records and puts the settings and the keyboard back as they start.</summary>
-    public static void Reset()
-    {
-        Mails.Clear();
-        Notifications.Clear();
-        Purchases.Clear();
-        LoggedEvents.Clear();
-        GpsSettingsOpened = 0;
-        storeVersion = null;
-        KeyboardOpen = false;
-        KeyboardObject = null;
-        CurrentText = string.Empty;
-        GoogleToken = null;
-    }
+    /// <summary>The version the store has: $GAME_STORE_VERSION, else Application.version.</summary>
+    public static string StoreVersion => Environment.GetEnvironmentVariable("GAME_STORE_VERSION") ?? Application.version;
 
     // ---- mail ----
 
     public static void SendMail(string to, string language, string text, string screen)
     {
-        Mails.Add(new Mail { To = to, Language = language, Text = text, Screen = screen });
+        Mails.Add(new Mail { To = to });
         Console.WriteLine("mail: to " + to + " subject " + screen + " (" + language + "): " + text);
     }
 
@@ -78,19 +55,19 @@ public static class BridgeClass
 
     public static void setHeartLocalNotification(int delay, string message, string objectName)
     {
-        Notifications.Add(new Notification { Kind = "hearts", Delay = delay, Message = message, ObjectName = objectName });
+        Notifications.Add(new Notification { Kind = "hearts", Delay = delay });
     }
 
     public static void setMapLocalNotification(int delay, string message, string objectName)
     {
-        Notifications.Add(new Notification { Kind = "map", Delay = delay, Message = message, ObjectName = objectName });
+        Notifications.Add(new Notification { Kind = "map", Delay = delay });
     }
 
     public static void localNotification(int[] fireDays, string[] messages)
     {
         for (int i = 0; i < fireDays.Length && i < messages.Length; i++)
         {
-            Notifications.Add(new Notification { Kind = "reminder", Delay = fireDays[i], Message = messages[i] });
+            Notifications.Add(new Notification { Kind = "reminder", Delay = fireDays[i] });
         }
     }
 
@@ -109,15 +86,11 @@ public static class BridgeClass
 
     public static bool KeyboardOpen { get; private set; }
 
-    /// <summary>The object that opened the keyboard.</summary>
-    public static string KeyboardObject { get; private set; }
-
     public static string CurrentText { get; private set; } = string.Empty;
 
     public static void ToggleKeyBoard(bool open, string objectName)
     {
         KeyboardOpen = open;
-        KeyboardObject = objectName;
     }
 
     public static void ClearText()
@@ -179,7 +152,7 @@ public static class BridgeClass
     /// pluginCallBack, gets an error.</summary>
     public static void sendInapp(string sku, string type, string objectName, string screen)
     {
-        Purchases.Add(new PurchaseRequest { Sku = sku, Type = type, ObjectName = objectName, Screen = screen });
+        Purchases.Add(new PurchaseRequest { Sku = sku });
         Answer(objectName, "pluginCallBack", "Error: the purchase of " + sku + " was not completed");
     }
 

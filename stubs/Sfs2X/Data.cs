@@ -17,7 +17,7 @@ namespace Sfs2X.Entities.Data
 {
     // The type tag kept with each value, as the real containers keep one (it decides GetDump's labels
     // and which getters accept the value).
-    internal enum SfsType { Null, Bool, Byte, Int, Long, Float, Double, UtfString, SFSObject, SFSArray }
+    internal enum SfsType { Null, Bool, Int, Long, Double, UtfString, SFSObject, SFSArray }
 
     internal struct SfsValue
     {
@@ -25,7 +25,7 @@ namespace Sfs2X.Entities.Data
         public object Value;
         public SfsValue(SfsType type, object value) { Type = type; Value = value; }
 
-        static bool IsNumber(SfsType t) => t >= SfsType.Byte && t <= SfsType.Double;
+        static bool IsNumber(SfsType t) => t >= SfsType.Int && t <= SfsType.Double;
 
         // A getter of the wrong kind fails as a cast would; numeric getters convert any stored number
         // (values read from JSON scripts are all Int, Long or Double).
@@ -57,7 +57,6 @@ namespace Sfs2X.Entities.Data
         public static long ToLong(object v) => Convert.ToInt64(v, CultureInfo.InvariantCulture);
         public static byte ToByte(object v) => Convert.ToByte(v, CultureInfo.InvariantCulture);
         public static double ToDouble(object v) => Convert.ToDouble(v, CultureInfo.InvariantCulture);
-        public static float ToFloat(object v) => Convert.ToSingle(v, CultureInfo.InvariantCulture);
 
         public static string Label(SfsType t)
         {
@@ -133,22 +132,15 @@ namespace Sfs2X.Entities.Data
         public long GetLong(string key) => SfsValue.Number(Find(key), Where(key), SfsValue.ToLong, "long");
         public byte GetByte(string key) => SfsValue.Number(Find(key), Where(key), SfsValue.ToByte, "byte");
         public double GetDouble(string key) => SfsValue.Number(Find(key), Where(key), SfsValue.ToDouble, "double");
-        public float GetFloat(string key) => SfsValue.Number(Find(key), Where(key), SfsValue.ToFloat, "float");
         public bool GetBool(string key) => SfsValue.Bool(Find(key), Where(key));
         public string GetUtfString(string key) => SfsValue.Of<string>(Find(key), Where(key), SfsType.UtfString, "utf_string");
         public SFSObject GetSFSObject(string key) => SfsValue.Of<SFSObject>(Find(key), Where(key), SfsType.SFSObject, "sfs_object");
         public SFSArray GetSFSArray(string key) => SfsValue.Of<SFSArray>(Find(key), Where(key), SfsType.SFSArray, "sfs_array");
 
         public void PutInt(string key, int val) => Put(key, SfsType.Int, val);
-        public void PutLong(string key, long val) => Put(key, SfsType.Long, val);
-        public void PutByte(string key, byte val) => Put(key, SfsType.Byte, val);
         public void PutDouble(string key, double val) => Put(key, SfsType.Double, val);
-        public void PutFloat(string key, float val) => Put(key, SfsType.Float, val);
         public void PutBool(string key, bool val) => Put(key, SfsType.Bool, val);
         public void PutUtfString(string key, string val) => Put(key, SfsType.UtfString, val);
-        public void PutSFSObject(string key, SFSObject val) => Put(key, SfsType.SFSObject, val);
-        public void PutSFSArray(string key, SFSArray val) => Put(key, SfsType.SFSArray, val);
-        public void PutNull(string key) => Put(key, SfsType.Null, null);
 
         public string GetDump()
         {
@@ -191,24 +183,8 @@ namespace Sfs2X.Entities.Data
 
         public int Size() => items.Count;
 
-        public int GetInt(int index) => SfsValue.Number(At(index), Where(index), SfsValue.ToInt, "int");
-        public long GetLong(int index) => SfsValue.Number(At(index), Where(index), SfsValue.ToLong, "long");
-        public byte GetByte(int index) => SfsValue.Number(At(index), Where(index), SfsValue.ToByte, "byte");
-        public double GetDouble(int index) => SfsValue.Number(At(index), Where(index), SfsValue.ToDouble, "double");
-        public float GetFloat(int index) => SfsValue.Number(At(index), Where(index), SfsValue.ToFloat, "float");
-        public bool GetBool(int index) => SfsValue.Bool(At(index), Where(index));
         public string GetUtfString(int index) => SfsValue.Of<string>(At(index), Where(index), SfsType.UtfString, "utf_string");
         public SFSObject GetSFSObject(int index) => SfsValue.Of<SFSObject>(At(index), Where(index), SfsType.SFSObject, "sfs_object");
-        public SFSArray GetSFSArray(int index) => SfsValue.Of<SFSArray>(At(index), Where(index), SfsType.SFSArray, "sfs_array");
-
-        public void AddInt(int val) => items.Add(new SfsValue(SfsType.Int, val));
-        public void AddLong(long val) => items.Add(new SfsValue(SfsType.Long, val));
-        public void AddDouble(double val) => items.Add(new SfsValue(SfsType.Double, val));
-        public void AddBool(bool val) => items.Add(new SfsValue(SfsType.Bool, val));
-        public void AddUtfString(string val) => items.Add(new SfsValue(SfsType.UtfString, val));
-        public void AddSFSObject(SFSObject val) => items.Add(new SfsValue(SfsType.SFSObject, val));
-        public void AddSFSArray(SFSArray val) => items.Add(new SfsValue(SfsType.SFSArray, val));
-        public void AddNull() => items.Add(new SfsValue(SfsType.Null, null));
 
         public string GetDump()
         {

@@ -20,7 +20,6 @@ namespace Sfs2X.Entities
 
     public interface Room
     {
-        int Id { get; }
         string Name { get; }
         List<User> UserList { get; }
     }
@@ -92,8 +91,6 @@ namespace Sfs2X.Entities.Variables
 {
     public interface Variable
     {
-        string Name { get; }
-        object Value { get; }
         int GetIntValue();
         string GetStringValue();
     }
@@ -109,7 +106,6 @@ namespace Sfs2X.Entities.Variables
         readonly SfsValue data;
 
         public string Name { get; }
-        public object Value => data.Value;
 
         internal SFSUserVariable(string name, SfsValue value)
         {

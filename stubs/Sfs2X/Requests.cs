@@ -12,14 +12,12 @@ namespace Sfs2X.Requests
     public class LoginRequest : IRequest
     {
         internal string UserName { get; }
-        internal string Password { get; }
         internal string ZoneName { get; }
         internal SFSObject Params { get; }
 
         public LoginRequest(string userName, string password, string zoneName, SFSObject parameters)
         {
             UserName = userName;
-            Password = password;
             ZoneName = zoneName;
             Params = parameters;
         }

@@ -17,7 +17,6 @@ namespace Sfs2X.Logging
 {
     public enum LogLevel
     {
-        DEBUG = 100,
         INFO = 200,
         WARN = 300,
         ERROR = 400,

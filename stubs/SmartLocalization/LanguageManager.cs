@@ -26,9 +26,6 @@ namespace SmartLocalization
         /// <summary>Every text of the loaded language, by key.</summary>
         public Dictionary<string, string> RawTextDatabase { get; private set; }
 
-        /// <summary>The code of the language file loaded (DefaultLanguage after a fallback).</summary>
-        public string LoadedLanguage { get; private set; }
-
         public static string LanguageFile(string languageCode) =>
             Path.Combine(AppContext.BaseDirectory, "Resources", "Localization", languageCode + ".json");
 
@@ -39,7 +36,6 @@ namespace SmartLocalization
             if (!plainCode || !File.Exists(LanguageFile(code)))
                 code = DefaultLanguage;
             RawTextDatabase = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(LanguageFile(code)));
-            LoadedLanguage = code;
         }
     }
 

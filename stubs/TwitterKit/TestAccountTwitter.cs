@@ -1,6 +1,6 @@
 // Stand-in for Twitter Kit's native platform (an implementation of src/TwitterKit/Internal/
 // ITwitter.cs): sign-in gives the test account of stubs/TwitterKit/account.json, and Compose
-// posts nothing but keeps the tweet in Tweets. Answers arrive on the next engine frame; the
+// posts nothing but keeps the tweet's text in Tweets. Answers arrive on the next engine frame; the
 // composer, a native screen, takes the app to the background and back a frame later.
 using System;
 using System.Collections.Generic;
@@ -17,18 +17,8 @@ namespace TwitterKit.Internal
         public string ConsumerKey { get; set; }
         public string ConsumerSecret { get; set; }
         public long UserId { get; set; }
-        public string UserName { get; set; }
         public string Token { get; set; }
         public string Secret { get; set; }
-    }
-
-    public sealed class Tweet
-    {
-        public string UserName;
-        public string ImageUri;
-        public string Text;
-        public string[] Hashtags;
-        public string TweetId;
     }
 
     public class TestAccountTwitter : ITwitter
@@ -52,17 +42,10 @@ namespace TwitterKit.Internal
                 }
                 return account;
             }
-            set { account = value; }
         }
 
-        /// <summary>When set, sign-in fails with this error.</summary>
-        public static ApiError LoginError;
-
-        /// <summary>When true, the composer answers as if the person cancelled it.</summary>
-        public static bool CancelCompose;
-
-        /// <summary>Every tweet posted, in order.</summary>
-        public static readonly List<Tweet> Tweets = new List<Tweet>();
+        /// <summary>Every tweet posted (its text), in order.</summary>
+        public static readonly List<string> Tweets = new List<string>();
 
         public void Init(string consumerKey, string consumerSecret)
         {
@@ -77,17 +60,12 @@ namespace TwitterKit.Internal
                 {
                     Twitter.LoginFailed(new ApiError { code = -1, message = "Twitter Kit has not been initialized" });
                 }
-                else if (LoginError != null)
-                {
-                    Twitter.LoginFailed(LoginError);
-                }
                 else
                 {
                     var a = Account;
                     session = new TwitterSession
                     {
                         id = a.UserId,
-                        userName = a.UserName,
                         authToken = new TwitterAuthToken { token = a.Token, secret = a.Secret },
                     };
                     Twitter.LoginCompleted(session);
@@ -120,14 +98,10 @@ namespace TwitterKit.Internal
                 {
                     Twitter.TweetFailed(new ApiError { code = 89, message = "Invalid or expired token" });
                 }
-                else if (CancelCompose)
-                {
-                    Twitter.TweetCancelled();
-                }
                 else
                 {
                     var tweetId = (900000000000000000L + Tweets.Count + 1).ToString();
-                    Tweets.Add(new Tweet { UserName = session.userName, ImageUri = imageUri, Text = text, Hashtags = hashtags, TweetId = tweetId });
+                    Tweets.Add(text);
                     Twitter.TweetCompleted(tweetId);
                 }
             });

@@ -16,7 +16,6 @@ namespace TwitterKit.Unity
     public class TwitterSession
     {
         public long id;
-        public string userName;
         public TwitterAuthToken authToken;
     }
 
@@ -34,7 +33,6 @@ namespace TwitterKit.Unity
         static Action<ApiError> loginFailure;
         static Action<string> composeSuccess;
         static Action<ApiError> composeFailure;
-        static Action composeCancel;
 
         /// <summary>Starts the kit with the consumer key pair of the settings file.</summary>
         public static void Init()
@@ -42,8 +40,6 @@ namespace TwitterKit.Unity
             var settings = TestAccountTwitter.Account;
             twitter.Init(settings.ConsumerKey, settings.ConsumerSecret);
         }
-
-        public static TwitterSession Session => twitter.Session();
 
         public static void LogIn(Action<TwitterSession> successCallback = null, Action<ApiError> failureCallback = null)
         {
@@ -57,7 +53,6 @@ namespace TwitterKit.Unity
         {
             composeSuccess = successCallback;
             composeFailure = failureCallback;
-            composeCancel = cancelCallback;
             twitter.Compose(session, imageUri, text, hashtags);
         }
 
@@ -66,6 +61,5 @@ namespace TwitterKit.Unity
         internal static void LoginFailed(ApiError error) => loginFailure?.Invoke(error);
         internal static void TweetCompleted(string tweetId) => composeSuccess?.Invoke(tweetId);
         internal static void TweetFailed(ApiError error) => composeFailure?.Invoke(error);
-        internal static void TweetCancelled() => composeCancel?.Invoke();
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the game engine's value types and services (UnityEngine): vectors, colours,
 // time, logging, the device (OpenURL, location, keys, audio that plays nothing), PlayerPrefs in
-// a file, Resources over the shipped data and registered prefabs, and blank art.
+// a file, Resources over the registered prefabs, and blank art.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,13 +13,6 @@ namespace UnityEngine
     {
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
-        public static Vector2 zero { get { return new Vector2(0, 0); } }
-        public static Vector2 one { get { return new Vector2(1, 1); } }
-        public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
-        public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
-        public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
-        public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
-        public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
         public override string ToString() { return "(" + x + ", " + y + ")"; }
     }
 
@@ -27,27 +20,16 @@ namespace UnityEngine
     {
         public float x, y, z;
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public Vector3(float x, float y) : this(x, y, 0) { }
-        public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
         public static Vector3 one { get { return new Vector3(1, 1, 1); } }
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
         public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
-        public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
         public static bool operator ==(Vector3 a, Vector3 b) { return a.x == b.x && a.y == b.y && a.z == b.z; }
         public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
         public override bool Equals(object o) { return o is Vector3 v && v == this; }
         public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode() ^ z.GetHashCode(); }
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
-        public static float Distance(Vector3 a, Vector3 b) { Vector3 d = a - b; return (float)Math.Sqrt(d.x * d.x + d.y * d.y + d.z * d.z); }
         public override string ToString() { return "(" + x + ", " + y + ", " + z + ")"; }
-    }
-
-    public struct Quaternion
-    {
-        public float x, y, z, w;
-        public static Quaternion identity { get { return new Quaternion { w = 1 }; } }
-        public static Quaternion Euler(float x, float y, float z) { return identity; }
     }
 
     public struct Color
@@ -58,10 +40,6 @@ namespace UnityEngine
         public static Color white { get { return new Color(1, 1, 1); } }
         public static Color black { get { return new Color(0, 0, 0); } }
         public static Color red { get { return new Color(1, 0, 0); } }
-        public static Color green { get { return new Color(0, 1, 0); } }
-        public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f); } }
-        public static Color yellow { get { return new Color(1, 0.92f, 0.016f); } }
-        public static Color clear { get { return new Color(0, 0, 0, 0); } }
         public static bool operator ==(Color a, Color b) { return a.r == b.r && a.g == b.g && a.b == b.b && a.a == b.a; }
         public static bool operator !=(Color a, Color b) { return !(a == b); }
         public override bool Equals(object o) { return o is Color c && c == this; }
@@ -71,8 +49,8 @@ namespace UnityEngine
 
     public struct Rect
     {
-        public float x, y, width, height;
-        public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+        public float height;
+        public Rect(float x, float y, float width, float height) { this.height = height; }
     }
 
     public static class Mathf
@@ -81,11 +59,7 @@ namespace UnityEngine
         public static int FloorToInt(float f) { return (int)Math.Floor(f); }
         public static float Ceil(float f) { return (float)Math.Ceiling(f); }
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
-        public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
-        public static float Abs(float f) { return Math.Abs(f); }
         public static float Clamp01(float f) { return Math.Max(0f, Math.Min(1f, f)); }
-        public static float Clamp(float f, float a, float b) { return Math.Max(a, Math.Min(b, f)); }
-        public static int Clamp(int f, int a, int b) { return Math.Max(a, Math.Min(b, f)); }
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
         public static float Min(float a, float b) { return Math.Min(a, b); }
         public static float Max(float a, float b) { return Math.Max(a, b); }
@@ -96,33 +70,25 @@ namespace UnityEngine
     {
         static readonly System.Random rng = new System.Random();
         public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
-        public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
-        public static float value { get { return (float)rng.NextDouble(); } }
     }
 
     public static class Time
     {
         public static float timeScale = 1f;
         public static float deltaTime = Engine.Step;
-        public static float fixedDeltaTime { get { return Engine.Step; } }
         public static float time { get { return Engine.Time; } }
         public static float timeSinceLevelLoad { get { return Engine.Time; } }
-        public static float realtimeSinceStartup { get { return Engine.Time; } }
-        public static float unscaledDeltaTime { get { return Engine.Step; } }
-        public static int frameCount { get { return Engine.FrameCount; } }
     }
 
     public static class Debug
     {
         public static void Log(object message) { Console.Error.WriteLine(message); }
-        public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
         public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
-        public static void LogException(Exception ex) { Engine.Report(ex); }
     }
 
-    public enum RuntimePlatform { Android, IPhonePlayer, WindowsEditor, OSXEditor, LinuxPlayer }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum RuntimePlatform { Android }
+    public enum NetworkReachability { ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
@@ -130,7 +96,6 @@ namespace UnityEngine
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
         public static string dataPath { get { return AppContext.BaseDirectory; } }
-        public static string persistentDataPath { get { return PlayerPrefs.Folder; } }
         public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
         public static int targetFrameRate;
         public static int loadedLevel { get { return 0; } }
@@ -153,14 +118,13 @@ namespace UnityEngine
         public static void Quit() { Engine.Quit(); }
     }
 
-    public enum KeyCode { None, Escape, Return, Backspace, Space }
+    public enum KeyCode { Escape }
 
     public enum LocationServiceStatus { Stopped, Initializing, Running, Failed }
 
     public struct LocationInfo
     {
-        public float latitude, longitude, altitude, horizontalAccuracy;
-        public double timestamp;
+        public float latitude, longitude;
     }
 
     // the device's location comes from the setting GAME_LOCATION ("lat,lon"); without it the
@@ -186,7 +150,6 @@ namespace UnityEngine
         }
         public void Start() { status = isEnabledByUser ? LocationServiceStatus.Running : LocationServiceStatus.Failed; measured |= isEnabledByUser; }
         public void Start(float accuracy) { Start(); }
-        public void Start(float accuracy, float distance) { Start(); }
         public void Stop() { status = LocationServiceStatus.Stopped; }
     }
 
@@ -198,13 +161,11 @@ namespace UnityEngine
         public static readonly Compass compass = new Compass();
         public static bool multiTouchEnabled;
         public static bool GetKeyDown(KeyCode key) { return false; }
-        public static bool GetKey(KeyCode key) { return false; }
     }
 
     public static class Screen
     {
         public static int width { get { return 1080; } }
-        public static int height { get { return 1920; } }
     }
 
     public static class QualitySettings
@@ -217,13 +178,7 @@ namespace UnityEngine
         public static void Vibrate() { }
     }
 
-    public class TouchScreenKeyboard
-    {
-        public static bool hideInput;
-        public static bool visible { get { return false; } }
-        public string text = "";
-        public bool active;
-    }
+    public class TouchScreenKeyboard { }
 
     // a key/value file in the folder GAME_PREFS_DIR names (a fresh folder is a fresh install)
     public static class PlayerPrefs
@@ -260,8 +215,6 @@ namespace UnityEngine
             Save();
         }
         public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Values)); }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
         public static void DeleteAll() { Values.Clear(); Save(); }
         public static void SetString(string key, string value) { Set(key, value); }
         public static void SetInt(string key, int value) { Set(key, value); }
@@ -288,30 +241,14 @@ namespace UnityEngine
         }
     }
 
-    public class TextAsset : Object
-    {
-        public string text = "";
-        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
-    }
-
-    // data shipped in src/Resources, view prefabs registered by the start, blank art otherwise
+    // view prefabs registered by the start, blank art otherwise
     public static class Resources
     {
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
-        public static Object Load(string path) { return Load(path, typeof(GameObject)); }
         public static Object Load(string path, Type type)
         {
             if (type == typeof(GameObject)) return Engine.LoadPrefab(path);
             if (typeof(Component).IsAssignableFrom(type)) return Engine.LoadPrefab(path).GetComponent(type);
-            if (type == typeof(TextAsset))
-            {
-                string dir = Path.Combine(AppContext.BaseDirectory, "Resources");
-                string file = Directory.Exists(dir)
-                    ? Directory.GetFiles(dir, "*", SearchOption.AllDirectories)
-                        .FirstOrDefault(f => Path.ChangeExtension(Path.GetRelativePath(dir, f), null).Replace('\\', '/') == path)
-                    : null;
-                return file == null ? null : new TextAsset { name = path, text = File.ReadAllText(file) };
-            }
             var art = (Object)Activator.CreateInstance(type);
             art.name = path;
             return art;
@@ -322,46 +259,25 @@ namespace UnityEngine
     {
         public int width = 1, height = 1;
     }
-    public class Texture2D : Texture
-    {
-        public Texture2D() { }
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public bool LoadImage(byte[] data) { return true; }
-        public void Apply() { }
-    }
+    public class Texture2D : Texture { }
 
     public class Sprite : Object
     {
         public Texture2D texture = new Texture2D();
-        public Rect rect;
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, name = texture == null ? "" : texture.name };
+            return new Sprite { texture = texture, name = texture == null ? "" : texture.name };
         }
     }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-
-    public class Material : Object { }
-    public class Font : Object { }
-
-    public class AudioClip : Object
-    {
-        public float length;
-    }
+    public class AudioClip : Object { }
 
     // audio plays nothing
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
-        public bool mute, loop, playOnAwake;
-        public float volume = 1f;
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = enabled; }
-        public void Stop() { isPlaying = false; }
-        public void Pause() { isPlaying = false; }
+        public bool mute;
+        public bool isPlaying { get; }
         public void PlayOneShot(AudioClip c) { }
-        public void PlayOneShot(AudioClip c, float volume) { }
     }
 
     public class Camera : Behaviour
@@ -378,53 +294,20 @@ namespace UnityEngine
         }
     }
 
-    public class Canvas : Behaviour
-    {
-        public int sortingOrder;
-        public bool overrideSorting;
-    }
+    public class Canvas : Behaviour { }
 
-    public class CanvasGroup : Behaviour
-    {
-        public float alpha = 1f;
-        public bool interactable = true, blocksRaycasts = true;
-    }
-
-    public class AnimationClip : Object
-    {
-        public float length;
-    }
-
-    public class RuntimeAnimatorController : Object
-    {
-        public AnimationClip[] animationClips = new AnimationClip[0];
-    }
+    public class AnimationClip : Object { }
 
     // animations are the renderer's: the state played is kept
     public class Animator : Behaviour
     {
         public float speed = 1f;
         public string CurrentState { get; private set; }
-        public RuntimeAnimatorController runtimeAnimatorController = new RuntimeAnimatorController();
         public void Play(string state) { CurrentState = state; }
-        public void Play(string state, int layer) { Play(state); }
         public void Play(string state, int layer, float time) { Play(state); }
-        public void SetTrigger(string name) { }
-        public void SetBool(string name, bool value) { }
     }
 
-    public class Animation : Behaviour
-    {
-        public bool Play() { return true; }
-        public bool Play(string name) { return true; }
-    }
-
-    public class ParticleSystem : Component
-    {
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
-    }
+    public class ParticleSystem : Component { }
 
     // sends nothing off this machine: a download finishes a frame later with a blank image
     public class WWW : CustomYieldInstruction, IDisposable
@@ -436,7 +319,6 @@ namespace UnityEngine
         public override bool keepWaiting { get { return !isDone; } }
         public string error { get { return null; } }
         public string text { get { return ""; } }
-        public byte[] bytes { get { return new byte[0]; } }
         public Texture2D texture { get { return new Texture2D { name = url }; } }
         public void Dispose() { }
     }
@@ -444,9 +326,7 @@ namespace UnityEngine
     // pings no outside address: it never answers
     public class Ping
     {
-        public readonly string ip;
-        public Ping(string address) { ip = address; }
+        public Ping(string address) { }
         public bool isDone { get { return false; } }
-        public int time { get { return -1; } }
     }
 }

@@ -339,14 +339,6 @@ namespace UnityEngine
         {
             timers.Add(new Timer { at = Time + Math.Max(0f, delay), repeat = repeat, owner = mb, method = method });
         }
-        internal static void CancelInvoke(MonoBehaviour mb, string method)
-        {
-            timers.RemoveAll(t => t.owner == (object)mb && (method == null || t.method == method));
-        }
-        internal static bool IsInvoking(MonoBehaviour mb, string method)
-        {
-            return timers.Any(t => t.owner == (object)mb && (method == null || t.method == method));
-        }
         static void RunTimers()
         {
             foreach (Timer t in timers.Where(x => x.at <= Time + 1e-4f).OrderBy(x => x.at).ToList())
@@ -364,7 +356,7 @@ namespace UnityEngine
         // ---- coroutines ----
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var co = new Coroutine { owner = owner, root = routine };
+            var co = new Coroutine { owner = owner };
             co.stack.Push(routine);
             coroutines.Add(co);
             Advance(co);
@@ -577,8 +569,6 @@ namespace UnityEngine
     public class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator root;
-        internal string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waiting;
         internal bool done;
@@ -601,12 +591,5 @@ namespace UnityEngine
         public object Current { get { return null; } }
         public bool MoveNext() { return keepWaiting; }
         public void Reset() { }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return !predicate(); } }
     }
 }

@@ -10,15 +10,14 @@ using System.Text.Json;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
-    public enum PurchaseProcessingResult { Complete, Pending }
+    public enum ProductType { Consumable }
+    public enum InitializationFailureReason { }
+    public enum PurchaseFailureReason { PaymentDeclined }
+    public enum PurchaseProcessingResult { Complete }
 
     public interface IStoreListener
     {
         void OnInitialized(IStoreController controller, IExtensionProvider extensions);
-        void OnInitializeFailed(InitializationFailureReason error);
         PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
         void OnPurchaseFailed(Product product, PurchaseFailureReason reason);
     }
@@ -27,15 +26,12 @@ namespace UnityEngine.Purchasing
 
     public class ProductDefinition
     {
-        public string id, storeSpecificId;
-        public ProductType type;
+        public string id;
     }
 
     public class ProductMetadata
     {
         public string localizedPriceString = "";
-        public decimal localizedPrice;
-        public string isoCurrencyCode = "";
     }
 
     public class Product
@@ -45,7 +41,6 @@ namespace UnityEngine.Purchasing
         public bool availableToPurchase = true;
         public string transactionID;
         public string receipt;
-        public bool hasReceipt { get { return receipt != null; } }
     }
 
     public class ProductCollection
@@ -64,7 +59,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
     }
 
     public interface IPurchasingModule { }
@@ -80,7 +74,7 @@ namespace UnityEngine.Purchasing
         public static ConfigurationBuilder Instance(IPurchasingModule module) { return new ConfigurationBuilder(); }
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            definitions.Add(new ProductDefinition { id = id, storeSpecificId = id, type = type });
+            definitions.Add(new ProductDefinition { id = id });
             return this;
         }
     }
@@ -110,7 +104,6 @@ namespace UnityEngine.Purchasing
             readonly ProductCollection collection = new ProductCollection();
             public Store(IStoreListener listener) { this.listener = listener; }
             public ProductCollection products { get { return collection; } }
-            public void InitiatePurchase(string productId) { InitiatePurchase(collection.WithID(productId)); }
             public void InitiatePurchase(Product product)
             {
                 if (approved == 0)
