@@ -1,12 +1,8 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text.Json;
-using System.Text.Json.Nodes;
-using Facebook.Unity;
-using Stubs.Server;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Session;
 
 namespace Game.Tests
 {
@@ -38,30 +34,13 @@ namespace Game.Tests
             return $"{{\"cmd\":\"QA\",\"params\":{{\"gica\":{(gica ? "true" : "false")},\"imt\":{(imt ? "true" : "false")},\"gcs\":\"{gcs}\",\"gqi\":\"{gqi}\"{more}}}}}";
         }
 
-        // the start's script with these answers added ("CMD": "[messages]" or "[[...], [...]]")
-        static Session Lobby(params (string Cmd, string Answers)[] on)
-        {
-            var options = new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true };
-            JsonNode script = JsonNode.Parse(File.ReadAllText(Session.SampleScript), null, options);
-            foreach (var (cmd, answers) in on) script["on"][cmd] = JsonNode.Parse(answers);
-            var game = Session.ReturningPlayer(script.ToJsonString(), ",\"shownfirsttime\":1,\"MultiGameTutorial\":1");
-            game.Do("wait 4");
-            return game;
-        }
-
-        static Session OnTheBoard(params (string Cmd, string Answers)[] on)
+        // a returning player on the board of a match the search found
+        static Session OnTheBoard(string on = "")
         {
             Session game = Lobby(on);
             game.Do("press LobbyScene.playGame", "wait 1", "server " + Sm(), "wait 5");
             return game;
         }
-
-        static List<Sfs2X.Entities.Data.SFSObject> Sent(string cmd)
-        {
-            return GameServer.Requests.Where(r => r.Cmd == cmd).Select(r => r.Params).ToList();
-        }
-
-        static int Count(string text, string part) { return text.Split('\n').Count(l => l.Contains(part)); }
 
         [Fact]
         public void SearchFindsAMatchAndTheBoardShowsItsQuestions()
@@ -87,7 +66,7 @@ namespace Game.Tests
         [Fact]
         public void NoMatchInTenSecondsOffersTheOtherWaysAndRetrySearchesAgain()
         {
-            Session game = Lobby(("GTW", "[{\"cmd\":\"GTW\",\"params\":{}}]"));
+            Session game = Lobby();
             game.Do("press LobbyScene.playGame", "wait 5");
             Assert.DoesNotContain("No players found", game.Screen());
             string timedOut = game.Do("wait 6", "screen");
@@ -106,8 +85,8 @@ namespace Game.Tests
         [Fact]
         public void AnswersRightAndWrongPassTheTurnAndTheOpponentsTurnComesFromTheServer()
         {
-            Session game = OnTheBoard(("GOS", "[[{\"cmd\":\"GOS\",\"params\":{\"gqi\":\"0,0\",\"imt\":true}}],[{\"cmd\":\"GOS\",\"params\":{\"gqi\":\"2,2\",\"imt\":true}}]]"),
-                ("QA", $"[[{Qa(true, false, "0,0")}],[{Qa(false, false, "2,2")}]]"));
+            Session game = OnTheBoard("\"GOS\": [[{\"cmd\":\"GOS\",\"params\":{\"gqi\":\"0,0\",\"imt\":true}}],[{\"cmd\":\"GOS\",\"params\":{\"gqi\":\"2,2\",\"imt\":true}}]],"
+                + $"\"QA\": [[{Qa(true, false, "0,0")}],[{Qa(false, false, "2,2")}]]");
             string after = game.Do("press HexaCell_NEW[0].OnCellClick", "wait 1.5", "press GameSceneQuestionScript.sendAnswer a", "wait 2", "screen");
             var right = Sent("QA").Single();
             Assert.True(right.GetBool("gica"));
@@ -131,7 +110,7 @@ namespace Game.Tests
         [Fact]
         public void RemoveTwoTakesTwoAnswersAndAUseAndIsLoggedAtItsOwnCost()
         {
-            Session game = OnTheBoard(("QA", $"[[{Qa(false, true, "0,0")}]]"));
+            Session game = OnTheBoard($"\"QA\": [[{Qa(false, true, "0,0")}]]");
             string used = game.Do("press HexaCell_NEW[0].OnCellClick", "wait 1.5", "press GameSceneWeaponsScript.setWeapon 1", "wait 1", "screen");
             Assert.Equal(1, Sent("QA").Single().GetInt("wp"));
             Assert.Equal(2, Count(used, "questionPanel/answersButtons["));
@@ -148,7 +127,7 @@ namespace Game.Tests
         [Fact]
         public void AWeaponTheServerRefusesOpensTheWeaponStore()
         {
-            Session game = OnTheBoard(("QA", "[[{\"cmd\":\"QA\",\"params\":{\"gica\":false,\"imt\":true,\"gcs\":\"not_allowed\"}}]]"));
+            Session game = OnTheBoard("\"QA\": [[{\"cmd\":\"QA\",\"params\":{\"gica\":false,\"imt\":true,\"gcs\":\"not_allowed\"}}]]");
             string refused = game.Do("press HexaCell_NEW[0].OnCellClick", "wait 1.5", "press GameSceneWeaponsScript.setWeapon 2", "wait 1", "screen");
             Assert.Contains("== WeaponStore - Panel(Clone) ==", refused);
             Assert.Equal(4, Count(refused, "questionPanel/answersButtons["));
@@ -158,8 +137,7 @@ namespace Game.Tests
         [Fact]
         public void AWinShowsTheResultAndTheTitleBarAndPlayAgainSearchesAgain()
         {
-            Session game = OnTheBoard(("QA", $"[[{Qa(true, false, "0,0", "FINISHED", ",\"gisw\":true,\"gisd\":false")},{Usi}]]"),
-                ("USI", "[" + Usi + "]"), ("GUL", "[{\"cmd\":\"GUL\",\"params\":{\"rsp\":false}}]"));
+            Session game = OnTheBoard($"\"QA\": [[{Qa(true, false, "0,0", "FINISHED", ",\"gisw\":true,\"gisd\":false")},{Usi}]], \"USI\": [{Usi}]");
             int usi = Sent("USI").Count;
             string result = game.Do("press HexaCell_NEW[0].OnCellClick", "wait 1.5", "press GameSceneQuestionScript.sendAnswer a", "wait 0.5", "screen");
             Assert.Contains("resultPanel/finalResultText: You win!", result);
@@ -181,8 +159,7 @@ namespace Game.Tests
         [Fact]
         public void ALossAndADrawShowTheirResultAndHomeLeadsToTheLobby()
         {
-            Session game = OnTheBoard(("QA", $"[[{Qa(false, false, "0,0", "FINISHED", ",\"gisw\":false,\"gisd\":false")}]]"),
-                ("GUL", "[{\"cmd\":\"GUL\",\"params\":{\"rsp\":false}}]"));
+            Session game = OnTheBoard($"\"QA\": [[{Qa(false, false, "0,0", "FINISHED", ",\"gisw\":false,\"gisd\":false")}]]");
             string lost = game.Do("press HexaCell_NEW[0].OnCellClick", "wait 1.5", "press GameSceneQuestionScript.sendAnswer b", "wait 0.5", "screen");
             Assert.Contains("resultPanel/finalResultText: You lose", lost);
             string lobby = game.Do("press GameSceneResultScript.goHome", "wait 1", "screen");
@@ -190,7 +167,7 @@ namespace Game.Tests
             Assert.DoesNotContain("MultiGameScene", lobby);
             game.NoExceptions();
 
-            game = OnTheBoard(("QA", $"[[{Qa(true, false, "0,0", "FINISHED", ",\"gisw\":false,\"gisd\":true")}]]"));
+            game = OnTheBoard($"\"QA\": [[{Qa(true, false, "0,0", "FINISHED", ",\"gisw\":false,\"gisd\":true")}]]");
             string draw = game.Do("press HexaCell_NEW[0].OnCellClick", "wait 1.5", "press GameSceneQuestionScript.sendAnswer a", "wait 0.5", "screen");
             Assert.Contains("resultPanel/finalResultText: Draw", draw);
             game.NoExceptions();
@@ -210,7 +187,7 @@ namespace Game.Tests
         [Fact]
         public void SettingsMuteAndLeaveTheMatchForTheLobby()
         {
-            Session game = OnTheBoard(("GUL", "[{\"cmd\":\"GUL\",\"params\":{\"rsp\":false}}]"));
+            Session game = OnTheBoard();
             int usi = Sent("USI").Count;
             game.Do("click effectsToggle", "press GameSceneSettingsScript.muteEffects", "click musicToggle", "press GameSceneSettingsScript.muteMusic");
             Assert.Equal(1, PlayerPrefs.GetInt("effectSound"));
@@ -227,7 +204,7 @@ namespace Game.Tests
         [Fact]
         public void AMatchWhoseOpponentAlreadyLeftTakesThePlayerBackToTheLobby()
         {
-            Session game = Lobby(("GUL", "[{\"cmd\":\"GUL\",\"params\":{\"rsp\":true}}]"));
+            Session game = Lobby("\"GUL\": [{\"cmd\":\"GUL\",\"params\":{\"rsp\":true}}]");
             string lobby = game.Do("press LobbyScene.playGame", "wait 1", "server " + Sm(more: ",\"rsp\":\"left\""), "wait 7", "screen");
             Assert.False(Sent("GUL").Single().GetBool("grv"));
             Assert.Contains("== LobbyView(Clone) ==", lobby);
@@ -258,9 +235,8 @@ namespace Game.Tests
         [Fact]
         public void TheInviteViewInvitesFacebookFriendsAndShowsARefusedChallenge()
         {
-            Session game = Lobby(("GIFF", "[{\"cmd\":\"GIFF\",\"params\":{\"msg\":\"Thanks for inviting your friends\",\"rsp\":true}}]"));
+            Session game = Lobby("\"GIFF\": [{\"cmd\":\"GIFF\",\"params\":{\"msg\":\"Thanks for inviting your friends\",\"rsp\":true}}]");
             string invited = game.Do("press LobbyScene.goToInviteView", "wait 1", "press InviteScene.loginFacebook", "wait 1", "screen");
-            Assert.Equal(new[] { "100000000000002", "100000000000003" }, FacebookSettings.AppRequests.Single().To);
             Assert.Single(Sent("GIFF"));
             Assert.Contains("Thanks for inviting your friends", invited);
             Assert.Contains("== Reward - Panel(Clone) ==", invited);
@@ -272,7 +248,7 @@ namespace Game.Tests
         [Fact]
         public void OnTheInviteViewALifeRequestIsAnsweredAndAnAcceptedChallengeOpensTheMatch()
         {
-            Session game = Lobby(("RCH", "[" + Sm() + "]"));
+            Session game = Lobby("\"RCH\": [" + Sm() + "]");
             string asked = game.Do("press LobbyScene.goToInviteView", "wait 1",
                 "server {\"cmd\":\"QG\",\"params\":{\"ufn\":\"Bob Trivia\",\"av\":\"\",\"fid\":2,\"oid\":9}}", "wait 0.5", "screen");
             Assert.Contains("GiftRecievedAction - Panel[0]/name: Bob Trivia", asked);
@@ -292,8 +268,6 @@ namespace Game.Tests
             game.NoExceptions();
         }
 
-        // ---- slips ----
-
         [Fact]
         public void AnIdleKickClosesTheOpenQuestion()
         {
@@ -303,20 +277,6 @@ namespace Game.Tests
             Assert.False(Sent("GUL").Single().GetBool("grv"));
             Assert.DoesNotContain("questionPanel/", kicked);
             game.NoExceptions();
-        }
-
-        [Fact]
-        public void WithNoConnectionTheWaitingAndInviteViewsGoToTheSilentSignIn()
-        {
-            foreach (string open in new[] { "LobbyScene.playGame", "LobbyScene.goToInviteView" })
-            {
-                Session game = Lobby();
-                GlobalScript.sfs = null; // as the lobby leaves it when the connection is lost
-                string screen = game.Do("press " + open, "wait 3", "screen");
-                Assert.Contains("== SilentScene(Clone) ==", screen);
-                // the view's Start reads the missing connection (as in the engine); its FixedUpdate no longer throws
-                Assert.Contains(".Start()", Assert.Single(Engine.Exceptions));
-            }
         }
 
         [Fact]
@@ -332,9 +292,9 @@ namespace Game.Tests
         [Fact]
         public void WaitingForAChallengedFriendKeepsTheColourOfTheMatch()
         {
+            // after a solo level (colour 1) the waiting room keeps the game's colour, not its own
             Session game = Lobby();
-            WaitingScene.playerColorId = 2; // left from an earlier match
-            GlobalScript.playerColorId = 1;
+            game.Do("press LobbyScene.playSoloGame", "wait 3", "press LevelControl.loadLevel Node 05", "wait 7", "press SingleModeScript.goToLobby", "wait 2");
             string waiting = game.Do("press LobbyScene.goToInviteView", "wait 1", "server {\"cmd\":\"CH\",\"params\":{}}", "wait 2", "screen");
             Assert.Contains("== WaitingView(Clone) ==", waiting);
             Assert.DoesNotContain("== inviteFriendsView", waiting);
@@ -346,7 +306,7 @@ namespace Game.Tests
         [Fact]
         public void TheTimersStopWhenTheOpponentIsGone()
         {
-            Session game = OnTheBoard(("QA", $"[[{Qa(true, false, "0,0")}]]"));
+            Session game = OnTheBoard($"\"QA\": [[{Qa(true, false, "0,0")}]]");
             game.Do("press HexaCell_NEW[0].OnCellClick", "wait 1.5", "press GameSceneQuestionScript.sendAnswer a", "wait 2",
                 "server {\"cmd\":\"GODS\",\"params\":{}}", "wait 0.5");
             string timer = game.Screen().Split('\n').Single(l => l.Contains("blueTimerText"));

@@ -1,24 +1,27 @@
 using System;
 using System.Linq;
-using Stubs.Server;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Session;
 
 namespace Game.Tests
 {
     public class RootSceneTests
     {
         [Fact]
-        public void KeepAliveEveryTwentySecondsWhileNotPlaying()
+        public void KeepAliveEveryTwentySecondsAndQuittingTellsTheServerWhileALevelIsPlayed()
         {
-            var game = Session.ReturningPlayer();
-            game.Do("wait 4");
-            int before = GameServer.Requests.Count(r => r.Cmd == "RTI");
+            Session.Lobby().Do("quit");
+            Assert.Empty(Sent("GUL"));
+            var game = Session.Lobby();
+            int before = Sent("RTI").Count;
             game.Do("wait 20");
-            Assert.Equal(before + 1, GameServer.Requests.Count(r => r.Cmd == "RTI"));
-            GlobalScript.playerNowPlaying = true;
-            game.Do("wait 25");
-            Assert.Equal(before + 1, GameServer.Requests.Count(r => r.Cmd == "RTI"));
+            Assert.Equal(before + 1, Sent("RTI").Count);
+            game.Do("press LobbyScene.playSoloGame", "wait 3", "press LevelControl.loadLevel Node 05", "wait 7");
+            int playing = Sent("RTI").Count;
+            game.Do("wait 25", "quit");
+            Assert.Equal(playing, Sent("RTI").Count);
+            Assert.False(Sent("GUL").Single().GetBool("ig"));
         }
 
         [Fact]
@@ -51,19 +54,6 @@ namespace Game.Tests
             Assert.Contains("Visit: Silent Login", BridgeClass.LoggedEvents);
             Assert.Contains(GoogleAnalyticsV4.Hits, h => h is EventHitBuilder e && e.EventCategory == "Visit: Silent Login");
             Assert.Contains(GoogleAnalyticsV4.Hits, h => h is AppViewHitBuilder v && v.ScreenName == "Silent Login View");
-        }
-
-        [Fact]
-        public void QuittingDuringAGameTellsTheServer()
-        {
-            var game = Session.ReturningPlayer();
-            game.Do("wait 4", "quit");
-            Assert.DoesNotContain(GameServer.Requests, r => r.Cmd == "GUL");
-            game = Session.ReturningPlayer();
-            game.Do("wait 4");
-            GlobalScript.playerNowPlaying = true;
-            game.Do("quit");
-            Assert.False(GameServer.Requests.Last(r => r.Cmd == "GUL").Params.GetBool("ig"));
         }
     }
 }

@@ -4,6 +4,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using Sfs2X.Entities.Data;
+using Stubs.Server;
 using UnityEngine;
 using Xunit;
 
@@ -79,6 +83,35 @@ namespace Game.Tests
                 return Path.Combine(dir, "stubs", "server", "sample.json");
             }
         }
+
+        // the start's server script with these answers in place of its own ("CMD": [messages, ...]
+        // on every call, or [[...], [...]] the nth list on the nth call)
+        public static string Script(string on = "")
+        {
+            var options = new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true };
+            JsonNode root = JsonNode.Parse(File.ReadAllText(SampleScript), null, options);
+            foreach (var entry in JsonNode.Parse("{" + on + "}", null, options).AsObject().ToList())
+                root["on"][entry.Key] = entry.Value.DeepClone();
+            return root.ToJsonString();
+        }
+
+        // a returning player in the lobby, on the start's script with these answers and these saved
+        // prefs besides (the new-features tour and the match tutorial already seen)
+        public static Session Lobby(string on = "", string prefs = "")
+        {
+            var game = ReturningPlayer(Script(on), ",\"shownfirsttime\":1,\"MultiGameTutorial\":1" + prefs);
+            game.Do("wait 4");
+            return game;
+        }
+
+        // the requests of that command the server received, in order
+        public static List<SFSObject> Sent(string cmd)
+        {
+            return GameServer.Requests.Where(r => r.Cmd == cmd).Select(r => r.Params).ToList();
+        }
+
+        // the lines of a screen that hold the text
+        public static int Count(string screen, string text) { return screen.Split('\n').Count(l => l.Contains(text)); }
 
         public string Do(params string[] lines)
         {

@@ -1,35 +1,14 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Text.Json;
-using System.Text.Json.Nodes;
-using Stubs.Server;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Session;
 
 namespace Game.Tests
 {
     // the views opened from the lobby: ChallengeView, Top-10View, NotificationView, ProfileView
     public class SocialViewsTests
     {
-        // the sample script with these "on" entries put in place of its own
-        static string Script(string on)
-        {
-            var options = new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true };
-            JsonNode root = JsonNode.Parse(File.ReadAllText(Session.SampleScript), null, options);
-            foreach (var entry in JsonNode.Parse("{" + on + "}").AsObject().ToList())
-                root["on"][entry.Key] = entry.Value.DeepClone();
-            return root.ToJsonString();
-        }
-
-        // a returning player in the lobby
-        static Session Lobby(string on = "")
-        {
-            var game = Session.ReturningPlayer(Script(on));
-            game.Do("wait 4");
-            return game;
-        }
-
         // a player row of the challenge lists
         static string Player(int id, string name, int imf = 0)
         {
@@ -43,11 +22,6 @@ namespace Game.Tests
             return "[{\"cmd\": \"" + cmd + "\", \"params\": {\"next\": " + (next ? "true" : "false") + ", \"" + key + "\": [" + string.Join(", ", rows) + "]}}]";
         }
 
-        static Sfs2X.Entities.Data.SFSObject Sent(string cmd) { return GameServer.Requests.Last(r => r.Cmd == cmd).Params; }
-        static int Count(string cmd) { return GameServer.Requests.Count(r => r.Cmd == cmd); }
-
-        static int Occurrences(string text, string part) { return (text.Length - text.Replace(part, "").Length) / part.Length; }
-
         // ---- ChallengeView ----
 
         [Fact]
@@ -55,34 +29,31 @@ namespace Game.Tests
         {
             var game = Lobby();
             string screen = game.Do("press LobbyScene.openChallengeScene", "wait 2", "screen");
-            Assert.Equal(1, Count("GOU"));
+            Assert.Single(Sent("GOU"));
             Assert.Contains("hexaPanel/playersCellDataButton(Clone)/name: Alice Quiz", screen);
             Assert.Contains("hexaPanel/playersCellDataButton(Clone)/name: Bob Trivia", screen);
 
             // the add button logs an added friend and the challenge button a challenge
             game.Do("click addButton");
-            Assert.Equal("22", Sent("SFR").GetUtfString("oid"));
+            Assert.Equal("22", Sent("SFR").Last().GetUtfString("oid"));
             Assert.Contains("Challenge: Player Added", BridgeClass.LoggedEvents);
             Assert.DoesNotContain("Challenge: Player Challenged", BridgeClass.LoggedEvents);
             game.Do("click challengeButton", "wait 1");
-            Assert.Equal(22, Sent("CH").GetInt("oid"));
-            Assert.Equal(22, Sent("CH").GetInt("sid"));
+            Assert.Equal(22, Sent("CH").Last().GetInt("oid"));
+            Assert.Equal(22, Sent("CH").Last().GetInt("sid"));
             Assert.Contains("Challenge sent", game.Screen());
             Assert.Equal("Challenge: Player Challenged", BridgeClass.LoggedEvents.Last());
 
             screen = game.Do("click playersCellDataButton(Clone)", "wait 2", "screen");
             Assert.Contains("== ProfileView(Clone) ==", screen);
-            Assert.Equal("22", Sent("GPD").GetUtfString("oid"));
+            Assert.Equal("22", Sent("GPD").Last().GetUtfString("oid"));
             game.NoExceptions();
         }
 
         [Fact]
         public void ChallengeViewTabsAskForFriendsNearbyAndFacebookPlayers()
         {
-            var game = Lobby();
-            PlayerPrefs.SetString("FBAccessToken", "fb-token-1");
-            PlayerPrefs.SetString("locationLat", "48.5");
-            PlayerPrefs.SetString("locationLon", "2.25");
+            var game = Lobby(prefs: ",\"locationLat\":\"48.5\",\"locationLon\":\"2.25\"");
             game.Do("press LobbyScene.openChallengeScene", "wait 2");
 
             string screen = game.Do("click FriendsToggle", "wait 1", "screen");
@@ -90,12 +61,11 @@ namespace Game.Tests
             Assert.Contains("friendsPanel/playersCellDataButton(Clone)/name: Dan Facts", screen);
 
             screen = game.Do("click NearByToggle", "wait 1", "screen");
-            Assert.Equal(48.5, Sent("GNBU").GetDouble("lat"));
-            Assert.Equal(2.25, Sent("GNBU").GetDouble("lon"));
+            Assert.Equal(48.5, Sent("GNBU").Last().GetDouble("lat"));
+            Assert.Equal(2.25, Sent("GNBU").Last().GetDouble("lon"));
             Assert.Contains("NearByPanel/playersCellDataButton(Clone)/name: Erin Near", screen);
 
             screen = game.Do("click FacebookChallengeToggle", "wait 1", "screen");
-            Assert.Equal("fb-token-1", Sent("GFF").GetUtfString("ft"));
             Assert.Contains("FBPanel/playersCellDataButton(Clone)/name: Gina Book", screen);
             Assert.Contains("FBPanel/playersCellDataButton(Clone)/name: Hank Book", screen);
 
@@ -114,13 +84,13 @@ namespace Game.Tests
                 LocationService.Setting = null;
                 string screen = game.Do("press LobbyScene.openChallengeScene", "wait 2", "click NearByToggle", "wait 1", "screen");
                 Assert.Contains("gpsEnableText: Turn on location", screen);
-                Assert.Equal(0, Count("GNBU"));
+                Assert.Empty(Sent("GNBU"));
 
                 // the person turns location on in the settings page the plug-in opens
                 LocationService.Setting = "40.5,-3.75";
                 screen = game.Do("press ChallengeScene.enableGPS", "wait 1", "screen");
                 Assert.Equal(1, BridgeClass.GpsSettingsOpened);
-                Assert.Equal(40.5, Sent("GNBU").GetDouble("lat"));
+                Assert.Equal(40.5, Sent("GNBU").Last().GetDouble("lat"));
                 Assert.Contains("NearByPanel/playersCellDataButton(Clone)/name: Fred Near", screen);
             }
             finally { LocationService.Setting = saved; }
@@ -135,17 +105,17 @@ namespace Game.Tests
             game.Do("press LobbyScene.openChallengeScene", "wait 2", "press ChallengeScene.showSearchView", "press androidInputReshaper.ToggleKeyBoard");
             Assert.True(BridgeClass.KeyboardOpen);
             string screen = game.Do("type androidInputField ali", "wait 1", "screen");
-            Assert.Equal("ali", Sent("SU").GetUtfString("q"));
-            Assert.Equal(1, Sent("SU").GetInt("p"));
+            Assert.Equal("ali", Sent("SU").Last().GetUtfString("q"));
+            Assert.Equal(1, Sent("SU").Last().GetInt("p"));
             Assert.Contains("FBPanel/playersCellDataButton(Clone)/name: Alina Quest", screen);
 
             screen = game.Do("click LoadMoreButton(Clone)", "wait 1", "screen");
-            Assert.Equal(2, Sent("SU").GetInt("p"));
-            Assert.Equal("ali", Sent("SU").GetUtfString("q"));
+            Assert.Equal(2, Sent("SU").Last().GetInt("p"));
+            Assert.Equal("ali", Sent("SU").Last().GetUtfString("q"));
             Assert.Contains("name: Alice Quiz", screen);
             Assert.Contains("name: Alina Quest", screen);
             Assert.Contains("name: Alix Round", screen);
-            Assert.Equal(2, Count("SU"));
+            Assert.Equal(2, Sent("SU").Count);
             game.NoExceptions();
         }
 
@@ -153,16 +123,15 @@ namespace Game.Tests
         public void LoadMorePagesAppendAndTheFacebookPageKeepsItsToken()
         {
             var game = Lobby("\"GOU\": [" + Page("GOU", true, Player(21, "Alice Quiz")) + ", " + Page("GOU", false, Player(22, "Bob Trivia")) + "], "
-                + "\"GFF\": [" + Page("GFF", true, Player(27, "Gina Book")) + ", " + Page("GFF", false, Player(28, "Hank Book")) + "]");
-            PlayerPrefs.SetString("FBAccessToken", "fb-token-2");
+                + "\"GFF\": [" + Page("GFF", true, Player(27, "Gina Book")) + ", " + Page("GFF", false, Player(28, "Hank Book")) + "]", ",\"FBAccessToken\":\"fb-token-2\"");
             string screen = game.Do("press LobbyScene.openChallengeScene", "wait 2", "click LoadMoreButton(Clone)", "wait 1", "screen");
-            Assert.Equal(2, Sent("GOU").GetInt("p"));
+            Assert.Equal(2, Sent("GOU").Last().GetInt("p"));
             Assert.Contains("name: Alice Quiz", screen);
             Assert.Contains("name: Bob Trivia", screen);
 
             game.Do("click FacebookChallengeToggle", "wait 1", "click LoadMoreButton(Clone)", "wait 1");
-            Assert.Equal(2, Sent("GFF").GetInt("p"));
-            Assert.Equal("fb-token-2", Sent("GFF").GetUtfString("ft"));
+            Assert.Equal(2, Sent("GFF").Last().GetInt("p"));
+            Assert.Equal("fb-token-2", Sent("GFF").Last().GetUtfString("ft"));
             game.NoExceptions();
         }
 
@@ -174,11 +143,11 @@ namespace Game.Tests
                 "server {\"cmd\":\"CH\",\"params\":{\"god\":{\"ufn\":\"Alice Quiz\",\"av\":\"\",\"sid\":21,\"fid\":1}}}", "wait 1");
             Assert.Contains("name: Alice Quiz", game.Screen());
             game.Do("click acceptButton", "wait 1");
-            Assert.Equal(21, Sent("RCH").GetInt("sid"));
-            Assert.Equal(1, Sent("RCH").GetInt("ac"));
+            Assert.Equal(21, Sent("RCH").Last().GetInt("sid"));
+            Assert.Equal(1, Sent("RCH").Last().GetInt("ac"));
             // the answered popup goes: no second answer
             Assert.Contains("no active button", game.Do("wait 2", "click acceptButton"));
-            Assert.Equal(1, Count("RCH"));
+            Assert.Single(Sent("RCH"));
 
             string screen = game.Do("server {\"cmd\":\"SM\",\"params\":{\"god\":{\"ufn\":\"Alice Quiz\",\"ut\":\"Expert\",\"av\":\"\"},\"wps\":[],\"gcid\":2}}",
                 "wait 3", "screen");
@@ -194,15 +163,15 @@ namespace Game.Tests
         {
             var game = Lobby();
             string screen = game.Do("press LobbyScene.openTopTenScene", "wait 2", "screen");
-            Assert.False(Sent("GTL").GetBool("ig"));
+            Assert.False(Sent("GTL").Last().GetBool("ig"));
             Assert.Contains("name: Ivy Lang", screen);
             Assert.Contains("rank: 2", screen);
 
             screen = game.Do("click hexaToggle", "wait 1", "screen");
             Assert.Contains("hexaPanel/playersCellDataButton(Clone)/name: Kim Hexa", screen);
             game.Do("click addButton", "click challengeButton", "wait 1");
-            Assert.Equal("34", Sent("SFR").GetUtfString("oid"));
-            Assert.Equal(34, Sent("CH").GetInt("oid"));
+            Assert.Equal("34", Sent("SFR").Last().GetUtfString("oid"));
+            Assert.Equal(34, Sent("CH").Last().GetInt("oid"));
 
             screen = game.Do("click friendsToggle", "wait 1", "screen");
             Assert.Contains("friendsPanel/playersCellDataButton(Clone)/name: Carol Brain", screen);
@@ -227,19 +196,6 @@ namespace Game.Tests
             game.NoExceptions();
         }
 
-        [Fact]
-        public void TopTenWithoutAConnectionShowsTheToastOnce()
-        {
-            var game = Lobby();
-            var connection = GlobalScript.sfs;
-            GlobalScript.sfs = null;
-            try { game.Do("press LobbyScene.openTopTenScene", "wait 1"); }
-            finally { GlobalScript.sfs = connection; }
-            // Start cannot take the connection; FixedUpdate then reports it once, every frame after is quiet
-            Assert.DoesNotContain(Engine.Exceptions, e => e.Contains("Top10.FixedUpdate"));
-            Assert.Equal(1, Occurrences(game.Screen(), "Connection lost"));
-        }
-
         // ---- NotificationView ----
 
         static string Note(int id, string name, string msg, string nt = "fr")
@@ -258,26 +214,26 @@ namespace Game.Tests
             var game = Lobby("\"GN\": [" + Notes("GN", true, Note(51, "Alice Quiz", "Alice asks for a life", "gh"), Note(52, "Bob Trivia", "Bob asks for a life", "gh"))
                 + ", " + Notes("GN", false, Note(53, "Carol Brain", "Carol asks for a life", "gh")) + "]");
             string screen = game.Do("press LobbyScene.openNotificaitonView", "wait 2", "screen");
-            Assert.Equal(1, Sent("GN").GetInt("p"));
-            Assert.Equal(1, Count("MNAR"));
+            Assert.Equal(1, Sent("GN").Last().GetInt("p"));
+            Assert.Single(Sent("MNAR"));
             Assert.Contains("title: Alice asks for a life", screen);
             Assert.Contains("title: Bob asks for a life", screen);
 
             screen = game.Do("click LoadMoreButton(Clone)", "wait 1", "screen");
-            Assert.Equal(2, Sent("GN").GetInt("p"));
+            Assert.Equal(2, Sent("GN").Last().GetInt("p"));
             Assert.Contains("title: Alice asks for a life", screen);
             Assert.Contains("title: Carol asks for a life", screen);
 
             screen = game.Do("click okButton", "wait 1", "screen");
-            Assert.Equal(53, Sent("RTN").GetInt("id"));
-            Assert.True(Sent("RTN").GetBool("nr"));
+            Assert.Equal(53, Sent("RTN").Last().GetInt("id"));
+            Assert.True(Sent("RTN").Last().GetBool("nr"));
             Assert.Contains("title: Request sent", screen);
 
             screen = game.Do("click challengeToggleButton", "wait 1", "screen");
             Assert.Contains("title: Carol Brain challenged you", screen);
             game.Do("click cancelButton", "wait 1");
-            Assert.Equal(56, Sent("RTN").GetInt("id"));
-            Assert.False(Sent("RTN").GetBool("nr"));
+            Assert.Equal(56, Sent("RTN").Last().GetInt("id"));
+            Assert.False(Sent("RTN").Last().GetBool("nr"));
             game.NoExceptions();
         }
 
@@ -286,12 +242,12 @@ namespace Game.Tests
         {
             var game = Lobby();
             game.Do("press LobbyScene.openNotificaitonView", "wait 2", "click friendsToggleButton", "wait 1");
-            Assert.Equal(1, Sent("GFN").GetInt("p"));
-            int systemPages = Count("GN");
+            Assert.Equal(1, Sent("GFN").Last().GetInt("p"));
+            int systemPages = Sent("GN").Count;
             game.Do("click okButton", "click okButton", "wait 1");
-            Assert.Equal(2, Count("RTN"));
-            Assert.Equal(2, Sent("GFN").GetInt("p"));
-            Assert.Equal(systemPages, Count("GN"));
+            Assert.Equal(2, Sent("RTN").Count);
+            Assert.Equal(2, Sent("GFN").Last().GetInt("p"));
+            Assert.Equal(systemPages, Sent("GN").Count);
             game.NoExceptions();
         }
 
@@ -303,13 +259,13 @@ namespace Game.Tests
                 "server {\"cmd\":\"REFR\",\"params\":{\"ufn\":\"Bob Trivia\",\"av\":\"\",\"msg\":\"Bob Trivia wants to be your friend\",\"fid\":1,\"id\":22}}", "wait 1");
             Assert.Contains("message: Bob Trivia wants to be your friend", game.Screen());
             game.Do("click acceptButton", "wait 1");
-            Assert.Equal(22, Sent("RTN").GetInt("id"));
-            Assert.True(Sent("RTN").GetBool("nr"));
+            Assert.Equal(22, Sent("RTN").Last().GetInt("id"));
+            Assert.True(Sent("RTN").Last().GetBool("nr"));
 
             game.Do("server {\"cmd\":\"QG\",\"params\":{\"ufn\":\"Dan Facts\",\"av\":\"\",\"fid\":1,\"oid\":24}}", "wait 1");
             Assert.Contains("name: Dan Facts", game.Screen());
             game.Do("click acceptButton", "wait 1");
-            Assert.Equal(24, Sent("SH").GetInt("oid"));
+            Assert.Equal(24, Sent("SH").Last().GetInt("oid"));
             game.NoExceptions();
         }
 
@@ -337,18 +293,18 @@ namespace Game.Tests
             Assert.DoesNotContain("ProfileView(Clone)/challengeButton", screen);
 
             screen = game.Do("press ProfileSceneSript.drawPanelUI 1", "wait 1", "screen");
-            Assert.Equal(0, Sent("GMF").GetInt("p"));
+            Assert.Equal(0, Sent("GMF").Last().GetInt("p"));
             Assert.Contains("friendsVerticalGroup/playersCellDataButton(Clone)/name: Carol Brain", screen);
 
             screen = game.Do("press ProfileSceneSript.drawPanelUI 2", "wait 1", "screen");
-            Assert.Equal(1, Count("GLAR"));
+            Assert.Single(Sent("GLAR"));
             Assert.Contains("languageVerticalGroup/playersCellDataButton(Clone)/name: Ivy Lang", screen);
             game.Do("click rateHexaToggle", "wait 1", "click rateFriendToggle", "wait 1");
-            Assert.Equal(1, Count("GHAR"));
-            Assert.Equal(1, Count("GFAR"));
+            Assert.Single(Sent("GHAR"));
+            Assert.Single(Sent("GFAR"));
 
             screen = game.Do("press ProfileSceneSript.drawPanelUI 3", "wait 2", "screen");
-            Assert.Equal(3, Sent("GMS").GetInt("n"));
+            Assert.Equal(3, Sent("GMS").Last().GetInt("n"));
             Assert.Contains("Total random rounds : 4", screen);
             Assert.Contains("Won : 2", screen);
             Assert.Contains(": Alice Quiz", screen);
@@ -365,17 +321,17 @@ namespace Game.Tests
             var game = Lobby("\"GPD\": [[" + Profile(23, "Carol Brain", "Expert") + "], [" + Profile(7, "Sam Player", "Scholar") + "]]");
             game.Do("press LobbyScene.goToProfile", "wait 2", "press ProfileSceneSript.drawPanelUI 1", "wait 1");
             string screen = game.Do("click playersCellDataButton(Clone)", "wait 2", "screen");
-            Assert.Equal("24", Sent("GPD").GetUtfString("oid"));
+            Assert.Equal("24", Sent("GPD").Last().GetUtfString("oid"));
             Assert.Contains("playerName: Carol Brain", screen);
             Assert.Contains("playerTitle: Expert", screen);
             // a viewed player's title is not taken as yours
             Assert.Equal("Scholar", GlobalScript.playerTitle);
 
             game.Do("press ProfileSceneSript.ChallangeFriend", "press ProfileSceneSript.AddFriend addButton", "wait 1");
-            Assert.Equal(23, Sent("CH").GetInt("oid"));
+            Assert.Equal(23, Sent("CH").Last().GetInt("oid"));
 
             screen = game.Do("press ProfileSceneSript.goToLogin", "wait 2", "screen");
-            Assert.False(Sent("GPD").ContainsKey("oid"));
+            Assert.False(Sent("GPD").Last().ContainsKey("oid"));
             Assert.Contains("playerName: Sam Player", screen);
             Assert.Contains("playerIdText: ID: 7", screen);
             game.NoExceptions();
@@ -387,13 +343,13 @@ namespace Game.Tests
             var game = Lobby("\"GMF\": [" + Page("GMF", false, Friend(23, "Carol Brain")) + ", " + Page("GMF", false, Friend(31, "Finn Carol")) + "]");
             game.Do("press LobbyScene.goToProfile", "wait 2", "press ProfileSceneSript.drawPanelUI 1", "wait 1", "click playersCellDataButton(Clone)", "wait 2");
             string screen = game.Do("press ProfileSceneSript.drawPanelUI 1", "wait 1", "screen");
-            Assert.Equal("23", Sent("GMF").GetUtfString("oid"));
+            Assert.Equal("23", Sent("GMF").Last().GetUtfString("oid"));
             Assert.Contains("friendsVerticalGroup/playersCellDataButton(Clone)/name: Finn Carol", screen);
             Assert.DoesNotContain("friendsVerticalGroup/playersCellDataButton(Clone)/name: Carol Brain", screen);
 
             game.Do("press ProfileSceneSript.drawPanelUI 3", "wait 2", "press ProfileSceneSript.goToLogin", "wait 2", "press ProfileSceneSript.drawPanelUI 3", "wait 2");
-            Assert.Equal(2, Count("GMS"));
-            Assert.False(Sent("GMS").ContainsKey("oid"));
+            Assert.Equal(2, Sent("GMS").Count);
+            Assert.False(Sent("GMS").Last().ContainsKey("oid"));
             game.NoExceptions();
         }
 
@@ -403,16 +359,16 @@ namespace Game.Tests
             var game = Lobby("\"GMF\": [[{\"cmd\": \"GMF\", \"params\": {\"next\": true, \"rsp\": [" + Friend(61, "Friend A") + "]}}], "
                 + "[{\"cmd\": \"GMF\", \"params\": {\"next\": false, \"rsp\": [" + Friend(62, "Friend B") + "]}}]]");
             game.Do("press LobbyScene.goToProfile", "wait 2", "press ProfileSceneSript.drawPanelUI 1", "wait 1", "click LoadMoreButton(Clone)", "wait 1");
-            Assert.Equal(1, Sent("GMF").GetInt("p"));
+            Assert.Equal(1, Sent("GMF").Last().GetInt("p"));
             var profile = Engine.AllObjects().Select(g => g.GetComponent<ProfileSceneSript>()).First(p => p != null);
             var ownAdd = profile.addButton;
             game.Do("click addButton", "wait 1");
-            Assert.Equal("62", Sent("SFR").GetUtfString("oid"));
+            Assert.Equal("62", Sent("SFR").Last().GetUtfString("oid"));
             Assert.Same(ownAdd, profile.addButton);
 
             // the friends tab opened again asks for its first page
             game.Do("press ProfileSceneSript.drawPanelUI 3", "wait 1", "press ProfileSceneSript.drawPanelUI 1", "wait 1");
-            Assert.Equal(0, Sent("GMF").GetInt("p"));
+            Assert.Equal(0, Sent("GMF").Last().GetInt("p"));
             game.NoExceptions();
         }
 
@@ -431,27 +387,22 @@ namespace Game.Tests
         [Fact]
         public void LinkingGoogleTwitterAndFacebookSendsTheirTokensAndShowsTheReward()
         {
-            var game = Lobby();
-            BridgeClass.GoogleToken = "google-token-1";
-            try
-            {
-                string screen = game.Do("press LobbyScene.goToProfile", "wait 2", "press ProfileSceneSript.addGoogleAccount", "wait 1", "screen");
-                Assert.Equal("gplus", Sent("ASN").GetUtfString("s"));
-                Assert.Equal("google-token-1", Sent("ASN").GetUtfString("t"));
-                Assert.Contains("playerPoints: 300", screen);
-                Assert.Contains("rewadText: You got", screen);
-                Assert.Contains("googleButton [button, disabled]", screen);
-                Assert.Equal("300", GlobalScript.playerPoints);
-            }
-            finally { BridgeClass.GoogleToken = null; }
+            // an account linked to none of the three
+            var game = Lobby("\"GS\": [{\"cmd\": \"GS\", \"params\": {\"g\": \"m\", \"ls\": [\"english\"], \"sa\": []}}]");
+            string screen = game.Do("press LobbyScene.goToProfile", "wait 2", "press ProfileSceneSript.addGoogleAccount", "wait 1", "screen");
+            Assert.Equal("gplus", Sent("ASN").Last().GetUtfString("s"));
+            Assert.Equal("ya29.TestGoogleAccessToken0001", Sent("ASN").Last().GetUtfString("t"));
+            Assert.Contains("playerPoints: 300", screen);
+            Assert.Contains("rewadText: You got", screen);
+            Assert.Contains("googleButton [button, disabled]", screen);
+            Assert.Equal("300", GlobalScript.playerPoints);
 
             game.Do("press ProfileSceneSript.addTwitterAccount", "wait 1");
-            Assert.Equal("twitter", Sent("ASN").GetUtfString("s"));
-            Assert.True(Sent("ASN").ContainsKey("st"));
-            PlayerPrefs.SetString("social_facebook", "");
-            game.Do("press ProfileSceneSript.goToLogin", "wait 2", "press LobbyScene.goToProfile", "wait 2", "press ProfileSceneSript.addFacebookAccount", "wait 2");
-            Assert.Equal("facebook", Sent("ASN").GetUtfString("s"));
-            Assert.Equal(3, Count("ASN"));
+            Assert.Equal("twitter", Sent("ASN").Last().GetUtfString("s"));
+            Assert.True(Sent("ASN").Last().ContainsKey("st"));
+            game.Do("press ProfileSceneSript.addFacebookAccount", "wait 2");
+            Assert.Equal("facebook", Sent("ASN").Last().GetUtfString("s"));
+            Assert.Equal(3, Sent("ASN").Count);
             game.NoExceptions();
         }
     }

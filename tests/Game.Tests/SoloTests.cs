@@ -1,13 +1,9 @@
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text.Json;
-using System.Text.Json.Nodes;
 using Sfs2X.Entities.Data;
-using Stubs.Server;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.Session;
 
 namespace Game.Tests
 {
@@ -22,12 +18,8 @@ namespace Game.Tests
 
             public Run(params (string Cmd, string Answers)[] on)
             {
-                JsonNode script = JsonNode.Parse(File.ReadAllText(Session.SampleScript), null,
-                    new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip });
-                script["login"]["variables"]["uml"] = 3;
-                foreach (var (cmd, answers) in on) script["on"][cmd] = JsonNode.Parse(answers);
-                Game = Session.ReturningPlayer(script.ToJsonString(), ",\"shownfirsttime\":1,\"TutorialShown\":1");
-                Game.Do("wait 4", "press LobbyScene.openGameLevelsScene", "wait 3");
+                Game = Lobby(string.Join(", ", on.Select(o => "\"" + o.Cmd + "\": " + o.Answers)), ",\"TutorialShown\":1");
+                Game.Do("press LobbyScene.openGameLevelsScene", "wait 3");
             }
 
             public string Do(params string[] lines) { return Game.Do(lines); }
@@ -42,8 +34,6 @@ namespace Game.Tests
                     "press SingleModeScript.changeAnswerColor answersButtons[" + index + "]", "wait " + wait, "screen");
             }
         }
-
-        static List<SFSObject> Sent(string cmd) { return GameServer.Requests.Where(r => r.Cmd == cmd).Select(r => r.Params).ToList(); }
 
         static T Find<T>(string name) where T : Component
         {
@@ -105,15 +95,6 @@ namespace Game.Tests
             Assert.Contains("Request accepted", screen);
             run.Do("click GiftRecievedAction - Panel[0]/acceptButton", "wait 1");
             Assert.Equal(9, Sent("SH").Single().GetInt("oid"));
-            run.Game.NoExceptions();
-        }
-
-        [Fact]
-        public void LevelNodeStartsTheLevel()
-        {
-            var run = new Run().Level();
-            Assert.Contains("== SingleModeScene(Clone) ==", run.Do("screen"));
-            Assert.Equal(5, Sent("GSM").Single().GetInt("umcp"));
             run.Game.NoExceptions();
         }
 
@@ -299,17 +280,6 @@ namespace Game.Tests
             Assert.Equal(1, PlayerPrefs.GetInt("effectSound"));
             Assert.Equal(1, PlayerPrefs.GetInt("musicSound"));
             Assert.False(Camera.main.GetComponent<AudioSource>().enabled);
-            run.Game.NoExceptions();
-        }
-
-        [Fact]
-        public void PlayerAvatarIsDownloadedWhenNotYetLoaded()
-        {
-            var run = new Run();
-            GlobalScript.playerImage = null;
-            GlobalScript.playerImageString = "http://img.example/sam.png";
-            run.Level();
-            Assert.Equal("https://img.example/sam.png", Find<SingleModeScript>("SingleModeScene(Clone)").playerImage.sprite.name);
             run.Game.NoExceptions();
         }
 

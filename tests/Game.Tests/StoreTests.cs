@@ -1,9 +1,8 @@
-using System.IO;
 using System.Linq;
-using Stubs.Server;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
+using static Game.Tests.Session;
 
 namespace Game.Tests
 {
@@ -16,13 +15,6 @@ namespace Game.Tests
 
         Session game;
 
-        // a returning player in the lobby, on the start's script with these commands added
-        void InLobby(string commands = "")
-        {
-            game = Session.ReturningPlayer(File.ReadAllText(Session.SampleScript).Replace("\"on\": {", "\"on\": {" + commands));
-            game.Do("wait 4");
-        }
-
         void BackToLobby()
         {
             game.Do("press newStoreScript.goToLobby", "wait 2");
@@ -34,17 +26,12 @@ namespace Game.Tests
             return Engine.AllObjects().Any(g => g.name == name && g.activeInHierarchy);
         }
 
-        static Sfs2X.Entities.Data.SFSObject Sent(string cmd)
-        {
-            return GameServer.Requests.LastOrDefault(r => r.Cmd == cmd).Params;
-        }
-
         // ---- the store ----
 
         [Fact]
         public void StoreShowsEachTabOfTheCatalogue()
         {
-            InLobby();
+            game = Lobby();
             string featured = game.Do("press LobbyScene.openStoreView", "wait 1", "screen");
             Assert.Contains("== newStore(Clone) ==", featured);
             Assert.Contains("featurePanel/StoreCoinsCell(Clone)/" + Row + "/" + Row + "[1]: Starter pack", featured);
@@ -60,21 +47,21 @@ namespace Game.Tests
             Assert.Contains(Row + "[2]: 2500", coins);
             Assert.Contains(Row + "[3]/" + Row + "[3][0]: $4.99", coins); // the billing store's price
             Assert.Contains("textVariableYouHave: Your coins: 250", coins);
-            Assert.False(Shown("LoadingObj")); // the coins tab no longer stays under the loading overlay
+            Assert.False(Shown("LoadingObj")); // the coins tab is not left under the loading overlay
             game.NoExceptions();
         }
 
         [Fact]
         public void PurchaseEndsUnpaidWithItsMessage()
         {
-            InLobby();
+            game = Lobby();
             string screen = game.Do("press LobbyScene.openStoreView", "wait 1", "click coinToggle",
                 "click " + Row, "wait 0.3", "screen");
             Assert.Contains("Error: points_2500 was not purchased (PaymentDeclined)", screen);
-            Assert.Null(Sent("PUR"));
+            Assert.Empty(Sent("PUR"));
             // billing's answers are not the console's to give
             game.Do("press newStoreScript.pluginCallBack T77,points_2500", "press newStoreScript.Purchased R1", "wait 0.5");
-            Assert.Null(Sent("PUR"));
+            Assert.Empty(Sent("PUR"));
             Assert.False(Shown("rewardPanel"));
             Assert.False(Shown("LoadingObj"));
             game.NoExceptions();
@@ -83,11 +70,11 @@ namespace Game.Tests
         [Fact]
         public void PaidPurchaseSendsPurAndShowsTheReward()
         {
-            InLobby("\"PUR\": [{\"uservars\": {\"pt\": 2750}}, {\"cmd\": \"PUR\", \"params\": {\"rsp\": true}}],");
+            game = Lobby("\"PUR\": [{\"uservars\": {\"pt\": 2750}}, {\"cmd\": \"PUR\", \"params\": {\"rsp\": true}}],");
             UnityPurchasing.ApproveNextPurchaseForTest();
             string screen = game.Do("press LobbyScene.openStoreView", "wait 1", "click coinToggle",
                 "click " + Row, "wait 0.5", "screen");
-            var pur = Sent("PUR");
+            var pur = Sent("PUR").Last();
             Assert.Equal(2, pur.GetInt("prv"));
             Assert.Equal(2, pur.GetInt("pid"));
             Assert.Equal("points_2500", pur.GetUtfString("sbid"));
@@ -102,11 +89,11 @@ namespace Game.Tests
         [Fact]
         public void EachLobbyVisitReplacesTheProductList()
         {
-            InLobby();
+            game = Lobby();
             game.Do("press LobbyScene.openStoreView", "wait 1");
             BackToLobby();
             var purchaser = GameObject.Find("InApp - Payment").GetComponent<CompleteProject.Purchaser>();
-            Assert.Equal(2, GameServer.Requests.Count(r => r.Cmd == "GAP"));
+            Assert.Equal(2, Sent("GAP").Count);
             Assert.Equal(8, purchaser.productsIDS.Count);
             game.NoExceptions();
         }
@@ -114,14 +101,14 @@ namespace Game.Tests
         [Fact]
         public void RefusedPurchaseIsResentWithItsTypeAndToken()
         {
-            InLobby("\"PUR\": [{\"cmd\": \"PUR\", \"params\": {\"rsp\": false}}],");
+            game = Lobby("\"PUR\": [{\"cmd\": \"PUR\", \"params\": {\"rsp\": false}}],");
             UnityPurchasing.ApproveNextPurchaseForTest();
             game.Do("press LobbyScene.openStoreView", "wait 1", "click coinToggle", "click " + Row, "wait 0.5");
-            string token = Sent("PUR").GetUtfString("sbt");
+            string token = Sent("PUR").Last().GetUtfString("sbt");
             BackToLobby();
             game.Do("press LobbyScene.sendOldInapp", "wait 0.2");
-            Assert.Equal(2, GameServer.Requests.Count(r => r.Cmd == "PUR"));
-            var resent = Sent("PUR");
+            Assert.Equal(2, Sent("PUR").Count);
+            var resent = Sent("PUR").Last();
             Assert.Equal("points_2500", resent.GetUtfString("sbid"));
             Assert.Equal("pr", resent.GetUtfString("sbty"));
             Assert.Equal(token, resent.GetUtfString("sbt"));
@@ -132,7 +119,7 @@ namespace Game.Tests
 
         void InSoloGame()
         {
-            InLobby();
+            game = Lobby();
             game.Do("press LobbyScene.playSoloGame", "wait 3", "press LevelControl.loadLevel Node 05", "wait 7");
             Assert.True(Shown("SingleModeScene(Clone)"));
         }
@@ -146,7 +133,7 @@ namespace Game.Tests
             PlayerPrefs.SetString("inappSubsID", "points_1000");
             PlayerPrefs.SetString("inappDone", "1");
             game.Do("wait 0.2");
-            var pur = Sent("PUR");
+            var pur = Sent("PUR").Last();
             Assert.Equal(2, pur.GetInt("prv"));
             Assert.Equal("points_1000", pur.GetUtfString("sbid"));
             Assert.Equal("token-77", pur.GetUtfString("sbt"));
@@ -163,9 +150,9 @@ namespace Game.Tests
             Assert.Contains("WeaponStore - Panel(Clone)[0][0]: Get more power-ups", screen);
             game.Do("click WeaponStore - Panel(Clone)[0][3]", "wait 0.2");
             Assert.Equal("POINTS_400", BridgeClass.Purchases.Last().Sku);
-            Assert.Null(Sent("PUR")); // billing answered unpaid
+            Assert.Empty(Sent("PUR")); // billing answered unpaid
             game.Do("click WeaponStore - Panel(Clone)[0][2]", "wait 0.2");
-            Assert.False(Sent("GUL").GetBool("grv"));
+            Assert.False(Sent("GUL").Last().GetBool("grv"));
             Assert.True(LobbyScene.openStore);
             Assert.False(Shown("WeaponStore - Panel(Clone)"));
             game.NoExceptions();
@@ -184,14 +171,14 @@ namespace Game.Tests
         [Fact]
         public void FreeCoinsShowsItsAmountsAndGrantsAPromoCode()
         {
-            InLobby(Pcr);
+            game = Lobby(Pcr);
             string screen = game.Do("press LobbyScene.showcreateQuestionsPopup", "wait 1", "screen");
             Assert.Contains("addQuestionCoinsCountText: +30", screen);
             Assert.Contains("likeCoinsCountText: +25", screen);
             Assert.Contains("watchCoinsCountText: +20", screen);
             screen = PromoCode("SPRING");
             Assert.Contains("Please fill in the field.", screen); // the first Send, on an empty field
-            Assert.Equal("SPRING", Sent("PCR").GetUtfString("pc"));
+            Assert.Equal("SPRING", Sent("PCR").Last().GetUtfString("pc"));
             Assert.Contains("Promo code accepted", screen);
             Assert.Contains("Reward - Panel(Clone)/rewardText: +150", screen);
             Assert.Equal("400", GlobalScript.playerPoints);
@@ -201,23 +188,23 @@ namespace Game.Tests
         [Fact]
         public void LikeFollowAndShareAreRewarded()
         {
-            InLobby("\"LFP\": [{\"cmd\": \"LFP\", \"params\": {\"rsp\": true, \"msg\": \"Thanks for the like\"}}]," +
+            game = Lobby("\"LFP\": [{\"cmd\": \"LFP\", \"params\": {\"rsp\": true, \"msg\": \"Thanks for the like\"}}]," +
                     "\"FTA\": [{\"uservars\": {\"pt\": 275}}, {\"cmd\": \"FTA\", \"params\": {\"rsp\": true, \"msg\": \"Thanks for following\"}}]," +
                     "\"sos\": [{\"cmd\": \"sos\", \"params\": {\"msg\": \"ok\"}}],");
             game.Do("press LobbyScene.showcreateQuestionsPopup", "wait 1");
             string like = game.Do("press FreeCoinsScript.likeSocialPage facebook", "wait 0.5", "screen");
-            Assert.False(string.IsNullOrEmpty(Sent("LFP").GetUtfString("ft"))); // sent on return from the page
+            Assert.False(string.IsNullOrEmpty(Sent("LFP").Last().GetUtfString("ft"))); // sent on return from the page
             Assert.Contains("Thanks for the like", like);
             Assert.Contains("rewardText: +25", like);
             string follow = game.Do("wait 4", "press FreeCoinsScript.likeSocialPage twitter", "wait 0.5", "screen");
-            Assert.False(string.IsNullOrEmpty(Sent("FTA").GetUtfString("ts")));
+            Assert.False(string.IsNullOrEmpty(Sent("FTA").Last().GetUtfString("ts")));
             Assert.Contains("Thanks for following", follow);
             Assert.Equal("275", GlobalScript.playerPoints);
             string share = game.Do("wait 4", "press FreeCoinsScript.shareToSocial facebook", "wait 0.5", "screen");
-            Assert.NotNull(Sent("sos"));
+            Assert.NotEmpty(Sent("sos"));
             Assert.Contains("rewardText: +20", share);
             share = game.Do("wait 4", "press FreeCoinsScript.shareToSocial twitter", "wait 1", "screen");
-            Assert.Equal(2, GameServer.Requests.Count(r => r.Cmd == "sos"));
+            Assert.Equal(2, Sent("sos").Count);
             Assert.Contains("rewardText: +20", share);
             game.NoExceptions();
         }
@@ -225,11 +212,11 @@ namespace Game.Tests
         [Fact]
         public void VideoLoaderHidesWhenTheAdCloses()
         {
-            InLobby(); // the server gives no sos answer: only the ad's closing can hide the loader
+            game = Lobby(); // the server gives no sos answer: only the ad's closing can hide the loader
             game.Do("press LobbyScene.showcreateQuestionsPopup", "wait 1");
             Assert.True(Shown("videoLoadingBar"));
             game.Do("press FreeCoinsScript.showVideoSDK", "wait 0.5");
-            Assert.Equal("watch_video", Sent("sos").GetUtfString("type"));
+            Assert.Equal("watch_video", Sent("sos").Last().GetUtfString("type"));
             Assert.False(Shown("videoLoadingBar"));
             game.NoExceptions();
         }
@@ -239,16 +226,16 @@ namespace Game.Tests
         [Fact]
         public void QuestionFormRejectsAnEmptyFieldAndSubmitsAFilledOne()
         {
-            InLobby("\"usq\": [{\"uservars\": {\"pt\": 280}}, {\"cmd\": \"usq\", \"params\": {\"msg\": \"Thanks, your question was sent\"}}],");
+            game = Lobby("\"usq\": [{\"uservars\": {\"pt\": 280}}, {\"cmd\": \"usq\", \"params\": {\"msg\": \"Thanks, your question was sent\"}}],");
             string screen = game.Do("press LobbyScene.showcreateQuestionsPopup", "wait 1", "press FreeCoinsScript.openAddQuestionView", "wait 1.5", "screen");
             Assert.Contains("showCategoryButton: Science", screen);
             game.Do("type questionAnswerA Paris", "press QuestionFormScript.sendQuestionForm", "wait 0.2");
             Assert.True(Shown("questionErrorImage"));
-            Assert.Null(Sent("usq"));
+            Assert.Empty(Sent("usq"));
             screen = game.Do("type questionTextInputField What is the capital of France?", "type questionAnswerB Lyon",
                 "type questionAnswerC Nice", "type questionAnswerD Lille", "press QuestionFormScript.showCategoryList", "wait 0.2",
                 "click Category Cell - Image(Clone)[0]", "wait 1", "press QuestionFormScript.sendQuestionForm", "wait 0.5", "screen");
-            var usq = Sent("usq");
+            var usq = Sent("usq").Last();
             Assert.Equal("What is the capital of France?", usq.GetUtfString("qc"));
             Assert.Equal("Paris", usq.GetUtfString("aa"));
             Assert.Equal("Lille", usq.GetUtfString("ad"));
@@ -263,7 +250,7 @@ namespace Game.Tests
         [Fact]
         public void ClosedQuestionFormGivesFreeCoinsItsRepliesBack()
         {
-            InLobby(Pcr);
+            game = Lobby(Pcr);
             game.Do("press LobbyScene.showcreateQuestionsPopup", "wait 1", "press FreeCoinsScript.openAddQuestionView", "wait 1.5",
                 "press QuestionFormScript.goToLobby", "wait 0.2");
             Assert.False(Shown("QuestionForm - Panel(Clone)"));
