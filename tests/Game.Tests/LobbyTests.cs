@@ -206,9 +206,9 @@ namespace Game.Tests
             Assert.Contains("/rewardText: +50", screen);
             Assert.Equal("1250", GlobalScript.playerScore);
             // hearts: new minus old, and the title bar shows the new count
-            screen = game.Do(@"server {""uservars"": {""usl"": 5}}", "wait 0.5", "screen");
-            Assert.Contains("/rewardText: +5", screen);
-            Assert.Contains("/titleBar/Lives: 5", screen);
+            screen = game.Do(@"server {""uservars"": {""usl"": 3}}", "wait 0.5", "screen");
+            Assert.Contains("/rewardText: +3", screen);
+            Assert.Contains("/titleBar/Lives: 3", screen);
             game.NoExceptions();
         }
 
