@@ -53,7 +53,6 @@ namespace Facebook.Unity
     /// <summary>One answer of the stand-in; it is every kind of result src reads.</summary>
     internal sealed class FacebookResult : ILoginResult, IGraphResult, IShareResult, IAppRequestResult
     {
-        public string RequestID { get; set; }
         public IEnumerable<string> To { get; set; }
         public string Error { get; set; }
         public string RawResult { get; set; }
@@ -94,9 +93,6 @@ namespace Facebook.Unity
 
         /// <summary>Every link shared, in order.</summary>
         public static readonly List<SharedLink> Shares = new List<SharedLink>();
-
-        /// <summary>Every app request (invite) sent, in order.</summary>
-        public static readonly List<IAppRequestResult> AppRequests = new List<IAppRequestResult>();
     }
 
     public sealed class SharedLink
@@ -189,9 +185,8 @@ namespace Facebook.Unity
                 }
                 var ids = (to ?? FacebookSettings.Account.Friends.Select(f => f["id"].ToString()))
                     .Except(excludeIds ?? Enumerable.Empty<string>()).Take(maxRecipients ?? int.MaxValue).ToList();
-                var result = new FacebookResult { RequestID = "req_" + (FacebookSettings.AppRequests.Count + 1), To = ids };
-                result.RawResult = JsonSerializer.Serialize(new Dictionary<string, object> { ["request"] = result.RequestID, ["to"] = ids });
-                FacebookSettings.AppRequests.Add(result);
+                var result = new FacebookResult { To = ids };
+                result.RawResult = JsonSerializer.Serialize(new Dictionary<string, object> { ["to"] = ids });
                 callback?.Invoke(result);
             });
         }

@@ -158,14 +158,11 @@ public static class BridgeClass
 
     // ---- Google sign-in ----
 
-    /// <summary>The token of the device's Google account: set here, else $GAME_GOOGLE_TOKEN, else
-    /// the test account's.</summary>
-    public static string GoogleToken;
-
-    /// <summary>Signs in with Google: answers receiveGooglePlusAccessToken(token) to the object.</summary>
+    /// <summary>Signs in with Google: answers receiveGooglePlusAccessToken(token) to the object, the
+    /// token of the device's Google account ($GAME_GOOGLE_TOKEN, else the test account's).</summary>
     public static void GooglePlusLogin(string objectName)
     {
-        Answer(objectName, "receiveGooglePlusAccessToken", GoogleToken ?? Environment.GetEnvironmentVariable("GAME_GOOGLE_TOKEN") ?? "ya29.TestGoogleAccessToken0001");
+        Answer(objectName, "receiveGooglePlusAccessToken", Environment.GetEnvironmentVariable("GAME_GOOGLE_TOKEN") ?? "ya29.TestGoogleAccessToken0001");
     }
 
     // ---- analytics ----
