@@ -160,7 +160,8 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 
 	/// <summary>
 	/// Empties the search panel, hides it and reopens the list saved in tempCMP. If tempCMP is
-	/// still empty, no list is reopened.
+	/// still empty, no list is reopened; the tab openers empty it first, so a tab chosen over the
+	/// search panel opens its own list.
 	/// </summary>
 	public void dismissPanel ()
 	{
@@ -659,8 +660,10 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 		for (int i = 0; i < FBPanel.gameObject.transform.childCount; i++) {
 			Destroy (FBPanel.gameObject.transform.GetChild (i).gameObject);
 		}
-		// Saved before lastCMD is overwritten, so dismissPanel can return to the earlier list.
-		tempCMP = lastCMD;
+		// Saved before lastCMD is overwritten, so dismissPanel can return to the earlier list; a
+		// search made over a search keeps the list from before the first.
+		if (!lastCMD.Equals ("SU"))
+			tempCMP = lastCMD;
 		lastCMD = "SU";
 		print ("serachhh  " + playerName + " search no " + searchPageNo);
 		ISFSObject objOut = new SFSObject ();
@@ -703,6 +706,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 		searchPageNo = 1;
 
 		if (searchTabPanel.gameObject.activeSelf) {
+			tempCMP = string.Empty;
 			dismissPanel ();
 		}
 		lastCMD = "GFF";
@@ -755,6 +759,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
          scrollRect.content = Panel.GetComponent<RectTransform>();
         searchPageNo = 1;
         if (searchTabPanel.gameObject.activeSelf) {
+            tempCMP = string.Empty;
             dismissPanel();
         }
         
@@ -795,11 +800,13 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 		NearByPanel.gameObject.SetActive(false);
 		hexaPanel.gameObject.SetActive(false);
         friendsPanel.gameObject.SetActive(true);
+        FBPanel.gameObject.SetActive(false);
         androidInputField.gameObject.SetActive(true);
 
         Panel = friendsPanel;
         scrollRect.content = Panel.GetComponent<RectTransform>();
 		if (searchTabPanel.gameObject.activeSelf) {
+			tempCMP = string.Empty;
 			dismissPanel ();
 		}
         searchPageNo = 1;
@@ -859,9 +866,10 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
                 objOut.PutDouble("lat", lat);
 
                 sfs.Send(new ExtensionRequest("GNBU", objOut));
-                // Location updates stop after the first usable fix, because one nearby request is
-                // all this needs.
+                // Location updates and this polling stop after the first usable fix, because one
+                // nearby request is all this needs.
                 Input.location.Stop();
+                CancelInvoke("RetrieveGPSData");
             }
         }
     }
@@ -886,6 +894,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
         Panel = NearbyPanel;
         scrollRect.content = Panel.GetComponent<RectTransform>();
         if (searchTabPanel.gameObject.activeSelf) {
+            tempCMP = string.Empty;
             dismissPanel();
         }
         
@@ -1080,10 +1089,14 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
                 {
                     ISFSObject param = (SFSObject)e.Params["params"];
                     print(" GFF Obj is : " + param.GetDump());
-                    lastCMD = "GFF";
                     SFSArray response = (SFSArray)param.GetSFSArray("friends");
+                    // A late reply is dropped once another list or a search has taken over.
+                    if (lastCMD.Equals("GFF"))
+                    {
 					FBChallengeLoading.gameObject.SetActive (false);
+					LoadingObj.gameObject.SetActive (false);
 					drawListItems(response, param.GetBool("next"), FBPanel);
+                    }
                     
                 }else if (e.Params["cmd"].Equals("SU"))
                 {
@@ -1101,7 +1114,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
                     Panel = FBPanel;
                     scrollRect.content = Panel.GetComponent<RectTransform>();
                     inviteFriendsButton.gameObject.SetActive(false);
-                    LoadingObj.gameObject.SetActive(true);
+                    LoadingObj.gameObject.SetActive(false);
                     FBChallengeLoading.gameObject.SetActive(true);
                     drawListItems(response, param.GetBool("next"), FBPanel);
                     

@@ -339,6 +339,10 @@ namespace UnityEngine
         {
             timers.Add(new Timer { at = Time + Math.Max(0f, delay), repeat = repeat, owner = mb, method = method });
         }
+        internal static void CancelInvoke(MonoBehaviour mb, string method)
+        {
+            timers.RemoveAll(t => t.owner == mb && t.method == method);
+        }
         static void RunTimers()
         {
             foreach (Timer t in timers.Where(x => x.at <= Time + 1e-4f).OrderBy(x => x.at).ToList())

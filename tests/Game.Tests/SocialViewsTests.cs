@@ -136,6 +136,42 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALateFacebookReplyStaysOutOfTheFriendsListAndEachReplyEndsTheLoading()
+        {
+            var game = Lobby("\"GFF\": [], \"GFS\": []");
+            game.Do("press LobbyScene.openChallengeScene", "wait 2", "click FacebookChallengeToggle", "wait 1", "click FriendsToggle", "wait 1");
+            var view = UnityEngine.Object.FindObjectOfType<ChallengeScene>();
+            Assert.False(view.FBPanel.gameObject.activeSelf);
+            // the Facebook reply comes after the friends list was chosen, before the friends reply
+            string screen = game.Do("server " + Page("GFF", false, Player(27, "Gina Book"))[1..^1],
+                "server " + Page("GFS", false, Player(23, "Carol Brain"))[1..^1], "wait 1", "screen");
+            Assert.Contains("friendsPanel/playersCellDataButton(Clone)/name: Carol Brain", screen);
+            Assert.DoesNotContain("Gina Book", screen);
+
+            game.Do("click FacebookChallengeToggle", "server " + Page("GFF", false, Player(27, "Gina Book"))[1..^1], "wait 1");
+            Assert.False(view.LoadingObj.gameObject.activeSelf);
+            game.Do("press ChallengeScene.showSearchView", "type androidInputField ali", "wait 1");
+            Assert.False(view.LoadingObj.gameObject.activeSelf);
+            game.NoExceptions();
+        }
+
+        [Fact]
+        public void ClosingAFriendsSearchOrChoosingATabOverItOpensOneListOnce()
+        {
+            var game = Lobby();
+            game.Do("press LobbyScene.openChallengeScene", "wait 2", "click FriendsToggle", "wait 1", "press ChallengeScene.showSearchView", "type androidInputField ali", "wait 1");
+            string screen = game.Do("type androidInputField alix", "wait 1", "press ChallengeScene.dismissPanel", "wait 1", "screen");
+            Assert.Contains("friendsPanel/playersCellDataButton(Clone)/name: Carol Brain", screen);
+
+            game.Do("press ChallengeScene.showSearchView", "type androidInputField ali", "wait 1");
+            screen = game.Do("click GlobaleToggle", "wait 1", "screen");
+            Assert.Equal(2, Sent("GFS").Count);
+            Assert.Equal(1, Count(screen, "hexaPanel/playersCellDataButton(Clone)/name: Alice Quiz"));
+            Assert.DoesNotContain("Carol Brain", screen);
+            game.NoExceptions();
+        }
+
+        [Fact]
         public void ChallengeViewAnswersAChallengeAndGoesToTheMatch()
         {
             var game = Lobby();
