@@ -539,9 +539,9 @@ public class NotificationsScript : MonoBehaviour {
 
 			SFSArray userNotificationsArr = (SFSArray)obj.GetSFSArray("untf");
 			lastCMD = "GFN";
-			// GFN and GCN clear cellsList before drawing, so each response's rows are sized and
-			// laid out without the earlier rows.
-			cellsList.Clear();
+			// GFN and GCN clear cellsList before drawing a first page only, so a later page is
+			// sized and laid out with the rows kept from earlier pages, as GN is.
+			if (pageNo == 1) cellsList.Clear();
 			drawCells (userNotificationsArr, obj.GetBool ("next"));
 			notificationLoading.gameObject.SetActive (false);
 
@@ -551,7 +551,7 @@ public class NotificationsScript : MonoBehaviour {
 
 			SFSArray userNotificationsArr = (SFSArray)obj.GetSFSArray("untf");
 			lastCMD = "GCN";
-			cellsList.Clear();
+			if (pageNo == 1) cellsList.Clear();
 			drawCells (userNotificationsArr, obj.GetBool ("next"));
 			notificationLoading.gameObject.SetActive (false);
 		}

@@ -288,6 +288,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFriendsPageLoadedMoreIsSizedWithTheRowsAbove()
+        {
+            string[] rows = Enumerable.Range(61, 6).Select(i => Note(i, "Friend " + i, "Friend " + i + " wants to be your friend")).ToArray();
+            var game = Lobby("\"GFN\": [" + Notes("GFN", true, rows) + ", " + Notes("GFN", false, Note(67, "Gus Late", "Gus wants to be your friend")) + "]");
+            game.Do("press LobbyScene.openNotificaitonView", "wait 2", "click friendsToggleButton", "wait 1", "click LoadMoreButton(Clone)", "wait 1");
+            var view = UnityEngine.Object.FindObjectOfType<NotificationsScript>();
+            Assert.Equal(7 * 180f, view.friendsNotificationGrid.GetComponent<RectTransform>().sizeDelta.y);
+            game.NoExceptions();
+        }
+
+        [Fact]
         public void NotificationViewAnswersFriendAndHeartRequests()
         {
             var game = Lobby();
