@@ -777,7 +777,7 @@ public class ProfileSceneSript : MonoBehaviour {
             // Pressing back pops the current profile. If another one remains below it, that
             // profile is requested again. Otherwise the view closes or falls back to a request
             // with no oid.
-            GlobalScript.profilesIds.Remove(GlobalScript.profilesIds[GlobalScript.profilesIds.Count - 1]);
+            GlobalScript.profilesIds.RemoveAt(GlobalScript.profilesIds.Count - 1);
             playerImage.sprite = defaultImage;
             SFSObject obj = new SFSObject();
             if (GlobalScript.profilesIds.Count > 0) {

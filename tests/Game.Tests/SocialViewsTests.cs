@@ -385,6 +385,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void BackFromAProfileOpenedTwiceReturnsToTheOneBelowIt()
+        {
+            var game = Lobby("\"GMF\": [" + Page("GMF", false, Friend(23, "Carol Brain")) + ", " + Page("GMF", false, Friend(31, "Finn Carol")) + ", "
+                + Page("GMF", false, Friend(23, "Carol Brain")) + "]");
+            game.Do("press LobbyScene.goToProfile", "wait 2");
+            for (int i = 0; i < 3; i++) game.Do("press ProfileSceneSript.drawPanelUI 1", "wait 1", "click playersCellDataButton(Clone)", "wait 2");
+            game.Do("press ProfileSceneSript.goToLogin", "wait 2");
+            Assert.Equal("31", Sent("GPD").Last().GetUtfString("oid"));
+            game.NoExceptions();
+        }
+
+        [Fact]
         public void EachProfileAsksForItsOwnFriendsAndStatistics()
         {
             var game = Lobby("\"GMF\": [" + Page("GMF", false, Friend(23, "Carol Brain")) + ", " + Page("GMF", false, Friend(31, "Finn Carol")) + "]");
