@@ -1226,6 +1226,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
         void OnConnectionLost(BaseEvent e)
         {
             print(" Connection lost "+(string)e.Params["reason"]);
+            disconnected = true;
 			Image popupToast = GlobalScript.showPopupToast(GlobalScript.currentLanguagesValues["Key.ConnectionLost"]);
             GlobalScript.removeWarningPopup(popupToast);
 			StartCoroutine(goConnectionIsLost());

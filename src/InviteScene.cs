@@ -66,6 +66,7 @@ public class InviteScene : MonoBehaviour
 	private void OnConnectionLost(BaseEvent e) {
 		
 		print((string)e.Params["reason"]);
+		disconnected = true;
 		Image conLostPopup = GlobalScript.showPopupToast(string.Empty + (string)e.Params["reason"]);
 		GlobalScript.removeWarningPopup(conLostPopup);
 		StartCoroutine(goConnectionIsLost());

@@ -674,6 +674,7 @@ public class NotificationsScript : MonoBehaviour {
 	private void OnConnectionLost(BaseEvent e)
 	{
 		print ((string) e.Params ["reason"]);
+		disconnected = true;
 		Image toast = GlobalScript.showPopupToast ("" + (string) e.Params ["reason"]);
 		GlobalScript.removeWarningPopup (toast);
 		StartCoroutine(goConnectionIsLost ());

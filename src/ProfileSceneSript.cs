@@ -806,6 +806,7 @@ public class ProfileSceneSript : MonoBehaviour {
     }
     private void OnConnectionLost(BaseEvent e) {
         print((string)e.Params["reason"]);
+        disconnected = true;
         Image toast = GlobalScript.showPopupToast(GlobalScript.currentLanguagesValues["Key.ConnectionLost"]);
         GlobalScript.removeWarningPopup(toast);
         StartCoroutine(goConnectionIsLost());

@@ -172,6 +172,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALostConnectionInTheChallengeNotificationOrProfileViewSignsInAgainOnce()
+        {
+            var game = Lobby();
+            string[] views = { "openChallengeScene", "openNotificaitonView", "goToProfile" };
+            for (int i = 0; i < views.Length; i++)
+            {
+                game.Do("press LobbyScene." + views[i], "wait 2", "server {\"lost\": \"idle\"}", "wait 6");
+                Assert.Equal(i + 2, Sent("$login").Count);
+            }
+            game.NoExceptions();
+        }
+
+        [Fact]
         public void ChallengeViewAnswersAChallengeAndGoesToTheMatch()
         {
             var game = Lobby();
