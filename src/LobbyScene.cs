@@ -457,7 +457,7 @@ public class LobbyScene : MonoBehaviour {
 						if (popupNextDateStr.Equals (string.Empty)) {
 								DateTime newDate = currentDate.AddDays(7);
 								print("newdatetime " + newDate);
-								string convertedDate = newDate.ToString("MM/dd/yyyy hh:mm:ss");
+								string convertedDate = newDate.ToString("MM/dd/yyyy hh:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
 								print ("date " + convertedDate);
 								PlayerPrefs.SetString("MailPopupNextDate",convertedDate);
 								PlayerPrefs.Save();
@@ -465,13 +465,13 @@ public class LobbyScene : MonoBehaviour {
 								String date = "30-12-1899 07:50:00:AM";
 								DateTime date2 = DateTime.ParseExact(date, "dd-MM-yyyy hh:mm:ss:tt", System.Globalization.CultureInfo.InvariantCulture);
 							print(date2+string.Empty);
-								DateTime nextDate = Convert.ToDateTime(popupNextDateStr);
+								DateTime nextDate = Convert.ToDateTime(popupNextDateStr, System.Globalization.CultureInfo.InvariantCulture);
 
 								print ("Next Date Time : " + nextDate);
 								if(nextDate.Day == currentDate.Day && PlayerPrefs.GetInt("mailPopupAppeared") == 0){
 									DateTime newDate = currentDate.AddDays(7);
 									print("newdatetime " + newDate);
-									string convertedDate = newDate.ToString("MM/dd/yyyy hh:mm:ss");
+									string convertedDate = newDate.ToString("MM/dd/yyyy hh:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
 									print ("date " + convertedDate);
 									PlayerPrefs.SetString("MailPopupNextDate",convertedDate);
 									PlayerPrefs.SetInt("mailPopupAppeared",1);

@@ -256,6 +256,22 @@ namespace Game.Tests
             game.NoExceptions();
         }
 
+        // the reminder date is saved and read back alike on a device that puts the day first
+        [Fact]
+        public void TheMailReminderDateReadsBackUnderADayFirstCulture()
+        {
+            var saved = System.Globalization.CultureInfo.CurrentCulture;
+            try
+            {
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
+                var next = new DateTime(2030, DateTime.Now.Day % 12 + 1, DateTime.Now.Day);
+                var game = Lobby(prefs: ",\"TutorialShown\":1,\"MailPopupNextDate\":\"" + next.ToString("MM/dd/yyyy hh:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "\"");
+                Assert.Contains("== Mail - Panel(Clone) ==", game.Do("wait 1", "screen"));
+                game.NoExceptions();
+            }
+            finally { System.Globalization.CultureInfo.CurrentCulture = saved; }
+        }
+
         [Fact]
         public void TutorialsPageAndClose()
         {
