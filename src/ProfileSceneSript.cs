@@ -777,7 +777,7 @@ public class ProfileSceneSript : MonoBehaviour {
             // Pressing back pops the current profile. If another one remains below it, that
             // profile is requested again. Otherwise the view closes or falls back to a request
             // with no oid.
-            GlobalScript.profilesIds.Remove(GlobalScript.profilesIds[GlobalScript.profilesIds.Count - 1]);
+            GlobalScript.profilesIds.RemoveAt(GlobalScript.profilesIds.Count - 1);
             playerImage.sprite = defaultImage;
             SFSObject obj = new SFSObject();
             if (GlobalScript.profilesIds.Count > 0) {
@@ -806,6 +806,7 @@ public class ProfileSceneSript : MonoBehaviour {
     }
     private void OnConnectionLost(BaseEvent e) {
         print((string)e.Params["reason"]);
+        disconnected = true;
         Image toast = GlobalScript.showPopupToast(GlobalScript.currentLanguagesValues["Key.ConnectionLost"]);
         GlobalScript.removeWarningPopup(toast);
         StartCoroutine(goConnectionIsLost());

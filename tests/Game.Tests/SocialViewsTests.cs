@@ -136,6 +136,55 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALateFacebookReplyStaysOutOfTheFriendsListAndEachReplyEndsTheLoading()
+        {
+            var game = Lobby("\"GFF\": [], \"GFS\": []");
+            game.Do("press LobbyScene.openChallengeScene", "wait 2", "click FacebookChallengeToggle", "wait 1", "click FriendsToggle", "wait 1");
+            var view = UnityEngine.Object.FindObjectOfType<ChallengeScene>();
+            Assert.False(view.FBPanel.gameObject.activeSelf);
+            // the Facebook reply comes after the friends list was chosen, before the friends reply
+            string screen = game.Do("server " + Page("GFF", false, Player(27, "Gina Book"))[1..^1],
+                "server " + Page("GFS", false, Player(23, "Carol Brain"))[1..^1], "wait 1", "screen");
+            Assert.Contains("friendsPanel/playersCellDataButton(Clone)/name: Carol Brain", screen);
+            Assert.DoesNotContain("Gina Book", screen);
+
+            game.Do("click FacebookChallengeToggle", "server " + Page("GFF", false, Player(27, "Gina Book"))[1..^1], "wait 1");
+            Assert.False(view.LoadingObj.gameObject.activeSelf);
+            game.Do("press ChallengeScene.showSearchView", "type androidInputField ali", "wait 1");
+            Assert.False(view.LoadingObj.gameObject.activeSelf);
+            game.NoExceptions();
+        }
+
+        [Fact]
+        public void ClosingAFriendsSearchOrChoosingATabOverItOpensOneListOnce()
+        {
+            var game = Lobby();
+            game.Do("press LobbyScene.openChallengeScene", "wait 2", "click FriendsToggle", "wait 1", "press ChallengeScene.showSearchView", "type androidInputField ali", "wait 1");
+            string screen = game.Do("type androidInputField alix", "wait 1", "press ChallengeScene.dismissPanel", "wait 1", "screen");
+            Assert.Contains("friendsPanel/playersCellDataButton(Clone)/name: Carol Brain", screen);
+
+            game.Do("press ChallengeScene.showSearchView", "type androidInputField ali", "wait 1");
+            screen = game.Do("click GlobaleToggle", "wait 1", "screen");
+            Assert.Equal(2, Sent("GFS").Count);
+            Assert.Equal(1, Count(screen, "hexaPanel/playersCellDataButton(Clone)/name: Alice Quiz"));
+            Assert.DoesNotContain("Carol Brain", screen);
+            game.NoExceptions();
+        }
+
+        [Fact]
+        public void ALostConnectionInTheChallengeNotificationOrProfileViewSignsInAgainOnce()
+        {
+            var game = Lobby();
+            string[] views = { "openChallengeScene", "openNotificaitonView", "goToProfile" };
+            for (int i = 0; i < views.Length; i++)
+            {
+                game.Do("press LobbyScene." + views[i], "wait 2", "server {\"lost\": \"idle\"}", "wait 6");
+                Assert.Equal(i + 2, Sent("$login").Count);
+            }
+            game.NoExceptions();
+        }
+
+        [Fact]
         public void ChallengeViewAnswersAChallengeAndGoesToTheMatch()
         {
             var game = Lobby();
@@ -252,6 +301,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFriendsPageLoadedMoreIsSizedWithTheRowsAbove()
+        {
+            string[] rows = Enumerable.Range(61, 6).Select(i => Note(i, "Friend " + i, "Friend " + i + " wants to be your friend")).ToArray();
+            var game = Lobby("\"GFN\": [" + Notes("GFN", true, rows) + ", " + Notes("GFN", false, Note(67, "Gus Late", "Gus wants to be your friend")) + "]");
+            game.Do("press LobbyScene.openNotificaitonView", "wait 2", "click friendsToggleButton", "wait 1", "click LoadMoreButton(Clone)", "wait 1");
+            var view = UnityEngine.Object.FindObjectOfType<NotificationsScript>();
+            Assert.Equal(7 * 180f, view.friendsNotificationGrid.GetComponent<RectTransform>().sizeDelta.y);
+            game.NoExceptions();
+        }
+
+        [Fact]
         public void NotificationViewAnswersFriendAndHeartRequests()
         {
             var game = Lobby();
@@ -334,6 +394,18 @@ namespace Game.Tests
             Assert.False(Sent("GPD").Last().ContainsKey("oid"));
             Assert.Contains("playerName: Sam Player", screen);
             Assert.Contains("playerIdText: ID: 7", screen);
+            game.NoExceptions();
+        }
+
+        [Fact]
+        public void BackFromAProfileOpenedTwiceReturnsToTheOneBelowIt()
+        {
+            var game = Lobby("\"GMF\": [" + Page("GMF", false, Friend(23, "Carol Brain")) + ", " + Page("GMF", false, Friend(31, "Finn Carol")) + ", "
+                + Page("GMF", false, Friend(23, "Carol Brain")) + "]");
+            game.Do("press LobbyScene.goToProfile", "wait 2");
+            for (int i = 0; i < 3; i++) game.Do("press ProfileSceneSript.drawPanelUI 1", "wait 1", "click playersCellDataButton(Clone)", "wait 2");
+            game.Do("press ProfileSceneSript.goToLogin", "wait 2");
+            Assert.Equal("31", Sent("GPD").Last().GetUtfString("oid"));
             game.NoExceptions();
         }
 
