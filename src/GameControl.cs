@@ -401,8 +401,13 @@ public class GameControl : MonoBehaviour
     {
         Button onlinePlayerPlayer = Instantiate(GameLevelSingletonSctipt.Instance.OnlinePlayerImage);
 
-        // The player's node is found with the same Count - level indexing. A level of 0 or a level
-        // above the node count would fall outside the list.
+        // The player's node is found with the same Count - level indexing. A level of 0 (a new
+        // player) is placed on level 1, as for friends; a level above the node count would fall
+        // outside the list.
+        if (currentLevel == 0)
+        {
+            currentLevel = 1;
+        }
         GameObject prevNode = GameLevelSingletonSctipt.Instance.nodesList[GameLevelSingletonSctipt.Instance.nodesList.Count - currentLevel];
 
         // Every node up to and including the current level is made clickable and shown as

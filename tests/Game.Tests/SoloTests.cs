@@ -82,6 +82,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ANewPlayerAtLevelZeroStandsOnLevelOne()
+        {
+            var run = new Run(("GSOM", "[{\"cmd\": \"GSOM\", \"params\": {\"uml\": 5, \"cd\": \"2099-05-01 10:00:00\", \"me\": \"2099-05-03 12:30:00\"," +
+                " \"mtl\": 30, \"umcp\": 0, \"ufm\": [{\"umcp\": 3, \"av\": \"\", \"id\": 21}], \"gif\": []}}]"));
+            string screen = run.Do("screen");
+            Assert.Contains("/Node 01 [button]", screen);
+            Assert.Contains("/Node 01/OnlinePlayerImage(Clone) [button]", screen);
+            Assert.Contains("/Node 03/OnlinePlayerImage(Clone) [button, disabled]", screen);
+            run.Game.NoExceptions();
+        }
+
+        [Fact]
         public void MapHandlesFriendRequestsAndGifts()
         {
             var run = new Run();
