@@ -57,12 +57,13 @@ public class GameSceneSettingsScript : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Leaves the joined room if any, always sends "USI", then either sends "GUL" or asks for
-	/// confirmation through the warning panel.
+	/// With the result panel or the settings menu showing, leaves the joined room if any, sends
+	/// "USI" and then "GUL"; otherwise only asks for confirmation through the warning panel.
 	/// </summary>
 	public void goToLobby() {	
 		GlobalScript.sendAnalyticsLog ("home multi-game:clicked", "home ", "clicked", "multigame");
-		if (GlobalScript.room != null) {
+		bool leavesNow = gamePlayScript.resultPanel.gameObject.activeSelf || settingsOpened;
+		if (leavesNow && GlobalScript.room != null) {
 			// The leave request is sent only when the local user is still in the room, so calling
 			// this twice does not send a second leave.
 			if (GlobalScript.sfs.sfs.MySelf.IsJoinedInRoom (GlobalScript.room)) {
@@ -73,7 +74,9 @@ public class GameSceneSettingsScript : MonoBehaviour {
 			}
 		}
 		Sfs2X.Entities.Data.SFSObject paramUnSubscribe = new Sfs2X.Entities.Data.SFSObject ();
-		GlobalScript.sfs.Send (new Sfs2X.Requests.ExtensionRequest ("USI", paramUnSubscribe));
+		if (leavesNow) {
+			GlobalScript.sfs.Send (new Sfs2X.Requests.ExtensionRequest ("USI", paramUnSubscribe));
+		}
 		// With the result panel showing, "grv" is sent as true; from the open settings menu it is
 		// sent as false.
 		if (gamePlayScript.resultPanel.gameObject.activeSelf == true) {

@@ -193,6 +193,9 @@ namespace Game.Tests
             Assert.Equal(1, PlayerPrefs.GetInt("effectSound"));
             Assert.Equal(1, PlayerPrefs.GetInt("musicSound"));
             Assert.False(GlobalScript.gameSceneMusicObject.activeSelf);
+            // home with the menu closed only asks first
+            Assert.Contains("warningText: Do you want to leave the game?", game.Do("press GameSceneSettingsScript.goToLobby", "screen"));
+            Assert.Equal(usi, Sent("USI").Count);
             game.Do("press GameSceneSettingsScript.openSettingsView", "press GameSceneSettingsScript.goToLobby");
             Assert.Equal(usi + 1, Sent("USI").Count);
             Assert.False(Sent("GUL").Single().GetBool("grv"));
