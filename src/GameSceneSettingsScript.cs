@@ -54,6 +54,7 @@ public class GameSceneSettingsScript : MonoBehaviour {
 
 	public void closeSettingsView() {
 		settingsView.gameObject.SetActive (false);
+		settingsOpened = false;
 	}
 
 	/// <summary>
