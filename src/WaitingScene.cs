@@ -381,10 +381,13 @@ public class WaitingScene : MonoBehaviour {
 	}
 
 	IEnumerator goToGameScene(float seconds) {
-		// Checked only when the coroutine starts, so a pause that arrives during the wait does not
-		// stop the scene change.
+		// Checked when the coroutine starts and again after the wait, so a pause that arrives
+		// during the wait (the opponent left) also stops the scene change.
 		if (!isWaitingPaused) {
 			yield return new WaitForSeconds (seconds);
+			if (isWaitingPaused) {
+				yield break;
+			}
 			// Resets the search flags so the next visit to this screen starts a normal search.
 			GlobalScript.isDefaultWaitingScene = true;
 			GlobalScript.isWaitingForAccept = false;

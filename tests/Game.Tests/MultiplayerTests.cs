@@ -232,6 +232,10 @@ namespace Game.Tests
             string lobby = game.Do("press LobbyScene.playGame", "wait 1", "server {\"cmd\":\"GOHL\",\"params\":{}}", "wait 1", "screen");
             Assert.Contains("Your opponent left the game", lobby);
             Assert.Contains("== LobbyView(Clone) ==", lobby);
+            // gone just before the found match opens: it does not open
+            lobby = game.Do("press LobbyScene.playGame", "wait 1", "server " + Sm(), "wait 2.9", "server {\"cmd\":\"GOHL\",\"params\":{}}", "wait 2", "screen");
+            Assert.Contains("== LobbyView(Clone) ==", lobby);
+            Assert.DoesNotContain("MultiGameScene", lobby);
             game.NoExceptions();
         }
 
