@@ -83,8 +83,8 @@ public class GameScenePlayScript : MonoBehaviour
     bool internetIsValid = true;
     /// <summary>
     /// The "musicSound" preference set to 1 turns the game music off. Any other value, including an
-    /// unset key (0), turns it on and silences the camera's own AudioSource so two tracks never
-    /// play together.
+    /// unset key (0), turns it on and leaves the camera's AudioSource (the sound effects) as the
+    /// "effectSound" preference says.
     /// </summary>
     void Awake()
     {
@@ -94,7 +94,7 @@ public class GameScenePlayScript : MonoBehaviour
             GlobalScript.gameSceneMusicObject.gameObject.SetActive(false);
             GlobalScript.gameSceneMusicObject.GetComponent<AudioSource>().enabled = false;
         }else{
-            Camera.main.GetComponent<AudioSource>().enabled = false;
+            Camera.main.GetComponent<AudioSource>().enabled = PlayerPrefs.GetInt("effectSound") != 1;
             GlobalScript.gameSceneMusicObject.gameObject.SetActive(true);
             GlobalScript.gameSceneMusicObject.GetComponent<AudioSource>().enabled = true;
         }

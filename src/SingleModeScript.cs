@@ -424,7 +424,8 @@ public class SingleModeScript : MonoBehaviour {
       GlobalScript.gameSceneMusicObject.GetComponent<AudioSource>().enabled =
           false;
     } else {
-      Camera.main.GetComponent<AudioSource>().enabled = false;
+      Camera.main.GetComponent<AudioSource>().enabled =
+          PlayerPrefs.GetInt("effectSound") != 1;
       GlobalScript.gameSceneMusicObject.gameObject.SetActive(true);
       GlobalScript.gameSceneMusicObject.GetComponent<AudioSource>().enabled =
           true;

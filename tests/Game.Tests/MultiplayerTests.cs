@@ -56,6 +56,7 @@ namespace Game.Tests
             Assert.Equal(25, Count(board, "cellsPanel/HexaCell-New(Clone) [button]"));
             Assert.Contains("player2Name: Alice Quiz", board);
             Assert.Equal(2, GlobalScript.playerColorId);
+            Assert.True(Camera.main.GetComponent<AudioSource>().enabled);
             string question = game.Do("press HexaCell_NEW[7].OnCellClick", "wait 1.5", "screen");
             Assert.Equal("1,2", Sent("GOS").Single().GetUtfString("gqi"));
             Assert.Contains("questionPanel/QuestionText: Question 7?", question);

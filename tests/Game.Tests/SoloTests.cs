@@ -288,6 +288,8 @@ namespace Game.Tests
 
             run.Do("press SingleModeScript.openQuestionForm", "wait 0.5");
             Assert.NotNull(Find<QuestionFormScript>("QuestionForm - Panel(Clone)").singleModeScipt);
+            // with music and effects on, the effects play
+            Assert.True(Camera.main.GetComponent<AudioSource>().enabled);
             run.Do("click effectsToggle", "press SingleModeScript.muteEffects", "click musicToggle", "press SingleModeScript.muteMusic");
             Assert.Equal(1, PlayerPrefs.GetInt("effectSound"));
             Assert.Equal(1, PlayerPrefs.GetInt("musicSound"));
