@@ -170,8 +170,8 @@ public class Top10 : MonoBehaviour {
 				string avatar = obj1.GetUtfString ("av").ToString ();
 				string frameId = string.Empty;
 				// The frame id doubles as the name of a sprite in Resources, so "1" is used when
-				// the text form reads "null".
-				if (obj1.GetInt ("fid").ToString ().Equals ("null")) {
+				// it is missing or null.
+				if (obj1.IsNull ("fid")) {
 					frameId = "1";
 				} else {
 					frameId = obj1.GetInt ("fid").ToString ();

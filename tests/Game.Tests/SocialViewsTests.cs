@@ -185,6 +185,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ATopTenRowWithoutAFrameIdGetsTheFirstFrame()
+        {
+            var game = Lobby("\"GTL\": [{\"cmd\": \"GTL\", \"params\": {\"rsp\": [{\"id\": 31, \"ufn\": \"Ivy Lang\", \"ut\": \"Master\", \"sid\": \"31\", \"us\": \"1\","
+                + " \"av\": \"\", \"wc\": \"0\", \"imf\": \"0\", \"im\": 0, \"fid\": null, \"scr\": 1690}]}}]");
+            game.Do("press LobbyScene.openTopTenScene", "wait 2");
+            var row = Engine.AllObjects().Single(g => g.name == "playersCellDataButton(Clone)");
+            Assert.Equal("1", row.transform.GetChild(4).GetComponent<UnityEngine.UI.Image>().sprite.name);
+            game.NoExceptions();
+        }
+
+        [Fact]
         public void TopTenShowsEventsAndAdminMessages()
         {
             var game = Lobby();
