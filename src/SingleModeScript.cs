@@ -809,7 +809,7 @@ public class SingleModeScript : MonoBehaviour {
           goToNextLevelButton.interactable = false;
         } else {
           goToNextLevelButton.gameObject.SetActive(true);
-          goToMapText.text = GlobalScript.currentLanguagesValues["Key.GoToNextLevel"];
+          nextLevelText.text = GlobalScript.currentLanguagesValues["Key.GoToNextLevel"];
         }
 
         resultPlayAgainText.text =

@@ -201,6 +201,7 @@ namespace Game.Tests
             string screen = run.Answer(25, "b", 3.5f);
             Assert.Contains("finalResultText: You win!", screen);
             Assert.Contains("levelNumberText: Level 5", screen);
+            Assert.DoesNotContain("goToMapText: Next level", screen);
             Assert.Contains("giftRewardValueText: 50", screen);
             Assert.Contains("bodyText: A new title", screen);
             Assert.Contains("Level 6 unlocked", screen);
