@@ -221,7 +221,8 @@ public class GameSceneQuestionScript : MonoBehaviour
 
             answersButtons[i].gameObject.SetActive(true);
 
-            answersButtons[i].interactable = true;
+            // disbaleQuestionAnimation enables them once the intro has played.
+            answersButtons[i].interactable = false;
 
             answersButtons[i].transform.GetChild(0).GetComponent<Image>().color = new Color(0, 0, 0, 0);
         }
