@@ -376,8 +376,6 @@ using UnityEngine.UI;
                     // does not wait on the network to see it.
                     doQuestionThings();
 
-                    Camera.main.GetComponent<AudioSource>().PlayOneShot(Parent.hexaClick);
-
                     // Tells the server which cell this player opened: "gps" carries "A", "gqi" the
                     // cell's Maping key, and "ig" whether the player logged in as a guest, all
                     // sent as the "GOS" extension request.
