@@ -90,7 +90,7 @@ public class GameSceneHexas : MonoBehaviour {
 	{
 		
 		 for (int i =PlayerHexas.Count - 1; i > 0; i--) {
-            int rnd = UnityEngine.Random.Range(0,PlayerHexas.Count);
+            int rnd = UnityEngine.Random.Range(0,i + 1);
 			HexaCell_NEW tempGO = PlayerHexas[rnd];
                 PlayerHexas[rnd] = PlayerHexas[i];
                 PlayerHexas[i] = tempGO;

@@ -569,7 +569,7 @@ public class SingleModeScript : MonoBehaviour {
     for (var i = PlayerHexas.Count - 1; i > 0; i--) {
       // The int overload of Random.Range excludes its upper bound, so index is always a valid
       // position in the list.
-      var index = UnityEngine.Random.Range(0, PlayerHexas.Count);
+      var index = UnityEngine.Random.Range(0, i + 1);
       var c = PlayerHexas[index];
       PlayerHexas[index] = PlayerHexas[i];
       PlayerHexas[i] = c;
