@@ -424,7 +424,8 @@ public class SingleModeScript : MonoBehaviour {
       GlobalScript.gameSceneMusicObject.GetComponent<AudioSource>().enabled =
           false;
     } else {
-      Camera.main.GetComponent<AudioSource>().enabled = false;
+      Camera.main.GetComponent<AudioSource>().enabled =
+          PlayerPrefs.GetInt("effectSound") != 1;
       GlobalScript.gameSceneMusicObject.gameObject.SetActive(true);
       GlobalScript.gameSceneMusicObject.GetComponent<AudioSource>().enabled =
           true;
@@ -568,7 +569,7 @@ public class SingleModeScript : MonoBehaviour {
     for (var i = PlayerHexas.Count - 1; i > 0; i--) {
       // The int overload of Random.Range excludes its upper bound, so index is always a valid
       // position in the list.
-      var index = UnityEngine.Random.Range(0, PlayerHexas.Count);
+      var index = UnityEngine.Random.Range(0, i + 1);
       var c = PlayerHexas[index];
       PlayerHexas[index] = PlayerHexas[i];
       PlayerHexas[i] = c;
@@ -808,7 +809,7 @@ public class SingleModeScript : MonoBehaviour {
           goToNextLevelButton.interactable = false;
         } else {
           goToNextLevelButton.gameObject.SetActive(true);
-          goToMapText.text = GlobalScript.currentLanguagesValues["Key.GoToNextLevel"];
+          nextLevelText.text = GlobalScript.currentLanguagesValues["Key.GoToNextLevel"];
         }
 
         resultPlayAgainText.text =

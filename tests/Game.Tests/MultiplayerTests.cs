@@ -56,6 +56,7 @@ namespace Game.Tests
             Assert.Equal(25, Count(board, "cellsPanel/HexaCell-New(Clone) [button]"));
             Assert.Contains("player2Name: Alice Quiz", board);
             Assert.Equal(2, GlobalScript.playerColorId);
+            Assert.True(Camera.main.GetComponent<AudioSource>().enabled);
             string question = game.Do("press HexaCell_NEW[7].OnCellClick", "wait 1.5", "screen");
             Assert.Equal("1,2", Sent("GOS").Single().GetUtfString("gqi"));
             Assert.Contains("questionPanel/QuestionText: Question 7?", question);
@@ -193,6 +194,9 @@ namespace Game.Tests
             Assert.Equal(1, PlayerPrefs.GetInt("effectSound"));
             Assert.Equal(1, PlayerPrefs.GetInt("musicSound"));
             Assert.False(GlobalScript.gameSceneMusicObject.activeSelf);
+            // home with the menu closed only asks first
+            Assert.Contains("warningText: Do you want to leave the game?", game.Do("press GameSceneSettingsScript.goToLobby", "screen"));
+            Assert.Equal(usi, Sent("USI").Count);
             game.Do("press GameSceneSettingsScript.openSettingsView", "press GameSceneSettingsScript.goToLobby");
             Assert.Equal(usi + 1, Sent("USI").Count);
             Assert.False(Sent("GUL").Single().GetBool("grv"));
@@ -229,6 +233,10 @@ namespace Game.Tests
             string lobby = game.Do("press LobbyScene.playGame", "wait 1", "server {\"cmd\":\"GOHL\",\"params\":{}}", "wait 1", "screen");
             Assert.Contains("Your opponent left the game", lobby);
             Assert.Contains("== LobbyView(Clone) ==", lobby);
+            // gone just before the found match opens: it does not open
+            lobby = game.Do("press LobbyScene.playGame", "wait 1", "server " + Sm(), "wait 2.9", "server {\"cmd\":\"GOHL\",\"params\":{}}", "wait 2", "screen");
+            Assert.Contains("== LobbyView(Clone) ==", lobby);
+            Assert.DoesNotContain("MultiGameScene", lobby);
             game.NoExceptions();
         }
 

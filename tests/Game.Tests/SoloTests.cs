@@ -82,6 +82,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ANewPlayerAtLevelZeroStandsOnLevelOne()
+        {
+            var run = new Run(("GSOM", "[{\"cmd\": \"GSOM\", \"params\": {\"uml\": 5, \"cd\": \"2099-05-01 10:00:00\", \"me\": \"2099-05-03 12:30:00\"," +
+                " \"mtl\": 30, \"umcp\": 0, \"ufm\": [{\"umcp\": 3, \"av\": \"\", \"id\": 21}], \"gif\": []}}]"));
+            string screen = run.Do("screen");
+            Assert.Contains("/Node 01 [button]", screen);
+            Assert.Contains("/Node 01/OnlinePlayerImage(Clone) [button]", screen);
+            Assert.Contains("/Node 03/OnlinePlayerImage(Clone) [button, disabled]", screen);
+            run.Game.NoExceptions();
+        }
+
+        [Fact]
         public void MapHandlesFriendRequestsAndGifts()
         {
             var run = new Run();
@@ -189,6 +201,7 @@ namespace Game.Tests
             string screen = run.Answer(25, "b", 3.5f);
             Assert.Contains("finalResultText: You win!", screen);
             Assert.Contains("levelNumberText: Level 5", screen);
+            Assert.DoesNotContain("goToMapText: Next level", screen);
             Assert.Contains("giftRewardValueText: 50", screen);
             Assert.Contains("bodyText: A new title", screen);
             Assert.Contains("Level 6 unlocked", screen);
@@ -276,6 +289,8 @@ namespace Game.Tests
 
             run.Do("press SingleModeScript.openQuestionForm", "wait 0.5");
             Assert.NotNull(Find<QuestionFormScript>("QuestionForm - Panel(Clone)").singleModeScipt);
+            // with music and effects on, the effects play
+            Assert.True(Camera.main.GetComponent<AudioSource>().enabled);
             run.Do("click effectsToggle", "press SingleModeScript.muteEffects", "click musicToggle", "press SingleModeScript.muteMusic");
             Assert.Equal(1, PlayerPrefs.GetInt("effectSound"));
             Assert.Equal(1, PlayerPrefs.GetInt("musicSound"));
