@@ -180,7 +180,7 @@ public class InAppPaymentScript : MonoBehaviour
 				}
 				else
 				{
-					string amt = GlobalScript.selectedPackagePrice.ToString();
+					string amt = GlobalScript.selectedPackagePrice.ToString(System.Globalization.CultureInfo.InvariantCulture);
 					// The decimal point is removed, so a price of 4.99 becomes 499.
 					int value = int.Parse(amt.Replace(".", string.Empty));
 

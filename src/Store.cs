@@ -457,7 +457,7 @@ public class Store : MonoBehaviour {
 
                 GlobalScript.sendAnalyticsLog("Store Item Purchased", GlobalScript.selectedPackageName, GlobalScript.selectedPackagePrice.ToString(), "Store View");
 
-                string price = GlobalScript.selectedPackagePrice.ToString();
+                string price = GlobalScript.selectedPackagePrice.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 // The dot is removed from the decimal text, so "4.99" gives 499. A whole price
                 // such as "5" gives 5.
                 int newPrice = int.Parse(price.Replace(".", string.Empty));

@@ -467,7 +467,7 @@ public class newStoreScript : MonoBehaviour
 			else{
 				print("selecteeeeed " +GlobalScript.selectedPackageName + " PRICE "+GlobalScript.selectedPackagePrice);
 				GlobalScript.sendAnalyticsLog("Store Item Purchased", GlobalScript.selectedPackageName,GlobalScript.selectedPackagePrice.ToString(),"Store View");
-				string selectedPriceStr = GlobalScript.selectedPackagePrice.ToString();
+				string selectedPriceStr = GlobalScript.selectedPackagePrice.ToString(System.Globalization.CultureInfo.InvariantCulture);
 				// The price string has its dot removed before parsing, so 4.99 becomes 499.
 				int selectedPrice = int.Parse(selectedPriceStr.Replace(".",string.Empty));
 				PlayerPrefs.SetInt ("storeProvider", 0);

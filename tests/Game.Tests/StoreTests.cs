@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -67,8 +68,16 @@ namespace Game.Tests
             game.NoExceptions();
         }
 
+        // on a device whose culture writes a decimal comma
         [Fact]
         public void PaidPurchaseSendsPurAndShowsTheReward()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try { PaidPurchase(); } finally { CultureInfo.CurrentCulture = culture; }
+        }
+
+        void PaidPurchase()
         {
             game = Lobby("\"PUR\": [{\"uservars\": {\"pt\": 2750}}, {\"cmd\": \"PUR\", \"params\": {\"rsp\": true}}],");
             UnityPurchasing.ApproveNextPurchaseForTest();
