@@ -163,7 +163,8 @@ public class Store : MonoBehaviour {
         }
         else
         {
-            string[] data = product_info.Split(',');
+            // Only the first comma ends the name, so a price written with a comma stays whole.
+            string[] data = product_info.Split(new char[] { ',' }, 2);
             Console.WriteLine("productunity name: " + data[0]);
             nameList.Add(data[0]);
             priceList.Add(data[1]);
@@ -343,13 +344,14 @@ public class Store : MonoBehaviour {
                     {
                         string strResut = Obj.transform.GetChild(0).GetChild(3).GetChild(0).GetComponent<Text>().text;
                         string newPackagePrice = string.Empty;
-                        // Only digits and dots are kept. For example "$4.99" becomes "4.99", which
-                        // parses to 4.99.
+                        // Only digits, dots and commas are kept and read in the device's culture, as
+                        // the store writes the price. For example "$4.99" becomes "4.99", which
+                        // parses to 4.99. A cell whose price never came keeps the server price.
                         for (int j = 0; j < strResut.Length; j++)
                         {
-                            if (Char.IsDigit(strResut[j]) || strResut[j].ToString().Trim().Equals(".")) { newPackagePrice += strResut[j]; }
+                            if (Char.IsDigit(strResut[j]) || strResut[j].ToString().Trim().Equals(".") || strResut[j].ToString().Trim().Equals(",")) { newPackagePrice += strResut[j]; }
                         }
-                        double newPrice = double.Parse(newPackagePrice);
+                        double newPrice = newPackagePrice.Equals(string.Empty) ? bkPrice : double.Parse(newPackagePrice);
                         GlobalScript.selectedPackagePrice = newPrice;
                     }
                     else
