@@ -74,6 +74,9 @@ public class VideoAdsScript : MonoBehaviour {
     public void HandleRewardBasedVideoFailedToLoad(object sender, AdFailedToLoadEventArgs args)
 	{
         Debug.Log("Ad Failed To Load"+ args.Message);
+        // No close event follows a failed load, so the lobby and free coins stop waiting here.
+        LobbyScene.loadingFinished = true;
+        FreeCoinsScript.loadingFinished = true;
     }
 
     public void HandlerOnAdClosed(object sender, EventArgs args)

@@ -1,8 +1,9 @@
 // Stand-in for the Google Mobile Ads Unity plugin (namespace GoogleMobileAds.Api): MobileAds,
 // AdRequest, the rewarded video ad and its event arguments, as src uses them. src/GoogleMobileAds
 // keeps its own types (Gender, NativeAdType, the client interfaces). No ad is fetched: LoadAd
-// answers "loaded" on the next engine frame, and Show plays the whole ad on the next frame,
-// raising opening, started, rewarded and closed in that order.
+// answers "loaded" on the next engine frame (or "failed to load" when the setting GAME_AD_FILL is
+// "none": the network has no ad to give), and Show plays the whole ad on the next frame, raising
+// opening, started, rewarded and closed in that order.
 using System;
 using UnityEngine;
 
@@ -70,6 +71,11 @@ namespace GoogleMobileAds.Api
         {
             Engine.Post(() =>
             {
+                if (Environment.GetEnvironmentVariable("GAME_AD_FILL") == "none")
+                {
+                    OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "No fill" });
+                    return;
+                }
                 loaded = true;
                 OnAdLoaded?.Invoke(this, EventArgs.Empty);
             });

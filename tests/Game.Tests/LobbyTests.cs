@@ -301,6 +301,11 @@ namespace Game.Tests
             Assert.Single(Sent("sos"));
             Assert.Contains("/rewardText: +20", screen);
             Assert.Contains("/titleBar/Coins: 290", screen);
+            // with no ad to show the loader hides all the same
+            Environment.SetEnvironmentVariable("GAME_AD_FILL", "none");
+            try { game.Do("press LobbyScene.showVideoSDK", "wait 1"); } finally { Environment.SetEnvironmentVariable("GAME_AD_FILL", null); }
+            Assert.Null(GameObject.Find("videoLoadingBar"));
+            Assert.Single(Sent("sos"));
             game.NoExceptions();
         }
 
