@@ -396,7 +396,8 @@ public class SmartFoxConnection
 
     public void Update()
     {
-        if (sfs!=null&& sfs.IsConnected)
+        // Connection failure and loss arrive while not connected, so events are pumped regardless.
+        if (sfs!=null)
         {
             sfs.ProcessEvents();
         }
