@@ -55,9 +55,9 @@ public class SceneManager : MonoBehaviour
             Camera.main.GetComponent<AudioSource>().enabled = true;
 
         if (PlayerPrefs.GetInt("musicSound") == 1)
-            Camera.main.GetComponent<AudioSource>().enabled = false;
+            gamesceneMusic.GetComponent<AudioSource>().enabled = false;
         else
-            Camera.main.GetComponent<AudioSource>().enabled = true;
+            gamesceneMusic.GetComponent<AudioSource>().enabled = true;
 
     }
 
@@ -210,13 +210,13 @@ public class SceneManager : MonoBehaviour
         try
         {
             // The fade plays only when other views already exist. The catch covers views that have
-            // no Animator.
+            // no Animator (a null in a player build).
             if (parentPanel.transform.childCount != 1)
             {
                 scene.GetComponent<Animator>().Play("CanvasGroupFadeIn");
             }
         }
-        catch (UnityException)
+        catch (Exception)
         {
 
         }
