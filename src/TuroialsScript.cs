@@ -44,12 +44,11 @@ public class TuroialsScript : MonoBehaviour {
 		backButton.gameObject.SetActive (true);
 		itemsList [itemIndex].gameObject.SetActive (false);
 		itemIndex++;
-		// Next hides one step before the final array slot, so with 5 items the last page reached
-		// is index 3 and slot 4 is never shown.
-		if (itemIndex == itemsList.Length-2) {
+		// Next hides on the last page, so with 5 items the last page reached is index 4.
+		if (itemIndex == itemsList.Length-1) {
 			nextButton.gameObject.SetActive (false);
 		}
-		if (itemIndex < (itemsList.Length-1)) {
+		if (itemIndex < itemsList.Length) {
 			// Dots are indexed in step with items, so dotsPanel needs a child for every index
 			// reached here.
 			dotsPanel.transform.GetChild (itemIndex).GetComponent<Toggle> ().isOn = true;

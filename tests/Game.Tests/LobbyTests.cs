@@ -76,6 +76,10 @@ namespace Game.Tests
             string screen = game.Do("press LobbyScene.playGame", "wait 1", "press TuroialsScript.drawNextTutorialItem", "press TuroialsScript.drawNextTutorialItem", "screen");
             Assert.Contains("/tutorialView/tutorialMessage: Challenge your friends or any player to a match.", screen);
             Assert.Contains("/tutorialView/backButton [button]", screen);
+            // the fifth page is the last
+            screen = game.Do("press TuroialsScript.drawNextTutorialItem", "press TuroialsScript.drawNextTutorialItem", "screen");
+            Assert.Contains("/tutorialView/tutorialMessage: Get coins, lives and more in the store.", screen);
+            Assert.DoesNotContain("/tutorialView/nextButton", screen);
             Assert.Equal(1, PlayerPrefs.GetInt("MultiGameTutorial"));
             Assert.Contains("== WaitingView(Clone) ==", game.Do("press LobbyScene.playGame", "wait 1", "screen"));
             game.NoExceptions();
