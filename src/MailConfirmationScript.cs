@@ -213,7 +213,7 @@ public class MailConfirmationScript : MonoBehaviour
 
     private bool IsValid(string emailaddress)
     {
-        Regex regex = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+        Regex regex = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$");
         Match match = regex.Match(emailaddress);
         if (match.Success)
         {

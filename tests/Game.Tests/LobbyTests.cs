@@ -243,8 +243,8 @@ namespace Game.Tests
                 prefs: ",\"TutorialShown\":1,\"MailPopupNextDate\":\"" + DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss") + "\"");
             game.Do("wait 1", "type inputField sam.example", "press MailConfirmationScript.sendMailNotification", "wait 0.5");
             Assert.Empty(Sent("GE"));
-            game.Do("type inputField sam@example.com", "press MailConfirmationScript.sendMailNotification", "wait 1");
-            Assert.Equal("sam@example.com", Sent("GE").Last().GetUtfString("em"));
+            game.Do("type inputField sam@example.info", "press MailConfirmationScript.sendMailNotification", "wait 1");
+            Assert.Equal("sam@example.info", Sent("GE").Last().GetUtfString("em"));
             Assert.DoesNotContain("mailInsertPanel", game.Screen());
             game.Do("wait 1", @"server {""cmd"": ""GNC"", ""params"": {""nc"": 9}}", "wait 0.5");
             Assert.Contains("/NotificaitonText: 9", game.Screen());
