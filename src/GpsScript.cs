@@ -79,9 +79,8 @@ public class GPSScript : MonoBehaviour
             {
 
                 gpsInit = true;
+                // The service keeps running until a fix is saved or the prompt goes (OnDestroy).
                 InvokeRepeating("RetrieveGPSData", 0.0f, 1f);
-
-                Input.location.Stop();
 
             }
 
@@ -122,10 +121,19 @@ public class GPSScript : MonoBehaviour
                 PlayerPrefs.SetString("locationLat", lat.ToString());
                 PlayerPrefs.Save();
 
-                // Destroying the object also ends the repeating RetrieveGPSData invoke.
+                // Destroying the object also ends the repeating RetrieveGPSData invoke and stops
+                // the location service.
                 cancelView();
 
             }
+        }
+    }
+
+    void OnDestroy()
+    {
+        if (gpsInit)
+        {
+            Input.location.Stop();
         }
     }
 }
