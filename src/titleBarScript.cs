@@ -96,11 +96,12 @@ public class titleBarScript : MonoBehaviour {
 	public void detailsProgressBar(float bMin ,float bMax ,float bScore,float min ,float max ,bool newTitle){
 
 
-		// A new title hides the fill and restarts it from 0, so the bar animates from empty.
+		// A new title restarts the fill from 0 (off and on again), so the bar animates from empty.
 		if (newTitle) {
             Debug.Log("new Title");
 			((MonoBehaviour)filling).gameObject.SetActive (false);
 			filling.fillAmount = 0;
+			((MonoBehaviour)filling).gameObject.SetActive (true);
 		}
 
         Debug.Log("ddd");
@@ -109,7 +110,7 @@ public class titleBarScript : MonoBehaviour {
 
 		// This maps the score into the fill range. With bMin 0, bMax 200, bScore 50, min 0 and max
 		// 1 it gives 0.25.
-		barMovement = (((bScore - bMin) * (max - min)) / (bMax - bMin + min));
+		barMovement = (((bScore - bMin) * (max - min)) / (bMax - bMin)) + min;
 
         Debug.Log("float" + barMovement);
 			
@@ -191,7 +192,7 @@ public class titleBarScript : MonoBehaviour {
 		Debug.Log ("ddd");
 		// This sets the bar at once, without the animation used by detailsProgressBar.
 		progressBar.GetComponent<Text>().text = bScore.ToString() +" / " +bMax.ToString() ;
-		barMovement = (((bScore - bMin) * (max - min)) / (bMax - bMin + min));
+		barMovement = (((bScore - bMin) * (max - min)) / (bMax - bMin)) + min;
 		
 		Debug.Log("float" + barMovement);		
 		filling.GetComponent<Image>().fillAmount = barMovement;

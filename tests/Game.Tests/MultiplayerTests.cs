@@ -134,10 +134,11 @@ namespace Game.Tests
             game.NoExceptions();
         }
 
+        // the win brings a new title: the bar fills again from empty
         [Fact]
         public void AWinShowsTheResultAndTheTitleBarAndPlayAgainSearchesAgain()
         {
-            Session game = OnTheBoard($"\"QA\": [[{Qa(true, false, "0,0", "FINISHED", ",\"gisw\":true,\"gisd\":false")},{Usi}]], \"USI\": [{Usi}]");
+            Session game = OnTheBoard($"\"QA\": [[{Qa(true, false, "0,0", "FINISHED", ",\"gisw\":true,\"gisd\":false")},{Usi.Replace("false", "true")}]], \"USI\": [{Usi}]");
             int usi = Sent("USI").Count;
             string result = game.Do("press HexaCell_NEW[0].OnCellClick", "wait 1.5", "press GameSceneQuestionScript.sendAnswer a", "wait 0.5", "screen");
             Assert.Contains("resultPanel/finalResultText: You win!", result);
@@ -147,6 +148,7 @@ namespace Game.Tests
             game.Do("wait 4");
             Assert.Contains(" / 2000", game.Screen().Split('\n').Single(l => l.Contains("titleBar/progressBar")));
             Assert.Equal(0.5f, PlayerPrefs.GetFloat("Current"));
+            Assert.True(Object.FindObjectOfType<GameScenePlayScript>().titleBar.GetComponent<titleBarScript>().filling.gameObject.activeSelf);
 
             string waiting = game.Do("press GameSceneResultScript.playAgain", "wait 1", "screen");
             Assert.Equal(usi + 1, Sent("USI").Count);
