@@ -5,11 +5,19 @@ public class backgroundMusic : MonoBehaviour {
     public static bool backgroundMusicStoped = false;
     public static bool backgroudnMusicMuted = false;
     public AudioClip backgroudClip;
+    // the music object kept across scene loads
+    static GameObject keptMusicObject;
 
     // Use this for initialization
     void Start () {
         // Keeps the music object across scene loads, so it is only started when not already
-        // playing.
+        // playing; a reloaded scene's own copy gives way to the one kept.
+        if (keptMusicObject != null && keptMusicObject != backgroundMusicObject)
+        {
+            Destroy (backgroundMusicObject);
+            backgroundMusicObject = keptMusicObject;
+        }
+        keptMusicObject = backgroundMusicObject;
         DontDestroyOnLoad (backgroundMusicObject);
         if (!backgroundMusicObject.GetComponent<AudioSource>().isPlaying)
         {
