@@ -12,7 +12,7 @@ public class CongratzScript : MonoBehaviour {
 
         viewNameText.text = GlobalScript.currentLanguagesValues["Key.Congratulation"];
         // congratzType must match a sprite name under a Resources "Congrats Images" folder.
-        Sprite congratzSprite = (Sprite)Instantiate (Resources.Load<Sprite> ("Congrats Images/" + congratzType));
+        Sprite congratzSprite = Resources.Load<Sprite> ("Congrats Images/" + congratzType);
         congratzImage.sprite = congratzSprite;
 
         this.GetComponent<Animator>().Play("LikePopupShowing");

@@ -349,8 +349,8 @@ public class GlobalScript : MonoBehaviour {
 			        using (StreamReader streamReader = new StreamReader(mResponse.GetResponseStream()))  
 					{  
 						char[] buff = new char[80];
-						streamReader.Read(buff, 0, buff.Length);
-						foreach (var letter in buff)
+						int count = streamReader.Read(buff, 0, buff.Length);
+						foreach (var letter in buff.Take(count))
 						{
 							response = response + letter;
 						}
@@ -485,8 +485,8 @@ public class GlobalScript : MonoBehaviour {
 				playerImage.gameObject.SetActive(true);
 			}
 			playerImage.sprite = image;
-			www.Dispose();
         }
+		www.Dispose();
 		www = null;
 	}
 

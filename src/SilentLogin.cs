@@ -603,9 +603,9 @@ public class SilentLogin : MonoBehaviour
     
         Sprite image;
 
-        // On a download error the male default is used, even for female players.
+        // On a download error the default for the player's gender (chosen in Start) is used.
         if (www.error != null)
-            image = defaulMaletImage;
+            image = GlobalScript.defaultImage;
         else
         {
             image = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
@@ -613,6 +613,7 @@ public class SilentLogin : MonoBehaviour
         }
 
         playerImage.sprite = image;
+        www.Dispose();
     }
 
 

@@ -759,6 +759,7 @@ public class Store : MonoBehaviour {
         Image toastImg = GlobalScript.showPopupToast(string.Empty + (string)e.Params["reason"]);
         GlobalScript.removeWarningPopup(toastImg);
         StartCoroutine(goConnectionIsLost());
+        disconnected = true;
     }
 
     IEnumerator goConnectionIsLost()

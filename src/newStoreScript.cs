@@ -685,9 +685,10 @@ public class newStoreScript : MonoBehaviour
 		GlobalScript.playerScore = scoreStr;
 		string updatedTitle = (sfs.sfs.MySelf.GetVariable ("ut").GetStringValue ())+string.Empty;
 		GlobalScript.playerTitle = updatedTitle;
-		int updatedLifesValue = 0;
-		int preLifeValue=0;
-		// Without "usl", both life values stay at 0, so a hearts pack then shows a reward of 0.
+		int updatedLifesValue = GlobalScript.heartsCount;
+		int preLifeValue=GlobalScript.heartsCount;
+		// Without "usl", both life values stay at the current count, so a hearts pack then shows a
+		// reward of 0.
 		if (sfs.sfs.MySelf.ContainsVariable ("usl")) {
 			preLifeValue = GlobalScript.heartsCount;
 			updatedLifesValue = sfs.sfs.MySelf.GetVariable ("usl").GetIntValue (); 
@@ -725,6 +726,7 @@ public class newStoreScript : MonoBehaviour
 		print ("OnConnection LOST CALLEEEDDD >>> ");
 		GlobalScript.showPopupToast(GlobalScript.currentLanguagesValues["Key.ConnectionLost"]);
 		StartCoroutine (goConnectionIsLost ());
+		disconnected = true;
 	}
 	IEnumerator goConnectionIsLost(){
 		yield return new WaitForSeconds (2f);
