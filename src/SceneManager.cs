@@ -45,6 +45,12 @@ public class SceneManager : MonoBehaviour
     private void Awake()
     {
         backgroundMusic.backgroudnMusicMuted = true;
+        // A reloaded scene's own game music gives way to the one kept across scene loads.
+        if (GlobalScript.gameSceneMusicObject != null && GlobalScript.gameSceneMusicObject != gamesceneMusic)
+        {
+            Destroy(gamesceneMusic);
+            gamesceneMusic = GlobalScript.gameSceneMusicObject;
+        }
         GlobalScript.gameSceneMusicObject = gamesceneMusic;
         DontDestroyOnLoad(GlobalScript.gameSceneMusicObject);
 
@@ -55,9 +61,9 @@ public class SceneManager : MonoBehaviour
             Camera.main.GetComponent<AudioSource>().enabled = true;
 
         if (PlayerPrefs.GetInt("musicSound") == 1)
-            Camera.main.GetComponent<AudioSource>().enabled = false;
+            gamesceneMusic.GetComponent<AudioSource>().enabled = false;
         else
-            Camera.main.GetComponent<AudioSource>().enabled = true;
+            gamesceneMusic.GetComponent<AudioSource>().enabled = true;
 
     }
 
@@ -210,13 +216,13 @@ public class SceneManager : MonoBehaviour
         try
         {
             // The fade plays only when other views already exist. The catch covers views that have
-            // no Animator.
+            // no Animator (a null in a player build).
             if (parentPanel.transform.childCount != 1)
             {
                 scene.GetComponent<Animator>().Play("CanvasGroupFadeIn");
             }
         }
-        catch (UnityException)
+        catch (Exception)
         {
 
         }

@@ -76,6 +76,10 @@ namespace Game.Tests
             string screen = game.Do("press LobbyScene.playGame", "wait 1", "press TuroialsScript.drawNextTutorialItem", "press TuroialsScript.drawNextTutorialItem", "screen");
             Assert.Contains("/tutorialView/tutorialMessage: Challenge your friends or any player to a match.", screen);
             Assert.Contains("/tutorialView/backButton [button]", screen);
+            // the fifth page is the last
+            screen = game.Do("press TuroialsScript.drawNextTutorialItem", "press TuroialsScript.drawNextTutorialItem", "screen");
+            Assert.Contains("/tutorialView/tutorialMessage: Get coins, lives and more in the store.", screen);
+            Assert.DoesNotContain("/tutorialView/nextButton", screen);
             Assert.Equal(1, PlayerPrefs.GetInt("MultiGameTutorial"));
             Assert.Contains("== WaitingView(Clone) ==", game.Do("press LobbyScene.playGame", "wait 1", "screen"));
             game.NoExceptions();
@@ -239,8 +243,8 @@ namespace Game.Tests
                 prefs: ",\"TutorialShown\":1,\"MailPopupNextDate\":\"" + DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss") + "\"");
             game.Do("wait 1", "type inputField sam.example", "press MailConfirmationScript.sendMailNotification", "wait 0.5");
             Assert.Empty(Sent("GE"));
-            game.Do("type inputField sam@example.com", "press MailConfirmationScript.sendMailNotification", "wait 1");
-            Assert.Equal("sam@example.com", Sent("GE").Last().GetUtfString("em"));
+            game.Do("type inputField sam@example.info", "press MailConfirmationScript.sendMailNotification", "wait 1");
+            Assert.Equal("sam@example.info", Sent("GE").Last().GetUtfString("em"));
             Assert.DoesNotContain("mailInsertPanel", game.Screen());
             game.Do("wait 1", @"server {""cmd"": ""GNC"", ""params"": {""nc"": 9}}", "wait 0.5");
             Assert.Contains("/NotificaitonText: 9", game.Screen());
@@ -317,6 +321,11 @@ namespace Game.Tests
             Assert.Single(Sent("sos"));
             Assert.Contains("/rewardText: +20", screen);
             Assert.Contains("/titleBar/Coins: 290", screen);
+            // with no ad to show the loader hides all the same
+            Environment.SetEnvironmentVariable("GAME_AD_FILL", "none");
+            try { game.Do("press LobbyScene.showVideoSDK", "wait 1"); } finally { Environment.SetEnvironmentVariable("GAME_AD_FILL", null); }
+            Assert.Null(GameObject.Find("videoLoadingBar"));
+            Assert.Single(Sent("sos"));
             game.NoExceptions();
         }
 
