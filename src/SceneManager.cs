@@ -45,12 +45,6 @@ public class SceneManager : MonoBehaviour
     private void Awake()
     {
         backgroundMusic.backgroudnMusicMuted = true;
-        // A reloaded scene's own game music gives way to the one kept across scene loads.
-        if (GlobalScript.gameSceneMusicObject != null && GlobalScript.gameSceneMusicObject != gamesceneMusic)
-        {
-            Destroy(gamesceneMusic);
-            gamesceneMusic = GlobalScript.gameSceneMusicObject;
-        }
         GlobalScript.gameSceneMusicObject = gamesceneMusic;
         DontDestroyOnLoad(GlobalScript.gameSceneMusicObject);
 
