@@ -81,7 +81,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 
 
 		viewNameText.text = GlobalScript.currentLanguagesValues["Key.Challenge"];
-		GlobalScript.sendAnalyticsLog("Select Challenge From Main Screen","Challenge","Challenge","Challenge View");
+		GlobalScript.sendAnalyticsLog(AnalyticsData.LOBBY_SELECT_CHALLENGE,"Challenge","Challenge","Challenge View");
 		dismissPanel ();
 
 	
@@ -408,7 +408,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 						// a second request.
 						if (buttons [1].image.sprite != pendingImage) {
 
-							GlobalScript.sendAnalyticsLog("Challenge: Player Added","friend added","friend added",string.Empty);
+							GlobalScript.sendAnalyticsLog(AnalyticsData.CHALLENGE_FRIEND_ADDED,"friend added","friend added",string.Empty);
                                 buttons[1].image.sprite = pendingImage;
                                 clickedId = id;
                                 GlobalScript.addFriend(clickedId.ToString());
@@ -434,7 +434,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 				buttons [2].onClick.AddListener (delegate {
 					if(!challengeButtonCliked){
 						challengeButtonCliked = true;
-						GlobalScript.sendAnalyticsLog("Challenge: Player Challenged","friend challenged","friend challenged",string.Empty);
+						GlobalScript.sendAnalyticsLog(AnalyticsData.CHALLENGE_FRIEND_CHALLENGED,"friend challenged","friend challenged",string.Empty);
 						Image popupToast = GlobalScript.showPopupToast(GlobalScript.currentLanguagesValues["Key.ChallengeSent"]);						
 						StartCoroutine(removeToastPopup(popupToast));
 					buttons[2].image.sprite = challengeClickedSprite;
@@ -983,7 +983,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
                     ISFSObject param = (SFSObject)e.Params["params"];
                     print("Obj is " + e.Params["cmd"] + " " + param.GetDump());
 
-					GlobalScript.sendAnalyticsLog("Challenge: Player Added","friend added","friend added",string.Empty);
+					GlobalScript.sendAnalyticsLog(AnalyticsData.CHALLENGE_FRIEND_ADDED,"friend added","friend added",string.Empty);
                 }else if (e.Params["cmd"].Equals("CH")||e.Params["cmd"].Equals("SWS"))
                 {
                     ISFSObject param = (SFSObject)e.Params["params"];

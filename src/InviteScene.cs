@@ -19,7 +19,7 @@ public class InviteScene : MonoBehaviour
 	bool androidBackButtonClicked;
 	bool internetIsValid=true;
 	void Start() {
-		GlobalScript.sendAnalyticsLog("Visit: Invite View", string.Empty, string.Empty, "Invite View");
+		GlobalScript.sendAnalyticsLog(AnalyticsData.INVITE_VISIT, string.Empty, string.Empty, "Invite View");
 		viewNameText.text = GlobalScript.currentLanguagesValues["Key.Invite"];
 		GlobalScript.setLocalizedText(getAuthinText, "Key.GetAuthentication", GlobalScript.currentLanguagesValues);
 		GlobalScript.setLocalizedText(buttonInviteText, "Key.Continue", GlobalScript.currentLanguagesValues);

@@ -293,7 +293,7 @@ public class MailConfirmationScript : MonoBehaviour
             Sfs2X.Entities.Data.SFSObject receivedObj = (Sfs2X.Entities.Data.SFSObject)e.Params["params"];
 
             print(" GE Obj is : " + receivedObj.GetDump());
-            GlobalScript.sendAnalyticsLog("Mail Confirmed", string.Empty, string.Empty, string.Empty);
+            GlobalScript.sendAnalyticsLog(AnalyticsData.MAIL_CONFIRMED, string.Empty, string.Empty, string.Empty);
 
             Image popup = GlobalScript.showPopupToast(receivedObj.GetUtfString("msg"));
 

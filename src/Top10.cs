@@ -42,7 +42,7 @@ public class Top10 : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 
-		GlobalScript.sendAnalyticsLog("Visit: Top 10 View", "", "", "Top-10 View");
+		GlobalScript.sendAnalyticsLog(AnalyticsData.TOP_10_VISIT, "", "", "Top-10 View");
 
 		viewNameText.text = GlobalScript.currentLanguagesValues["Key.Top10"];
 
@@ -242,7 +242,7 @@ public class Top10 : MonoBehaviour {
 					} else if (!isMyFriends.Equals ("-1")) {
 
 						buttons [1].onClick.AddListener (() => {
-							GlobalScript.sendAnalyticsLog("Top-10: Player Added","friend added","friend added","");
+							GlobalScript.sendAnalyticsLog(AnalyticsData.TOP_10_FRIEND_ADDED,"friend added","friend added","");
 
 							// The pending sprite acts as a sent flag so repeated taps before the
 							// button is disabled send only one request.
@@ -270,7 +270,7 @@ public class Top10 : MonoBehaviour {
 							if (!challengeButtonCliked) {
 
 								buttons [2].image.sprite = challengeClicked;
-								GlobalScript.sendAnalyticsLog("Top-10: Player Challenged","friend challenged","friend challenged","");
+								GlobalScript.sendAnalyticsLog(AnalyticsData.TOP_10_FRIEND_CHALLENGED,"friend challenged","friend challenged","");
 
 								Image toastObj = GlobalScript.showPopupToast (GlobalScript.currentLanguagesValues ["Key.ChallengeSent"]);
 								GlobalScript.removeWarningPopup(toastObj);
@@ -528,7 +528,7 @@ public class Top10 : MonoBehaviour {
 			SFSObject obj = (SFSObject)e.Params["params"];
 
 			print ("Obj is " + e.Params["cmd"]+" "+ obj.GetDump ());
-			GlobalScript.sendAnalyticsLog("Top-10: Player Added","friend added","friend added","");
+			GlobalScript.sendAnalyticsLog(AnalyticsData.TOP_10_FRIEND_ADDED,"friend added","friend added","");
 
 		}else if(e.Params ["cmd"].Equals("CH") || e.Params ["cmd"].Equals("SWS")) {
 
