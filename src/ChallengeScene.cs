@@ -266,7 +266,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 
 			for (int i=0; i<send; i++) {
 
-				ISFSObject ob = (SFSObject)response.GetSFSObject (i);
+				ISFSObject ob = response.GetSFSObject (i);
 				string fb_id, name;                
 				string fb_name;
 				string joinDate;
@@ -951,7 +951,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
             // is showing.
             if (hexaListCanClicked)
             {
-                SFSArray response = (SFSArray)respObj.GetSFSArray("rsp");
+                SFSArray response = respObj.GetSFSArray("rsp");
                 bool hasNext = respObj.GetBool("next");
                 drawListItems(response, hasNext, Panel);
 
@@ -964,7 +964,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
                     ISFSObject respObj = (SFSObject)e.Params["params"];
                     print("GNBU OBJ is " + respObj.GetDump());
                     LoadingObj.gameObject.SetActive(false);
-                    SFSArray response = (SFSArray)respObj.GetSFSArray("rsp");
+                    SFSArray response = respObj.GetSFSArray("rsp");
         
                     // An empty nearby page shows the "no friends" notice without calling
                     // drawListItems, so the invite button is not offered here.
@@ -1006,7 +1006,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
                         print(e.Params["cmd"] + " Obj is : " + param.GetDump());
                       if (!param.ContainsKey("rsp"))
                         {
-							ISFSObject playerObj = (SFSObject)param.GetSFSObject("god");
+							ISFSObject playerObj = param.GetSFSObject("god");
                         string name = playerObj.GetUtfString("ufn");
                         string avatarNo = playerObj.GetUtfString("av");
                         int activeData = playerObj.GetInt("sid");
@@ -1053,8 +1053,8 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
                     
                     print("Obj SM  " + param.GetDump());
                     GlobalScript.gameSceneSFSobject = param;
-                    ISFSObject player2Obj = (SFSObject)param.GetSFSObject("god");
-                        GlobalScript.weaponsArr = (SFSArray)param.GetSFSArray("wps");
+                    ISFSObject player2Obj = param.GetSFSObject("god");
+                        GlobalScript.weaponsArr = param.GetSFSArray("wps");
                     GlobalScript.player2Name = player2Obj.GetUtfString("ufn");
 					GlobalScript.player2Title = player2Obj.GetUtfString ("ut");
 					GlobalScript.playerColorId = param.GetInt ("gcid");
@@ -1089,7 +1089,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
                 {
                     ISFSObject param = (SFSObject)e.Params["params"];
                     print(" GFF Obj is : " + param.GetDump());
-                    SFSArray response = (SFSArray)param.GetSFSArray("friends");
+                    SFSArray response = param.GetSFSArray("friends");
                     // A late reply is dropped once another list or a search has taken over.
                     if (lastCMD.Equals("GFF"))
                     {
@@ -1102,7 +1102,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
                 {
                     ISFSObject param = (SFSObject)e.Params["params"];
                     print(" SU Obj is : " + param.GetDump());
-                    SFSArray response = (SFSArray)param.GetSFSArray("rsp");
+                    SFSArray response = param.GetSFSArray("rsp");
                     // searchForFriend cleared the panel for the first page, so a later page is
                     // appended to the rows kept in cellsList.
                     FBChallengeLoading.gameObject.SetActive(true);
@@ -1122,7 +1122,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
                 {
                     ISFSObject param = (SFSObject)e.Params["params"];
                     print(" GCU Obj is : " + param.GetDump());     
-                    GlobalScript.connectedPayers = (SFSArray) param.GetSFSArray("scu");
+                    GlobalScript.connectedPayers = param.GetSFSArray("scu");
                     GlobalScript.connectedUsersCount = GlobalScript.connectedPayers.Size();
                     
                     
