@@ -150,7 +150,7 @@ public class Top10 : MonoBehaviour {
 
 			for (int i = 0; i < count; i++) {
 
-				SFSObject obj1 = (SFSObject)respnse.GetSFSObject (i);
+				SFSObject obj1 = respnse.GetSFSObject (i);
 				string name = string.Empty;
 				// A full name of "null" or a missing or unreadable full name falls back to the
 				// user name.
@@ -519,8 +519,7 @@ public class Top10 : MonoBehaviour {
 			SFSObject obj = (SFSObject)e.Params["params"];
 			print ("Obj is "+e.Params ["cmd"] +" "+ obj.GetDump ());
 
-			SFSArray respnse_array = (SFSArray)obj.GetSFSArray ("rsp");    
-			DrawListView (respnse_array);
+			DrawListView (obj.GetSFSArray ("rsp"));
 			LoadingObj.gameObject.SetActive (false);
 
 		}else if (e.Params ["cmd"].Equals ("SFR")) {
@@ -561,7 +560,7 @@ public class Top10 : MonoBehaviour {
 
 				if (!obj.ContainsKey ("rsp")) {
 
-					var challengerObj = (SFSObject)obj.GetSFSObject ("god");
+					var challengerObj = obj.GetSFSObject ("god");
 
 					var challengerName = challengerObj.GetUtfString ("ufn");
 					var challengerImage = challengerObj.GetUtfString ("av");
@@ -614,11 +613,11 @@ public class Top10 : MonoBehaviour {
 			// its "god" object.
 			GlobalScript.gameSceneSFSobject = obj;
 
-			SFSObject unObj = (SFSObject)obj.GetSFSObject ("god");
+			SFSObject unObj = obj.GetSFSObject ("god");
 			GlobalScript.player2Name = unObj.GetUtfString ("ufn");
 			GlobalScript.player2Title = unObj.GetUtfString ("ut");
 
-			GlobalScript.weaponsArr = (SFSArray)obj.GetSFSArray ("wps");
+			GlobalScript.weaponsArr = obj.GetSFSArray ("wps");
 
 			GlobalScript.playerColorId = obj.GetInt ("gcid");
 			GlobalScript.player2Image = unObj.GetUtfString ("av");
@@ -662,7 +661,7 @@ public class Top10 : MonoBehaviour {
 			print (" GCU Obj is : " + obj.GetDump ());
 
 			// Replaces the shared connected-player list and its count with the server's snapshot.
-			GlobalScript.connectedPayers = (SFSArray)obj.GetSFSArray ("scu");
+			GlobalScript.connectedPayers = obj.GetSFSArray ("scu");
 			GlobalScript.connectedUsersCount = GlobalScript.connectedPayers.Size ();
 			
 		}else if (e.Params ["cmd"].Equals ("FIS")) {
