@@ -110,7 +110,7 @@ public class InviteScene : MonoBehaviour
 				// Without "rsp" this is an incoming challenge. A refusal carries "rsp" and "msg"
 				// and only shows a toast.
 				if(!obj.ContainsKey("rsp")){
-					ISFSObject pesoanlObj = (SFSObject) obj.GetSFSObject("god");
+					ISFSObject pesoanlObj = obj.GetSFSObject("god");
 					string uname = pesoanlObj.GetUtfString("ufn");
 					string avatar = pesoanlObj.GetUtfString("av");
 					int sid = pesoanlObj.GetInt("sid");
@@ -150,11 +150,11 @@ public class InviteScene : MonoBehaviour
 			SFSObject gameSceneObj = (SFSObject) e.Params["params"];
 			print("Obj SM  " + gameSceneObj.GetDump());
 			GlobalScript.gameSceneSFSobject = gameSceneObj;
-			ISFSObject pesoanlObj2 = (SFSObject) gameSceneObj.GetSFSObject("god");
+			ISFSObject pesoanlObj2 = gameSceneObj.GetSFSObject("god");
 			GlobalScript.player2Name = pesoanlObj2.GetUtfString("ufn");
 			GlobalScript.player2Title = pesoanlObj2.GetUtfString("ut");
 			
-			GlobalScript.weaponsArr = (SFSArray)gameSceneObj.GetSFSArray("wps");
+			GlobalScript.weaponsArr = gameSceneObj.GetSFSArray("wps");
 			
 			// A colour id of 1 is the only case that shows the challenge-accepted toast before the
 			// game scene opens.
@@ -171,7 +171,7 @@ public class InviteScene : MonoBehaviour
 		} else if(e.Params["cmd"].Equals("GCU")){
 			SFSObject obj = (SFSObject)e.Params["params"];
 			print(" GCU Obj is : " + obj.GetDump());
-			GlobalScript.connectedPayers = (SFSArray)obj.GetSFSArray("scu");
+			GlobalScript.connectedPayers = obj.GetSFSArray("scu");
 			// The count is copied here so screens can read it without going through the array
 			// again.
 			GlobalScript.connectedUsersCount = GlobalScript.connectedPayers.Size();
