@@ -205,7 +205,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 	/// </summary>
 	private void drawListItems (SFSArray response, bool hasNext, VerticalLayoutGroup Panel)
 	{
-		int send = response.Size ();
+		int rowCount = response.Size ();
         FBChallengeLoading.gameObject.SetActive(false);
         noFriendsText.gameObject.SetActive(false);
 		// The old load-more button is destroyed on every draw; a new one is created at the end
@@ -218,7 +218,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 		
 		// An empty page only shows a notice when the search/Facebook panel holds no children; the
 		// nearby list offers the invite button instead of the "no friends" text.
-		if (send == 0) {
+		if (rowCount == 0) {
 
 
 			if(FBPanel.transform.childCount == 0)
@@ -239,7 +239,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 			// Each row is budgeted 180 units of height; 916 is the minimum content height.
 			// Example: 3 new rows plus 2 kept rows gives (3+2)*180 = 900, which is raised to 916,
 			// while 6 rows give 1080 and that is used as is.
-			float sum = (send + cellsList.Count) * 180f;				
+			float sum = (rowCount + cellsList.Count) * 180f;				
 			if(sum<916){
 				Panel.GetComponent<RectTransform>().sizeDelta = new Vector2(Panel.GetComponent<RectTransform>().sizeDelta.x, 916);
 				sum = 916;
@@ -264,11 +264,11 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 				tempButton.transform.SetParent (Panel.transform, false);			
 			}
 
-			for (int i=0; i<send; i++) {
+			for (int i=0; i<rowCount; i++) {
 
 				ISFSObject ob = response.GetSFSObject (i);
-				string fb_id, name;                
-				string fb_name;
+				string friendStatus, gender;                
+				string isMe;
 				string joinDate;
 				string activeData, id, playerImage;
 			    string isFriend = "1";
@@ -277,11 +277,11 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 				// "imf" can arrive as a long or an int, so the long read is tried first and the
 				// int read is the fallback on a cast error.
 				try{
-					fb_id = ob.GetLong ("imf").ToString ();
+					friendStatus = ob.GetLong ("imf").ToString ();
 				}
 				catch (InvalidCastException)
 				{
-					fb_id = ob.GetInt ("imf").ToString ();
+					friendStatus = ob.GetInt ("imf").ToString ();
 				}
 
 
@@ -289,17 +289,17 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
                 // treats a null "fid" as "1".
                 try{
 					id = ob.GetInt ("id").ToString ();					
-					name = ob.GetUtfString ("us");                    
+					gender = ob.GetUtfString ("us");                    
                     activeData = ob.GetUtfString ("sid");
-                    fb_name = ob.GetLong ("im").ToString ();
+                    isMe = ob.GetLong ("im").ToString ();
 					isFriend = ob.GetUtfString("fid");
 					
 				}
 				catch(Exception){
 					id = ob.GetInt ("id").ToString ();					
-					name = ob.GetUtfString ("us");                    
+					gender = ob.GetUtfString ("us");                    
 					activeData = ob.GetUtfString ("sid");
-					fb_name = ob.GetLong ("im").ToString ();
+					isMe = ob.GetLong ("im").ToString ();
 					if(ob.IsNull("fid"))
 					{
 						isFriend = "1";
@@ -370,9 +370,9 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 					}
 
 					//backGround
-					Sprite bgSprite = Instantiate (Resources.Load<Sprite> ("st_" + name));
+					Sprite bgSprite = Instantiate (Resources.Load<Sprite> ("st_" + gender));
                     cell.transform.GetChild(0).GetComponent<Image>().sprite = bgSprite;
-                    Sprite frameSprite = Instantiate(Resources.Load<Sprite>("frame_" + name));
+                    Sprite frameSprite = Instantiate(Resources.Load<Sprite>("frame_" + gender));
                     cell.transform.GetChild(0).GetChild(1).GetComponent<Image>().sprite = frameSprite;
 						
 			
@@ -395,12 +395,12 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 				// "imf" drives the friend button: "1" hides it, "2" or "3" shows it as pending and
 				// disabled, "-1" leaves it without a handler, and any other value makes it send a
 				// friend request.
-				if (fb_id.Equals ("1")) {
+				if (friendStatus.Equals ("1")) {
 					buttons [1].gameObject.SetActive (false);
-				} else if (fb_id.Equals ("2") || fb_id.Equals ("3")) {
+				} else if (friendStatus.Equals ("2") || friendStatus.Equals ("3")) {
 					buttons [1].image.sprite = pendingImage;
 					buttons [1].interactable = false;
-				} else if (!fb_id.Equals ("-1")) {
+				} else if (!friendStatus.Equals ("-1")) {
 
 					buttons [1].onClick.AddListener (delegate {
 
@@ -420,7 +420,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 
 				// "im" equal to "1" marks the player's own row, which gets neither a friend nor a
 				// challenge button.
-				if (fb_name.Equals ("1")) {
+				if (isMe.Equals ("1")) {
 					GlobalScript.setLocalizedText(userName,"Key.Me",GlobalScript.currentLanguagesValues);
 					buttons [1].gameObject.SetActive (false);
 					buttons [2].gameObject.SetActive (false);
