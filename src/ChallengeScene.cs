@@ -271,7 +271,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 				string isMe;
 				string joinDate;
 				string activeData, id, playerImage;
-			    string isFriend = "1";
+			    string flagId = "1";
 
 				
 				// "imf" can arrive as a long or an int, so the long read is tried first and the
@@ -292,7 +292,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 					gender = ob.GetUtfString ("us");                    
                     activeData = ob.GetUtfString ("sid");
                     isMe = ob.GetLong ("im").ToString ();
-					isFriend = ob.GetUtfString("fid");
+					flagId = ob.GetUtfString("fid");
 					
 				}
 				catch(Exception){
@@ -302,9 +302,9 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 					isMe = ob.GetLong ("im").ToString ();
 					if(ob.IsNull("fid"))
 					{
-						isFriend = "1";
+						flagId = "1";
 					}else{
-						isFriend = ob.GetInt("fid").ToString();
+						flagId = ob.GetInt("fid").ToString();
 					}
 					
 				}
@@ -361,9 +361,9 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 				Button[] buttons = cell.gameObject.GetComponentsInChildren<Button> ();
 
 
-				//facebookImage
+				//flag image
 					try {
-						Sprite tempSprt = Instantiate (Resources.Load<Sprite> (isFriend.ToString ()));
+						Sprite tempSprt = Instantiate (Resources.Load<Sprite> (flagId.ToString ()));
 						cell.transform.GetChild (4).GetComponent<Image> ().sprite = tempSprt;
 					} catch (Exception) {
 						cell.transform.GetChild (4).GetComponent<Image> ().gameObject.SetActive (false);
@@ -1010,13 +1010,13 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
                         string name = playerObj.GetUtfString("ufn");
                         string avatarNo = playerObj.GetUtfString("av");
                         int activeData = playerObj.GetInt("sid");
-							int isFriend = playerObj.GetInt ("fid");
+							int flagId = playerObj.GetInt ("fid");
 
 							// Only one challenge panel is shown at a time; later challenges are
 							// ignored while one is open. The panel closes by itself after 30
 							// seconds.
 							if (GlobalScript.challengePanel == null) {
-								Button[] tempButtons = GlobalScript.DrawChallengeViewPanel (viewPanel, name, avatarNo, GlobalScript.defaultMaleImage, activeData, isFriend,description);
+								Button[] tempButtons = GlobalScript.DrawChallengeViewPanel (viewPanel, name, avatarNo, GlobalScript.defaultMaleImage, activeData, flagId,description);
 								StartCoroutine (GlobalScript.coDownloadImage (GlobalScript.challengerImage, playerObj.GetUtfString ("av"), 2, GlobalScript.defaultMaleImage));
 								StartCoroutine (destroyToastChallenge(GlobalScript.challengePanel));
 								Button yes = tempButtons [0];
@@ -1141,10 +1141,10 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 					string userName = param.GetUtfString ("ufn");
 					string userImage = param.GetUtfString ("av");
 					string description = param.GetUtfString ("msg");
-					int isFriend = param.GetInt ("fid");
+					int flagId = param.GetInt ("fid");
 					int id = param.GetInt ("id");
 
-					Image friendRequestImage = GlobalScript.drawFriendRequestPopup (viewPanel, userName, id, isFriend, description);
+					Image friendRequestImage = GlobalScript.drawFriendRequestPopup (viewPanel, userName, id, flagId, description);
 					Image playerImage = friendRequestImage.transform.GetChild (0).GetChild (0).GetChild (0).GetChild(0).GetComponent<Image> ();
 					StartCoroutine (GlobalScript.coDownloadImage (playerImage, userImage, 2, GlobalScript.defaultMaleImage));
 
