@@ -328,10 +328,10 @@ public class MailConfirmationScript : MonoBehaviour
                 {
                     Sfs2X.Entities.Data.SFSObject challengerOBJ = receivedObj.GetSFSObject("god");
 
-                    string challenerName = challengerOBJ.GetUtfString("ufn");
+                    string challengerName = challengerOBJ.GetUtfString("ufn");
                     string avatarImage = challengerOBJ.GetUtfString("av");
                     int senderID = challengerOBJ.GetInt("sid");
-                    int friendId = challengerOBJ.GetInt("fid");
+                    int flagId = challengerOBJ.GetInt("fid");
 
                     // A new challenge is drawn only when no challenge panel is already up, so a
                     // second challenge arriving meanwhile is dropped.
@@ -342,11 +342,11 @@ public class MailConfirmationScript : MonoBehaviour
                         // above the blurred view.
                         if (Camera.main.GetComponent<Blur>().enabled)
                         {
-                            challengeBtns = GlobalScript.DrawChallengeViewPanel(GlobalScript.sceneManager.blurPanel, challenerName, avatarImage, defaultImage, senderID, friendId, msg);
+                            challengeBtns = GlobalScript.DrawChallengeViewPanel(GlobalScript.sceneManager.blurPanel, challengerName, avatarImage, defaultImage, senderID, flagId, msg);
                         }
                         else
                         {
-                            challengeBtns = GlobalScript.DrawChallengeViewPanel(mailConfirmationPanel, challenerName, avatarImage, defaultImage, senderID, friendId, msg);
+                            challengeBtns = GlobalScript.DrawChallengeViewPanel(mailConfirmationPanel, challengerName, avatarImage, defaultImage, senderID, flagId, msg);
                         }
 
                         StartCoroutine(GlobalScript.coDownloadImage(GlobalScript.challengerImage, challengerOBJ.GetUtfString("av"), 2, GlobalScript.defaultMaleImage));
@@ -433,9 +433,9 @@ public class MailConfirmationScript : MonoBehaviour
             string friendName = receivedObj.GetUtfString("ufn");
             string friendImage = receivedObj.GetUtfString("av");
             string msg = receivedObj.GetUtfString("msg");
-            int senderId = receivedObj.GetInt("fid");
+            int flagId = receivedObj.GetInt("fid");
             int receiverId = receivedObj.GetInt("id");
-            Image popup = GlobalScript.drawFriendRequestPopup(mailConfirmationPanel, friendName, receiverId, senderId, msg);
+            Image popup = GlobalScript.drawFriendRequestPopup(mailConfirmationPanel, friendName, receiverId, flagId, msg);
 
             // The avatar Image is found by child position, so reordering the friend-request
             // popup's hierarchy breaks this lookup.
