@@ -471,15 +471,15 @@ public class MailConfirmationScript : MonoBehaviour
         }
         else if (e.Params["cmd"].Equals("QG"))
         {
-            Sfs2X.Entities.Data.SFSObject arr = (Sfs2X.Entities.Data.SFSObject)e.Params["params"];
-            print(" QG Obj is : " + arr.GetDump());
+            Sfs2X.Entities.Data.SFSObject receivedObj = (Sfs2X.Entities.Data.SFSObject)e.Params["params"];
+            print(" QG Obj is : " + receivedObj.GetDump());
 
-            Image popup = GlobalScript.drawGiftRecivedAction(mailConfirmationPanel, arr);
+            Image popup = GlobalScript.drawGiftRecivedAction(mailConfirmationPanel, receivedObj);
 
             // Same fixed child path for the avatar as above, but one level shallower than the
             // gift-received panel's path.
             Image avatarimage = popup.transform.GetChild(0).GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
-            StartCoroutine(GlobalScript.coDownloadImage(avatarimage, arr.GetUtfString("av"), 3, GlobalScript.defaultMaleImage));
+            StartCoroutine(GlobalScript.coDownloadImage(avatarimage, receivedObj.GetUtfString("av"), 3, GlobalScript.defaultMaleImage));
         }
 
         else if (e.Params["cmd"].Equals("SH"))
