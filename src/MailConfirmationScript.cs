@@ -476,7 +476,7 @@ public class MailConfirmationScript : MonoBehaviour
 
             Image popup = GlobalScript.drawGiftRecivedAction(mailConfirmationPanel, receivedObj);
 
-            // Same fixed child path for the avatar as above, but one level shallower than the
+            // Same fixed child path for the avatar as above, but one level deeper than the
             // gift-received panel's path.
             Image avatarimage = popup.transform.GetChild(0).GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
             StartCoroutine(GlobalScript.coDownloadImage(avatarimage, receivedObj.GetUtfString("av"), 3, GlobalScript.defaultMaleImage));
