@@ -243,7 +243,7 @@ public class MailConfirmationScript : MonoBehaviour
             mailPanel = mailValidationMessageImage;
         }
         mailPanel.GetComponent<Animator>().Play("ReverseLikePopupShowing");
-        StartCoroutine(dismissPoup(mailPanel));
+        StartCoroutine(dismissPopup(mailPanel));
     }
 
 
@@ -251,7 +251,7 @@ public class MailConfirmationScript : MonoBehaviour
     /// Blur is removed at once, but control returns to the lobby only after the half-second reverse
     /// animation, when the panel is removed.
     /// </summary>
-    IEnumerator dismissPoup(Image popupObj)
+    IEnumerator dismissPopup(Image popupObj)
     {
         GlobalScript.sceneManager.blurCanvas.gameObject.SetActive(false);
         GlobalScript.sceneManager.blurPanel.gameObject.SetActive(false);
@@ -358,16 +358,16 @@ public class MailConfirmationScript : MonoBehaviour
 
                             print("challenge accepted " + sentCmd);
                             GlobalScript.acceptChallenge(sentCmd, senderID, 1);
-                            // Closing through dismissPoup also hands server events back to the
+                            // Closing through dismissPopup also hands server events back to the
                             // lobby.
-                            StartCoroutine(dismissPoup(GlobalScript.challengePanel));
+                            StartCoroutine(dismissPopup(GlobalScript.challengePanel));
                         });
 
                         rejectBtn.onClick.AddListener(() =>
                         {
                             print("challenge rejected " + sentCmd);
                             GlobalScript.acceptChallenge(sentCmd, senderID, 0);
-                            StartCoroutine(dismissPoup(GlobalScript.challengePanel));
+                            StartCoroutine(dismissPopup(GlobalScript.challengePanel));
                         });
                     }
                     else
