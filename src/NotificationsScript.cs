@@ -463,12 +463,12 @@ public class NotificationsScript : MonoBehaviour {
 					// while it is open is dropped, and an unanswered panel is removed after 50 s.
 					if(GlobalScript.challengePanel == null){
 
-						Button[] challengeGmaeButtons = GlobalScript.DrawChallengeViewPanel(viewPanel,challengerName,challengerAvatar,GlobalScript.defaultMaleImage,sid,fid,challengeText);
+						Button[] challengeGameButtons = GlobalScript.DrawChallengeViewPanel(viewPanel,challengerName,challengerAvatar,GlobalScript.defaultMaleImage,sid,fid,challengeText);
 						StartCoroutine(GlobalScript.coDownloadImage (GlobalScript.challengerImage,challengerObj.GetUtfString ("av"),2,GlobalScript.defaultMaleImage));
 
 						StartCoroutine (destroyToastChallenge (GlobalScript.challengePanel));
-						Button YesButton = challengeGmaeButtons[0];
-						Button NoButton = challengeGmaeButtons[1];
+						Button YesButton = challengeGameButtons[0];
+						Button NoButton = challengeGameButtons[1];
 						YesButton.onClick.AddListener (() => {
 							print("challenge accepted ");
 							GlobalScript.acceptChallenge(sentCmd,sid,1);
@@ -616,8 +616,8 @@ public class NotificationsScript : MonoBehaviour {
 		}
 		else if(e.Params["cmd"].Equals("NUL")){
 			SFSObject obj = (SFSObject) e.Params["params"];
-			string statues = obj.GetUtfString ("type");
-			Debug.Log ("start or end" + statues);
+			string status = obj.GetUtfString ("type");
+			Debug.Log ("start or end" + status);
 			string msg = obj.GetUtfString ("msg");
 			Debug.Log ("msg" + msg);
 			GlobalScript.showPopupToast (msg);
