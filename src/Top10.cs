@@ -113,9 +113,9 @@ public class Top10 : MonoBehaviour {
 	/// list is never shorter than 916 units, so 3 entries (540) still get a 916-unit grid while 10
 	/// entries get 1800.
 	/// </summary>
-	void  DrawListView(SFSArray respnse)
+	void  DrawListView(SFSArray response)
 	{
-		int count = respnse.Size ();
+		int count = response.Size ();
 		noFriendsText.gameObject.SetActive (false);
 		RemoveListViewItems ();
 
@@ -150,7 +150,7 @@ public class Top10 : MonoBehaviour {
 
 			for (int i = 0; i < count; i++) {
 
-				SFSObject obj1 = respnse.GetSFSObject (i);
+				SFSObject obj1 = response.GetSFSObject (i);
 				string name = string.Empty;
 				// A full name of "null" or a missing or unreadable full name falls back to the
 				// user name.
@@ -572,14 +572,14 @@ public class Top10 : MonoBehaviour {
 					// is open is dropped. Unanswered panels close after 30 seconds.
 					if (GlobalScript.challengePanel == null) {
 						
-						Button[] battons = GlobalScript.DrawChallengeViewPanel (viewPanel, challengerName, challengerImage, GlobalScript.defaultMaleImage, sid, fid,msg);
+						Button[] buttons = GlobalScript.DrawChallengeViewPanel (viewPanel, challengerName, challengerImage, GlobalScript.defaultMaleImage, sid, fid,msg);
 
 						StartCoroutine(GlobalScript.coDownloadImage(GlobalScript.challengerImage, challengerObj.GetUtfString ("av"),2,GlobalScript.defaultMaleImage));
 
 						StartCoroutine (destroyToastChallenge (GlobalScript.challengePanel));
 
-						Button yes = battons [0];
-						Button no = battons [1];
+						Button yes = buttons [0];
+						Button no = buttons [1];
 
 
 						yes.onClick.AddListener (() => {
