@@ -179,7 +179,7 @@ public class Top10 : MonoBehaviour {
 				string title = obj1.GetUtfString ("ut").ToString ();
 				string serverId = obj1.GetUtfString ("sid");
 				string gender = obj1.GetUtfString ("us").ToString ();
-				string imFriends = string.Empty;
+				string isMe = string.Empty;
 				string wc = string.Empty;
 
 				// "wc" can arrive as text or as an int; both are read as text, and "0" is used
@@ -225,7 +225,7 @@ public class Top10 : MonoBehaviour {
 
 				} else {
 
-					imFriends = obj1.GetLong ("im").ToString ();
+					isMe = obj1.GetLong ("im").ToString ();
 					var isMyFriends = obj1.GetUtfString ("imf").ToString ();
 					print ("is my friends " + isMyFriends);
 
@@ -331,7 +331,7 @@ public class Top10 : MonoBehaviour {
 					// "im" equal to "1" marks the row of the current player: its buttons are
 					// hidden, it is tinted opaque white and the name is replaced by the localized
 					// "me" text.
-					if (!imFriends.Equals (string.Empty) && imFriends.Equals ("1")) {
+					if (!isMe.Equals (string.Empty) && isMe.Equals ("1")) {
 						buttons[1].gameObject.SetActive(false);
 						buttons[2].gameObject.SetActive(false);
 						go.GetComponent<Image>().color = new Color (1f,1f,1f,1f);
