@@ -110,11 +110,11 @@ public class InviteScene : MonoBehaviour
 				// Without "rsp" this is an incoming challenge. A refusal carries "rsp" and "msg"
 				// and only shows a toast.
 				if(!obj.ContainsKey("rsp")){
-					ISFSObject pesoanlObj = obj.GetSFSObject("god");
-					string uname = pesoanlObj.GetUtfString("ufn");
-					string avatar = pesoanlObj.GetUtfString("av");
-					int sid = pesoanlObj.GetInt("sid");
-					int fid = pesoanlObj.GetInt("fid");
+					ISFSObject challengerObj = obj.GetSFSObject("god");
+					string uname = challengerObj.GetUtfString("ufn");
+					string avatar = challengerObj.GetUtfString("av");
+					int sid = challengerObj.GetInt("sid");
+					int fid = challengerObj.GetInt("fid");
 					
 					
 					
@@ -122,7 +122,7 @@ public class InviteScene : MonoBehaviour
 					// one is open is dropped with no reply.
 					if(GlobalScript.challengePanel == null) {
 						Button[] btns = GlobalScript.DrawChallengeViewPanel(GlobalScript.sceneManager.toastsPanel, uname, avatar, GlobalScript.defaultImage, sid, fid, msg);
-						StartCoroutine(GlobalScript.coDownloadImage(GlobalScript.challengerImage, pesoanlObj.GetUtfString("av"), 2, GlobalScript.defaultMaleImage));
+						StartCoroutine(GlobalScript.coDownloadImage(GlobalScript.challengerImage, challengerObj.GetUtfString("av"), 2, GlobalScript.defaultMaleImage));
 						Button acceptBtn = btns[0];
 						Button rejectBtn = btns[1];
 						// The lambdas capture sentCmd and sid from this message, so each button
@@ -150,9 +150,9 @@ public class InviteScene : MonoBehaviour
 			SFSObject gameSceneObj = (SFSObject) e.Params["params"];
 			print("Obj SM  " + gameSceneObj.GetDump());
 			GlobalScript.gameSceneSFSobject = gameSceneObj;
-			ISFSObject pesoanlObj2 = gameSceneObj.GetSFSObject("god");
-			GlobalScript.player2Name = pesoanlObj2.GetUtfString("ufn");
-			GlobalScript.player2Title = pesoanlObj2.GetUtfString("ut");
+			ISFSObject player2Obj = gameSceneObj.GetSFSObject("god");
+			GlobalScript.player2Name = player2Obj.GetUtfString("ufn");
+			GlobalScript.player2Title = player2Obj.GetUtfString("ut");
 			
 			GlobalScript.weaponsArr = gameSceneObj.GetSFSArray("wps");
 			
@@ -165,7 +165,7 @@ public class InviteScene : MonoBehaviour
 				GlobalScript.removeWarningPopup(messagePanel);
 			}
 			
-			GlobalScript.player2Image = pesoanlObj2.GetUtfString("av");
+			GlobalScript.player2Image = player2Obj.GetUtfString("av");
 			StartCoroutine(GlobalScript.coDownloadImage(GlobalScript.challengerImage, GlobalScript.player2Image, 2, GlobalScript.defaultMaleImage));
 			StartCoroutine(goToGameScene());
 		} else if(e.Params["cmd"].Equals("GCU")){
