@@ -195,8 +195,8 @@ public class InviteScene : MonoBehaviour
 			print(" RFR Obj is : " + obj.GetDump());
 			bool success = obj.GetBool("fa");
 			string msg = obj.GetUtfString("msg");
-			Image conLostPopup = GlobalScript.showPopupToast(msg);
-			GlobalScript.removeWarningPopup(conLostPopup);
+			Image messagePanel = GlobalScript.showPopupToast(msg);
+			GlobalScript.removeWarningPopup(messagePanel);
 		} else if(e.Params["cmd"].Equals("RG")) {
 			SFSObject obj = (SFSObject)e.Params["params"];
 			print(" RG Obj is : " + obj.GetDump());
@@ -233,7 +233,7 @@ public class InviteScene : MonoBehaviour
 		} else if(e.Params["cmd"].ToString().ToLower().Equals("sos")){
 			SFSObject obj = (SFSObject)e.Params["params"];
 			print("SOS is " + obj.GetDump());
-			string onLevelObj = obj.GetUtfString("msg");
+			string msg = obj.GetUtfString("msg");
 			GlobalScript.showRewardPanel(GlobalScript.sceneManager.toastsPanel, Instantiate(Resources.Load<Sprite>("coins")), 20);
 		}
 	}
