@@ -12,8 +12,7 @@ public class CongratzScript : MonoBehaviour {
 
         viewNameText.text = GlobalScript.currentLanguagesValues["Key.Congratulation"];
         // congratzType must match a sprite name under a Resources "Congrats Images" folder.
-        Sprite congratzSprite = Resources.Load<Sprite> ("Congrats Images/" + congratzType);
-        congratzImage.sprite = congratzSprite;
+        congratzImage.sprite = Resources.Load<Sprite> ("Congrats Images/" + congratzType);
 
         this.GetComponent<Animator>().Play("LikePopupShowing");
 
