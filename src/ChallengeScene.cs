@@ -1307,7 +1307,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
     /// frame and does not wait in real time. Polling every 3 seconds starts unless the status is
     /// Failed.
     /// </summary>
-    public void gpsPluginCallback (string reponse)
+    public void gpsPluginCallback (string response)
     {
         // The argument is the desired accuracy in metres.
         Input.location.Start(0.5f);
