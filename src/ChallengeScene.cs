@@ -37,7 +37,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 
 	private float loadMoreButtonY;
 	private List<Button> cellsList = new List<Button>();
-	private string lastCMD = "GOU", tempCMP= string.Empty;
+	private string lastCMD = "GOU", cmdBeforeSearch= string.Empty;
 	private bool internetIsValid = true;
 
 	public InputFieldSimulator chatInput;
@@ -159,7 +159,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
     }
 
 	/// <summary>
-	/// Empties the search panel, hides it and reopens the list saved in tempCMP. If tempCMP is
+	/// Empties the search panel, hides it and reopens the list saved in cmdBeforeSearch. If cmdBeforeSearch is
 	/// still empty, no list is reopened; the tab openers empty it first, so a tab chosen over the
 	/// search panel opens its own list.
 	/// </summary>
@@ -173,24 +173,24 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
         LoadingObj.gameObject.SetActive(false);
 		searchTabPanel.gameObject.SetActive (false);
 
-		print(lastCMD + " temp " + tempCMP);
-		// tempCMP holds the list that was shown before a name search started, so closing the
+		print(lastCMD + " temp " + cmdBeforeSearch);
+		// cmdBeforeSearch holds the list that was shown before a name search started, so closing the
 		// search panel reopens that list.
-		if (tempCMP.Equals("GOU")) {
+		if (cmdBeforeSearch.Equals("GOU")) {
 			GlobaleToggle.isOn = true;
 			GlobaleToggle.interactable = true;
 			OpenGlobaleList(hexaPanel);
-		} else if (tempCMP.Equals("GFS")) {
+		} else if (cmdBeforeSearch.Equals("GFS")) {
 			FriendsToggle.isOn = true;
 			FriendsToggle.interactable = true;
 			OpenFriendsList(friendsPanel);
-		}else if(tempCMP.Equals("GNBU"))
+		}else if(cmdBeforeSearch.Equals("GNBU"))
 		{
             NearByToggle.isOn = true;
             NearByToggle.interactable = true;
             OpenNearByList(NearByPanel);
         }
-		else if(tempCMP.Equals("GFF"))
+		else if(cmdBeforeSearch.Equals("GFF"))
 		{
             FacebookChallengeToggle.isOn = true;
             FacebookChallengeToggle.interactable = true;
@@ -628,7 +628,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 
 	/// <summary>
 	/// An empty name only shows a toast. Otherwise the search panel is shown, the list is reset to
-	/// page 1, and "SU" is sent, with the previous list command saved in tempCMP.
+	/// page 1, and "SU" is sent, with the previous list command saved in cmdBeforeSearch.
 	/// </summary>
 	public void searchForFriend(string playerName)
 	{
@@ -663,7 +663,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 		// Saved before lastCMD is overwritten, so dismissPanel can return to the earlier list; a
 		// search made over a search keeps the list from before the first.
 		if (!lastCMD.Equals ("SU"))
-			tempCMP = lastCMD;
+			cmdBeforeSearch = lastCMD;
 		lastCMD = "SU";
 		print ("serachhh  " + playerName + " search no " + searchPageNo);
 		ISFSObject objOut = new SFSObject ();
@@ -706,7 +706,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 		searchPageNo = 1;
 
 		if (searchTabPanel.gameObject.activeSelf) {
-			tempCMP = string.Empty;
+			cmdBeforeSearch = string.Empty;
 			dismissPanel ();
 		}
 		lastCMD = "GFF";
@@ -759,7 +759,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
          scrollRect.content = Panel.GetComponent<RectTransform>();
         searchPageNo = 1;
         if (searchTabPanel.gameObject.activeSelf) {
-            tempCMP = string.Empty;
+            cmdBeforeSearch = string.Empty;
             dismissPanel();
         }
         
@@ -806,7 +806,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
         Panel = friendsPanel;
         scrollRect.content = Panel.GetComponent<RectTransform>();
 		if (searchTabPanel.gameObject.activeSelf) {
-			tempCMP = string.Empty;
+			cmdBeforeSearch = string.Empty;
 			dismissPanel ();
 		}
         searchPageNo = 1;
@@ -894,7 +894,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
         Panel = NearbyPanel;
         scrollRect.content = Panel.GetComponent<RectTransform>();
         if (searchTabPanel.gameObject.activeSelf) {
-            tempCMP = string.Empty;
+            cmdBeforeSearch = string.Empty;
             dismissPanel();
         }
         
