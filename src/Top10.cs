@@ -613,14 +613,14 @@ public class Top10 : MonoBehaviour {
 			// its "god" object.
 			GlobalScript.gameSceneSFSobject = obj;
 
-			SFSObject unObj = obj.GetSFSObject ("god");
-			GlobalScript.player2Name = unObj.GetUtfString ("ufn");
-			GlobalScript.player2Title = unObj.GetUtfString ("ut");
+			SFSObject player2Obj = obj.GetSFSObject ("god");
+			GlobalScript.player2Name = player2Obj.GetUtfString ("ufn");
+			GlobalScript.player2Title = player2Obj.GetUtfString ("ut");
 
 			GlobalScript.weaponsArr = obj.GetSFSArray ("wps");
 
 			GlobalScript.playerColorId = obj.GetInt ("gcid");
-			GlobalScript.player2Image = unObj.GetUtfString ("av");
+			GlobalScript.player2Image = player2Obj.GetUtfString ("av");
 
 			// Colour id 1 shows the "challenge accepted" toast before moving on.
 			if(GlobalScript.playerColorId == 1){
@@ -694,8 +694,8 @@ public class Top10 : MonoBehaviour {
 			print (" RFR Obj is : " + obj.GetDump ());
 			bool fa = obj.GetBool ("fa");
 			string msg = obj.GetUtfString ("msg");
-			Image rejectPopup = GlobalScript.showPopupToast (msg);
-			GlobalScript.removeWarningPopup(rejectPopup);
+			Image msgPopup = GlobalScript.showPopupToast (msg);
+			GlobalScript.removeWarningPopup(msgPopup);
 
 		}else if (e.Params ["cmd"].Equals ("RG")) {
 
