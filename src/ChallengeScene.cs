@@ -270,7 +270,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 				string friendStatus, gender;                
 				string isMe;
 				string joinDate;
-				string activeData, id, playerImage;
+				string serverId, id, playerImage;
 			    string flagId = "1";
 
 				
@@ -290,7 +290,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
                 try{
 					id = ob.GetInt ("id").ToString ();					
 					gender = ob.GetUtfString ("us");                    
-                    activeData = ob.GetUtfString ("sid");
+                    serverId = ob.GetUtfString ("sid");
                     isMe = ob.GetLong ("im").ToString ();
 					flagId = ob.GetUtfString("fid");
 					
@@ -298,7 +298,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 				catch(Exception){
 					id = ob.GetInt ("id").ToString ();					
 					gender = ob.GetUtfString ("us");                    
-					activeData = ob.GetUtfString ("sid");
+					serverId = ob.GetUtfString ("sid");
 					isMe = ob.GetLong ("im").ToString ();
 					if(ob.IsNull("fid"))
 					{
@@ -440,7 +440,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 					buttons[2].image.sprite = challengeClickedSprite;
 					// Both "sid" and "id" must be numeric strings here, or int.Parse throws on
 					// click.
-					GlobalScript.challengeFriend (int.Parse (activeData), int.Parse (id));
+					GlobalScript.challengeFriend (int.Parse (serverId), int.Parse (id));
 					buttons[2].interactable = false;
 					}
 
@@ -454,26 +454,26 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 
 
 				cellsList.Add (cell);
-				string activeData2 = "0";
+				string challengeUsed = "0";
 				// "wc" can arrive as a string or an int; a value of "1" locks the challenge button
 				// as already used.
 				try{
-				activeData2 = ob.GetUtfString ("wc");
+				challengeUsed = ob.GetUtfString ("wc");
 				}catch(Exception)
 				{
-				activeData2 = ob.GetInt ("wc").ToString();
+				challengeUsed = ob.GetInt ("wc").ToString();
 					
 				}
 				
-				if(activeData2!=null)
+				if(challengeUsed!=null)
 				{
-					if (activeData2.Equals ("1")) {
+					if (challengeUsed.Equals ("1")) {
 						// if no more requests allowed
 						buttons[2].image.sprite = challengeClickedSprite;
 						buttons[2].interactable = false;
 					}
 				}else{
-						activeData2 = "0";
+						challengeUsed = "0";
 					}
 			}
 
@@ -1009,14 +1009,14 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 							ISFSObject playerObj = param.GetSFSObject("god");
                         string name = playerObj.GetUtfString("ufn");
                         string avatarNo = playerObj.GetUtfString("av");
-                        int activeData = playerObj.GetInt("sid");
+                        int serverId = playerObj.GetInt("sid");
 							int flagId = playerObj.GetInt ("fid");
 
 							// Only one challenge panel is shown at a time; later challenges are
 							// ignored while one is open. The panel closes by itself after 30
 							// seconds.
 							if (GlobalScript.challengePanel == null) {
-								Button[] tempButtons = GlobalScript.DrawChallengeViewPanel (viewPanel, name, avatarNo, GlobalScript.defaultMaleImage, activeData, flagId,description);
+								Button[] tempButtons = GlobalScript.DrawChallengeViewPanel (viewPanel, name, avatarNo, GlobalScript.defaultMaleImage, serverId, flagId,description);
 								StartCoroutine (GlobalScript.coDownloadImage (GlobalScript.challengerImage, playerObj.GetUtfString ("av"), 2, GlobalScript.defaultMaleImage));
 								StartCoroutine (destroyToastChallenge(GlobalScript.challengePanel));
 								Button yes = tempButtons [0];
@@ -1024,12 +1024,12 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 
 								yes.onClick.AddListener (delegate {
 									print ("challenge accepted ");
-									GlobalScript.acceptChallenge (sentCmd, activeData, 1);
+									GlobalScript.acceptChallenge (sentCmd, serverId, 1);
 									StartCoroutine (removeToastPopup (GlobalScript.challengePanel));
 								});
 								no.onClick.AddListener (delegate {
 									print ("challenge rejected ");
-									GlobalScript.acceptChallenge (sentCmd, activeData, 0);
+									GlobalScript.acceptChallenge (sentCmd, serverId, 0);
 									StartCoroutine (removeToastPopup (GlobalScript.challengePanel));
 								});
 							}
