@@ -188,8 +188,8 @@ public class InviteScene : MonoBehaviour
 			Image requestPanel = GlobalScript.drawFriendRequestPopup(GlobalScript.sceneManager.toastsPanel, uname, uid, fid, message);
 			// The avatar image is found by its place in the popup's hierarchy; changing the popup
 			// prefab layout breaks this path.
-			Image img2 = requestPanel.transform.GetChild(0).GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
-			StartCoroutine(GlobalScript.coDownloadImage(img2, avatar, 2, GlobalScript.defaultMaleImage));
+			Image avatarImage = requestPanel.transform.GetChild(0).GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
+			StartCoroutine(GlobalScript.coDownloadImage(avatarImage, avatar, 2, GlobalScript.defaultMaleImage));
 		} else if(e.Params["cmd"].Equals("RFR")) {
 			SFSObject obj = (SFSObject)e.Params["params"];
 			print(" RFR Obj is : " + obj.GetDump());
@@ -205,8 +205,8 @@ public class InviteScene : MonoBehaviour
 			// The gift panel may come back null and is checked here; the QG path below uses its
 			// panel without a check.
 			if(giftRecievedLayout != null) {
-				Image img2 = giftRecievedLayout.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
-				StartCoroutine(GlobalScript.coDownloadImage(img2, obj.GetUtfString("av"), 3, GlobalScript.defaultMaleImage));
+				Image avatarImage = giftRecievedLayout.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
+				StartCoroutine(GlobalScript.coDownloadImage(avatarImage, obj.GetUtfString("av"), 3, GlobalScript.defaultMaleImage));
 			}
 			
 		} else if(e.Params["cmd"].Equals("QG")){
@@ -214,9 +214,9 @@ public class InviteScene : MonoBehaviour
 			print(" QG Obj is : " + obj.GetDump());
 			
 			Image giftRecievedLayout = GlobalScript.drawGiftRecivedAction(GlobalScript.sceneManager.toastsPanel, obj);
-			Image img2 = giftRecievedLayout.transform.GetChild(0).GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
+			Image avatarImage = giftRecievedLayout.transform.GetChild(0).GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
 			
-			StartCoroutine(GlobalScript.coDownloadImage(img2, obj.GetUtfString("av"), 3, GlobalScript.defaultMaleImage));
+			StartCoroutine(GlobalScript.coDownloadImage(avatarImage, obj.GetUtfString("av"), 3, GlobalScript.defaultMaleImage));
 		} else if(e.Params["cmd"].Equals("SH")) {
 			SFSObject obj = (SFSObject)e.Params["params"];
 			print(" Sh Obj is : " + obj.GetDump());
