@@ -326,9 +326,9 @@ public class NotificationsScript : MonoBehaviour {
 						ArrSize--;
 						if (ArrSize==0) {
 							pageNo++;
-							SFSObject obj1= new SFSObject ();
-							obj1.PutInt("p", pageNo);
-							sfsFox.Send (new ExtensionRequest (lastCMD, obj1));
+							SFSObject pageRequest= new SFSObject ();
+							pageRequest.PutInt("p", pageNo);
+							sfsFox.Send (new ExtensionRequest (lastCMD, pageRequest));
 						}
 						responseToNotification (id, true, Obj);
 					}
@@ -344,9 +344,9 @@ public class NotificationsScript : MonoBehaviour {
 						ArrSize--;
 						if (ArrSize==0) {
 							pageNo++;
-							SFSObject obj1= new SFSObject ();
-							obj1.PutInt("p", pageNo);
-							sfsFox.Send (new ExtensionRequest (lastCMD, obj1));
+							SFSObject pageRequest= new SFSObject ();
+							pageRequest.PutInt("p", pageNo);
+							sfsFox.Send (new ExtensionRequest (lastCMD, pageRequest));
 						}
 						responseToNotification (id, false, Obj);
 				});
