@@ -44,7 +44,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 	public InputField androidInputField;
 	private string clickedId;
 
-	private bool androidBackButtonCliked;
+	private bool androidBackButtonClicked;
 	public Text viewNameText, hexaText, friendsText, nearbyText, facebookText, gpsEnableText;
 	public GameObject gpsViewGameObject;
 	public Text androidText, iosText;
@@ -429,11 +429,11 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 
 				// This flag is local to one row and is captured by that row's click handler, so
 				// each cell allows exactly one challenge.
-				bool challengeButtonCliked = false;
+				bool challengeButtonClicked = false;
 
 				buttons [2].onClick.AddListener (delegate {
-					if(!challengeButtonCliked){
-						challengeButtonCliked = true;
+					if(!challengeButtonClicked){
+						challengeButtonClicked = true;
 						GlobalScript.sendAnalyticsLog(AnalyticsData.CHALLENGE_FRIEND_CHALLENGED,"friend challenged","friend challenged",string.Empty);
 						Image popupToast = GlobalScript.showPopupToast(GlobalScript.currentLanguagesValues["Key.ChallengeSent"]);						
 						StartCoroutine(removeToastPopup(popupToast));
@@ -589,11 +589,11 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
                 sfs.Send(new ExtensionRequest("GNBU", objOut));
 
             }
-        if (!androidBackButtonCliked)
+        if (!androidBackButtonClicked)
         {
             if (Input.GetKeyDown(KeyCode.Escape))
             {
-            androidBackButtonCliked = true;
+            androidBackButtonClicked = true;
             goToLobby();
             }
         }

@@ -27,7 +27,7 @@ public class NotificationsScript : MonoBehaviour {
 	private Button loadMoreButton;
 	private List<Image> cellsList = new List<Image>();
 	private float scrollHeight;
-	private bool androidBackButtonCliked, disconnected;
+	private bool androidBackButtonClicked, disconnected;
 
 	private string lastCMD = string.Empty;
 	private bool internetIsValid = true;
@@ -70,9 +70,9 @@ public class NotificationsScript : MonoBehaviour {
 	private VerticalLayoutGroup Panel;
 	void Update ()
 	{
-		if (!androidBackButtonCliked && Input.GetKeyDown(KeyCode.Escape))
+		if (!androidBackButtonClicked && Input.GetKeyDown(KeyCode.Escape))
 		{
-			androidBackButtonCliked = true;
+			androidBackButtonClicked = true;
 			goToLobby ();
 		}
 

@@ -259,7 +259,7 @@ public class Top10 : MonoBehaviour {
 
 					// Captured per row, so each row allows a single challenge until the list is
 					// rebuilt.
-					bool challengeButtonCliked = false;
+					bool challengeButtonClicked = false;
 
 					buttons[2].onClick.AddListener(() =>{
 
@@ -267,7 +267,7 @@ public class Top10 : MonoBehaviour {
 							GlobalScript.drawGuestLogin(viewPanel);
 						}else {
 
-							if (!challengeButtonCliked) {
+							if (!challengeButtonClicked) {
 
 								buttons [2].image.sprite = challengeClicked;
 								GlobalScript.sendAnalyticsLog(AnalyticsData.TOP_10_FRIEND_CHALLENGED,"friend challenged","friend challenged","");
@@ -277,7 +277,7 @@ public class Top10 : MonoBehaviour {
 								// serverId and id come from the server as text and must parse as
 								// ints here, at click time.
 								GlobalScript.challengeFriend (int.Parse (serverId), int.Parse (id));
-								challengeButtonCliked = true;
+								challengeButtonClicked = true;
 								buttons [2].interactable = false;
 							}
 						}
