@@ -376,15 +376,15 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
                     cell.transform.GetChild(0).GetChild(1).GetComponent<Image>().sprite = frameSprite;
 						
 			
-					//influanceer image
-					string influanceerString = string.Empty;
+					//influencer image
+					string influencerString = string.Empty;
 					try{
-						influanceerString = ob.GetUtfString ("an");
-						if (influanceerString.Equals ("null") || influanceerString.Equals (null) || influanceerString.Equals (string.Empty)) {
+						influencerString = ob.GetUtfString ("an");
+						if (influencerString.Equals ("null") || influencerString.Equals (null) || influencerString.Equals (string.Empty)) {
 							cell.transform.GetChild (7).GetComponent<Image> ().gameObject.SetActive (false);
 						} else {
-							Sprite influanceImageSprite = Instantiate (Resources.Load<Sprite> (influanceerString));
-							cell.transform.GetChild (7).GetComponent<Image> ().sprite = influanceImageSprite;
+							Sprite influencerImageSprite = Instantiate (Resources.Load<Sprite> (influencerString));
+							cell.transform.GetChild (7).GetComponent<Image> ().sprite = influencerImageSprite;
 						}
 					}catch( Exception e){
 						print("exception in social "+e.ToString());
