@@ -61,7 +61,7 @@ public class LobbyScene : MonoBehaviour {
 	public Button onlinePopupChallengeButton, onlinePopupAddButton;
 	public Sprite pendingImageSprite, challengeClickedSprite, defaultAddSprite, defaultChallengeSprite;
 	private int isOnlineMyFriend = -1, onlineClickedId = 0, onlineServerId = 0, onlineId = 0, onlineIsFriend = 0;
-	private bool challengeButtonCcreateQuestiond = false;
+	private bool challengeButtonClicked = false;
 	public Text onlinePlayersCountText,onlinePlayersCountLabelText;
 	public Image scrollPanelImage;
 	public Image lobbyViewPanel;
@@ -497,8 +497,8 @@ public class LobbyScene : MonoBehaviour {
 	/// opening.
 	/// </summary>
 	public void challengeOnlineFriend () {
-		if (!challengeButtonCcreateQuestiond) {
-			challengeButtonCcreateQuestiond = true;
+		if (!challengeButtonClicked) {
+			challengeButtonClicked = true;
 			if(blurEffect.enabled){
 				toastObj = GlobalScript.showPopupToast(GlobalScript.currentLanguagesValues ["Key.ChallengeSent"]);
 			}else{
@@ -1709,7 +1709,7 @@ public class LobbyScene : MonoBehaviour {
 			onlinePlayerPopupImage.GetComponent<Animator>().Play("LikePopupShowing");
 			onlinePopupChallengeButton.image.sprite = defaultChallengeSprite;
 			onlinePopupChallengeButton.interactable = true;
-			challengeButtonCcreateQuestiond = false;
+			challengeButtonClicked = false;
 			onlineClickedId = user.GetVariable("dbid").GetIntValue();
 			onlinePopupPlayerImage.sprite = avatar;
 			onlinePopupText.text = name;
