@@ -209,7 +209,7 @@ public class LobbyScene : MonoBehaviour {
 		sfsFox = GlobalScript.sfs;
 		sfsFox.Caller = this;
 
-		GlobalScript.sendAnalyticsLog ("Visit: Lobby", string.Empty, string.Empty, "Lobby View");
+		GlobalScript.sendAnalyticsLog (AnalyticsData.LOBBY_VISIT, string.Empty, string.Empty, "Lobby View");
 
 		
 		// "GNC" asks for the unread notification count. The reply shows the badge only when nc is
@@ -390,7 +390,7 @@ public class LobbyScene : MonoBehaviour {
 
 
 	public void openTutorialGame(){
-		GlobalScript.sendAnalyticsLog ("help lobby tutorial: clicked", "help tutorial", "clicked", "lobby");
+		GlobalScript.sendAnalyticsLog (AnalyticsData.CLICKED_HELP_LOBBY, "help tutorial", "clicked", "lobby");
 		GlobalScript.tutorialPopup(tutorialView,singleTutorial);
 	}
 	
@@ -506,7 +506,7 @@ public class LobbyScene : MonoBehaviour {
 			}
 			GlobalScript.removeWarningPopup (toastObj);
 
-			GlobalScript.sendAnalyticsLog ("Select Challenge From Main Screen", "online player challenged", "player challenged", string.Empty);
+			GlobalScript.sendAnalyticsLog (AnalyticsData.LOBBY_SELECT_CHALLENGE, "online player challenged", "player challenged", string.Empty);
 			print("challenge id "+onlineServerId + " id "+onlineClickedId);
 			GlobalScript.challengeFriend(onlineServerId, onlineClickedId);
 			onlinePopupChallengeButton.interactable = false;
@@ -889,7 +889,7 @@ public class LobbyScene : MonoBehaviour {
 	}
 
 	public void openChallenageTutorial(){
-		GlobalScript.sendAnalyticsLog ("challenge:clicked", "challenge ", "clicked", "lobby");
+		GlobalScript.sendAnalyticsLog (AnalyticsData.CLICKED_CHALLENGE_LOBBY, "challenge ", "clicked", "lobby");
 		singleTutorial.gameObject.SetActive(true);
 	}
 	public void openTwoPlayerTutorial(){
@@ -1190,7 +1190,7 @@ public class LobbyScene : MonoBehaviour {
 		} else if (e.Params ["cmd"].Equals ("UL")) {
 			if (!GlobalScript.selectedLanguage.Equals (newLanguage)) {
 				print ("updateed language ... " + GlobalScript.selectedLanguage + " and the new " + newLanguage);
-				GlobalScript.sendAnalyticsLog ("Language Changed", GlobalScript.selectedLanguage.ToLower (), newLanguage.ToLower (), "Guest Language Popup");
+				GlobalScript.sendAnalyticsLog (AnalyticsData.LANGUAGE_CHANGED, GlobalScript.selectedLanguage.ToLower (), newLanguage.ToLower (), "Guest Language Popup");
 			}
 			
 			SFSObject Obj = (SFSObject)e.Params ["params"];
@@ -1367,7 +1367,7 @@ public class LobbyScene : MonoBehaviour {
 			print ("Obj is " + e.Params ["cmd"] + " " + Obj.GetDump ());
 			bool status = Obj.GetBool ("rsp");
 			if (status) {
-				GlobalScript.sendAnalyticsLog ("Lobby: Player Added", "friend added", "friend added", string.Empty);
+				GlobalScript.sendAnalyticsLog (AnalyticsData.LOBBY_FRIEND_ADDED, "friend added", "friend added", string.Empty);
 			}
 		} else if (e.Params ["cmd"].Equals ("LFP")) {
 			SFSObject Obj = (SFSObject)e.Params ["params"];
@@ -1418,7 +1418,7 @@ public class LobbyScene : MonoBehaviour {
 			SFSObject Obj = (SFSObject)e.Params ["params"];
 			print ("Obj is " + e.Params ["cmd"] + " " + Obj.GetDump ());
 			
-			GlobalScript.sendAnalyticsLog ("Lobby: Player Added", "friend added", "friend added", string.Empty);
+			GlobalScript.sendAnalyticsLog (AnalyticsData.LOBBY_FRIEND_ADDED, "friend added", "friend added", string.Empty);
 			
 		} 
 		//FOLLOWING
@@ -1482,7 +1482,7 @@ public class LobbyScene : MonoBehaviour {
             string msg = Obj.GetUtfString("msg");
             Debug.Log("message" + msg);
             noCoin = GlobalScript.showPopupNoCoinPanel(invite,video);
-			GlobalScript.sendAnalyticsLog ("show: no coin enough view", "no coin enough popup", "show", "lobby");
+			GlobalScript.sendAnalyticsLog (AnalyticsData.NOCOINENOUGH_SHOW, "no coin enough popup", "show", "lobby");
         }
         else if(e.Params["cmd"].Equals("CPU"))
         {
@@ -1553,7 +1553,7 @@ public class LobbyScene : MonoBehaviour {
 
 	public void showVideoSDK(){
 
-		GlobalScript.sendAnalyticsLog ("watch video in lobby :clicked", "watch video ", "clicked", "lobby");
+		GlobalScript.sendAnalyticsLog (AnalyticsData.CLICKED_WATCHVIDEO_LOBBY, "watch video ", "clicked", "lobby");
 		if (GlobalScript.isGuestLogin) {
 			GlobalScript.drawGuestLogin (lobbyPanel);
 		} else {
