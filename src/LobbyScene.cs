@@ -137,7 +137,7 @@ public class LobbyScene : MonoBehaviour {
 		// fromSceneId 1 marks the lobby as the origin. It is skipped when the store will open, and
 		// openStoreView sets it anyway.
 		if(!openStore){
-			GlobalScript.fromSceneId = 1;
+			GlobalScript.fromSceneId = (int)GlobalScript.SceneNames.LobbyScene;
 		}
 		inLobby = true;
 		blurEffect = Camera.main.GetComponent<Blur>();
@@ -1076,7 +1076,7 @@ public class LobbyScene : MonoBehaviour {
 			inLobby = false;
 			PlayerPrefs.SetInt("TutStore", 1);
 			PlayerPrefs.Save();
-			GlobalScript.fromSceneId = 1;
+			GlobalScript.fromSceneId = (int)GlobalScript.SceneNames.LobbyScene;
 			GlobalScript.sceneManager.drawView ("newStore", true);
 
 		}
