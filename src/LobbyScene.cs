@@ -325,7 +325,7 @@ public class LobbyScene : MonoBehaviour {
 		bool check = GlobalScript.checkForRateApp ();
 		if (check) {
 			print ("Rate is ready ");
-			Image rateObj = Instantiate (Resources.Load<Image>("Rate App - Panel")) as Image;
+			Image rateObj = Instantiate (Resources.Load<Image>("Rate App - Panel"));
 			rateObj.transform.SetParent (lobbyViewPanel.transform, false);
 		} else {
 			print("rate app is not ready");
@@ -362,7 +362,7 @@ public class LobbyScene : MonoBehaviour {
 				}
 			}else{
 				print("GPS not available");
-				Image LocationPanel = Instantiate (Resources.Load<Image>("GPS - Panel")) as Image;
+				Image LocationPanel = Instantiate (Resources.Load<Image>("GPS - Panel"));
 				LocationPanel.transform.SetParent (lobbyPanel.transform, false);
 			}
 		}
@@ -424,7 +424,7 @@ public class LobbyScene : MonoBehaviour {
 	}
 
 	private void newFeatureTutorial(){
-		Image newTuto = Instantiate(Resources.Load<Image>("TutorialnewFeatures - Panel")) as Image;
+		Image newTuto = Instantiate(Resources.Load<Image>("TutorialnewFeatures - Panel"));
 		newTuto.GetComponent<pagerscriptfornewfeatures>().lobbyScene = this;
 		Image blurPanel = GlobalScript.sceneManager.parentPanel;
 		newTuto.GetComponent<pagerscriptfornewfeatures>().lobbyPanel = GlobalScript.sceneManager.blurPanel;
@@ -1087,14 +1087,14 @@ public class LobbyScene : MonoBehaviour {
 		languageLoading.gameObject.SetActive (false);
 		int count = languages.Size ();
 		for (int i= 0; i<count; i++) {
-			SFSObject tmpObj = (SFSObject)languages.GetSFSObject (i);
+			SFSObject tmpObj = languages.GetSFSObject (i);
 			string name = tmpObj.GetUtfString ("name");
 			string ic =  tmpObj.GetLong("ic").ToString();
 			string languageId =  tmpObj.GetInt("id").ToString();
 			
 			print("language name : "+name + " icCurrent "+ic + " lang id " + languageId);
 			
-			Toggle cell = Instantiate(Resources.Load<Toggle>("LanguageCell")) as Toggle;
+			Toggle cell = Instantiate(Resources.Load<Toggle>("LanguageCell"));
 			cell.transform.SetParent(languageCellsPanel.transform, false);
 			
 			group.RegisterToggle (cell);
@@ -1115,7 +1115,7 @@ public class LobbyScene : MonoBehaviour {
 			Image [] tmpImg = cell.gameObject.GetComponentsInChildren<Image>();
 			// Each language cell uses a flag sprite named after the language id in Resources. The
 			// third Image in the cell is taken as the flag slot.
-			Sprite s = Instantiate (Resources.Load<Sprite>(languageId)) as Sprite;
+			Sprite s = Instantiate (Resources.Load<Sprite>(languageId));
 			tmpImg[2].sprite = s;
 			
 			
@@ -1185,7 +1185,7 @@ public class LobbyScene : MonoBehaviour {
 		}else if (e.Params["cmd"].Equals ("GL")) {
 			SFSObject Obj = (SFSObject)e.Params ["params"];
 			print ("GL Obj is " + Obj.GetDump ());
-			SFSArray languages = (SFSArray)Obj.GetSFSArray ("rsp");
+			SFSArray languages = Obj.GetSFSArray ("rsp");
 			drawLanguages (languages);
 		} else if (e.Params ["cmd"].Equals ("UL")) {
 			if (!GlobalScript.selectedLanguage.Equals (newLanguage)) {
@@ -1264,7 +1264,7 @@ public class LobbyScene : MonoBehaviour {
 					titleText = "Key.ChallengeToWaiting";
 				}
 				if (!responseObj.ContainsKey ("rsp")) {
-					SFSObject Obj = (SFSObject)responseObj.GetSFSObject ("god");
+					SFSObject Obj = responseObj.GetSFSObject ("god");
 					string nameText = Obj.GetUtfString ("ufn");
 					string playerImage = Obj.GetUtfString ("av");
 					int sid = Obj.GetInt ("sid");
@@ -1320,8 +1320,8 @@ public class LobbyScene : MonoBehaviour {
 			
 			GlobalScript.gameSceneSFSobject = Obj;
 
-			SFSObject tmpObj2 = (SFSObject)Obj.GetSFSObject ("god");
-			GlobalScript.weaponsArr = (SFSArray)Obj.GetSFSArray ("wps");
+			SFSObject tmpObj2 = Obj.GetSFSObject ("god");
+			GlobalScript.weaponsArr = Obj.GetSFSArray ("wps");
 			GlobalScript.player2Name = tmpObj2.GetUtfString ("ufn");
 			GlobalScript.playerColorId = Obj.GetInt ("gcid");
 			if(!isSoloMode){
@@ -1382,7 +1382,7 @@ public class LobbyScene : MonoBehaviour {
 			// not claimed again on the next resume.
 			if (success) {
 				//show panel
-				GlobalScript.showRewardPanel (GlobalScript.sceneManager.toastsPanel, Instantiate (Resources.Load<Sprite> ("coins")) as Sprite, 20);
+				GlobalScript.showRewardPanel (GlobalScript.sceneManager.toastsPanel, Instantiate (Resources.Load<Sprite> ("coins")), 20);
 				facebookToken = string.Empty;
 			}
 		} else if (e.Params ["cmd"].Equals ("FTA")) {
@@ -1403,7 +1403,7 @@ public class LobbyScene : MonoBehaviour {
 				GlobalScript.playerPoints = newScore;
 				PlayerPrefs.SetString("playerPoints",GlobalScript.playerPoints);
 				PlayerPrefs.Save();
-				GlobalScript.showRewardPanel (GlobalScript.sceneManager.toastsPanel, Instantiate (Resources.Load<Sprite> ("coins")) as Sprite, 20);
+				GlobalScript.showRewardPanel (GlobalScript.sceneManager.toastsPanel, Instantiate (Resources.Load<Sprite> ("coins")), 20);
 				twitterAccessToken = string.Empty;
 				twitterSecretToken = string.Empty;
 			}
@@ -1506,7 +1506,7 @@ public class LobbyScene : MonoBehaviour {
             print("SOS is " + Obj.GetDump());
             string msg = Obj.GetUtfString("msg");
             videoLoadingBar.gameObject.SetActive(false);
-			GlobalScript.showRewardPanel (GlobalScript.sceneManager.toastsPanel, Instantiate (Resources.Load<Sprite> ("coins")) as Sprite, GlobalScript.VideoValue);
+			GlobalScript.showRewardPanel (GlobalScript.sceneManager.toastsPanel, Instantiate (Resources.Load<Sprite> ("coins")), GlobalScript.VideoValue);
         }
         else if (e.Params["cmd"].Equals("USI"))
         {
@@ -1818,13 +1818,13 @@ public class LobbyScene : MonoBehaviour {
 			GlobalScript.playerScore = newScore;
 			// The reward amount is the score difference. For example, going from 120 to 150 shows
 			// +30.
-			GlobalScript.showRewardPanel (GlobalScript.sceneManager.toastsPanel,Instantiate (Resources.Load<Sprite> ("experience")) as Sprite, int.Parse(newScore) - oldScore);
+			GlobalScript.showRewardPanel (GlobalScript.sceneManager.toastsPanel,Instantiate (Resources.Load<Sprite> ("experience")), int.Parse(newScore) - oldScore);
 		} else if(changedVars.Contains ("usl")){
 			int oldusl = GlobalScript.heartsCount;
 			int usl =sfsFox.sfs.MySelf.GetVariable ("usl").GetIntValue ();
 			GlobalScript.heartsCount = usl;
 			titleBar.GetComponent<titleBarScript>().Lives.text = usl.ToString();
-			GlobalScript.showRewardPanel (GlobalScript.sceneManager.toastsPanel,Instantiate (Resources.Load<Sprite> ("hearts")) as Sprite, usl - oldusl);
+			GlobalScript.showRewardPanel (GlobalScript.sceneManager.toastsPanel,Instantiate (Resources.Load<Sprite> ("hearts")), usl - oldusl);
 		}
 	}
 	
