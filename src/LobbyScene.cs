@@ -523,13 +523,13 @@ public class LobbyScene : MonoBehaviour {
 	public void closeOnlinePlayerPopup () {
 		onlineClickedId = 0;
 		onlinePlayerPopupImage.GetComponent<Animator> ().Play ("ReverseLikePopupShowing");
-		StartCoroutine (dismissPoup (onlinePlayerPopupImage));
+		StartCoroutine (dismissPopup (onlinePlayerPopupImage));
 	}
 	private IEnumerator enableProfileButton () {
 		yield return new WaitForSeconds (.5f);
 		profileCanClick = true;
 	}
-	private IEnumerator dismissPoup(Image popupObj){		
+	private IEnumerator dismissPopup(Image popupObj){		
 		yield return new WaitForSeconds (0.5f);
 		popupObj.gameObject.SetActive(false);
 	}
@@ -645,11 +645,11 @@ public class LobbyScene : MonoBehaviour {
 			lastResponse = "Error Response:\n" + result.Error;
 			LoadingObj.gameObject.SetActive(false);
 		} else {
-			string tokenSting = AccessToken.CurrentAccessToken.TokenString;
-			facebookToken = tokenSting;
+			string tokenString = AccessToken.CurrentAccessToken.TokenString;
+			facebookToken = tokenString;
 			print("THE ACCESS_TOKEEEN received");
 			LoadingObj.gameObject.SetActive(true);
-			PlayerPrefs.SetString("FBAccessToken",tokenSting);
+			PlayerPrefs.SetString("FBAccessToken",tokenString);
 			PlayerPrefs.Save();
 			Application.OpenURL("https://www.facebook.com/ExampleQuizPage/");
 		}
