@@ -426,9 +426,9 @@ public class LobbyScene : MonoBehaviour {
 	private void newFeatureTutorial(){
 		Image newTuto = Instantiate(Resources.Load<Image>("TutorialnewFeatures - Panel"));
 		newTuto.GetComponent<pagerscriptfornewfeatures>().lobbyScene = this;
-		Image blurPanel = GlobalScript.sceneManager.parentPanel;
+		Image parentPanel = GlobalScript.sceneManager.parentPanel;
 		newTuto.GetComponent<pagerscriptfornewfeatures>().lobbyPanel = GlobalScript.sceneManager.blurPanel;
-		newTuto.transform.SetParent (blurPanel.transform, false);
+		newTuto.transform.SetParent (parentPanel.transform, false);
 		newTuto.transform.localScale = new Vector3 (1, 1, 1);
 
 		PlayerPrefs.SetInt("shownfirsttime",1);
@@ -766,9 +766,9 @@ public class LobbyScene : MonoBehaviour {
 		if(TouchDisable.gameObject.activeSelf){
 			// 1 means the chat view was removed and the touch blocker can go. The key is reset to
 			// -1 afterwards.
-			int didKeyBoardAppeared = PlayerPrefs.GetInt ("didRemoveChatView",-1);
-			if(didKeyBoardAppeared == 1){
-				Debug.Log("didRemoveChatView = " + didKeyBoardAppeared);
+			int chatViewRemoved = PlayerPrefs.GetInt ("didRemoveChatView",-1);
+			if(chatViewRemoved == 1){
+				Debug.Log("didRemoveChatView = " + chatViewRemoved);
 				TouchDisable.gameObject.SetActive(false);
 				PlayerPrefs.SetInt ("didRemoveChatView", -1);
 			}
@@ -1320,20 +1320,20 @@ public class LobbyScene : MonoBehaviour {
 			
 			GlobalScript.gameSceneSFSobject = Obj;
 
-			SFSObject tmpObj2 = Obj.GetSFSObject ("god");
+			SFSObject opponentData = Obj.GetSFSObject ("god");
 			GlobalScript.weaponsArr = Obj.GetSFSArray ("wps");
-			GlobalScript.player2Name = tmpObj2.GetUtfString ("ufn");
+			GlobalScript.player2Name = opponentData.GetUtfString ("ufn");
 			GlobalScript.playerColorId = Obj.GetInt ("gcid");
 			if(!isSoloMode){
 				// The "Challenge accepted" toast is shown only when gcid is 1.
-				GlobalScript.player2Image = tmpObj2.GetUtfString ("av");
+				GlobalScript.player2Image = opponentData.GetUtfString ("av");
 				if (GlobalScript.playerColorId == 1) {
 					StartCoroutine (GlobalScript.coDownloadImage (GlobalScript.challengerImage, GlobalScript.player2Image, 2, GlobalScript.defaultMaleImage));
 					MessagesPopupsPanel.gameObject.SetActive (true);
 					Image toastApprovalObj1 = GlobalScript.showPopupToast (GlobalScript.currentLanguagesValues ["Key.ChallengeAccepted"]);
 					GlobalScript.removeWarningPopup (toastApprovalObj1);
 				}
-				GlobalScript.player2Title = tmpObj2.GetUtfString ("ut");
+				GlobalScript.player2Title = opponentData.GetUtfString ("ut");
 				StartCoroutine (goToGameScene (1));
 			}else{
 			
@@ -1398,9 +1398,9 @@ public class LobbyScene : MonoBehaviour {
 			if (success) {
 				// "pt" is read from the user's own server variables instead of from the reply, so
 				// the shown coin count matches what the server holds after the reward.
-				string newScore = sfsFox.sfs.MySelf.GetVariable("pt").GetIntValue().ToString();
-				titleBar.GetComponent<titleBarScript>().Coins.text = GlobalScript.formatString(newScore);
-				GlobalScript.playerPoints = newScore;
+				string newPoints = sfsFox.sfs.MySelf.GetVariable("pt").GetIntValue().ToString();
+				titleBar.GetComponent<titleBarScript>().Coins.text = GlobalScript.formatString(newPoints);
+				GlobalScript.playerPoints = newPoints;
 				PlayerPrefs.SetString("playerPoints",GlobalScript.playerPoints);
 				PlayerPrefs.Save();
 				GlobalScript.showRewardPanel (GlobalScript.sceneManager.toastsPanel, Instantiate (Resources.Load<Sprite> ("coins")), 20);
@@ -1805,10 +1805,10 @@ public class LobbyScene : MonoBehaviour {
 	void OnUSER_VARIABLES_UPDATE(BaseEvent evt) {
 		List<string> changedVars = (List<string>)evt.Params["changedVars"];
 		if (changedVars.Contains ("pt")) {
-			string newScore = sfsFox.sfs.MySelf.GetVariable("pt").GetIntValue().ToString();
-			print ("The updated poinst " + newScore);
-			GlobalScript.playerPoints = newScore;
-			titleBar.GetComponent<titleBarScript>().Coins.text = GlobalScript.formatString(newScore);
+			string newPoints = sfsFox.sfs.MySelf.GetVariable("pt").GetIntValue().ToString();
+			print ("The updated poinst " + newPoints);
+			GlobalScript.playerPoints = newPoints;
+			titleBar.GetComponent<titleBarScript>().Coins.text = GlobalScript.formatString(newPoints);
 			PlayerPrefs.SetString("playerPoints",GlobalScript.playerPoints);
 			PlayerPrefs.Save();
 		}else if(changedVars.Contains("scr")){
