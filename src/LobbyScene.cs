@@ -202,8 +202,7 @@ public class LobbyScene : MonoBehaviour {
 		}
 
 		if (GlobalScript.playerFlagId != 0) {
-			Sprite s = Instantiate(Resources.Load<Sprite>(GlobalScript.playerFlagId.ToString()));
-			playerFlag.sprite = s;
+			playerFlag.sprite = Instantiate(Resources.Load<Sprite>(GlobalScript.playerFlagId.ToString()));
 		}
 		
 		sfsFox = GlobalScript.sfs;
@@ -230,8 +229,7 @@ public class LobbyScene : MonoBehaviour {
 		if((int)PlayerPrefs.GetFloat("Current",0f) <= 0 && (int)PlayerPrefs.GetFloat("CurrentScore",0f) <= 0)
 		{
 			Debug.Log("first time");
-			SFSObject ob = new SFSObject();
-			sfsFox.Send(new ExtensionRequest("USI", ob));
+			sfsFox.Send(new ExtensionRequest("USI", new SFSObject()));
 		}
 		else
 		{
@@ -322,8 +320,7 @@ public class LobbyScene : MonoBehaviour {
 		///END
 
 		//check for rate app
-		bool check = GlobalScript.checkForRateApp ();
-		if (check) {
+		if (GlobalScript.checkForRateApp ()) {
 			print ("Rate is ready ");
 			Image rateObj = Instantiate (Resources.Load<Image>("Rate App - Panel"));
 			rateObj.transform.SetParent (lobbyViewPanel.transform, false);
@@ -1115,8 +1112,7 @@ public class LobbyScene : MonoBehaviour {
 			Image [] tmpImg = cell.gameObject.GetComponentsInChildren<Image>();
 			// Each language cell uses a flag sprite named after the language id in Resources. The
 			// third Image in the cell is taken as the flag slot.
-			Sprite s = Instantiate (Resources.Load<Sprite>(languageId));
-			tmpImg[2].sprite = s;
+			tmpImg[2].sprite = Instantiate (Resources.Load<Sprite>(languageId));
 			
 			
 		}
