@@ -117,7 +117,7 @@ public class ProfileSceneSript : MonoBehaviour {
 
     // Use this for initialization
     private void Start() {
-        GlobalScript.sendAnalyticsLog("Visit: Profile View", String.Empty, String.Empty, "Profile View");
+        GlobalScript.sendAnalyticsLog(AnalyticsData.PROFILE_VISIT, String.Empty, String.Empty, "Profile View");
         GlobalScript.setLocalizedText(ranksText, "Key.Ranks", GlobalScript.currentLanguagesValues);
         GlobalScript.setLocalizedText(friendsText, "Key.Friends", GlobalScript.currentLanguagesValues);
         GlobalScript.setLocalizedText(pointsText, "Key.Statistics", GlobalScript.currentLanguagesValues);
@@ -485,7 +485,7 @@ public class ProfileSceneSript : MonoBehaviour {
         else if (e.Params["cmd"].Equals("SFR")) {
             SFSObject responseObject = (SFSObject)e.Params["params"];
             print("Obj is " + e.Params["cmd"] + " " + responseObject.GetDump());
-            GlobalScript.sendAnalyticsLog("Profile: Player Added", "friend added", "friend added", string.Empty);
+            GlobalScript.sendAnalyticsLog(AnalyticsData.PROFILE_FRIEND_ADDED, "friend added", "friend added", string.Empty);
         }
         else if (e.Params["cmd"].Equals("CH") || e.Params["cmd"].Equals("SWS")) {
             SFSObject responseObject = (SFSObject)e.Params["params"];
@@ -1379,7 +1379,7 @@ public class ProfileSceneSript : MonoBehaviour {
                     buttons[1].onClick.AddListener(delegate () {
                         if (buttons[1].image.sprite != pendingImage) {
                             // send to analytics player added *************
-                            GlobalScript.sendAnalyticsLog("Profile: Player Added", "friend added", "friend added", string.Empty);
+                            GlobalScript.sendAnalyticsLog(AnalyticsData.PROFILE_FRIEND_ADDED, "friend added", "friend added", string.Empty);
                             buttons[1].image.sprite = pendingImage;
                             GlobalScript.addFriend(playerid);
                             buttons[1].interactable = false;
@@ -1424,7 +1424,7 @@ public class ProfileSceneSript : MonoBehaviour {
                     if (!challengeButtonCliked) {
                         challengeButtonCliked = true;
                         // send to analytics player added *************
-                        GlobalScript.sendAnalyticsLog("Profile: Player Challenged", "friend challenged", "friend challenged", string.Empty);
+                        GlobalScript.sendAnalyticsLog(AnalyticsData.PROFILE_FRIEND_CHALLENGED, "friend challenged", "friend challenged", string.Empty);
                         Image toast = GlobalScript.showPopupToast(GlobalScript.currentLanguagesValues["Key.ChallengeSent"]);
                         GlobalScript.removeWarningPopup(toast);
                         // A server id of "-1" sends no challenge, but the toast and the clicked
