@@ -167,7 +167,7 @@ public class ProfileSceneSript : MonoBehaviour {
             print("GlobalScript.playerFlagId   " + GlobalScript.playerFlagId);
             // The flag id names a sprite resource. A copy is instantiated rather than assigning
             // the loaded asset itself.
-            Sprite newSprite = (Sprite)Instantiate(Resources.Load<Sprite>(GlobalScript.playerFlagId.ToString()));
+            Sprite newSprite = Instantiate(Resources.Load<Sprite>(GlobalScript.playerFlagId.ToString()));
             profileFlag.sprite = newSprite;
             // FILL BUTTONS 
             socialPanel.gameObject.SetActive(true);
@@ -354,7 +354,7 @@ public class ProfileSceneSript : MonoBehaviour {
             GlobalScript.playerFriendsRank = responseObject.GetInt("fr");
             GlobalScript.playerLangRank = responseObject.GetInt("lr");
 
-            Sprite newSprite = (Sprite)Instantiate(Resources.Load<Sprite>(flag_type.ToString()));
+            Sprite newSprite = Instantiate(Resources.Load<Sprite>(flag_type.ToString()));
             flagImage.sprite = newSprite;
 
             print("GlobalScript.profilesIds.Count " + GlobalScript.profilesIds.Count);
@@ -509,7 +509,7 @@ public class ProfileSceneSript : MonoBehaviour {
                 // A response without "rsp" is an incoming challenge described by "god". A response
                 // with "msg" means the target player cannot be reached.
                 if (!responseObject.ContainsKey("rsp")) {
-                    SFSObject othersData = (SFSObject)responseObject.GetSFSObject("god");
+                    SFSObject othersData = responseObject.GetSFSObject("god");
                     string userName = othersData.GetUtfString("ufn");
                     string avatar = othersData.GetUtfString("av");
                     int serverId = othersData.GetInt("sid");
@@ -557,8 +557,8 @@ public class ProfileSceneSript : MonoBehaviour {
             // The whole SM payload is kept for the game scene. Weapons, opponent data and the
             // colour id are copied to globals before the scene change.
             GlobalScript.gameSceneSFSobject = responseObject;
-            SFSObject othersData = (SFSObject)responseObject.GetSFSObject("god");
-            GlobalScript.weaponsArr = (SFSArray)responseObject.GetSFSArray("wps");
+            SFSObject othersData = responseObject.GetSFSObject("god");
+            GlobalScript.weaponsArr = responseObject.GetSFSArray("wps");
             GlobalScript.player2Name = othersData.GetUtfString("ufn");
             GlobalScript.player2Title = othersData.GetUtfString("ut");
             GlobalScript.playerColorId = responseObject.GetInt("gcid");
@@ -633,7 +633,7 @@ public class ProfileSceneSript : MonoBehaviour {
             print(" GCU Obj is : " + responseObject.GetDump());
             // The full connected user list replaces the cached one, and the count is derived from
             // its size.
-            GlobalScript.connectedPayers = (SFSArray)responseObject.GetSFSArray("scu");
+            GlobalScript.connectedPayers = responseObject.GetSFSArray("scu");
             GlobalScript.connectedUsersCount = GlobalScript.connectedPayers.Size();
         }
         else if (e.Params["cmd"].Equals("FIS")) {
@@ -650,7 +650,7 @@ public class ProfileSceneSript : MonoBehaviour {
             print("Obj my friends is " + responseObject.GetDump());
             // Friend lists come in pages. "next" tells DrawListItems whether to offer load more,
             // and only this command passes true for enableLoadMore.
-            SFSArray resultArr = (SFSArray)responseObject.GetSFSArray("rsp");
+            SFSArray resultArr = responseObject.GetSFSArray("rsp");
             // SET WICH LIST TYPE GRID TO USE 
             grid = friendsVerticalGroup;
             DrawListItems(resultArr, responseObject.GetBool("next"), true);
@@ -667,7 +667,7 @@ public class ProfileSceneSript : MonoBehaviour {
                 e.Params["cmd"].Equals("GHAR") ||
                 e.Params["cmd"].Equals("GFAR")) {
             SFSObject responseObject = (SFSObject)e.Params["params"];
-            SFSArray resultArr = (SFSArray)responseObject.GetSFSArray("rsp");
+            SFSArray resultArr = responseObject.GetSFSArray("rsp");
             print(lastCommand + " " + responseObject.GetDump());
             // Rank lists are drawn without load more. The grid was already chosen by getFriends.
             DrawListItems(resultArr, responseObject.GetBool("next"), false);
@@ -1276,7 +1276,7 @@ public class ProfileSceneSript : MonoBehaviour {
             for (int i = 0; i < size; i++) {
 
                 // NOW FIND THE PLAYER DATA FROM THE RECIVD ARRAY
-                SFSObject data = (SFSObject)respnse.GetSFSObject(i);
+                SFSObject data = respnse.GetSFSObject(i);
                 string name = string.Empty;
 
                 try {
@@ -1331,7 +1331,7 @@ public class ProfileSceneSript : MonoBehaviour {
                 }
                 //  CREATE C# OS THE INSTANT
 
-                Button cell = (Button)Instantiate(GlobalScript.sceneManager.playersCellDataButton);
+                Button cell = Instantiate(GlobalScript.sceneManager.playersCellDataButton);
                 cell.transform.SetParent(grid.transform, false);
                 cell.transform.localScale = new Vector3(1, 1, 1);
                 LayoutElement layoutElement01 = cell.GetComponent<LayoutElement>();
@@ -1355,16 +1355,16 @@ public class ProfileSceneSript : MonoBehaviour {
                 // order in the prefab. Index 0 is the cell itself.
                 Button[] buttons = cell.gameObject.GetComponentsInChildren<Button>();
                 if (flagId != null && !flagId.Equals(string.Empty) && !flagId.Equals("null")) {
-                    Sprite newSprite = (Sprite)Instantiate(Resources.Load<Sprite>(flagId));
+                    Sprite newSprite = Instantiate(Resources.Load<Sprite>(flagId));
                     cell.transform.GetChild(4).GetComponent<Image>().sprite = newSprite;
                 }
                 else {
                     cell.transform.GetChild(4).GetComponent<Image>().gameObject.SetActive(false);
                 }
                 // GET THE TITLE IMAGE  
-                Sprite stateImage = (Sprite)Instantiate(Resources.Load<Sprite>("st_" + int.Parse(titleLevel)));
+                Sprite stateImage = Instantiate(Resources.Load<Sprite>("st_" + int.Parse(titleLevel)));
                 cell.transform.GetChild(0).GetComponent<Image>().sprite = stateImage;
-                Sprite stateFrameImage = (Sprite)Instantiate(Resources.Load<Sprite>("frame_" + int.Parse(titleLevel)));
+                Sprite stateFrameImage = Instantiate(Resources.Load<Sprite>("frame_" + int.Parse(titleLevel)));
                 cell.transform.GetChild(0).GetChild(1).GetComponent<Image>().sprite = stateFrameImage;
                 // CHECK IF THIS USER IS MY NEW FRIEND SO DOESN'T ENABLE THE ADD BUTTON
                 if (friendState.Equals("1")) {
@@ -1396,7 +1396,7 @@ public class ProfileSceneSript : MonoBehaviour {
                         cell.transform.GetChild(7).GetComponent<Image>().gameObject.SetActive(false);
                     }
                     else {
-                        Sprite newSprite = (Sprite)Instantiate(Resources.Load<Sprite>(playerStatus));
+                        Sprite newSprite = Instantiate(Resources.Load<Sprite>(playerStatus));
                         cell.transform.GetChild(7).GetComponent<Image>().sprite = newSprite;
                     }
                 }
@@ -1517,7 +1517,7 @@ public class ProfileSceneSript : MonoBehaviour {
         int challengeDraw = obj.GetInt("cmd");
         int totalChallangeMatches = obj.GetInt("tcm");
 
-        SFSArray recentMatches = (SFSArray)obj.GetSFSArray("rm");
+        SFSArray recentMatches = obj.GetSFSArray("rm");
         int recentMatchSize = recentMatches.Size();
         // Each recent match takes 160 units, and 600 is reserved for the two statistics cells
         // above them. For example, 2 matches give 920, which is just over the 916 minimum, so y =
@@ -1616,7 +1616,7 @@ public class ProfileSceneSript : MonoBehaviour {
             LayoutElement layoutElement01 = cell.GetComponent<LayoutElement>();
             layoutElement01.minWidth = 270;
             layoutElement01.minHeight = 160;
-            SFSObject resultData = (SFSObject)recentMatches.GetSFSObject(i);
+            SFSObject resultData = recentMatches.GetSFSObject(i);
             int playerId = resultData.GetInt("id");
             int flag_type = resultData.GetInt("fid");
             int serverId = resultData.GetInt("sid");
@@ -1657,7 +1657,7 @@ public class ProfileSceneSript : MonoBehaviour {
 
             StartCoroutine(GlobalScript.coDownloadImage(cell.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>(), img, 0, GlobalScript.defaultMaleImage));
 
-            Sprite newSprite = (Sprite)Instantiate(Resources.Load<Sprite>(flag_type.ToString()));
+            Sprite newSprite = Instantiate(Resources.Load<Sprite>(flag_type.ToString()));
             cell.transform.GetChild(1).GetComponent<Image>().sprite = newSprite;
             // A nonzero draw count shows Draw, whatever gisw says.
             if (matchDraw == 0) {
