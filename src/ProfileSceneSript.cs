@@ -71,7 +71,7 @@ public class ProfileSceneSript : MonoBehaviour {
     private bool profileChallengeClicked;
     private int playerTitleLevel;
     private string playerTitleLevelColor;
-    private bool androidBackButtonCliked;
+    private bool androidBackButtonClicked;
 
     // Panel new design 
     public Image wholeProfilePanel;
@@ -244,8 +244,8 @@ public class ProfileSceneSript : MonoBehaviour {
 
         // The back key is handled once per view, so repeated presses during the transition do
         // nothing.
-        if (!androidBackButtonCliked && Input.GetKeyDown(KeyCode.Escape)) {
-            androidBackButtonCliked = true;
+        if (!androidBackButtonClicked && Input.GetKeyDown(KeyCode.Escape)) {
+            androidBackButtonClicked = true;
             goToLogin();
         }
 
@@ -593,8 +593,8 @@ public class ProfileSceneSript : MonoBehaviour {
             SFSObject responseObject = (SFSObject)e.Params["params"];
             print(" ASN Obj is : " + responseObject.GetDump());
             LoadingObj.gameObject.SetActive(false);
-            bool sucess = responseObject.GetBool("rsp");
-            if (sucess) {
+            bool success = responseObject.GetBool("rsp");
+            if (success) {
                 // When the server confirms the link, its points ("pt" of your own user variables)
                 // already hold the reward.
                 GlobalScript.playerPoints = sfs.sfs.MySelf.GetVariable("pt").GetIntValue().ToString();
@@ -723,7 +723,7 @@ public class ProfileSceneSript : MonoBehaviour {
     }
 
     /// <summary>
-    /// The room is left before switching to the waiting view. removePrent then destroys the old
+    /// The room is left before switching to the waiting view. removeParent then destroys the old
     /// first child of the parent panel 1.3 seconds later, so the new view is already in place.
     /// </summary>
     private IEnumerator goToGameScene(float seconds) {
@@ -731,7 +731,7 @@ public class ProfileSceneSript : MonoBehaviour {
         yield return new WaitForSeconds(seconds);
         sfs.Send(new LeaveRoomRequest(GlobalScript.room));
         GlobalScript.sceneManager.drawViewAsParent("WaitingView");
-        StartCoroutine(removePrent());
+        StartCoroutine(removeParent());
     }
 
     private IEnumerator showGiftRewardPopup() {
@@ -749,7 +749,7 @@ public class ProfileSceneSript : MonoBehaviour {
         rewardPanel.gameObject.SetActive(false);
     }
 
-    private IEnumerator removePrent() {
+    private IEnumerator removeParent() {
         yield return new WaitForSeconds(1.3f);
         Destroy(GlobalScript.sceneManager.parentPanel.transform.GetChild(0).gameObject);
     }
@@ -1230,7 +1230,7 @@ public class ProfileSceneSript : MonoBehaviour {
         cellsList.Clear();
     }
 
-    private void DrawListItems(SFSArray respnse, bool hasNext, bool enableLoadMore) {
+    private void DrawListItems(SFSArray response, bool hasNext, bool enableLoadMore) {
         // FIRST DELETE THE OLD LOAD MORE BUTTON 
         if (loadMoreButton != null) {
             // Only one load more button may exist, at the end of the list. The previous one is
@@ -1241,7 +1241,7 @@ public class ProfileSceneSript : MonoBehaviour {
         // SET THE SCROLL TARGET TO BE THE CURRENT GRIP
         scrollRect.content = grid.GetComponent<RectTransform>();
         // OBTAIN THE PLAYER'S COUNT
-        int size = respnse.Size();
+        int size = response.Size();
         print(size + " " + cellsList.Count);
         if (size == 0) {
             // WE DON'T HAVE ANY FRIEND SO PRINT SORY MESSAGE 
@@ -1252,19 +1252,19 @@ public class ProfileSceneSript : MonoBehaviour {
             // Each row is 180 units tall, and the rows kept from earlier pages count too. For
             // example, 3 new rows plus 4 kept rows give 7 × 180 = 1260. Anything under 916 is
             // raised to 916, so the content always fills the visible area.
-            float grigHeight = (size + cellsList.Count) * 180;
-            if (grigHeight < 916) {
+            float gridHeight = (size + cellsList.Count) * 180;
+            if (gridHeight < 916) {
                 grid.GetComponent<RectTransform>().sizeDelta = new Vector2(grid.GetComponent<RectTransform>().sizeDelta.x, 916);
-                grigHeight = 916;
+                gridHeight = 916;
             }
             else {
-                grid.GetComponent<RectTransform>().sizeDelta = new Vector2(grid.GetComponent<RectTransform>().sizeDelta.x, grigHeight);
+                grid.GetComponent<RectTransform>().sizeDelta = new Vector2(grid.GetComponent<RectTransform>().sizeDelta.x, gridHeight);
             }
             if (cellsList.Count == 0) {
                 // The list is repositioned only on its first page. 458 is half of 916, so a 916
                 // grid sits at y = 0 and a 1260 grid at 458 − 630 = −172, which puts its top edge
                 // in the same place. Later pages keep the user's scroll position.
-                float x = 458 - (grigHeight / 2f);
+                float x = 458 - (gridHeight / 2f);
                 grid.transform.localPosition = new Vector3(grid.transform.localPosition.x, x, 0);
             }
             noFriendsText.gameObject.SetActive(false);
@@ -1276,7 +1276,7 @@ public class ProfileSceneSript : MonoBehaviour {
             for (int i = 0; i < size; i++) {
 
                 // NOW FIND THE PLAYER DATA FROM THE RECIVD ARRAY
-                SFSObject data = respnse.GetSFSObject(i);
+                SFSObject data = response.GetSFSObject(i);
                 string name = string.Empty;
 
                 try {
