@@ -167,8 +167,7 @@ public class ProfileSceneSript : MonoBehaviour {
             print("GlobalScript.playerFlagId   " + GlobalScript.playerFlagId);
             // The flag id names a sprite resource. A copy is instantiated rather than assigning
             // the loaded asset itself.
-            Sprite newSprite = Instantiate(Resources.Load<Sprite>(GlobalScript.playerFlagId.ToString()));
-            profileFlag.sprite = newSprite;
+            profileFlag.sprite = Instantiate(Resources.Load<Sprite>(GlobalScript.playerFlagId.ToString()));
             // FILL BUTTONS 
             socialPanel.gameObject.SetActive(true);
             if (PlayerPrefs.GetString("social_facebook").Equals("true")) {
@@ -354,8 +353,7 @@ public class ProfileSceneSript : MonoBehaviour {
             GlobalScript.playerFriendsRank = responseObject.GetInt("fr");
             GlobalScript.playerLangRank = responseObject.GetInt("lr");
 
-            Sprite newSprite = Instantiate(Resources.Load<Sprite>(flag_type.ToString()));
-            flagImage.sprite = newSprite;
+            flagImage.sprite = Instantiate(Resources.Load<Sprite>(flag_type.ToString()));
 
             print("GlobalScript.profilesIds.Count " + GlobalScript.profilesIds.Count);
 
