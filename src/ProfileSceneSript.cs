@@ -1342,9 +1342,9 @@ public class ProfileSceneSript : MonoBehaviour {
 
                 // The first two Text components in the prefab are the name and the title, so the
                 // order of children in the prefab matters.
-                Text[] playerTitles = cell.gameObject.GetComponentsInChildren<Text>();
-                Text playerName = playerTitles[0];
-                Text playerTitle = playerTitles[1];
+                Text[] cellTexts = cell.gameObject.GetComponentsInChildren<Text>();
+                Text playerName = cellTexts[0];
+                Text playerTitle = cellTexts[1];
 
                 playerName.text = System.Threading.Thread.CurrentThread.CurrentCulture.TextInfo.ToTitleCase(name.ToLower());
                 playerName.fontSize = 35;
