@@ -1416,11 +1416,11 @@ public class ProfileSceneSript : MonoBehaviour {
                         cell.transform.GetChild(9).GetComponent<Text>().text = string.Empty;
                 }
                 // listenr to challenge 
-                bool challengeButtonCliked = false;
+                bool challengeButtonClicked = false;
 
                 buttons[2].onClick.AddListener(delegate() {
-                    if (!challengeButtonCliked) {
-                        challengeButtonCliked = true;
+                    if (!challengeButtonClicked) {
+                        challengeButtonClicked = true;
                         // send to analytics player added *************
                         GlobalScript.sendAnalyticsLog(AnalyticsData.PROFILE_FRIEND_CHALLENGED, "friend challenged", "friend challenged", string.Empty);
                         Image toast = GlobalScript.showPopupToast(GlobalScript.currentLanguagesValues["Key.ChallengeSent"]);
@@ -1673,11 +1673,11 @@ public class ProfileSceneSript : MonoBehaviour {
                 cell.transform.GetChild(3).GetComponent<Text>().text = GlobalScript.currentLanguagesValues["Key.Draw"];
             }
             // LISTENER FOR CHALLENGE THE PLAYER *************
-            bool challengeButtonCliked = false;
+            bool challengeButtonClicked = false;
             // The click flag is captured per row but never set, so this button relies on becoming
             // non-interactable to stop repeat taps.
             cell.transform.GetChild(5).GetComponent<Button>().onClick.AddListener(delegate() {
-                if (!challengeButtonCliked) {
+                if (!challengeButtonClicked) {
                     print("challenge");
                     Image toast = GlobalScript.showPopupToast(GlobalScript.currentLanguagesValues["Key.ChallengeSent"]);
                     GlobalScript.removeWarningPopup(toast);
