@@ -61,7 +61,7 @@ public class LobbyScene : MonoBehaviour {
 	public Button onlinePopupChallengeButton, onlinePopupAddButton;
 	public Sprite pendingImageSprite, challengeClickedSprite, defaultAddSprite, defaultChallengeSprite;
 	private int isOnlineMyFriend = -1, onlineClickedId = 0, onlineServerId = 0, onlineId = 0, onlineIsFriend = 0;
-	private bool challengeButtonCcreateQuestiond = false;
+	private bool challengeButtonClicked = false;
 	public Text onlinePlayersCountText,onlinePlayersCountLabelText;
 	public Image scrollPanelImage;
 	public Image lobbyViewPanel;
@@ -137,7 +137,7 @@ public class LobbyScene : MonoBehaviour {
 		// fromSceneId 1 marks the lobby as the origin. It is skipped when the store will open, and
 		// openStoreView sets it anyway.
 		if(!openStore){
-			GlobalScript.fromSceneId = 1;
+			GlobalScript.fromSceneId = (int)GlobalScript.SceneNames.LobbyScene;
 		}
 		inLobby = true;
 		blurEffect = Camera.main.GetComponent<Blur>();
@@ -202,14 +202,13 @@ public class LobbyScene : MonoBehaviour {
 		}
 
 		if (GlobalScript.playerFlagId != 0) {
-			Sprite s = Instantiate(Resources.Load<Sprite>(GlobalScript.playerFlagId.ToString()));
-			playerFlag.sprite = s;
+			playerFlag.sprite = Instantiate(Resources.Load<Sprite>(GlobalScript.playerFlagId.ToString()));
 		}
 		
 		sfsFox = GlobalScript.sfs;
 		sfsFox.Caller = this;
 
-		GlobalScript.sendAnalyticsLog ("Visit: Lobby", string.Empty, string.Empty, "Lobby View");
+		GlobalScript.sendAnalyticsLog (AnalyticsData.LOBBY_VISIT, string.Empty, string.Empty, "Lobby View");
 
 		
 		// "GNC" asks for the unread notification count. The reply shows the badge only when nc is
@@ -230,8 +229,7 @@ public class LobbyScene : MonoBehaviour {
 		if((int)PlayerPrefs.GetFloat("Current",0f) <= 0 && (int)PlayerPrefs.GetFloat("CurrentScore",0f) <= 0)
 		{
 			Debug.Log("first time");
-			SFSObject ob = new SFSObject();
-			sfsFox.Send(new ExtensionRequest("USI", ob));
+			sfsFox.Send(new ExtensionRequest("USI", new SFSObject()));
 		}
 		else
 		{
@@ -322,10 +320,9 @@ public class LobbyScene : MonoBehaviour {
 		///END
 
 		//check for rate app
-		bool check = GlobalScript.checkForRateApp ();
-		if (check) {
+		if (GlobalScript.checkForRateApp ()) {
 			print ("Rate is ready ");
-			Image rateObj = Instantiate (Resources.Load<Image>("Rate App - Panel")) as Image;
+			Image rateObj = Instantiate (Resources.Load<Image>("Rate App - Panel"));
 			rateObj.transform.SetParent (lobbyViewPanel.transform, false);
 		} else {
 			print("rate app is not ready");
@@ -362,7 +359,7 @@ public class LobbyScene : MonoBehaviour {
 				}
 			}else{
 				print("GPS not available");
-				Image LocationPanel = Instantiate (Resources.Load<Image>("GPS - Panel")) as Image;
+				Image LocationPanel = Instantiate (Resources.Load<Image>("GPS - Panel"));
 				LocationPanel.transform.SetParent (lobbyPanel.transform, false);
 			}
 		}
@@ -390,7 +387,7 @@ public class LobbyScene : MonoBehaviour {
 
 
 	public void openTutorialGame(){
-		GlobalScript.sendAnalyticsLog ("help lobby tutorial: clicked", "help tutorial", "clicked", "lobby");
+		GlobalScript.sendAnalyticsLog (AnalyticsData.CLICKED_HELP_LOBBY, "help tutorial", "clicked", "lobby");
 		GlobalScript.tutorialPopup(tutorialView,singleTutorial);
 	}
 	
@@ -424,11 +421,11 @@ public class LobbyScene : MonoBehaviour {
 	}
 
 	private void newFeatureTutorial(){
-		Image newTuto = Instantiate(Resources.Load<Image>("TutorialnewFeatures - Panel")) as Image;
+		Image newTuto = Instantiate(Resources.Load<Image>("TutorialnewFeatures - Panel"));
 		newTuto.GetComponent<pagerscriptfornewfeatures>().lobbyScene = this;
-		Image blurPanel = GlobalScript.sceneManager.parentPanel;
+		Image parentPanel = GlobalScript.sceneManager.parentPanel;
 		newTuto.GetComponent<pagerscriptfornewfeatures>().lobbyPanel = GlobalScript.sceneManager.blurPanel;
-		newTuto.transform.SetParent (blurPanel.transform, false);
+		newTuto.transform.SetParent (parentPanel.transform, false);
 		newTuto.transform.localScale = new Vector3 (1, 1, 1);
 
 		PlayerPrefs.SetInt("shownfirsttime",1);
@@ -497,8 +494,8 @@ public class LobbyScene : MonoBehaviour {
 	/// opening.
 	/// </summary>
 	public void challengeOnlineFriend () {
-		if (!challengeButtonCcreateQuestiond) {
-			challengeButtonCcreateQuestiond = true;
+		if (!challengeButtonClicked) {
+			challengeButtonClicked = true;
 			if(blurEffect.enabled){
 				toastObj = GlobalScript.showPopupToast(GlobalScript.currentLanguagesValues ["Key.ChallengeSent"]);
 			}else{
@@ -506,7 +503,7 @@ public class LobbyScene : MonoBehaviour {
 			}
 			GlobalScript.removeWarningPopup (toastObj);
 
-			GlobalScript.sendAnalyticsLog ("Select Challenge From Main Screen", "online player challenged", "player challenged", string.Empty);
+			GlobalScript.sendAnalyticsLog (AnalyticsData.LOBBY_SELECT_CHALLENGE, "online player challenged", "player challenged", string.Empty);
 			print("challenge id "+onlineServerId + " id "+onlineClickedId);
 			GlobalScript.challengeFriend(onlineServerId, onlineClickedId);
 			onlinePopupChallengeButton.interactable = false;
@@ -523,13 +520,13 @@ public class LobbyScene : MonoBehaviour {
 	public void closeOnlinePlayerPopup () {
 		onlineClickedId = 0;
 		onlinePlayerPopupImage.GetComponent<Animator> ().Play ("ReverseLikePopupShowing");
-		StartCoroutine (dismissPoup (onlinePlayerPopupImage));
+		StartCoroutine (dismissPopup (onlinePlayerPopupImage));
 	}
 	private IEnumerator enableProfileButton () {
 		yield return new WaitForSeconds (.5f);
 		profileCanClick = true;
 	}
-	private IEnumerator dismissPoup(Image popupObj){		
+	private IEnumerator dismissPopup(Image popupObj){		
 		yield return new WaitForSeconds (0.5f);
 		popupObj.gameObject.SetActive(false);
 	}
@@ -645,11 +642,11 @@ public class LobbyScene : MonoBehaviour {
 			lastResponse = "Error Response:\n" + result.Error;
 			LoadingObj.gameObject.SetActive(false);
 		} else {
-			string tokenSting = AccessToken.CurrentAccessToken.TokenString;
-			facebookToken = tokenSting;
+			string tokenString = AccessToken.CurrentAccessToken.TokenString;
+			facebookToken = tokenString;
 			print("THE ACCESS_TOKEEEN received");
 			LoadingObj.gameObject.SetActive(true);
-			PlayerPrefs.SetString("FBAccessToken",tokenSting);
+			PlayerPrefs.SetString("FBAccessToken",tokenString);
 			PlayerPrefs.Save();
 			Application.OpenURL("https://www.facebook.com/ExampleQuizPage/");
 		}
@@ -766,9 +763,9 @@ public class LobbyScene : MonoBehaviour {
 		if(TouchDisable.gameObject.activeSelf){
 			// 1 means the chat view was removed and the touch blocker can go. The key is reset to
 			// -1 afterwards.
-			int didKeyBoardAppeared = PlayerPrefs.GetInt ("didRemoveChatView",-1);
-			if(didKeyBoardAppeared == 1){
-				Debug.Log("didRemoveChatView = " + didKeyBoardAppeared);
+			int chatViewRemoved = PlayerPrefs.GetInt ("didRemoveChatView",-1);
+			if(chatViewRemoved == 1){
+				Debug.Log("didRemoveChatView = " + chatViewRemoved);
 				TouchDisable.gameObject.SetActive(false);
 				PlayerPrefs.SetInt ("didRemoveChatView", -1);
 			}
@@ -889,7 +886,7 @@ public class LobbyScene : MonoBehaviour {
 	}
 
 	public void openChallenageTutorial(){
-		GlobalScript.sendAnalyticsLog ("challenge:clicked", "challenge ", "clicked", "lobby");
+		GlobalScript.sendAnalyticsLog (AnalyticsData.CLICKED_CHALLENGE_LOBBY, "challenge ", "clicked", "lobby");
 		singleTutorial.gameObject.SetActive(true);
 	}
 	public void openTwoPlayerTutorial(){
@@ -1076,7 +1073,7 @@ public class LobbyScene : MonoBehaviour {
 			inLobby = false;
 			PlayerPrefs.SetInt("TutStore", 1);
 			PlayerPrefs.Save();
-			GlobalScript.fromSceneId = 1;
+			GlobalScript.fromSceneId = (int)GlobalScript.SceneNames.LobbyScene;
 			GlobalScript.sceneManager.drawView ("newStore", true);
 
 		}
@@ -1087,14 +1084,14 @@ public class LobbyScene : MonoBehaviour {
 		languageLoading.gameObject.SetActive (false);
 		int count = languages.Size ();
 		for (int i= 0; i<count; i++) {
-			SFSObject tmpObj = (SFSObject)languages.GetSFSObject (i);
+			SFSObject tmpObj = languages.GetSFSObject (i);
 			string name = tmpObj.GetUtfString ("name");
 			string ic =  tmpObj.GetLong("ic").ToString();
 			string languageId =  tmpObj.GetInt("id").ToString();
 			
 			print("language name : "+name + " icCurrent "+ic + " lang id " + languageId);
 			
-			Toggle cell = Instantiate(Resources.Load<Toggle>("LanguageCell")) as Toggle;
+			Toggle cell = Instantiate(Resources.Load<Toggle>("LanguageCell"));
 			cell.transform.SetParent(languageCellsPanel.transform, false);
 			
 			group.RegisterToggle (cell);
@@ -1115,8 +1112,7 @@ public class LobbyScene : MonoBehaviour {
 			Image [] tmpImg = cell.gameObject.GetComponentsInChildren<Image>();
 			// Each language cell uses a flag sprite named after the language id in Resources. The
 			// third Image in the cell is taken as the flag slot.
-			Sprite s = Instantiate (Resources.Load<Sprite>(languageId)) as Sprite;
-			tmpImg[2].sprite = s;
+			tmpImg[2].sprite = Instantiate (Resources.Load<Sprite>(languageId));
 			
 			
 		}
@@ -1185,12 +1181,12 @@ public class LobbyScene : MonoBehaviour {
 		}else if (e.Params["cmd"].Equals ("GL")) {
 			SFSObject Obj = (SFSObject)e.Params ["params"];
 			print ("GL Obj is " + Obj.GetDump ());
-			SFSArray languages = (SFSArray)Obj.GetSFSArray ("rsp");
+			SFSArray languages = Obj.GetSFSArray ("rsp");
 			drawLanguages (languages);
 		} else if (e.Params ["cmd"].Equals ("UL")) {
 			if (!GlobalScript.selectedLanguage.Equals (newLanguage)) {
 				print ("updateed language ... " + GlobalScript.selectedLanguage + " and the new " + newLanguage);
-				GlobalScript.sendAnalyticsLog ("Language Changed", GlobalScript.selectedLanguage.ToLower (), newLanguage.ToLower (), "Guest Language Popup");
+				GlobalScript.sendAnalyticsLog (AnalyticsData.LANGUAGE_CHANGED, GlobalScript.selectedLanguage.ToLower (), newLanguage.ToLower (), "Guest Language Popup");
 			}
 			
 			SFSObject Obj = (SFSObject)e.Params ["params"];
@@ -1264,7 +1260,7 @@ public class LobbyScene : MonoBehaviour {
 					titleText = "Key.ChallengeToWaiting";
 				}
 				if (!responseObj.ContainsKey ("rsp")) {
-					SFSObject Obj = (SFSObject)responseObj.GetSFSObject ("god");
+					SFSObject Obj = responseObj.GetSFSObject ("god");
 					string nameText = Obj.GetUtfString ("ufn");
 					string playerImage = Obj.GetUtfString ("av");
 					int sid = Obj.GetInt ("sid");
@@ -1320,20 +1316,20 @@ public class LobbyScene : MonoBehaviour {
 			
 			GlobalScript.gameSceneSFSobject = Obj;
 
-			SFSObject tmpObj2 = (SFSObject)Obj.GetSFSObject ("god");
-			GlobalScript.weaponsArr = (SFSArray)Obj.GetSFSArray ("wps");
-			GlobalScript.player2Name = tmpObj2.GetUtfString ("ufn");
+			SFSObject opponentData = Obj.GetSFSObject ("god");
+			GlobalScript.weaponsArr = Obj.GetSFSArray ("wps");
+			GlobalScript.player2Name = opponentData.GetUtfString ("ufn");
 			GlobalScript.playerColorId = Obj.GetInt ("gcid");
 			if(!isSoloMode){
 				// The "Challenge accepted" toast is shown only when gcid is 1.
-				GlobalScript.player2Image = tmpObj2.GetUtfString ("av");
+				GlobalScript.player2Image = opponentData.GetUtfString ("av");
 				if (GlobalScript.playerColorId == 1) {
 					StartCoroutine (GlobalScript.coDownloadImage (GlobalScript.challengerImage, GlobalScript.player2Image, 2, GlobalScript.defaultMaleImage));
 					MessagesPopupsPanel.gameObject.SetActive (true);
 					Image toastApprovalObj1 = GlobalScript.showPopupToast (GlobalScript.currentLanguagesValues ["Key.ChallengeAccepted"]);
 					GlobalScript.removeWarningPopup (toastApprovalObj1);
 				}
-				GlobalScript.player2Title = tmpObj2.GetUtfString ("ut");
+				GlobalScript.player2Title = opponentData.GetUtfString ("ut");
 				StartCoroutine (goToGameScene (1));
 			}else{
 			
@@ -1367,7 +1363,7 @@ public class LobbyScene : MonoBehaviour {
 			print ("Obj is " + e.Params ["cmd"] + " " + Obj.GetDump ());
 			bool status = Obj.GetBool ("rsp");
 			if (status) {
-				GlobalScript.sendAnalyticsLog ("Lobby: Player Added", "friend added", "friend added", string.Empty);
+				GlobalScript.sendAnalyticsLog (AnalyticsData.LOBBY_FRIEND_ADDED, "friend added", "friend added", string.Empty);
 			}
 		} else if (e.Params ["cmd"].Equals ("LFP")) {
 			SFSObject Obj = (SFSObject)e.Params ["params"];
@@ -1382,7 +1378,7 @@ public class LobbyScene : MonoBehaviour {
 			// not claimed again on the next resume.
 			if (success) {
 				//show panel
-				GlobalScript.showRewardPanel (GlobalScript.sceneManager.toastsPanel, Instantiate (Resources.Load<Sprite> ("coins")) as Sprite, 20);
+				GlobalScript.showRewardPanel (GlobalScript.sceneManager.toastsPanel, Instantiate (Resources.Load<Sprite> ("coins")), 20);
 				facebookToken = string.Empty;
 			}
 		} else if (e.Params ["cmd"].Equals ("FTA")) {
@@ -1398,12 +1394,12 @@ public class LobbyScene : MonoBehaviour {
 			if (success) {
 				// "pt" is read from the user's own server variables instead of from the reply, so
 				// the shown coin count matches what the server holds after the reward.
-				string newScore = sfsFox.sfs.MySelf.GetVariable("pt").GetIntValue().ToString();
-				titleBar.GetComponent<titleBarScript>().Coins.text = GlobalScript.formatString(newScore);
-				GlobalScript.playerPoints = newScore;
+				string newPoints = sfsFox.sfs.MySelf.GetVariable("pt").GetIntValue().ToString();
+				titleBar.GetComponent<titleBarScript>().Coins.text = GlobalScript.formatString(newPoints);
+				GlobalScript.playerPoints = newPoints;
 				PlayerPrefs.SetString("playerPoints",GlobalScript.playerPoints);
 				PlayerPrefs.Save();
-				GlobalScript.showRewardPanel (GlobalScript.sceneManager.toastsPanel, Instantiate (Resources.Load<Sprite> ("coins")) as Sprite, 20);
+				GlobalScript.showRewardPanel (GlobalScript.sceneManager.toastsPanel, Instantiate (Resources.Load<Sprite> ("coins")), 20);
 				twitterAccessToken = string.Empty;
 				twitterSecretToken = string.Empty;
 			}
@@ -1418,7 +1414,7 @@ public class LobbyScene : MonoBehaviour {
 			SFSObject Obj = (SFSObject)e.Params ["params"];
 			print ("Obj is " + e.Params ["cmd"] + " " + Obj.GetDump ());
 			
-			GlobalScript.sendAnalyticsLog ("Lobby: Player Added", "friend added", "friend added", string.Empty);
+			GlobalScript.sendAnalyticsLog (AnalyticsData.LOBBY_FRIEND_ADDED, "friend added", "friend added", string.Empty);
 			
 		} 
 		//FOLLOWING
@@ -1482,7 +1478,7 @@ public class LobbyScene : MonoBehaviour {
             string msg = Obj.GetUtfString("msg");
             Debug.Log("message" + msg);
             noCoin = GlobalScript.showPopupNoCoinPanel(invite,video);
-			GlobalScript.sendAnalyticsLog ("show: no coin enough view", "no coin enough popup", "show", "lobby");
+			GlobalScript.sendAnalyticsLog (AnalyticsData.NOCOINENOUGH_SHOW, "no coin enough popup", "show", "lobby");
         }
         else if(e.Params["cmd"].Equals("CPU"))
         {
@@ -1506,7 +1502,7 @@ public class LobbyScene : MonoBehaviour {
             print("SOS is " + Obj.GetDump());
             string msg = Obj.GetUtfString("msg");
             videoLoadingBar.gameObject.SetActive(false);
-			GlobalScript.showRewardPanel (GlobalScript.sceneManager.toastsPanel, Instantiate (Resources.Load<Sprite> ("coins")) as Sprite, GlobalScript.VideoValue);
+			GlobalScript.showRewardPanel (GlobalScript.sceneManager.toastsPanel, Instantiate (Resources.Load<Sprite> ("coins")), GlobalScript.VideoValue);
         }
         else if (e.Params["cmd"].Equals("USI"))
         {
@@ -1553,7 +1549,7 @@ public class LobbyScene : MonoBehaviour {
 
 	public void showVideoSDK(){
 
-		GlobalScript.sendAnalyticsLog ("watch video in lobby :clicked", "watch video ", "clicked", "lobby");
+		GlobalScript.sendAnalyticsLog (AnalyticsData.CLICKED_WATCHVIDEO_LOBBY, "watch video ", "clicked", "lobby");
 		if (GlobalScript.isGuestLogin) {
 			GlobalScript.drawGuestLogin (lobbyPanel);
 		} else {
@@ -1709,7 +1705,7 @@ public class LobbyScene : MonoBehaviour {
 			onlinePlayerPopupImage.GetComponent<Animator>().Play("LikePopupShowing");
 			onlinePopupChallengeButton.image.sprite = defaultChallengeSprite;
 			onlinePopupChallengeButton.interactable = true;
-			challengeButtonCcreateQuestiond = false;
+			challengeButtonClicked = false;
 			onlineClickedId = user.GetVariable("dbid").GetIntValue();
 			onlinePopupPlayerImage.sprite = avatar;
 			onlinePopupText.text = name;
@@ -1805,10 +1801,10 @@ public class LobbyScene : MonoBehaviour {
 	void OnUSER_VARIABLES_UPDATE(BaseEvent evt) {
 		List<string> changedVars = (List<string>)evt.Params["changedVars"];
 		if (changedVars.Contains ("pt")) {
-			string newScore = sfsFox.sfs.MySelf.GetVariable("pt").GetIntValue().ToString();
-			print ("The updated poinst " + newScore);
-			GlobalScript.playerPoints = newScore;
-			titleBar.GetComponent<titleBarScript>().Coins.text = GlobalScript.formatString(newScore);
+			string newPoints = sfsFox.sfs.MySelf.GetVariable("pt").GetIntValue().ToString();
+			print ("The updated poinst " + newPoints);
+			GlobalScript.playerPoints = newPoints;
+			titleBar.GetComponent<titleBarScript>().Coins.text = GlobalScript.formatString(newPoints);
 			PlayerPrefs.SetString("playerPoints",GlobalScript.playerPoints);
 			PlayerPrefs.Save();
 		}else if(changedVars.Contains("scr")){
@@ -1818,13 +1814,13 @@ public class LobbyScene : MonoBehaviour {
 			GlobalScript.playerScore = newScore;
 			// The reward amount is the score difference. For example, going from 120 to 150 shows
 			// +30.
-			GlobalScript.showRewardPanel (GlobalScript.sceneManager.toastsPanel,Instantiate (Resources.Load<Sprite> ("experience")) as Sprite, int.Parse(newScore) - oldScore);
+			GlobalScript.showRewardPanel (GlobalScript.sceneManager.toastsPanel,Instantiate (Resources.Load<Sprite> ("experience")), int.Parse(newScore) - oldScore);
 		} else if(changedVars.Contains ("usl")){
 			int oldusl = GlobalScript.heartsCount;
 			int usl =sfsFox.sfs.MySelf.GetVariable ("usl").GetIntValue ();
 			GlobalScript.heartsCount = usl;
 			titleBar.GetComponent<titleBarScript>().Lives.text = usl.ToString();
-			GlobalScript.showRewardPanel (GlobalScript.sceneManager.toastsPanel,Instantiate (Resources.Load<Sprite> ("hearts")) as Sprite, usl - oldusl);
+			GlobalScript.showRewardPanel (GlobalScript.sceneManager.toastsPanel,Instantiate (Resources.Load<Sprite> ("hearts")), usl - oldusl);
 		}
 	}
 	

@@ -71,7 +71,7 @@ public class ProfileSceneSript : MonoBehaviour {
     private bool profileChallengeClicked;
     private int playerTitleLevel;
     private string playerTitleLevelColor;
-    private bool androidBackButtonCliked;
+    private bool androidBackButtonClicked;
 
     // Panel new design 
     public Image wholeProfilePanel;
@@ -117,7 +117,7 @@ public class ProfileSceneSript : MonoBehaviour {
 
     // Use this for initialization
     private void Start() {
-        GlobalScript.sendAnalyticsLog("Visit: Profile View", String.Empty, String.Empty, "Profile View");
+        GlobalScript.sendAnalyticsLog(AnalyticsData.PROFILE_VISIT, String.Empty, String.Empty, "Profile View");
         GlobalScript.setLocalizedText(ranksText, "Key.Ranks", GlobalScript.currentLanguagesValues);
         GlobalScript.setLocalizedText(friendsText, "Key.Friends", GlobalScript.currentLanguagesValues);
         GlobalScript.setLocalizedText(pointsText, "Key.Statistics", GlobalScript.currentLanguagesValues);
@@ -167,8 +167,7 @@ public class ProfileSceneSript : MonoBehaviour {
             print("GlobalScript.playerFlagId   " + GlobalScript.playerFlagId);
             // The flag id names a sprite resource. A copy is instantiated rather than assigning
             // the loaded asset itself.
-            Sprite newSprite = (Sprite)Instantiate(Resources.Load<Sprite>(GlobalScript.playerFlagId.ToString()));
-            profileFlag.sprite = newSprite;
+            profileFlag.sprite = Instantiate(Resources.Load<Sprite>(GlobalScript.playerFlagId.ToString()));
             // FILL BUTTONS 
             socialPanel.gameObject.SetActive(true);
             if (PlayerPrefs.GetString("social_facebook").Equals("true")) {
@@ -244,8 +243,8 @@ public class ProfileSceneSript : MonoBehaviour {
 
         // The back key is handled once per view, so repeated presses during the transition do
         // nothing.
-        if (!androidBackButtonCliked && Input.GetKeyDown(KeyCode.Escape)) {
-            androidBackButtonCliked = true;
+        if (!androidBackButtonClicked && Input.GetKeyDown(KeyCode.Escape)) {
+            androidBackButtonClicked = true;
             goToLogin();
         }
 
@@ -354,8 +353,7 @@ public class ProfileSceneSript : MonoBehaviour {
             GlobalScript.playerFriendsRank = responseObject.GetInt("fr");
             GlobalScript.playerLangRank = responseObject.GetInt("lr");
 
-            Sprite newSprite = (Sprite)Instantiate(Resources.Load<Sprite>(flag_type.ToString()));
-            flagImage.sprite = newSprite;
+            flagImage.sprite = Instantiate(Resources.Load<Sprite>(flag_type.ToString()));
 
             print("GlobalScript.profilesIds.Count " + GlobalScript.profilesIds.Count);
 
@@ -485,7 +483,7 @@ public class ProfileSceneSript : MonoBehaviour {
         else if (e.Params["cmd"].Equals("SFR")) {
             SFSObject responseObject = (SFSObject)e.Params["params"];
             print("Obj is " + e.Params["cmd"] + " " + responseObject.GetDump());
-            GlobalScript.sendAnalyticsLog("Profile: Player Added", "friend added", "friend added", string.Empty);
+            GlobalScript.sendAnalyticsLog(AnalyticsData.PROFILE_FRIEND_ADDED, "friend added", "friend added", string.Empty);
         }
         else if (e.Params["cmd"].Equals("CH") || e.Params["cmd"].Equals("SWS")) {
             SFSObject responseObject = (SFSObject)e.Params["params"];
@@ -509,7 +507,7 @@ public class ProfileSceneSript : MonoBehaviour {
                 // A response without "rsp" is an incoming challenge described by "god". A response
                 // with "msg" means the target player cannot be reached.
                 if (!responseObject.ContainsKey("rsp")) {
-                    SFSObject othersData = (SFSObject)responseObject.GetSFSObject("god");
+                    SFSObject othersData = responseObject.GetSFSObject("god");
                     string userName = othersData.GetUtfString("ufn");
                     string avatar = othersData.GetUtfString("av");
                     int serverId = othersData.GetInt("sid");
@@ -557,8 +555,8 @@ public class ProfileSceneSript : MonoBehaviour {
             // The whole SM payload is kept for the game scene. Weapons, opponent data and the
             // colour id are copied to globals before the scene change.
             GlobalScript.gameSceneSFSobject = responseObject;
-            SFSObject othersData = (SFSObject)responseObject.GetSFSObject("god");
-            GlobalScript.weaponsArr = (SFSArray)responseObject.GetSFSArray("wps");
+            SFSObject othersData = responseObject.GetSFSObject("god");
+            GlobalScript.weaponsArr = responseObject.GetSFSArray("wps");
             GlobalScript.player2Name = othersData.GetUtfString("ufn");
             GlobalScript.player2Title = othersData.GetUtfString("ut");
             GlobalScript.playerColorId = responseObject.GetInt("gcid");
@@ -593,8 +591,8 @@ public class ProfileSceneSript : MonoBehaviour {
             SFSObject responseObject = (SFSObject)e.Params["params"];
             print(" ASN Obj is : " + responseObject.GetDump());
             LoadingObj.gameObject.SetActive(false);
-            bool sucess = responseObject.GetBool("rsp");
-            if (sucess) {
+            bool success = responseObject.GetBool("rsp");
+            if (success) {
                 // When the server confirms the link, its points ("pt" of your own user variables)
                 // already hold the reward.
                 GlobalScript.playerPoints = sfs.sfs.MySelf.GetVariable("pt").GetIntValue().ToString();
@@ -633,7 +631,7 @@ public class ProfileSceneSript : MonoBehaviour {
             print(" GCU Obj is : " + responseObject.GetDump());
             // The full connected user list replaces the cached one, and the count is derived from
             // its size.
-            GlobalScript.connectedPayers = (SFSArray)responseObject.GetSFSArray("scu");
+            GlobalScript.connectedPayers = responseObject.GetSFSArray("scu");
             GlobalScript.connectedUsersCount = GlobalScript.connectedPayers.Size();
         }
         else if (e.Params["cmd"].Equals("FIS")) {
@@ -650,7 +648,7 @@ public class ProfileSceneSript : MonoBehaviour {
             print("Obj my friends is " + responseObject.GetDump());
             // Friend lists come in pages. "next" tells DrawListItems whether to offer load more,
             // and only this command passes true for enableLoadMore.
-            SFSArray resultArr = (SFSArray)responseObject.GetSFSArray("rsp");
+            SFSArray resultArr = responseObject.GetSFSArray("rsp");
             // SET WICH LIST TYPE GRID TO USE 
             grid = friendsVerticalGroup;
             DrawListItems(resultArr, responseObject.GetBool("next"), true);
@@ -667,7 +665,7 @@ public class ProfileSceneSript : MonoBehaviour {
                 e.Params["cmd"].Equals("GHAR") ||
                 e.Params["cmd"].Equals("GFAR")) {
             SFSObject responseObject = (SFSObject)e.Params["params"];
-            SFSArray resultArr = (SFSArray)responseObject.GetSFSArray("rsp");
+            SFSArray resultArr = responseObject.GetSFSArray("rsp");
             print(lastCommand + " " + responseObject.GetDump());
             // Rank lists are drawn without load more. The grid was already chosen by getFriends.
             DrawListItems(resultArr, responseObject.GetBool("next"), false);
@@ -723,7 +721,7 @@ public class ProfileSceneSript : MonoBehaviour {
     }
 
     /// <summary>
-    /// The room is left before switching to the waiting view. removePrent then destroys the old
+    /// The room is left before switching to the waiting view. removeParent then destroys the old
     /// first child of the parent panel 1.3 seconds later, so the new view is already in place.
     /// </summary>
     private IEnumerator goToGameScene(float seconds) {
@@ -731,7 +729,7 @@ public class ProfileSceneSript : MonoBehaviour {
         yield return new WaitForSeconds(seconds);
         sfs.Send(new LeaveRoomRequest(GlobalScript.room));
         GlobalScript.sceneManager.drawViewAsParent("WaitingView");
-        StartCoroutine(removePrent());
+        StartCoroutine(removeParent());
     }
 
     private IEnumerator showGiftRewardPopup() {
@@ -749,7 +747,7 @@ public class ProfileSceneSript : MonoBehaviour {
         rewardPanel.gameObject.SetActive(false);
     }
 
-    private IEnumerator removePrent() {
+    private IEnumerator removeParent() {
         yield return new WaitForSeconds(1.3f);
         Destroy(GlobalScript.sceneManager.parentPanel.transform.GetChild(0).gameObject);
     }
@@ -1230,7 +1228,7 @@ public class ProfileSceneSript : MonoBehaviour {
         cellsList.Clear();
     }
 
-    private void DrawListItems(SFSArray respnse, bool hasNext, bool enableLoadMore) {
+    private void DrawListItems(SFSArray response, bool hasNext, bool enableLoadMore) {
         // FIRST DELETE THE OLD LOAD MORE BUTTON 
         if (loadMoreButton != null) {
             // Only one load more button may exist, at the end of the list. The previous one is
@@ -1241,7 +1239,7 @@ public class ProfileSceneSript : MonoBehaviour {
         // SET THE SCROLL TARGET TO BE THE CURRENT GRIP
         scrollRect.content = grid.GetComponent<RectTransform>();
         // OBTAIN THE PLAYER'S COUNT
-        int size = respnse.Size();
+        int size = response.Size();
         print(size + " " + cellsList.Count);
         if (size == 0) {
             // WE DON'T HAVE ANY FRIEND SO PRINT SORY MESSAGE 
@@ -1252,19 +1250,19 @@ public class ProfileSceneSript : MonoBehaviour {
             // Each row is 180 units tall, and the rows kept from earlier pages count too. For
             // example, 3 new rows plus 4 kept rows give 7 × 180 = 1260. Anything under 916 is
             // raised to 916, so the content always fills the visible area.
-            float grigHeight = (size + cellsList.Count) * 180;
-            if (grigHeight < 916) {
+            float gridHeight = (size + cellsList.Count) * 180;
+            if (gridHeight < 916) {
                 grid.GetComponent<RectTransform>().sizeDelta = new Vector2(grid.GetComponent<RectTransform>().sizeDelta.x, 916);
-                grigHeight = 916;
+                gridHeight = 916;
             }
             else {
-                grid.GetComponent<RectTransform>().sizeDelta = new Vector2(grid.GetComponent<RectTransform>().sizeDelta.x, grigHeight);
+                grid.GetComponent<RectTransform>().sizeDelta = new Vector2(grid.GetComponent<RectTransform>().sizeDelta.x, gridHeight);
             }
             if (cellsList.Count == 0) {
                 // The list is repositioned only on its first page. 458 is half of 916, so a 916
                 // grid sits at y = 0 and a 1260 grid at 458 − 630 = −172, which puts its top edge
                 // in the same place. Later pages keep the user's scroll position.
-                float x = 458 - (grigHeight / 2f);
+                float x = 458 - (gridHeight / 2f);
                 grid.transform.localPosition = new Vector3(grid.transform.localPosition.x, x, 0);
             }
             noFriendsText.gameObject.SetActive(false);
@@ -1276,7 +1274,7 @@ public class ProfileSceneSript : MonoBehaviour {
             for (int i = 0; i < size; i++) {
 
                 // NOW FIND THE PLAYER DATA FROM THE RECIVD ARRAY
-                SFSObject data = (SFSObject)respnse.GetSFSObject(i);
+                SFSObject data = response.GetSFSObject(i);
                 string name = string.Empty;
 
                 try {
@@ -1331,7 +1329,7 @@ public class ProfileSceneSript : MonoBehaviour {
                 }
                 //  CREATE C# OS THE INSTANT
 
-                Button cell = (Button)Instantiate(GlobalScript.sceneManager.playersCellDataButton);
+                Button cell = Instantiate(GlobalScript.sceneManager.playersCellDataButton);
                 cell.transform.SetParent(grid.transform, false);
                 cell.transform.localScale = new Vector3(1, 1, 1);
                 LayoutElement layoutElement01 = cell.GetComponent<LayoutElement>();
@@ -1344,9 +1342,9 @@ public class ProfileSceneSript : MonoBehaviour {
 
                 // The first two Text components in the prefab are the name and the title, so the
                 // order of children in the prefab matters.
-                Text[] playerTitles = cell.gameObject.GetComponentsInChildren<Text>();
-                Text playerName = playerTitles[0];
-                Text playerTitle = playerTitles[1];
+                Text[] cellTexts = cell.gameObject.GetComponentsInChildren<Text>();
+                Text playerName = cellTexts[0];
+                Text playerTitle = cellTexts[1];
 
                 playerName.text = System.Threading.Thread.CurrentThread.CurrentCulture.TextInfo.ToTitleCase(name.ToLower());
                 playerName.fontSize = 35;
@@ -1355,16 +1353,16 @@ public class ProfileSceneSript : MonoBehaviour {
                 // order in the prefab. Index 0 is the cell itself.
                 Button[] buttons = cell.gameObject.GetComponentsInChildren<Button>();
                 if (flagId != null && !flagId.Equals(string.Empty) && !flagId.Equals("null")) {
-                    Sprite newSprite = (Sprite)Instantiate(Resources.Load<Sprite>(flagId));
+                    Sprite newSprite = Instantiate(Resources.Load<Sprite>(flagId));
                     cell.transform.GetChild(4).GetComponent<Image>().sprite = newSprite;
                 }
                 else {
                     cell.transform.GetChild(4).GetComponent<Image>().gameObject.SetActive(false);
                 }
                 // GET THE TITLE IMAGE  
-                Sprite stateImage = (Sprite)Instantiate(Resources.Load<Sprite>("st_" + int.Parse(titleLevel)));
+                Sprite stateImage = Instantiate(Resources.Load<Sprite>("st_" + int.Parse(titleLevel)));
                 cell.transform.GetChild(0).GetComponent<Image>().sprite = stateImage;
-                Sprite stateFrameImage = (Sprite)Instantiate(Resources.Load<Sprite>("frame_" + int.Parse(titleLevel)));
+                Sprite stateFrameImage = Instantiate(Resources.Load<Sprite>("frame_" + int.Parse(titleLevel)));
                 cell.transform.GetChild(0).GetChild(1).GetComponent<Image>().sprite = stateFrameImage;
                 // CHECK IF THIS USER IS MY NEW FRIEND SO DOESN'T ENABLE THE ADD BUTTON
                 if (friendState.Equals("1")) {
@@ -1379,7 +1377,7 @@ public class ProfileSceneSript : MonoBehaviour {
                     buttons[1].onClick.AddListener(delegate () {
                         if (buttons[1].image.sprite != pendingImage) {
                             // send to analytics player added *************
-                            GlobalScript.sendAnalyticsLog("Profile: Player Added", "friend added", "friend added", string.Empty);
+                            GlobalScript.sendAnalyticsLog(AnalyticsData.PROFILE_FRIEND_ADDED, "friend added", "friend added", string.Empty);
                             buttons[1].image.sprite = pendingImage;
                             GlobalScript.addFriend(playerid);
                             buttons[1].interactable = false;
@@ -1396,7 +1394,7 @@ public class ProfileSceneSript : MonoBehaviour {
                         cell.transform.GetChild(7).GetComponent<Image>().gameObject.SetActive(false);
                     }
                     else {
-                        Sprite newSprite = (Sprite)Instantiate(Resources.Load<Sprite>(playerStatus));
+                        Sprite newSprite = Instantiate(Resources.Load<Sprite>(playerStatus));
                         cell.transform.GetChild(7).GetComponent<Image>().sprite = newSprite;
                     }
                 }
@@ -1418,13 +1416,13 @@ public class ProfileSceneSript : MonoBehaviour {
                         cell.transform.GetChild(9).GetComponent<Text>().text = string.Empty;
                 }
                 // listenr to challenge 
-                bool challengeButtonCliked = false;
+                bool challengeButtonClicked = false;
 
                 buttons[2].onClick.AddListener(delegate() {
-                    if (!challengeButtonCliked) {
-                        challengeButtonCliked = true;
+                    if (!challengeButtonClicked) {
+                        challengeButtonClicked = true;
                         // send to analytics player added *************
-                        GlobalScript.sendAnalyticsLog("Profile: Player Challenged", "friend challenged", "friend challenged", string.Empty);
+                        GlobalScript.sendAnalyticsLog(AnalyticsData.PROFILE_FRIEND_CHALLENGED, "friend challenged", "friend challenged", string.Empty);
                         Image toast = GlobalScript.showPopupToast(GlobalScript.currentLanguagesValues["Key.ChallengeSent"]);
                         GlobalScript.removeWarningPopup(toast);
                         // A server id of "-1" sends no challenge, but the toast and the clicked
@@ -1517,7 +1515,7 @@ public class ProfileSceneSript : MonoBehaviour {
         int challengeDraw = obj.GetInt("cmd");
         int totalChallangeMatches = obj.GetInt("tcm");
 
-        SFSArray recentMatches = (SFSArray)obj.GetSFSArray("rm");
+        SFSArray recentMatches = obj.GetSFSArray("rm");
         int recentMatchSize = recentMatches.Size();
         // Each recent match takes 160 units, and 600 is reserved for the two statistics cells
         // above them. For example, 2 matches give 920, which is just over the 916 minimum, so y =
@@ -1616,7 +1614,7 @@ public class ProfileSceneSript : MonoBehaviour {
             LayoutElement layoutElement01 = cell.GetComponent<LayoutElement>();
             layoutElement01.minWidth = 270;
             layoutElement01.minHeight = 160;
-            SFSObject resultData = (SFSObject)recentMatches.GetSFSObject(i);
+            SFSObject resultData = recentMatches.GetSFSObject(i);
             int playerId = resultData.GetInt("id");
             int flag_type = resultData.GetInt("fid");
             int serverId = resultData.GetInt("sid");
@@ -1657,7 +1655,7 @@ public class ProfileSceneSript : MonoBehaviour {
 
             StartCoroutine(GlobalScript.coDownloadImage(cell.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>(), img, 0, GlobalScript.defaultMaleImage));
 
-            Sprite newSprite = (Sprite)Instantiate(Resources.Load<Sprite>(flag_type.ToString()));
+            Sprite newSprite = Instantiate(Resources.Load<Sprite>(flag_type.ToString()));
             cell.transform.GetChild(1).GetComponent<Image>().sprite = newSprite;
             // A nonzero draw count shows Draw, whatever gisw says.
             if (matchDraw == 0) {
@@ -1675,11 +1673,11 @@ public class ProfileSceneSript : MonoBehaviour {
                 cell.transform.GetChild(3).GetComponent<Text>().text = GlobalScript.currentLanguagesValues["Key.Draw"];
             }
             // LISTENER FOR CHALLENGE THE PLAYER *************
-            bool challengeButtonCliked = false;
+            bool challengeButtonClicked = false;
             // The click flag is captured per row but never set, so this button relies on becoming
             // non-interactable to stop repeat taps.
             cell.transform.GetChild(5).GetComponent<Button>().onClick.AddListener(delegate() {
-                if (!challengeButtonCliked) {
+                if (!challengeButtonClicked) {
                     print("challenge");
                     Image toast = GlobalScript.showPopupToast(GlobalScript.currentLanguagesValues["Key.ChallengeSent"]);
                     GlobalScript.removeWarningPopup(toast);
