@@ -14,7 +14,7 @@ public class LevelControl : MonoBehaviour {
     public void loadLevel(GameObject levelObj)
 	{
 		int currentLevelNo = int.Parse(levelObj.transform.GetChild(0).GetComponent<Text>().text);
-		GlobalScript.sendAnalyticsLog("Select Level: Map Mode","","" + currentLevelNo,"");
+		GlobalScript.sendAnalyticsLog(AnalyticsData.SELECT_LEVEL_MAP_MODE,"","" + currentLevelNo,"");
 		GameLevelSingletonSctipt.Instance.loadLevel(currentLevelNo);
   	}
 	
