@@ -79,7 +79,7 @@ public class GameControl : MonoBehaviour
     void Start()
     {
         GlobalScript.isInMapScene = true;
-        GlobalScript.sendAnalyticsLog("Visit: Map View", string.Empty, string.Empty, "Road Map View");
+        GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_VIEW_VISIT, string.Empty, string.Empty, "Road Map View");
         this.sfs = GlobalScript.sfs;
         sfs.Caller = this;
         GameLevelSingletonSctipt.Instance.gameControl = this;
@@ -818,7 +818,7 @@ public class GameControl : MonoBehaviour
     public void showLeaderboardLayout()
     {
         //Analytics
-        GlobalScript.sendAnalyticsLog("Visit: Map Leaderboard View", string.Empty, string.Empty, "Leaderboard");
+        GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_LEADERBOARD_VISIT, string.Empty, string.Empty, "Leaderboard");
 
         leaderboardLayout.gameObject.SetActive(true);
         noDataText.gameObject.SetActive(false);
@@ -1069,7 +1069,7 @@ public class GameControl : MonoBehaviour
             GlobalScript.heartsCount = mapMaxLevel;
             if (mapMaxLevel > 0)
             {
-                GlobalScript.sendAnalyticsLog("Hearts Refilled", "Hearts", "Refill", string.Empty);
+                GlobalScript.sendAnalyticsLog(AnalyticsData.LIVES_REFILLED, "Hearts", "Refill", string.Empty);
                 heartWinPanel.gameObject.SetActive(true);
                 GameLevelSingletonSctipt.heartsCount = mapMaxLevel;
                 GlobalScript.heartsCount = mapMaxLevel;
