@@ -443,7 +443,7 @@ public class SingleModeScript : MonoBehaviour {
     progressText.GetComponent<Text>().text =
         PlayerPrefs.GetFloat("CurrentScore").ToString() + " / " +
         PlayerPrefs.GetFloat("MaxScore").ToString();
-    GlobalScript.sendAnalyticsLog("Visit: Map Scene Mode ", string.Empty,
+    GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_SCENE_VISIST, string.Empty,
                                   string.Empty, screenName);
     blurEffect = Camera.main.GetComponent<Blur>();
     GlobalScript.playerNowPlaying = true;
@@ -983,7 +983,7 @@ public class SingleModeScript : MonoBehaviour {
 
   public void goToLobby() {
     SFox.Caller = this;
-    GlobalScript.sendAnalyticsLog("Exit to Lobby: Map Game Mode", string.Empty,
+    GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_GAME_EXIT_TO_LOBBY, string.Empty,
                                   string.Empty, string.Empty);
     StartCoroutine(exitGame());
   }
@@ -1163,13 +1163,13 @@ public class SingleModeScript : MonoBehaviour {
         if (!SFSObj.GetBool("rsp") &&
             SFSObj.GetUtfString("msg").Equals("not_allowed")) {
           if (GlobalScript.isMapGame) {
-            GlobalScript.fromSceneId = 4;
+            GlobalScript.fromSceneId = (int)GlobalScript.SceneNames.MapGameModeScene;
           } else {
             GlobalScript.fromSceneId = 3;
           }
 
           GlobalScript.sendAnalyticsLog(
-              "400 Points Viewed - Map Game Mode", "viewed", "400 points",
+              AnalyticsData.MAP_GAME_400_VIEWED, "viewed", "400 points",
               string.Empty);
 
           if (returnWeaponStoreView == null) {
@@ -1262,15 +1262,15 @@ public class SingleModeScript : MonoBehaviour {
               hexaCellClicble = false;
             }
 
-            GlobalScript.sendAnalyticsLog("Round Completed: Map Game Mode",
+            GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_GAME_ROUND_COMPLETED,
                                           "Round", "Finished", string.Empty);
 
             isWinner = SFSObj.GetBool("gisw");
             if (isWinner) {
-              GlobalScript.sendAnalyticsLog("Game Won: Map Game Mode",
+              GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_GAME_WON,
                                             "win", "you win", string.Empty);
             } else if (!isWinner) {
-              GlobalScript.sendAnalyticsLog("Game Lost: Map Game Mode",
+              GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_GAME_LOST,
                                             "lose", "you lose", string.Empty);
             }
 
@@ -1362,7 +1362,7 @@ public class SingleModeScript : MonoBehaviour {
       print("Hexa  GKP Obj is : " + SFSObj.GetDump());
       warningPanel.gameObject.SetActive(true);
       disableBlurView();
-      GlobalScript.sendAnalyticsLog("Timeout: Map Game Scene", 
+      GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_GAME_TIMEOUT, 
           string.Empty, string.Empty, string.Empty);
       timeIsOut = true;
       GlobalScript.mapTimeIsOut = true;
@@ -1381,7 +1381,7 @@ public class SingleModeScript : MonoBehaviour {
             GlobalScript.sceneManager.toastsPanel, SFSObj);
       } else {
         if (nextLevelClicked) {
-          GlobalScript.sendAnalyticsLog("Next Level: Map Game Mode",
+          GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_GAME_NEXT_LEVEL,
                                         "Next Level", "Play Next Level",
                                         string.Empty);
 
@@ -1392,7 +1392,7 @@ public class SingleModeScript : MonoBehaviour {
                 GlobalScript.currentPlayingLevel);
         } else {
           GlobalScript.sendAnalyticsLog(
-              "Replay Level: Map Game Mode", "Play Again Map", "TRUE",
+              AnalyticsData.MAP_GAME_REPLAY_LEVEL, "Play Again Map", "TRUE",
               string.Empty);
         }
 
@@ -1459,7 +1459,7 @@ public class SingleModeScript : MonoBehaviour {
         Instantiate(Resources.Load<Sprite>(
             giftObj.GetUtfString("gn").ToLower().ToString()));
     giftRewardImage.GetComponent<Image>().sprite = reward;
-    GlobalScript.sendAnalyticsLog("Prize Won: Map View", "Prize",
+    GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_PRIZE_WON, "Prize",
                                   giftObj.GetUtfString("gn").ToString(),
                                   "Story Game Scene Result");
     yield return new WaitForSeconds(3.0f);
@@ -1555,7 +1555,7 @@ public class SingleModeScript : MonoBehaviour {
   private void updateWeapons(int weaponNo) {
     switch (weaponNo) {
       case 1:
-        GlobalScript.sendAnalyticsLog("Weapon: Map Game Mode",
+        GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_GAME_WEAPON_USED,
                                       "Remove two answers",
                                       weaponsPoints[1].ToString(), string.Empty);
 
@@ -1574,7 +1574,7 @@ public class SingleModeScript : MonoBehaviour {
         weaponDoubleChanceText.color = offColor;
         break;
       case 2:
-        GlobalScript.sendAnalyticsLog("Weapon: Map Game Mode", "Pass Question",
+        GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_GAME_WEAPON_USED, "Pass Question",
                                       weaponsPoints[2].ToString(), string.Empty);
         PassQuestionTimes--;
         PassQuestionText.text = PassQuestionTimes.ToString();
@@ -1591,7 +1591,7 @@ public class SingleModeScript : MonoBehaviour {
         weaponRemoveTwoText.color = offColor;
         break;
       case 3:
-        GlobalScript.sendAnalyticsLog("Weapon: Map Game Mode", "Try Twice",
+        GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_GAME_WEAPON_USED, "Try Twice",
                                       weaponsPoints[3].ToString(), string.Empty);
         for (var i = 0; i < answersButtons.Length; i++) {
           answersButtons[i].GetComponent<Animator>().Play("ShakeAnswerAnimation");
@@ -1872,7 +1872,7 @@ public class SingleModeScript : MonoBehaviour {
       if (tryTwiceCliced) {
         if (id.ToLower().Equals(correctAnswer.ToLower())) {
           print("Hexa Twice answer is correct " + correctAnswer);
-          GlobalScript.sendAnalyticsLog("Correct Answer: Map Game Mode",
+          GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_GAME_CORRECT_ANSWER,
                                         "correct", "correct", string.Empty);
           answerClicked = true;
           isAnswerCorrect = true;
@@ -1918,7 +1918,7 @@ public class SingleModeScript : MonoBehaviour {
             wasOldQuestion = false;
             isAnswerCorrect = false;
             sendAnswerTimes = 0;
-            GlobalScript.sendAnalyticsLog("Incorrect Answer: Map Game Mode",
+            GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_GAME_INCORRECT_ANSWER,
                                           "Incorrect", "Incorrect",
                                           string.Empty);
             if (weaponNumber != 0) {
@@ -1963,11 +1963,11 @@ public class SingleModeScript : MonoBehaviour {
           if (id.ToLower().Equals(correctAnswer.ToLower())) {
             print("Hexa " + correctAnswer + " Is correct answer ");
             isAnswerCorrect = true;
-            GlobalScript.sendAnalyticsLog("Correct Answer: Map Game Mode",
+            GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_GAME_CORRECT_ANSWER,
                                           "correct", "correct", string.Empty);
           } else {
             print(correctAnswer + " Is NOT correct answer ");
-            GlobalScript.sendAnalyticsLog("Incorrect Answer: Map Game Mode",
+            GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_GAME_INCORRECT_ANSWER,
                                           "Incorrect", "Incorrect",
                                           string.Empty);
             isAnswerCorrect = false;
@@ -2441,7 +2441,7 @@ public class SingleModeScript : MonoBehaviour {
                     Debug.Log("code=" + error.code + " msg=" + error.message);
                     LoginFailure(error);
                   });
-    GlobalScript.sendAnalyticsLog("Social Share: Map Game", "twitter",
+    GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_GAME_SOCIAL_SHARE, "twitter",
                                   "post on twitter", string.Empty);
   }
 
