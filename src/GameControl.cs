@@ -255,8 +255,8 @@ public class GameControl : MonoBehaviour
         {
             if (sfs.sfs.MySelf.ContainsVariable("hrt"))
             {
-                string endTime = (string)sfs.sfs.MySelf.GetVariable("hrt").GetStringValue();
-                string currentTime = (string)sfs.sfs.MySelf.GetVariable("cd").GetStringValue();
+                string endTime = sfs.sfs.MySelf.GetVariable("hrt").GetStringValue();
+                string currentTime = sfs.sfs.MySelf.GetVariable("cd").GetStringValue();
                 currentDateTime = Convert.ToDateTime(currentTime);
                 heartEndDateTime = Convert.ToDateTime(endTime);
                 heartTimerCount = (float)(heartEndDateTime - currentDateTime).TotalSeconds;
@@ -435,7 +435,7 @@ public class GameControl : MonoBehaviour
                     // position of the level in that list is therefore also the position of its
                     // entry in giftsArray, and drawGifts must run before this method.
                     int popIndex = GameLevelSingletonSctipt.Instance.giftsIndexs.FindIndex(index => index == currentLevel);
-                    SFSObject giftdata = (SFSObject)giftsArray.GetSFSObject(popIndex);
+                    SFSObject giftdata = giftsArray.GetSFSObject(popIndex);
 
                     // The offset is computed from the node's world position but assigned as a
                     // local position under the node. The image is then reparented with its world
@@ -509,7 +509,7 @@ public class GameControl : MonoBehaviour
         for (int i = 0; i < friendsArr.Size(); i++)
         {
 
-            SFSObject frinedObj = (SFSObject)friendsArr.GetSFSObject(i);
+            SFSObject frinedObj = friendsArr.GetSFSObject(i);
 
             int userLevel = frinedObj.GetInt("umcp");
 
@@ -558,7 +558,7 @@ public class GameControl : MonoBehaviour
     {
         for (int i = 0; i < giftsArr.Size(); i++)
         {
-            SFSObject gift = (SFSObject)giftsArr.GetSFSObject(i);
+            SFSObject gift = giftsArr.GetSFSObject(i);
             int level = gift.GetInt("gic");
             int index = gift.GetInt("gi");
             int giftPoints = gift.GetInt("gv");
@@ -644,7 +644,7 @@ public class GameControl : MonoBehaviour
             loadingView.gameObject.SetActive(false);
             drawMapLevels();
 
-            SFSArray uFriendsArr = (SFSArray)obj.GetSFSArray("ufm");
+            SFSArray uFriendsArr = obj.GetSFSArray("ufm");
             int uLevel = obj.GetInt("umcp");
 
             GlobalScript.playerLastLevel = uLevel;
@@ -678,8 +678,8 @@ public class GameControl : MonoBehaviour
 
             // Gifts must be drawn before the player marker, because drawMeOnMap looks levels up in
             // the list that drawGifts fills.
-            drawGifts((SFSArray)obj.GetSFSArray("gif"));
-            drawMeOnMap(uLevel, (SFSArray)obj.GetSFSArray("gif"));
+            drawGifts(obj.GetSFSArray("gif"));
+            drawMeOnMap(uLevel, obj.GetSFSArray("gif"));
             drawFriendsOnMap(uFriendsArr);
             // With no lives left, the timer popup opens at once and the response object is kept in
             // heartObj.
@@ -704,7 +704,7 @@ public class GameControl : MonoBehaviour
             SFSObject obj = (SFSObject)e.Params["params"];
             print(" GLB Obj is : " + obj.GetDump());
 
-            SFSArray lbList = (SFSArray)obj.GetSFSArray("mlb");
+            SFSArray lbList = obj.GetSFSArray("mlb");
 
             drawLeaderboardsList(lbList);
         }
@@ -713,7 +713,7 @@ public class GameControl : MonoBehaviour
             SFSObject obj = (SFSObject)e.Params["params"];
             print(" NLB Obj is : " + obj.GetDump());
 
-            SFSArray lbList = (SFSArray)obj.GetSFSArray("mlb");
+            SFSArray lbList = obj.GetSFSArray("mlb");
 
             drawLeaderboardsList(lbList);
         }
@@ -731,7 +731,7 @@ public class GameControl : MonoBehaviour
 
 
             Image requestLayout = GlobalScript.drawFriendRequestPopup(viewPanel, userName, requestId, userId, message);
-            Image userImageObj = (Image)requestLayout.transform.GetChild(0).GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
+            Image userImageObj = requestLayout.transform.GetChild(0).GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
 
             StartCoroutine(GlobalScript.coDownloadImage(userImageObj, userImage, 2, GlobalScript.defaultMaleImage));
 
@@ -758,7 +758,7 @@ public class GameControl : MonoBehaviour
 
             if (recGiftImage != null)
             {
-                Image recGiftProfileImage = (Image)recGiftImage.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
+                Image recGiftProfileImage = recGiftImage.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
                 StartCoroutine(GlobalScript.coDownloadImage(recGiftProfileImage, obj.GetUtfString("av"), 3, GlobalScript.defaultMaleImage));
             }
 
@@ -770,7 +770,7 @@ public class GameControl : MonoBehaviour
 
             Image recGiftImage = GlobalScript.drawGiftRecivedAction(viewPanel, obj);
 
-            Image recGiftProfileImage = (Image)recGiftImage.transform.GetChild(0).GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
+            Image recGiftProfileImage = recGiftImage.transform.GetChild(0).GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
             StartCoroutine(GlobalScript.coDownloadImage(recGiftProfileImage, obj.GetUtfString("av"), 3, GlobalScript.defaultMaleImage));
         }
         else if (e.Params["cmd"].Equals("SH"))
@@ -902,7 +902,7 @@ public class GameControl : MonoBehaviour
             leaderboardCellItem.transform.localScale = new Vector3(1, 1, 1);
             leaderboardCellItem.transform.SetParent(leaderboardListPanel.transform, false);
 
-            SFSObject leaderboardUser = (SFSObject)playerList.GetSFSObject(i);
+            SFSObject leaderboardUser = playerList.GetSFSObject(i);
 
             string userName = leaderboardUser.GetUtfString("ufn");
             string imageUrl = leaderboardUser.GetUtfString("av");
