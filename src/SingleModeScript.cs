@@ -582,7 +582,7 @@ public class SingleModeScript : MonoBehaviour {
     offColor = new Color(0.5764f, 0.5764f, 0.5764f, 1.0f);
     var weaponsSfs = GlobalScript.weaponsArr;
     for (var i = 0; i < weaponsSfs.Size(); i++) {
-      var weaponObj = (SFSObject)weaponsSfs.GetSFSObject(i);
+      var weaponObj = weaponsSfs.GetSFSObject(i);
       weaponsName.Add(weaponObj.GetUtfString("wpn"));
       weaponsId.Add(weaponObj.GetByte("wpi"));
       weaponsPoints.Add(weaponObj.GetByte("wppt"));
@@ -1108,7 +1108,7 @@ public class SingleModeScript : MonoBehaviour {
       var SFSObj = (SFSObject)e.Params["params"];
       print("Hexa GRSM Obj " + SFSObj.GetDump());
 
-      var dataObj = (SFSObject)SFSObj.GetSFSObject("gqm");
+      var dataObj = SFSObj.GetSFSObject("gqm");
 
       var colorId = SFSObj.GetInt("gcid");
       ID = colorId;
@@ -1184,11 +1184,11 @@ public class SingleModeScript : MonoBehaviour {
         }
       } else {
         stat = SFSObj.GetUtfString("gcs");
-        var data = (SFSArray)SFSObj.GetSFSArray("aqs");
+        var data = SFSObj.GetSFSArray("aqs");
         List<string> keyToBeRemoved = new List<string>();
         foreach (KeyValuePair<string, bool> cell in answeredCells) {
           for (var i = 0; i < data.Size(); i++) {
-            var cellData = (SFSObject)data.GetSFSObject(i);
+            var cellData = data.GetSFSObject(i);
             print(cellData.GetUtfString("index") + " and " + cell.Key +
                   " conds " + answeredCells.Count + " cells " +
                   data.GetDump());
@@ -1289,9 +1289,9 @@ public class SingleModeScript : MonoBehaviour {
       var SFSObj = (SFSObject)e.Params["params"];
       print("Hexa  SM Obj is : " + SFSObj.GetDump());
 
-      var god = (SFSObject)SFSObj.GetSFSObject("god");
+      var god = SFSObj.GetSFSObject("god");
 
-      GlobalScript.weaponsArr = (SFSArray)SFSObj.GetSFSArray("wps");
+      GlobalScript.weaponsArr = SFSObj.GetSFSArray("wps");
 
       GlobalScript.playerColorId = SFSObj.GetInt("gcid");
       initSoloMode();
