@@ -99,9 +99,9 @@ public class titleBarScript : MonoBehaviour {
 		// A new title restarts the fill from 0 (off and on again), so the bar animates from empty.
 		if (newTitle) {
             Debug.Log("new Title");
-			((MonoBehaviour)filling).gameObject.SetActive (false);
+			filling.gameObject.SetActive (false);
 			filling.fillAmount = 0;
-			((MonoBehaviour)filling).gameObject.SetActive (true);
+			filling.gameObject.SetActive (true);
 		}
 
         Debug.Log("ddd");
