@@ -28,7 +28,7 @@ public class titleBarScript : MonoBehaviour {
     public Image fillingHeart;
 	public float heartMovement;
     private int heartsCount = 0;
-    private float animationSpeed;
+    private float heartFill;
     private bool starAnimationStarted;
 
 	// Use this for initialization
@@ -144,17 +144,17 @@ public class titleBarScript : MonoBehaviour {
 
 	public void handleHeartdecrease(){
 
-       Debug.Log("animation" + animationSpeed);
+       Debug.Log("animation" + heartFill);
         Debug.Log("until" + (((float)(heartsCount + 1) / 5) - 0.2f));
         
 				// The threshold reduces to heartsCount/5. Falling from 3 hearts to 2, the fill
 				// starts at 0.6 and drains 1/6 per second until it drops below 0.4, about 1.2 s.
-				if (animationSpeed >= (((float)(heartsCount + 1) / 5) - 0.2f))
+				if (heartFill >= (((float)(heartsCount + 1) / 5) - 0.2f))
 				{
 
-					animationSpeed = animationSpeed - ((Time.deltaTime) / 6);
-					Debug.Log ("decrease:" + animationSpeed);
-					fillingHeart.fillAmount = animationSpeed;
+					heartFill = heartFill - ((Time.deltaTime) / 6);
+					Debug.Log ("decrease:" + heartFill);
+					fillingHeart.fillAmount = heartFill;
 					Debug.Log ("filling:" + fillingHeart.fillAmount);
 				}
 				else
@@ -171,11 +171,11 @@ public class titleBarScript : MonoBehaviour {
         
 				// The threshold reduces to heartsCount/5. Rising from 2 hearts to 3, the fill
 				// starts at 0.4 and grows 1/6 per second until it passes 0.6.
-				if (animationSpeed <= (((float)(heartsCount -1) / 5) + 0.2f)) {
+				if (heartFill <= (((float)(heartsCount -1) / 5) + 0.2f)) {
 					
-						animationSpeed = animationSpeed + ((Time.deltaTime) / 6);
-						Debug.Log ("decrease:" + animationSpeed);
-						fillingHeart.fillAmount = animationSpeed;
+						heartFill = heartFill + ((Time.deltaTime) / 6);
+						Debug.Log ("decrease:" + heartFill);
+						fillingHeart.fillAmount = heartFill;
 						Debug.Log ("filling:" + fillingHeart.fillAmount);
 					} else {
 						heartProgressincrease = false;
@@ -281,9 +281,9 @@ public class titleBarScript : MonoBehaviour {
             heartsCount = GlobalScript.heartsCount;
             Debug.Log("heart count0" + heartsCount);
             heartProgressincrease = true;
-        animationSpeed = ((float)heartsCount - 1) / 5;
+        heartFill = ((float)heartsCount - 1) / 5;
 			fillingHeart.fillAmount = ((float)heartsCount - 1) / 5;
-			Debug.Log ("heart count:" + animationSpeed);
+			Debug.Log ("heart count:" + heartFill);
 			Debug.Log ("filling heart:" + fillingHeart.fillAmount);
 		} else {
 			fillingHeart.fillAmount = 1;
@@ -298,9 +298,9 @@ public class titleBarScript : MonoBehaviour {
 		if (fillingHeart.fillAmount>=0 &&  GlobalScript.heartsCount < 5) {
             heartsCount = GlobalScript.heartsCount;
             heartProgressdecrease = true;
-            animationSpeed = ((float)heartsCount + 1) / 5;
+            heartFill = ((float)heartsCount + 1) / 5;
 			fillingHeart.fillAmount = ((float)heartsCount + 1) / 5;
-			Debug.Log ("heart count:" + animationSpeed);
+			Debug.Log ("heart count:" + heartFill);
 			Debug.Log ("filling heart:" + fillingHeart.fillAmount);
 		} else {
 			fillingHeart.fillAmount = 1;
