@@ -784,9 +784,9 @@ public class GameControl : MonoBehaviour
             print(" HTS Obj is : " + obj.GetDump());
             // Here "uml" arrives as a boolean. False shows the heart timer popup; true starts the
             // chosen level in solo map mode.
-            bool heartEmpty = obj.GetBool("uml");
+            bool hasHearts = obj.GetBool("uml");
 
-            if (!heartEmpty)
+            if (!hasHearts)
             {
                 loadingView.gameObject.SetActive(false);
                 heartPopup = GlobalScript.showHeartTimerPopup(viewPanel, obj);
