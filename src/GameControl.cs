@@ -59,7 +59,7 @@ public class GameControl : MonoBehaviour
     public Sprite activatedNodeLevelSprite;
 
     private bool heartTimerStarted;
-    private bool mapTimerStartd;
+    private bool mapTimerStarted;
     DateTime currentDateTime;
     DateTime mapEndDateTime;
     DateTime heartEndDateTime;
@@ -89,12 +89,12 @@ public class GameControl : MonoBehaviour
         if (GlobalScript.gameIsReset)
         {
             showLeaderboardLayout();
-            getWholdeData(0.3f);
+            getWholeData(0.3f);
             GlobalScript.gameIsReset = false;
         }
         else
         {
-            getWholdeData(0);
+            getWholeData(0);
         }
 
         // This plays the heart decrease animation two seconds after a map timeout. The flag is
@@ -114,7 +114,7 @@ public class GameControl : MonoBehaviour
     /// <summary>
     /// Player data and the map request are sent at once. Only the info panel animation is delayed.
     /// </summary>
-    void getWholdeData(float seconds)
+    void getWholeData(float seconds)
     {
         setPlayerData();
         getMapData();
@@ -308,7 +308,7 @@ public class GameControl : MonoBehaviour
             }
         }
 
-        if (mapTimerStartd)
+        if (mapTimerStarted)
         {
             // The map end is compared with the device clock. The displayed value still comes from
             // the server-derived seconds counter.
@@ -336,7 +336,7 @@ public class GameControl : MonoBehaviour
                     numberOfDaysText.text = "00";
                     numberOfHoursText.text = "00";
                     numberOfMinutesText.text = "00";
-                    mapTimerStartd = false;
+                    mapTimerStarted = false;
                 }
             }
             else
@@ -344,7 +344,7 @@ public class GameControl : MonoBehaviour
                 numberOfDaysText.text = "00";
                 numberOfHoursText.text = "00";
                 numberOfMinutesText.text = "00";
-                mapTimerStartd = false;
+                mapTimerStarted = false;
             }
         }
 
@@ -509,9 +509,9 @@ public class GameControl : MonoBehaviour
         for (int i = 0; i < friendsArr.Size(); i++)
         {
 
-            SFSObject frinedObj = friendsArr.GetSFSObject(i);
+            SFSObject friendObj = friendsArr.GetSFSObject(i);
 
-            int userLevel = frinedObj.GetInt("umcp");
+            int userLevel = friendObj.GetInt("umcp");
 
             // A friend with level 0 is placed on level 1, because index Count - 0 would be past
             // the end of nodesList.
@@ -536,14 +536,14 @@ public class GameControl : MonoBehaviour
 
             Image userImage = onlinePlayerPlayer.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
 
-            StartCoroutine(GlobalScript.coDownloadImage(userImage, frinedObj.GetUtfString("av"), 10, GlobalScript.defaultMaleImage));
+            StartCoroutine(GlobalScript.coDownloadImage(userImage, friendObj.GetUtfString("av"), 10, GlobalScript.defaultMaleImage));
 
             onlinePlayerPlayer.transform.GetChild(3).GetComponent<Image>().gameObject.SetActive(false);
             onlinePlayerPlayer.transform.GetChild(4).GetComponent<Image>().gameObject.SetActive(false);
             onlinePlayerPlayer.transform.GetChild(2).GetComponent<Text>().gameObject.SetActive(false);
 
 
-            string profileID = frinedObj.GetInt("id").ToString();
+            string profileID = friendObj.GetInt("id").ToString();
         }
     }
 
@@ -635,7 +635,7 @@ public class GameControl : MonoBehaviour
             mapEndDateTime = dtMap;
             mapTimerCount = (float)mapDuration.TotalSeconds;
             print("mapTimerCount " + mapTimerCount);
-            mapTimerStartd = true;
+            mapTimerStarted = true;
 
             // The level count must be stored before drawMapLevels, which reads it to build the
             // sections and number the nodes.
