@@ -1064,16 +1064,16 @@ public class GameControl : MonoBehaviour
         Debug.Log("Hexa ON USER VARIABLE UPDATE : " + (string)evt.Params["uml"]);
         if (sfs.sfs.MySelf.ContainsVariable("uml"))
         {
-            int mapMaxLevel = sfs.sfs.MySelf.GetVariable("uml").GetIntValue();
-            GameLevelSingletonSctipt.heartsCount = mapMaxLevel;
-            GlobalScript.heartsCount = mapMaxLevel;
-            if (mapMaxLevel > 0)
+            int livesCount = sfs.sfs.MySelf.GetVariable("uml").GetIntValue();
+            GameLevelSingletonSctipt.heartsCount = livesCount;
+            GlobalScript.heartsCount = livesCount;
+            if (livesCount > 0)
             {
                 GlobalScript.sendAnalyticsLog(AnalyticsData.LIVES_REFILLED, "Hearts", "Refill", string.Empty);
                 heartWinPanel.gameObject.SetActive(true);
-                GameLevelSingletonSctipt.heartsCount = mapMaxLevel;
-                GlobalScript.heartsCount = mapMaxLevel;
-                print("updated lives " + mapMaxLevel);
+                GameLevelSingletonSctipt.heartsCount = livesCount;
+                GlobalScript.heartsCount = livesCount;
+                print("updated lives " + livesCount);
                 print("updated lives " + GameLevelSingletonSctipt.heartsCount);
                 if (heartPopup != null)
                 {
