@@ -286,8 +286,7 @@ public class GameControl : MonoBehaviour
                     heartTimerCount -= Time.deltaTime;
 
                     TimeSpan t = TimeSpan.FromSeconds(heartTimerCount);
-                    string answer = string.Format("{0:00} : {1:00}", (int)t.TotalMinutes, t.Seconds);
-                    heartTimerText.text = answer;
+                    heartTimerText.text = string.Format("{0:00} : {1:00}", (int)t.TotalMinutes, t.Seconds);
                 }
                 else
                 {

@@ -40,8 +40,7 @@ public class HeartTimerScript : MonoBehaviour
 				var time = TimeSpan.FromSeconds(heartTimerCount);
 				// Minutes and seconds are shown; the hours count in the minutes, e.g. 3725 seconds
 				// shows as "62 : 05".
-				string str = string.Format("{0:00} : {1:00}", (int)time.TotalMinutes, time.Seconds);
-				timerPopupHoursNumberText.text = str;
+				timerPopupHoursNumberText.text = string.Format("{0:00} : {1:00}", (int)time.TotalMinutes, time.Seconds);
 			} else {
 				heartTimerStarted = false;
 				// Fires once when the count drops to one second or less, because heartTimerStarted
