@@ -71,11 +71,11 @@ public class HeartTimerScript : MonoBehaviour
 		facebookExtraText.text =GlobalScript.currentLanguagesValues["Key.ShareAndWin"];
 		twitterExtraText.text =GlobalScript.currentLanguagesValues["Key.ShareAndWin"];
 		gotostoreText.text = GlobalScript.currentLanguagesValues["Key.BuyNewLives"];
-		string userTimerConvienentHearts = obj.GetUtfString("hrt");
+		string heartTime = obj.GetUtfString("hrt");
 		string timeNow = obj.GetUtfString("cd");
 
 		currentDateTime = Convert.ToDateTime(timeNow);
-		DateTime heartDateTime = Convert.ToDateTime(userTimerConvienentHearts);
+		DateTime heartDateTime = Convert.ToDateTime(heartTime);
 
 		// heartDuration is never read; only heartEndDateTime and heartTimerCount drive the
 		// countdown.
