@@ -1110,11 +1110,9 @@ public class SingleModeScript : MonoBehaviour {
 
       var dataObj = SFSObj.GetSFSObject("gqm");
 
-      var colorId = SFSObj.GetInt("gcid");
-      ID = colorId;
+      ID = SFSObj.GetInt("gcid");
 
-      var sma = SFSObj.GetInt("gsma");
-      timer = sma;
+      timer = SFSObj.GetInt("gsma");
       // The countdown is anchored to the local clock at the moment the reply arrives, so network
       // delay is not subtracted.
       serverTime = DateTime.Now;
@@ -2280,8 +2278,7 @@ public class SingleModeScript : MonoBehaviour {
     if (GlobalScript.isMapGame) {
       Debug.Log("hereeeeeeee is the global" + GlobalScript.heartsCount);
       if (SFox.sfs.MySelf.ContainsVariable("usl")) {
-        var heartVar = SFox.sfs.MySelf.GetVariable("usl").GetIntValue();
-        userLivesCount = heartVar;
+        userLivesCount = SFox.sfs.MySelf.GetVariable("usl").GetIntValue();
         print("update hearts : " + userLivesCount);
         // heartPopupCalled ensures HTS is sent only once when lives reach 0. Later updates go
         // through the else branch.
