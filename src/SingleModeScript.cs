@@ -1410,8 +1410,8 @@ public class SingleModeScript : MonoBehaviour {
       Debug.Log("r min " + rmin);
       var rmax = SFSObj.GetInt("rmax");
       Debug.Log("r max " + rmax);
-      var intervalt = SFSObj.GetInt("interval");
-      Debug.Log("r interval " + intervalt);
+      var interval = SFSObj.GetInt("interval");
+      Debug.Log("r interval " + interval);
 
       var bmin = SFSObj.GetInt("bmin");
       Debug.Log("b min " + bmin);
@@ -1436,13 +1436,13 @@ public class SingleModeScript : MonoBehaviour {
   /// The obstacle fades out 1 s after the reply, and both its buttons are hidden 0.5 s later, once
   /// IceHideAnimation has played.
   /// </summary>
-  private IEnumerator disableObstacleCell(HexaCell obstacelButton) {
+  private IEnumerator disableObstacleCell(HexaCell obstacleCell) {
     yield return new WaitForSeconds(1.0f);
-    obstacelButton.obstacleButton.GetComponent<Animator>().Play(
+    obstacleCell.obstacleButton.GetComponent<Animator>().Play(
         "IceHideAnimation");
     yield return new WaitForSeconds(0.5f);
-    obstacelButton.obstacleButton.gameObject.SetActive(false);
-    obstacelButton.blockCellButton.gameObject.SetActive(false);
+    obstacleCell.obstacleButton.gameObject.SetActive(false);
+    obstacleCell.blockCellButton.gameObject.SetActive(false);
   }
 
   private IEnumerator showGiftRewardPopup(SFSObject giftObj) {
