@@ -456,10 +456,10 @@ public class SingleModeScript : MonoBehaviour {
     GlobalScript.room = null;
 
     print("Solo mode started ");
-    // The board is built in HexasDelay while wai waits one second before asking the server, so
-    // cells exist before question data can arrive.
+    // The board is built in HexasDelay while requestSoloGame waits one second before asking the
+    // server, so cells exist before question data can arrive.
     StartCoroutine(HexasDelay());
-    StartCoroutine(wai());
+    StartCoroutine(requestSoloGame());
     settingsMusicText.text =
         GlobalScript.currentLanguagesValues["Key.Music"].ToString();
     settingsSoundText.text =
@@ -611,24 +611,24 @@ public class SingleModeScript : MonoBehaviour {
     }
   }
 
-  private IEnumerator wai() {
+  private IEnumerator requestSoloGame() {
     yield return new WaitForSeconds(1.0f);
     // GSM carries the level number and guest flag when isSoloMode is set; otherwise GRSM resumes
     // the current board.
     if (GlobalScript.isSoloMode) {
       print("Solo Mode for first time");
-      var SFSObject = new SFSObject();
+      var sfsObject = new SFSObject();
       if (GlobalScript.isGuestLogin) {
-        SFSObject.PutBool("ig", true);
+        sfsObject.PutBool("ig", true);
       } else {
-        SFSObject.PutBool("ig", false);
+        sfsObject.PutBool("ig", false);
       }
 
       settingsMapButton.gameObject.SetActive(true);
       print("GameLevelSingletonSctipt.Instance.currentLevelNumber " +
             GlobalScript.currentPlayingLevel);
-      SFSObject.PutInt("umcp", GlobalScript.currentPlayingLevel);
-      SFox.Send(new ExtensionRequest("GSM", SFSObject));
+      sfsObject.PutInt("umcp", GlobalScript.currentPlayingLevel);
+      SFox.Send(new ExtensionRequest("GSM", sfsObject));
     } else {
       print("Solo Mode NOT FIRST TIME");
       SFox.Send(new ExtensionRequest("GRSM", new SFSObject()));
