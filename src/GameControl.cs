@@ -59,7 +59,7 @@ public class GameControl : MonoBehaviour
     public Sprite activatedNodeLevelSprite;
 
     private bool heartTimerStarted;
-    private bool mapTimerStartd;
+    private bool mapTimerStarted;
     DateTime currentDateTime;
     DateTime mapEndDateTime;
     DateTime heartEndDateTime;
@@ -79,7 +79,7 @@ public class GameControl : MonoBehaviour
     void Start()
     {
         GlobalScript.isInMapScene = true;
-        GlobalScript.sendAnalyticsLog("Visit: Map View", string.Empty, string.Empty, "Road Map View");
+        GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_VIEW_VISIT, string.Empty, string.Empty, "Road Map View");
         this.sfs = GlobalScript.sfs;
         sfs.Caller = this;
         GameLevelSingletonSctipt.Instance.gameControl = this;
@@ -89,12 +89,12 @@ public class GameControl : MonoBehaviour
         if (GlobalScript.gameIsReset)
         {
             showLeaderboardLayout();
-            getWholdeData(0.3f);
+            getWholeData(0.3f);
             GlobalScript.gameIsReset = false;
         }
         else
         {
-            getWholdeData(0);
+            getWholeData(0);
         }
 
         // This plays the heart decrease animation two seconds after a map timeout. The flag is
@@ -114,7 +114,7 @@ public class GameControl : MonoBehaviour
     /// <summary>
     /// Player data and the map request are sent at once. Only the info panel animation is delayed.
     /// </summary>
-    void getWholdeData(float seconds)
+    void getWholeData(float seconds)
     {
         setPlayerData();
         getMapData();
@@ -255,8 +255,8 @@ public class GameControl : MonoBehaviour
         {
             if (sfs.sfs.MySelf.ContainsVariable("hrt"))
             {
-                string endTime = (string)sfs.sfs.MySelf.GetVariable("hrt").GetStringValue();
-                string currentTime = (string)sfs.sfs.MySelf.GetVariable("cd").GetStringValue();
+                string endTime = sfs.sfs.MySelf.GetVariable("hrt").GetStringValue();
+                string currentTime = sfs.sfs.MySelf.GetVariable("cd").GetStringValue();
                 currentDateTime = Convert.ToDateTime(currentTime);
                 heartEndDateTime = Convert.ToDateTime(endTime);
                 heartTimerCount = (float)(heartEndDateTime - currentDateTime).TotalSeconds;
@@ -286,8 +286,7 @@ public class GameControl : MonoBehaviour
                     heartTimerCount -= Time.deltaTime;
 
                     TimeSpan t = TimeSpan.FromSeconds(heartTimerCount);
-                    string answer = string.Format("{0:00} : {1:00}", (int)t.TotalMinutes, t.Seconds);
-                    heartTimerText.text = answer;
+                    heartTimerText.text = string.Format("{0:00} : {1:00}", (int)t.TotalMinutes, t.Seconds);
                 }
                 else
                 {
@@ -308,7 +307,7 @@ public class GameControl : MonoBehaviour
             }
         }
 
-        if (mapTimerStartd)
+        if (mapTimerStarted)
         {
             // The map end is compared with the device clock. The displayed value still comes from
             // the server-derived seconds counter.
@@ -336,7 +335,7 @@ public class GameControl : MonoBehaviour
                     numberOfDaysText.text = "00";
                     numberOfHoursText.text = "00";
                     numberOfMinutesText.text = "00";
-                    mapTimerStartd = false;
+                    mapTimerStarted = false;
                 }
             }
             else
@@ -344,7 +343,7 @@ public class GameControl : MonoBehaviour
                 numberOfDaysText.text = "00";
                 numberOfHoursText.text = "00";
                 numberOfMinutesText.text = "00";
-                mapTimerStartd = false;
+                mapTimerStarted = false;
             }
         }
 
@@ -435,7 +434,7 @@ public class GameControl : MonoBehaviour
                     // position of the level in that list is therefore also the position of its
                     // entry in giftsArray, and drawGifts must run before this method.
                     int popIndex = GameLevelSingletonSctipt.Instance.giftsIndexs.FindIndex(index => index == currentLevel);
-                    SFSObject giftdata = (SFSObject)giftsArray.GetSFSObject(popIndex);
+                    SFSObject giftdata = giftsArray.GetSFSObject(popIndex);
 
                     // The offset is computed from the node's world position but assigned as a
                     // local position under the node. The image is then reparented with its world
@@ -509,9 +508,9 @@ public class GameControl : MonoBehaviour
         for (int i = 0; i < friendsArr.Size(); i++)
         {
 
-            SFSObject frinedObj = (SFSObject)friendsArr.GetSFSObject(i);
+            SFSObject friendObj = friendsArr.GetSFSObject(i);
 
-            int userLevel = frinedObj.GetInt("umcp");
+            int userLevel = friendObj.GetInt("umcp");
 
             // A friend with level 0 is placed on level 1, because index Count - 0 would be past
             // the end of nodesList.
@@ -536,14 +535,14 @@ public class GameControl : MonoBehaviour
 
             Image userImage = onlinePlayerPlayer.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
 
-            StartCoroutine(GlobalScript.coDownloadImage(userImage, frinedObj.GetUtfString("av"), 10, GlobalScript.defaultMaleImage));
+            StartCoroutine(GlobalScript.coDownloadImage(userImage, friendObj.GetUtfString("av"), 10, GlobalScript.defaultMaleImage));
 
             onlinePlayerPlayer.transform.GetChild(3).GetComponent<Image>().gameObject.SetActive(false);
             onlinePlayerPlayer.transform.GetChild(4).GetComponent<Image>().gameObject.SetActive(false);
             onlinePlayerPlayer.transform.GetChild(2).GetComponent<Text>().gameObject.SetActive(false);
 
 
-            string profileID = frinedObj.GetInt("id").ToString();
+            string profileID = friendObj.GetInt("id").ToString();
         }
     }
 
@@ -558,7 +557,7 @@ public class GameControl : MonoBehaviour
     {
         for (int i = 0; i < giftsArr.Size(); i++)
         {
-            SFSObject gift = (SFSObject)giftsArr.GetSFSObject(i);
+            SFSObject gift = giftsArr.GetSFSObject(i);
             int level = gift.GetInt("gic");
             int index = gift.GetInt("gi");
             int giftPoints = gift.GetInt("gv");
@@ -635,7 +634,7 @@ public class GameControl : MonoBehaviour
             mapEndDateTime = dtMap;
             mapTimerCount = (float)mapDuration.TotalSeconds;
             print("mapTimerCount " + mapTimerCount);
-            mapTimerStartd = true;
+            mapTimerStarted = true;
 
             // The level count must be stored before drawMapLevels, which reads it to build the
             // sections and number the nodes.
@@ -644,7 +643,7 @@ public class GameControl : MonoBehaviour
             loadingView.gameObject.SetActive(false);
             drawMapLevels();
 
-            SFSArray uFriendsArr = (SFSArray)obj.GetSFSArray("ufm");
+            SFSArray uFriendsArr = obj.GetSFSArray("ufm");
             int uLevel = obj.GetInt("umcp");
 
             GlobalScript.playerLastLevel = uLevel;
@@ -678,8 +677,8 @@ public class GameControl : MonoBehaviour
 
             // Gifts must be drawn before the player marker, because drawMeOnMap looks levels up in
             // the list that drawGifts fills.
-            drawGifts((SFSArray)obj.GetSFSArray("gif"));
-            drawMeOnMap(uLevel, (SFSArray)obj.GetSFSArray("gif"));
+            drawGifts(obj.GetSFSArray("gif"));
+            drawMeOnMap(uLevel, obj.GetSFSArray("gif"));
             drawFriendsOnMap(uFriendsArr);
             // With no lives left, the timer popup opens at once and the response object is kept in
             // heartObj.
@@ -704,7 +703,7 @@ public class GameControl : MonoBehaviour
             SFSObject obj = (SFSObject)e.Params["params"];
             print(" GLB Obj is : " + obj.GetDump());
 
-            SFSArray lbList = (SFSArray)obj.GetSFSArray("mlb");
+            SFSArray lbList = obj.GetSFSArray("mlb");
 
             drawLeaderboardsList(lbList);
         }
@@ -713,7 +712,7 @@ public class GameControl : MonoBehaviour
             SFSObject obj = (SFSObject)e.Params["params"];
             print(" NLB Obj is : " + obj.GetDump());
 
-            SFSArray lbList = (SFSArray)obj.GetSFSArray("mlb");
+            SFSArray lbList = obj.GetSFSArray("mlb");
 
             drawLeaderboardsList(lbList);
         }
@@ -731,7 +730,7 @@ public class GameControl : MonoBehaviour
 
 
             Image requestLayout = GlobalScript.drawFriendRequestPopup(viewPanel, userName, requestId, userId, message);
-            Image userImageObj = (Image)requestLayout.transform.GetChild(0).GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
+            Image userImageObj = requestLayout.transform.GetChild(0).GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
 
             StartCoroutine(GlobalScript.coDownloadImage(userImageObj, userImage, 2, GlobalScript.defaultMaleImage));
 
@@ -758,7 +757,7 @@ public class GameControl : MonoBehaviour
 
             if (recGiftImage != null)
             {
-                Image recGiftProfileImage = (Image)recGiftImage.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
+                Image recGiftProfileImage = recGiftImage.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
                 StartCoroutine(GlobalScript.coDownloadImage(recGiftProfileImage, obj.GetUtfString("av"), 3, GlobalScript.defaultMaleImage));
             }
 
@@ -770,7 +769,7 @@ public class GameControl : MonoBehaviour
 
             Image recGiftImage = GlobalScript.drawGiftRecivedAction(viewPanel, obj);
 
-            Image recGiftProfileImage = (Image)recGiftImage.transform.GetChild(0).GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
+            Image recGiftProfileImage = recGiftImage.transform.GetChild(0).GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
             StartCoroutine(GlobalScript.coDownloadImage(recGiftProfileImage, obj.GetUtfString("av"), 3, GlobalScript.defaultMaleImage));
         }
         else if (e.Params["cmd"].Equals("SH"))
@@ -784,9 +783,9 @@ public class GameControl : MonoBehaviour
             print(" HTS Obj is : " + obj.GetDump());
             // Here "uml" arrives as a boolean. False shows the heart timer popup; true starts the
             // chosen level in solo map mode.
-            bool heartEmpty = obj.GetBool("uml");
+            bool hasHearts = obj.GetBool("uml");
 
-            if (!heartEmpty)
+            if (!hasHearts)
             {
                 loadingView.gameObject.SetActive(false);
                 heartPopup = GlobalScript.showHeartTimerPopup(viewPanel, obj);
@@ -818,7 +817,7 @@ public class GameControl : MonoBehaviour
     public void showLeaderboardLayout()
     {
         //Analytics
-        GlobalScript.sendAnalyticsLog("Visit: Map Leaderboard View", string.Empty, string.Empty, "Leaderboard");
+        GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_LEADERBOARD_VISIT, string.Empty, string.Empty, "Leaderboard");
 
         leaderboardLayout.gameObject.SetActive(true);
         noDataText.gameObject.SetActive(false);
@@ -902,7 +901,7 @@ public class GameControl : MonoBehaviour
             leaderboardCellItem.transform.localScale = new Vector3(1, 1, 1);
             leaderboardCellItem.transform.SetParent(leaderboardListPanel.transform, false);
 
-            SFSObject leaderboardUser = (SFSObject)playerList.GetSFSObject(i);
+            SFSObject leaderboardUser = playerList.GetSFSObject(i);
 
             string userName = leaderboardUser.GetUtfString("ufn");
             string imageUrl = leaderboardUser.GetUtfString("av");
@@ -1064,16 +1063,16 @@ public class GameControl : MonoBehaviour
         Debug.Log("Hexa ON USER VARIABLE UPDATE : " + (string)evt.Params["uml"]);
         if (sfs.sfs.MySelf.ContainsVariable("uml"))
         {
-            int mapMaxLevel = sfs.sfs.MySelf.GetVariable("uml").GetIntValue();
-            GameLevelSingletonSctipt.heartsCount = mapMaxLevel;
-            GlobalScript.heartsCount = mapMaxLevel;
-            if (mapMaxLevel > 0)
+            int livesCount = sfs.sfs.MySelf.GetVariable("uml").GetIntValue();
+            GameLevelSingletonSctipt.heartsCount = livesCount;
+            GlobalScript.heartsCount = livesCount;
+            if (livesCount > 0)
             {
-                GlobalScript.sendAnalyticsLog("Hearts Refilled", "Hearts", "Refill", string.Empty);
+                GlobalScript.sendAnalyticsLog(AnalyticsData.LIVES_REFILLED, "Hearts", "Refill", string.Empty);
                 heartWinPanel.gameObject.SetActive(true);
-                GameLevelSingletonSctipt.heartsCount = mapMaxLevel;
-                GlobalScript.heartsCount = mapMaxLevel;
-                print("updated lives " + mapMaxLevel);
+                GameLevelSingletonSctipt.heartsCount = livesCount;
+                GlobalScript.heartsCount = livesCount;
+                print("updated lives " + livesCount);
                 print("updated lives " + GameLevelSingletonSctipt.heartsCount);
                 if (heartPopup != null)
                 {

@@ -40,8 +40,7 @@ public class HeartTimerScript : MonoBehaviour
 				var time = TimeSpan.FromSeconds(heartTimerCount);
 				// Minutes and seconds are shown; the hours count in the minutes, e.g. 3725 seconds
 				// shows as "62 : 05".
-				string str = string.Format("{0:00} : {1:00}", (int)time.TotalMinutes, time.Seconds);
-				timerPopupHoursNumberText.text = str;
+				timerPopupHoursNumberText.text = string.Format("{0:00} : {1:00}", (int)time.TotalMinutes, time.Seconds);
 			} else {
 				heartTimerStarted = false;
 				// Fires once when the count drops to one second or less, because heartTimerStarted
@@ -72,11 +71,11 @@ public class HeartTimerScript : MonoBehaviour
 		facebookExtraText.text =GlobalScript.currentLanguagesValues["Key.ShareAndWin"];
 		twitterExtraText.text =GlobalScript.currentLanguagesValues["Key.ShareAndWin"];
 		gotostoreText.text = GlobalScript.currentLanguagesValues["Key.BuyNewLives"];
-		string userTimerConvienentHearts = obj.GetUtfString("hrt");
+		string heartTime = obj.GetUtfString("hrt");
 		string timeNow = obj.GetUtfString("cd");
 
 		currentDateTime = Convert.ToDateTime(timeNow);
-		DateTime heartDateTime = Convert.ToDateTime(userTimerConvienentHearts);
+		DateTime heartDateTime = Convert.ToDateTime(heartTime);
 
 		// heartDuration is never read; only heartEndDateTime and heartTimerCount drive the
 		// countdown.
@@ -131,7 +130,7 @@ public class HeartTimerScript : MonoBehaviour
 		}
 		else if (!String.IsNullOrEmpty(result.PostId))
 		{
-			GlobalScript.sendAnalyticsLog("Social Share: Leuage View", "Map view", "Share facebook", "Map View");
+			GlobalScript.sendAnalyticsLog(AnalyticsData.LEUAGE_VIEW_SOCIAL_SHARE, "Map view", "Share facebook", "Map View");
 			// The server is asked for extra hearts only when the share returned a post id; a
 			// cancelled share, an error or a share without a post id sends nothing.
 			sfs.Send(new Sfs2X.Requests.ExtensionRequest("soh", new Sfs2X.Entities.Data.SFSObject()));
@@ -166,7 +165,7 @@ public class HeartTimerScript : MonoBehaviour
 			callback: Callback);
 	}
 	public void goToStore(){
-		GlobalScript.fromSceneId = 5;
+		GlobalScript.fromSceneId = (int)GlobalScript.SceneNames.MapScene;
 		fromMap = true;
 		GlobalScript.sceneManager.drawView("newStore",true);
 	}
@@ -181,7 +180,7 @@ public class HeartTimerScript : MonoBehaviour
 		// Set right after LogIn is called, so the flag is raised even if login later fails;
 		// LoginFailure clears it again.
 		isShareToTwitter = true;
-		GlobalScript.sendAnalyticsLog("Social Share: Leuage View", "Map view", "Share Twitter", "Map View");
+		GlobalScript.sendAnalyticsLog(AnalyticsData.LEUAGE_VIEW_SOCIAL_SHARE, "Map view", "Share Twitter", "Map View");
 	}
 	public void ShareLoginComplete(TwitterSession session)
 	{

@@ -443,7 +443,7 @@ public class SingleModeScript : MonoBehaviour {
     progressText.GetComponent<Text>().text =
         PlayerPrefs.GetFloat("CurrentScore").ToString() + " / " +
         PlayerPrefs.GetFloat("MaxScore").ToString();
-    GlobalScript.sendAnalyticsLog("Visit: Map Scene Mode ", string.Empty,
+    GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_SCENE_VISIST, string.Empty,
                                   string.Empty, screenName);
     blurEffect = Camera.main.GetComponent<Blur>();
     GlobalScript.playerNowPlaying = true;
@@ -456,10 +456,10 @@ public class SingleModeScript : MonoBehaviour {
     GlobalScript.room = null;
 
     print("Solo mode started ");
-    // The board is built in HexasDelay while wai waits one second before asking the server, so
-    // cells exist before question data can arrive.
+    // The board is built in HexasDelay while requestSoloGame waits one second before asking the
+    // server, so cells exist before question data can arrive.
     StartCoroutine(HexasDelay());
-    StartCoroutine(wai());
+    StartCoroutine(requestSoloGame());
     settingsMusicText.text =
         GlobalScript.currentLanguagesValues["Key.Music"].ToString();
     settingsSoundText.text =
@@ -582,7 +582,7 @@ public class SingleModeScript : MonoBehaviour {
     offColor = new Color(0.5764f, 0.5764f, 0.5764f, 1.0f);
     var weaponsSfs = GlobalScript.weaponsArr;
     for (var i = 0; i < weaponsSfs.Size(); i++) {
-      var weaponObj = (SFSObject)weaponsSfs.GetSFSObject(i);
+      var weaponObj = weaponsSfs.GetSFSObject(i);
       weaponsName.Add(weaponObj.GetUtfString("wpn"));
       weaponsId.Add(weaponObj.GetByte("wpi"));
       weaponsPoints.Add(weaponObj.GetByte("wppt"));
@@ -611,24 +611,24 @@ public class SingleModeScript : MonoBehaviour {
     }
   }
 
-  private IEnumerator wai() {
+  private IEnumerator requestSoloGame() {
     yield return new WaitForSeconds(1.0f);
     // GSM carries the level number and guest flag when isSoloMode is set; otherwise GRSM resumes
     // the current board.
     if (GlobalScript.isSoloMode) {
       print("Solo Mode for first time");
-      var SFSObject = new SFSObject();
+      var sfsObject = new SFSObject();
       if (GlobalScript.isGuestLogin) {
-        SFSObject.PutBool("ig", true);
+        sfsObject.PutBool("ig", true);
       } else {
-        SFSObject.PutBool("ig", false);
+        sfsObject.PutBool("ig", false);
       }
 
       settingsMapButton.gameObject.SetActive(true);
       print("GameLevelSingletonSctipt.Instance.currentLevelNumber " +
             GlobalScript.currentPlayingLevel);
-      SFSObject.PutInt("umcp", GlobalScript.currentPlayingLevel);
-      SFox.Send(new ExtensionRequest("GSM", SFSObject));
+      sfsObject.PutInt("umcp", GlobalScript.currentPlayingLevel);
+      SFox.Send(new ExtensionRequest("GSM", sfsObject));
     } else {
       print("Solo Mode NOT FIRST TIME");
       SFox.Send(new ExtensionRequest("GRSM", new SFSObject()));
@@ -983,7 +983,7 @@ public class SingleModeScript : MonoBehaviour {
 
   public void goToLobby() {
     SFox.Caller = this;
-    GlobalScript.sendAnalyticsLog("Exit to Lobby: Map Game Mode", string.Empty,
+    GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_GAME_EXIT_TO_LOBBY, string.Empty,
                                   string.Empty, string.Empty);
     StartCoroutine(exitGame());
   }
@@ -1108,13 +1108,11 @@ public class SingleModeScript : MonoBehaviour {
       var SFSObj = (SFSObject)e.Params["params"];
       print("Hexa GRSM Obj " + SFSObj.GetDump());
 
-      var dataObj = (SFSObject)SFSObj.GetSFSObject("gqm");
+      var dataObj = SFSObj.GetSFSObject("gqm");
 
-      var colorId = SFSObj.GetInt("gcid");
-      ID = colorId;
+      ID = SFSObj.GetInt("gcid");
 
-      var sma = SFSObj.GetInt("gsma");
-      timer = sma;
+      timer = SFSObj.GetInt("gsma");
       // The countdown is anchored to the local clock at the moment the reply arrives, so network
       // delay is not subtracted.
       serverTime = DateTime.Now;
@@ -1163,13 +1161,13 @@ public class SingleModeScript : MonoBehaviour {
         if (!SFSObj.GetBool("rsp") &&
             SFSObj.GetUtfString("msg").Equals("not_allowed")) {
           if (GlobalScript.isMapGame) {
-            GlobalScript.fromSceneId = 4;
+            GlobalScript.fromSceneId = (int)GlobalScript.SceneNames.MapGameModeScene;
           } else {
             GlobalScript.fromSceneId = 3;
           }
 
           GlobalScript.sendAnalyticsLog(
-              "400 Points Viewed - Map Game Mode", "viewed", "400 points",
+              AnalyticsData.MAP_GAME_400_VIEWED, "viewed", "400 points",
               string.Empty);
 
           if (returnWeaponStoreView == null) {
@@ -1184,11 +1182,11 @@ public class SingleModeScript : MonoBehaviour {
         }
       } else {
         stat = SFSObj.GetUtfString("gcs");
-        var data = (SFSArray)SFSObj.GetSFSArray("aqs");
+        var data = SFSObj.GetSFSArray("aqs");
         List<string> keyToBeRemoved = new List<string>();
         foreach (KeyValuePair<string, bool> cell in answeredCells) {
           for (var i = 0; i < data.Size(); i++) {
-            var cellData = (SFSObject)data.GetSFSObject(i);
+            var cellData = data.GetSFSObject(i);
             print(cellData.GetUtfString("index") + " and " + cell.Key +
                   " conds " + answeredCells.Count + " cells " +
                   data.GetDump());
@@ -1262,15 +1260,15 @@ public class SingleModeScript : MonoBehaviour {
               hexaCellClicble = false;
             }
 
-            GlobalScript.sendAnalyticsLog("Round Completed: Map Game Mode",
+            GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_GAME_ROUND_COMPLETED,
                                           "Round", "Finished", string.Empty);
 
             isWinner = SFSObj.GetBool("gisw");
             if (isWinner) {
-              GlobalScript.sendAnalyticsLog("Game Won: Map Game Mode",
+              GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_GAME_WON,
                                             "win", "you win", string.Empty);
             } else if (!isWinner) {
-              GlobalScript.sendAnalyticsLog("Game Lost: Map Game Mode",
+              GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_GAME_LOST,
                                             "lose", "you lose", string.Empty);
             }
 
@@ -1289,9 +1287,9 @@ public class SingleModeScript : MonoBehaviour {
       var SFSObj = (SFSObject)e.Params["params"];
       print("Hexa  SM Obj is : " + SFSObj.GetDump());
 
-      var god = (SFSObject)SFSObj.GetSFSObject("god");
+      var god = SFSObj.GetSFSObject("god");
 
-      GlobalScript.weaponsArr = (SFSArray)SFSObj.GetSFSArray("wps");
+      GlobalScript.weaponsArr = SFSObj.GetSFSArray("wps");
 
       GlobalScript.playerColorId = SFSObj.GetInt("gcid");
       initSoloMode();
@@ -1362,7 +1360,7 @@ public class SingleModeScript : MonoBehaviour {
       print("Hexa  GKP Obj is : " + SFSObj.GetDump());
       warningPanel.gameObject.SetActive(true);
       disableBlurView();
-      GlobalScript.sendAnalyticsLog("Timeout: Map Game Scene", 
+      GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_GAME_TIMEOUT, 
           string.Empty, string.Empty, string.Empty);
       timeIsOut = true;
       GlobalScript.mapTimeIsOut = true;
@@ -1381,7 +1379,7 @@ public class SingleModeScript : MonoBehaviour {
             GlobalScript.sceneManager.toastsPanel, SFSObj);
       } else {
         if (nextLevelClicked) {
-          GlobalScript.sendAnalyticsLog("Next Level: Map Game Mode",
+          GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_GAME_NEXT_LEVEL,
                                         "Next Level", "Play Next Level",
                                         string.Empty);
 
@@ -1392,7 +1390,7 @@ public class SingleModeScript : MonoBehaviour {
                 GlobalScript.currentPlayingLevel);
         } else {
           GlobalScript.sendAnalyticsLog(
-              "Replay Level: Map Game Mode", "Play Again Map", "TRUE",
+              AnalyticsData.MAP_GAME_REPLAY_LEVEL, "Play Again Map", "TRUE",
               string.Empty);
         }
 
@@ -1412,8 +1410,8 @@ public class SingleModeScript : MonoBehaviour {
       Debug.Log("r min " + rmin);
       var rmax = SFSObj.GetInt("rmax");
       Debug.Log("r max " + rmax);
-      var intervalt = SFSObj.GetInt("interval");
-      Debug.Log("r interval " + intervalt);
+      var interval = SFSObj.GetInt("interval");
+      Debug.Log("r interval " + interval);
 
       var bmin = SFSObj.GetInt("bmin");
       Debug.Log("b min " + bmin);
@@ -1438,13 +1436,13 @@ public class SingleModeScript : MonoBehaviour {
   /// The obstacle fades out 1 s after the reply, and both its buttons are hidden 0.5 s later, once
   /// IceHideAnimation has played.
   /// </summary>
-  private IEnumerator disableObstacleCell(HexaCell obstacelButton) {
+  private IEnumerator disableObstacleCell(HexaCell obstacleCell) {
     yield return new WaitForSeconds(1.0f);
-    obstacelButton.obstacleButton.GetComponent<Animator>().Play(
+    obstacleCell.obstacleButton.GetComponent<Animator>().Play(
         "IceHideAnimation");
     yield return new WaitForSeconds(0.5f);
-    obstacelButton.obstacleButton.gameObject.SetActive(false);
-    obstacelButton.blockCellButton.gameObject.SetActive(false);
+    obstacleCell.obstacleButton.gameObject.SetActive(false);
+    obstacleCell.blockCellButton.gameObject.SetActive(false);
   }
 
   private IEnumerator showGiftRewardPopup(SFSObject giftObj) {
@@ -1459,7 +1457,7 @@ public class SingleModeScript : MonoBehaviour {
         Instantiate(Resources.Load<Sprite>(
             giftObj.GetUtfString("gn").ToLower().ToString()));
     giftRewardImage.GetComponent<Image>().sprite = reward;
-    GlobalScript.sendAnalyticsLog("Prize Won: Map View", "Prize",
+    GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_PRIZE_WON, "Prize",
                                   giftObj.GetUtfString("gn").ToString(),
                                   "Story Game Scene Result");
     yield return new WaitForSeconds(3.0f);
@@ -1555,7 +1553,7 @@ public class SingleModeScript : MonoBehaviour {
   private void updateWeapons(int weaponNo) {
     switch (weaponNo) {
       case 1:
-        GlobalScript.sendAnalyticsLog("Weapon: Map Game Mode",
+        GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_GAME_WEAPON_USED,
                                       "Remove two answers",
                                       weaponsPoints[1].ToString(), string.Empty);
 
@@ -1574,7 +1572,7 @@ public class SingleModeScript : MonoBehaviour {
         weaponDoubleChanceText.color = offColor;
         break;
       case 2:
-        GlobalScript.sendAnalyticsLog("Weapon: Map Game Mode", "Pass Question",
+        GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_GAME_WEAPON_USED, "Pass Question",
                                       weaponsPoints[2].ToString(), string.Empty);
         PassQuestionTimes--;
         PassQuestionText.text = PassQuestionTimes.ToString();
@@ -1591,7 +1589,7 @@ public class SingleModeScript : MonoBehaviour {
         weaponRemoveTwoText.color = offColor;
         break;
       case 3:
-        GlobalScript.sendAnalyticsLog("Weapon: Map Game Mode", "Try Twice",
+        GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_GAME_WEAPON_USED, "Try Twice",
                                       weaponsPoints[3].ToString(), string.Empty);
         for (var i = 0; i < answersButtons.Length; i++) {
           answersButtons[i].GetComponent<Animator>().Play("ShakeAnswerAnimation");
@@ -1872,7 +1870,7 @@ public class SingleModeScript : MonoBehaviour {
       if (tryTwiceCliced) {
         if (id.ToLower().Equals(correctAnswer.ToLower())) {
           print("Hexa Twice answer is correct " + correctAnswer);
-          GlobalScript.sendAnalyticsLog("Correct Answer: Map Game Mode",
+          GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_GAME_CORRECT_ANSWER,
                                         "correct", "correct", string.Empty);
           answerClicked = true;
           isAnswerCorrect = true;
@@ -1918,7 +1916,7 @@ public class SingleModeScript : MonoBehaviour {
             wasOldQuestion = false;
             isAnswerCorrect = false;
             sendAnswerTimes = 0;
-            GlobalScript.sendAnalyticsLog("Incorrect Answer: Map Game Mode",
+            GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_GAME_INCORRECT_ANSWER,
                                           "Incorrect", "Incorrect",
                                           string.Empty);
             if (weaponNumber != 0) {
@@ -1963,11 +1961,11 @@ public class SingleModeScript : MonoBehaviour {
           if (id.ToLower().Equals(correctAnswer.ToLower())) {
             print("Hexa " + correctAnswer + " Is correct answer ");
             isAnswerCorrect = true;
-            GlobalScript.sendAnalyticsLog("Correct Answer: Map Game Mode",
+            GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_GAME_CORRECT_ANSWER,
                                           "correct", "correct", string.Empty);
           } else {
             print(correctAnswer + " Is NOT correct answer ");
-            GlobalScript.sendAnalyticsLog("Incorrect Answer: Map Game Mode",
+            GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_GAME_INCORRECT_ANSWER,
                                           "Incorrect", "Incorrect",
                                           string.Empty);
             isAnswerCorrect = false;
@@ -2280,8 +2278,7 @@ public class SingleModeScript : MonoBehaviour {
     if (GlobalScript.isMapGame) {
       Debug.Log("hereeeeeeee is the global" + GlobalScript.heartsCount);
       if (SFox.sfs.MySelf.ContainsVariable("usl")) {
-        var heartVar = SFox.sfs.MySelf.GetVariable("usl").GetIntValue();
-        userLivesCount = heartVar;
+        userLivesCount = SFox.sfs.MySelf.GetVariable("usl").GetIntValue();
         print("update hearts : " + userLivesCount);
         // heartPopupCalled ensures HTS is sent only once when lives reach 0. Later updates go
         // through the else branch.
@@ -2441,7 +2438,7 @@ public class SingleModeScript : MonoBehaviour {
                     Debug.Log("code=" + error.code + " msg=" + error.message);
                     LoginFailure(error);
                   });
-    GlobalScript.sendAnalyticsLog("Social Share: Map Game", "twitter",
+    GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_GAME_SOCIAL_SHARE, "twitter",
                                   "post on twitter", string.Empty);
   }
 
