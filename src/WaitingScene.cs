@@ -42,7 +42,7 @@ public class WaitingScene : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		GlobalScript.sendAnalyticsLog ("Visit: Waiting View", string.Empty, string.Empty, "Waiting View");
+		GlobalScript.sendAnalyticsLog (AnalyticsData.WAITING_VISIT, string.Empty, string.Empty, "Waiting View");
 		gameStarted = false;
 		sfs = GlobalScript.sfs;
 		sfs.Caller = this;
@@ -100,7 +100,7 @@ public class WaitingScene : MonoBehaviour {
 		// already chosen, and waiting for accept only shows placeholder labels.
 		if (!GlobalScript.isWaitingForAccept) {
 			if (GlobalScript.isDefaultWaitingScene) {
-				GlobalScript.sendAnalyticsLog ("Waiting: Searching for opponent", "Opponents found ", "false", string.Empty);
+				GlobalScript.sendAnalyticsLog (AnalyticsData.WAITING_OPPONENT, "Opponents found ", "false", string.Empty);
 				ISFSObject obj = new SFSObject ();
 				if (GlobalScript.isGuestLogin) {
 					// "ig" tells the server whether this is a guest; it is sent with every RM
@@ -115,7 +115,7 @@ public class WaitingScene : MonoBehaviour {
 				StartCoroutine(waitOtherPlayer());
 			}
 		} else {
-			GlobalScript.sendAnalyticsLog ("Waiting: Searching for opponent", "Opponents found ","true", string.Empty);
+			GlobalScript.sendAnalyticsLog (AnalyticsData.WAITING_OPPONENT, "Opponents found ","true", string.Empty);
 			noOnfound = false;
 			player2Name.gameObject.SetActive (true);
 			player2Title.gameObject.SetActive (true);
@@ -255,7 +255,7 @@ public class WaitingScene : MonoBehaviour {
 			// A matched game clears any pending challenger so leaving later does not withdraw a
 			// challenge that no longer exists.
 			GlobalScript.challengerID = 0;
-			GlobalScript.sendAnalyticsLog ("Waiting: Searching for opponent", "Opponents found ","true", string.Empty);
+			GlobalScript.sendAnalyticsLog (AnalyticsData.WAITING_OPPONENT, "Opponents found ","true", string.Empty);
 			gameStarted = true;
 			SFSObject obj = (SFSObject)e.Params ["params"];
 			// The full SM payload is stored globally for the game scene to read after the view
@@ -376,7 +376,7 @@ public class WaitingScene : MonoBehaviour {
 
 	void loadLobbyView()
 	{
-		GlobalScript.sendAnalyticsLog ("Exit to Lobby From Waiting View", string.Empty, string.Empty, string.Empty);
+		GlobalScript.sendAnalyticsLog (AnalyticsData.WAITING_EXIT_TO_LOBBY, string.Empty, string.Empty, string.Empty);
 		GameObject go = GlobalScript.sceneManager.drawViewAsParent ("LobbyView");
 	}
 
@@ -414,7 +414,7 @@ public class WaitingScene : MonoBehaviour {
 			obj.PutBool ("ig", false);
 		}
 		sfs.Send (new ExtensionRequest ("RM", obj));
-		GlobalScript.sendAnalyticsLog ("Waiting: Search Again", "Waiting View", "Search Again", "Waiting View");
+		GlobalScript.sendAnalyticsLog (AnalyticsData.WAITING_TO_SEARCH_AGAIN, "Waiting View", "Search Again", "Waiting View");
 	}
 
 
@@ -543,7 +543,7 @@ public class WaitingScene : MonoBehaviour {
 		if (GlobalScript.isGuestLogin) {
 			GlobalScript.drawGuestLogin (GlobalScript.sceneManager.toastsPanel);
 		} else {
-			GlobalScript.sendAnalyticsLog ("Waiting: To Challenge Friends", "Waiting View", "Challenge View", "Waiting View");
+			GlobalScript.sendAnalyticsLog (AnalyticsData.WAITING_TO_CHALLENGE, "Waiting View", "Challenge View", "Waiting View");
 			GlobalScript.sceneManager.fadeViewIn(this.gameObject, GlobalScript.SceneNames.ChallengeView.ToString());
 		}
 	}
@@ -553,7 +553,7 @@ public class WaitingScene : MonoBehaviour {
 		if (GlobalScript.isGuestLogin) {
 			GlobalScript.drawGuestLogin (GlobalScript.sceneManager.toastsPanel);
 		} else {
-			GlobalScript.sendAnalyticsLog ("Waiting: To Invite Friends", "Waiting View", "Invite View", "Waiting View");
+			GlobalScript.sendAnalyticsLog (AnalyticsData.WAITING_TO_INVITE, "Waiting View", "Invite View", "Waiting View");
 			GlobalScript.sceneManager.fadeViewIn(this.gameObject, GlobalScript.SceneNames.inviteFriendsView.ToString());
 		}
 	}
