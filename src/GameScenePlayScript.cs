@@ -130,7 +130,7 @@ public class GameScenePlayScript : MonoBehaviour
         GlobalScript.playerNowPlaying = true;
         gameSceneHexas = GetComponent<GameSceneHexas>();
         gameTurnScript = turnPopupPanel.GetComponent<GameSceneTurnScript>();
-        GlobalScript.sendAnalyticsLog("Visit: Multi Game Mode","","","Multi Game Scene");
+        GlobalScript.sendAnalyticsLog(AnalyticsData.MULTI_GAME_VISIT,"","","Multi Game Scene");
         StartCoroutine(ExecuteQueue());
         setGameWeapons();
         gameSceneHexas.animateHexas();
@@ -307,7 +307,7 @@ public class GameScenePlayScript : MonoBehaviour
             // weaponNumber 10 clears the selection. Return skips any board update for this reply.
             if(obj.ContainsKey("gcs") && obj.GetUtfString("gcs").Equals("not_allowed")){
                 GlobalScript.fromSceneId = 2;
-                GlobalScript.sendAnalyticsLog("400 Points Viewed - Multi Game Mode", "viewed", "400 points", "");
+                GlobalScript.sendAnalyticsLog(AnalyticsData.MULTI_GAME_400_VIEWED, "viewed", "400 points", "");
                 GlobalScript.drawWeaponStoreView(GlobalScript.sceneManager.toastsPanel,gameObject.name,"Game Scene");
                 weaponsScript.weaponNumber = 10;
                 weaponsScript.weaponSelected = false;
@@ -342,18 +342,18 @@ public class GameScenePlayScript : MonoBehaviour
                     bool isdraw = obj.GetBool("gisd");
                     if(isWinner){
                         if(GlobalScript.playerColorId == 1){
-                            GlobalScript.sendAnalyticsLog("Game Won: Red Player","win","you win","Multi Game Scene Result View");
+                            GlobalScript.sendAnalyticsLog(AnalyticsData.MULTI_GAME_RED_WON,"win","you win","Multi Game Scene Result View");
                         }else{
-                            GlobalScript.sendAnalyticsLog("Game Won: Green Player","win","you win","Multi Game Scene Result View");
+                            GlobalScript.sendAnalyticsLog(AnalyticsData.MULTI_GAME_GREEN_WON,"win","you win","Multi Game Scene Result View");
                         }
                     }else if(!isdraw){
                         if(GlobalScript.playerColorId == 1){
-                            GlobalScript.sendAnalyticsLog("Game Lost: Red Player","lose","you lose","Multi Game Scene Result View");
+                            GlobalScript.sendAnalyticsLog(AnalyticsData.MULTI_GAME_RED_LOST,"lose","you lose","Multi Game Scene Result View");
                         }else{
-                            GlobalScript.sendAnalyticsLog("Game Lost: Green Player","lose","you lose","Multi Game Scene Result View");
+                            GlobalScript.sendAnalyticsLog(AnalyticsData.MULTI_GAME_GREEM_LOST,"lose","you lose","Multi Game Scene Result View");
                         }
                     }else if(isdraw){
-                        GlobalScript.sendAnalyticsLog("Game Draw: Multi Game Mode","draw","Draw","Multi Game Scene Result View");
+                        GlobalScript.sendAnalyticsLog(AnalyticsData.MULTI_GAME_DRAW,"draw","Draw","Multi Game Scene Result View");
                     }
                     resultPanel.gameObject.SetActive(true);
                     resultPanel.GetComponent<GameSceneResultScript>().showFinalResultView(isWinner,isdraw);

@@ -520,11 +520,11 @@ public class GameSceneQuestionScript : MonoBehaviour
 
         if (isCorrectAnswer)
         {
-            GlobalScript.sendAnalyticsLog("Correct Answer: Multi Game Mode", "correct", "correct", string.Empty);
+            GlobalScript.sendAnalyticsLog(AnalyticsData.MULTI_GAME_CORRECT_AMSWER, "correct", "correct", string.Empty);
         }
         else
         {
-            GlobalScript.sendAnalyticsLog("Incorrect Answer: Multi Game Mode", "Incorrect", "Incorrect", string.Empty);
+            GlobalScript.sendAnalyticsLog(AnalyticsData.MULTI_GAME_INCORRECT_ANSWER, "Incorrect", "Incorrect", string.Empty);
         }
 
         print("weaponsScript.weaponNumber " + weaponsScript.weaponNumber);
@@ -700,7 +700,7 @@ public class GameSceneQuestionScript : MonoBehaviour
 
         if (gamePlayScript.TryTwiceTimes==0&&gamePlayScript.PassQuestionTimes==0&&gamePlayScript.RemoveTwoTimes==0)
         {
-            GlobalScript.sendAnalyticsLog("All Weapons Used: Multi Game Mode", "All Weapons", "All Weapons Used", "Multi Game Scene");
+            GlobalScript.sendAnalyticsLog(AnalyticsData.MULTI_GAME_ALL_WEAPONS_USED, "All Weapons", "All Weapons Used", "Multi Game Scene");
 
         }
 

@@ -40,7 +40,7 @@ public class GameSceneSettingsScript : MonoBehaviour {
 	}
 
 	public void openSettingsView() {
-		GlobalScript.sendAnalyticsLog ("shortcut:clicked on multi game", "shortcur multi game ", "clicked", "multi game");
+		GlobalScript.sendAnalyticsLog (AnalyticsData.CLICKED_SHORTCUT_MULTI, "shortcur multi game ", "clicked", "multi game");
 		// settingsOpened records the last animation played, so each call alternates between the
 		// scale-in and scale-out clips; goToLobby also reads it.
 		if (settingsOpened == false) {
@@ -62,7 +62,7 @@ public class GameSceneSettingsScript : MonoBehaviour {
 	/// "USI" and then "GUL"; otherwise only asks for confirmation through the warning panel.
 	/// </summary>
 	public void goToLobby() {	
-		GlobalScript.sendAnalyticsLog ("home multi-game:clicked", "home ", "clicked", "multigame");
+		GlobalScript.sendAnalyticsLog (AnalyticsData.CLICKED_HOME_MULTI, "home ", "clicked", "multigame");
 		bool leavesNow = gamePlayScript.resultPanel.gameObject.activeSelf || settingsOpened;
 		if (leavesNow && GlobalScript.room != null) {
 			// The leave request is sent only when the local user is still in the room, so calling
@@ -124,7 +124,7 @@ public class GameSceneSettingsScript : MonoBehaviour {
 	}
 
 	public void muteMusic() {
-		GlobalScript.sendAnalyticsLog ("sound multi-game:clicked", "sound", "clicked", "multigame");
+		GlobalScript.sendAnalyticsLog (AnalyticsData.CLICKED_SOUND_MULTI, "sound", "clicked", "multigame");
 		if (musicToggle.isOn) {
 			GlobalScript.gameSceneMusicObject.gameObject.SetActive (false);
 			GlobalScript.gameSceneMusicObject.GetComponent<AudioSource> ().enabled = false;

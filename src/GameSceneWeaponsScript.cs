@@ -24,16 +24,16 @@ public class GameSceneWeaponsScript : MonoBehaviour {
 		switch (weaponNo) {
 		case 1:
 			// Any number other than 1, 2 or 3 is logged as Double Time.
-			GlobalScript.sendAnalyticsLog ("Weapon Used: Multi Game Mode", "Remove two answers Clicked", gamePlayScript.weaponsPoints [1].ToString (), string.Empty);
+			GlobalScript.sendAnalyticsLog (AnalyticsData.MULTI_GAME_WEAPON_USED, "Remove two answers Clicked", gamePlayScript.weaponsPoints [1].ToString (), string.Empty);
 			break;
 		case 2:
-			GlobalScript.sendAnalyticsLog ("Weapon Used: Multi Game Mode", "Pass Question Clicked", gamePlayScript.weaponsPoints [2].ToString (), string.Empty);
+			GlobalScript.sendAnalyticsLog (AnalyticsData.MULTI_GAME_WEAPON_USED, "Pass Question Clicked", gamePlayScript.weaponsPoints [2].ToString (), string.Empty);
 			break;
 		case 3:
-			GlobalScript.sendAnalyticsLog ("Weapon Used: Multi Game Mode", "Try Twice Clicked", gamePlayScript.weaponsPoints [3].ToString (), string.Empty);
+			GlobalScript.sendAnalyticsLog (AnalyticsData.MULTI_GAME_WEAPON_USED, "Try Twice Clicked", gamePlayScript.weaponsPoints [3].ToString (), string.Empty);
 			break;
 		default:
-			GlobalScript.sendAnalyticsLog ("Weapon Used: Multi Game Mode", "Double Time Clicked", gamePlayScript.weaponsPoints [0].ToString (), string.Empty);
+			GlobalScript.sendAnalyticsLog (AnalyticsData.MULTI_GAME_WEAPON_USED, "Double Time Clicked", gamePlayScript.weaponsPoints [0].ToString (), string.Empty);
 			break;
 		}
 
