@@ -306,7 +306,7 @@ public class GameScenePlayScript : MonoBehaviour
             // "not_allowed" means the power-up could not be used. The weapon store opens, and
             // weaponNumber 10 clears the selection. Return skips any board update for this reply.
             if(obj.ContainsKey("gcs") && obj.GetUtfString("gcs").Equals("not_allowed")){
-                GlobalScript.fromSceneId = 2;
+                GlobalScript.fromSceneId = (int)GlobalScript.SceneNames.MultiGameModeScene;
                 GlobalScript.sendAnalyticsLog(AnalyticsData.MULTI_GAME_400_VIEWED, "viewed", "400 points", "");
                 GlobalScript.drawWeaponStoreView(GlobalScript.sceneManager.toastsPanel,gameObject.name,"Game Scene");
                 weaponsScript.weaponNumber = 10;
