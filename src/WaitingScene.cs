@@ -261,14 +261,14 @@ public class WaitingScene : MonoBehaviour {
 			// The full SM payload is stored globally for the game scene to read after the view
 			// changes.
 			GlobalScript.gameSceneSFSobject = obj;
-			SFSObject god = (SFSObject)obj.GetSFSObject ("god");
+			SFSObject god = obj.GetSFSObject ("god");
 			StartCoroutine (GlobalScript.coDownloadImage (player2Image, god.GetUtfString ("av"), 2, defaultImage));
 			print ("Obj SM  " + obj.GetDump ());
 
-			SFSObject gqm = (SFSObject)obj.GetSFSObject ("gqm");
+			SFSObject gqm = obj.GetSFSObject ("gqm");
 
 			noOnfound = false;
-			GlobalScript.weaponsArr = (SFSArray)obj.GetSFSArray ("wps");
+			GlobalScript.weaponsArr = obj.GetSFSArray ("wps");
 			player2Name.gameObject.SetActive (true);
 			player2Title.gameObject.SetActive (true);
 			player2Image.gameObject.SetActive (true);
@@ -337,7 +337,7 @@ public class WaitingScene : MonoBehaviour {
 		} else if (e.Params ["cmd"].Equals ("GCU")) {
 			SFSObject obj = (SFSObject)e.Params ["params"];
 			print (" GCU Obj is : " + obj.GetDump ());
-			GlobalScript.connectedPayers = (SFSArray)obj.GetSFSArray ("scu");
+			GlobalScript.connectedPayers = obj.GetSFSArray ("scu");
 			GlobalScript.connectedUsersCount = GlobalScript.connectedPayers.Size ();
 		} else if (e.Params ["cmd"].Equals ("GOHL")) {
 			SFSObject obj = (SFSObject)e.Params ["params"];
