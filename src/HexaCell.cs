@@ -60,11 +60,9 @@ using UnityEngine.UI;
             soloParent = Pare;
 
 
-            int n = Question.sci;
-
             // The icon is loaded from Resources as "category_" plus the category number, e.g.
             // "category_3" for sci 3; a missing asset makes Instantiate fail.
-            Sprite CategoryIconSprite = (Sprite)Instantiate(Resources.Load<Sprite>("category_" + n));
+            Sprite CategoryIconSprite = Instantiate(Resources.Load<Sprite>("category_" + Question.sci));
 
             // Child index 1 is the category icon image; the layout of the prefab's children is
             // assumed by index here and in the other methods.
@@ -110,9 +108,8 @@ using UnityEngine.UI;
             Question = Quest;
             PlayerID = ID;
             Parent = Pare;
-            int n = Question.sci;
 
-            Sprite CategoryIconSprite = (Sprite)Instantiate(Resources.Load<Sprite>("category_" + n));
+            Sprite CategoryIconSprite = Instantiate(Resources.Load<Sprite>("category_" + Question.sci));
 
             gameObject.transform.GetChild(1).GetComponent<Image>().sprite = CategoryIconSprite;
 

@@ -57,8 +57,7 @@ public class HexaCell_NEW : MonoBehaviour
 
         // The icon resource is "category_" plus sci, so sci 3 loads "category_3" from a Resources
         // folder.
-        int xy = Question.sci;
-        Sprite sp = Instantiate(Resources.Load<Sprite>("category_" + xy));
+        Sprite sp = Instantiate(Resources.Load<Sprite>("category_" + Question.sci));
         // Child order is fixed: index 1 holds the category icon and index 3 the dimming overlay.
         gameObject.transform.GetChild(1).GetComponent<Image>().sprite = sp;
     }
