@@ -609,14 +609,13 @@ public class GameScenePlayScript : MonoBehaviour
         // Points and title are saved to PlayerPrefs only for registered users. Guests have the
         // coin icon hidden.
         if(!GlobalScript.isGuestLogin){
-            var approot = ""+ SFox.sfs.MySelf.GetVariable("pt").GetIntValue();
+            var points = ""+ SFox.sfs.MySelf.GetVariable("pt").GetIntValue();
             questionPanel.GetComponent<GameSceneQuestionScript>().categoryIdImage.GetComponent<Animator>().Play("CoinsDecreaseAnimationClip");
-            GlobalScript.playerPoints = approot;
-            questionPanel.GetComponent<GameSceneQuestionScript>().questionCoinsText.text = GlobalScript.formatString(approot);
+            GlobalScript.playerPoints = points;
+            questionPanel.GetComponent<GameSceneQuestionScript>().questionCoinsText.text = GlobalScript.formatString(points);
 
 
-            var approot1 = "" + SFox.sfs.MySelf.GetVariable("ut").GetStringValue();
-            GlobalScript.playerTitle = approot1.ToString();
+            GlobalScript.playerTitle = "" + SFox.sfs.MySelf.GetVariable("ut").GetStringValue();
             PlayerPrefs.SetString("playerPoints", GlobalScript.playerPoints);
             PlayerPrefs.SetString("playerTitle", GlobalScript.playerTitle);
             PlayerPrefs.Save();
@@ -626,20 +625,20 @@ public class GameScenePlayScript : MonoBehaviour
         
         oldScore = int.Parse(GlobalScript.playerScore);
         scoreText.text = GlobalScript.formatString(oldScore.ToString());
-        int approot2 = 0;
+        int score = 0;
         try{
-            approot2 = SFox.sfs.MySelf.GetVariable("scr").GetIntValue(); 
+            score = SFox.sfs.MySelf.GetVariable("scr").GetIntValue(); 
         }catch(Exception){
-            approot2 = int.Parse(SFox.sfs.MySelf.GetVariable("scr").GetStringValue());
+            score = int.Parse(SFox.sfs.MySelf.GetVariable("scr").GetStringValue());
         }
-        GlobalScript.playerScore = approot2.ToString();
+        GlobalScript.playerScore = score.ToString();
         if(!GlobalScript.isGuestLogin){
             PlayerPrefs.SetString("playerScore", GlobalScript.playerScore);
             PlayerPrefs.Save();
         }
 
-        print("updated score " + approot2);
-        newScore = approot2;
+        print("updated score " + score);
+        newScore = score;
 
         if(newScore - oldScore != 0){
             bounceScoreText.text = "+"+(newScore - oldScore);
