@@ -495,9 +495,9 @@ public class GameScenePlayScript : MonoBehaviour
             int bscore = obj.GetInt("bscore");
             print("b score " + bscore);
             barScore = bscore;
-            bool nscore = obj.GetBool("new_title");
-            newTitle = nscore;
-            print("new score " + nscore);
+            bool isNewTitle = obj.GetBool("new_title");
+            newTitle = isNewTitle;
+            print("new score " + isNewTitle);
             if(GlobalScript.isGuestLogin){
                 titleBar.gameObject.SetActive(false);
             }else{
