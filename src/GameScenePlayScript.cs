@@ -247,8 +247,7 @@ public class GameScenePlayScript : MonoBehaviour
         gqaw = Obj.GetInt("gqaw");
         gcqw = Obj.GetInt("gcqw");
         myTurn = Obj.GetBool("imt");
-        int gcid = Obj.GetInt("gcid");
-        ID = gcid;
+        ID = Obj.GetInt("gcid");
             
         if(myTurn){
             GetComponent<GameSceneTimerScript>().setTimer(gcqw);
