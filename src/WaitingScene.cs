@@ -34,7 +34,7 @@ public class WaitingScene : MonoBehaviour {
 
 	public Image mapViewPanel;
 
-	bool isWaitingPaused, noOnfound, backbuttonClicked, searchIsDone, timerIsOut, disconnected;
+	bool isWaitingPaused, noOnfound, revealPlayerTwo, searchIsDone, timerIsOut, disconnected;
 	private float seconds = 10, secondsNumber = 10;
 
 	public bool musicFadeOut;
@@ -64,9 +64,7 @@ public class WaitingScene : MonoBehaviour {
 			playerTitle.text = GlobalScript.playerTitle;
 			waitingPanel.GetComponent<Animator> ().Play ("Player2DataAnimation");
 			backButton.gameObject.SetActive (false);
-			// backbuttonClicked here drives the player-two reveal animation in Update, not a
-			// button press.
-			backbuttonClicked = true;
+			revealPlayerTwo = true;
 			player2Name.gameObject.SetActive (true);
 			player2Title.gameObject.SetActive (true);
 			player2Image.gameObject.SetActive (true);
@@ -131,7 +129,7 @@ public class WaitingScene : MonoBehaviour {
 	{
 		backButton.gameObject.SetActive (false);
 		yield return new WaitForSeconds (1);
-		backbuttonClicked = true;
+		revealPlayerTwo = true;
 		player2Name.gameObject.SetActive (true);
 		player2Title.gameObject.SetActive (true);
 		player2Image.gameObject.SetActive (true);
@@ -206,14 +204,14 @@ public class WaitingScene : MonoBehaviour {
 			}
 		}
 
-		// The countdown only advances while backbuttonClicked is set, and it falls three times
+		// The countdown only advances while revealPlayerTwo is set, and it falls three times
 		// faster than real time, so 1.0 lasts about a third of a second.
-		if (backbuttonClicked) {
+		if (revealPlayerTwo) {
 			if (timer > 0.0f) {
 				timer -= Time.deltaTime * 3f;
 			} else {
 				// Once the timer is spent this starts a new coroutine on every frame while
-				// backbuttonClicked stays set, replaying the player-two animation each time.
+				// revealPlayerTwo stays set, replaying the player-two animation each time.
 				StartCoroutine (scaleAnimation ());
 			}
 		}
@@ -236,7 +234,7 @@ public class WaitingScene : MonoBehaviour {
 	}
 	public void OnExtensionResponse(BaseEvent e){
 		if (e.Params ["cmd"].Equals ("RM")) {
-			backbuttonClicked = false;
+			revealPlayerTwo = false;
 			searchButton.gameObject.SetActive (false);
 			noPlayersFoundText.gameObject.SetActive (false);
 			SFSObject valueObj = (SFSObject)e.Params ["params"];
@@ -296,7 +294,7 @@ public class WaitingScene : MonoBehaviour {
 			GlobalScript.playerColorId = playerColorId;
 
 			if (!isSingleMode) {
-				backbuttonClicked = true;
+				revealPlayerTwo = true;
 				if (playerColorId == 1) {
 					playerFrame.sprite = redPlayerImage;
 					player2Frame.sprite = bluePlayerImage;
@@ -400,7 +398,7 @@ public class WaitingScene : MonoBehaviour {
 		timerIsOut = false;
 		waitingPanel.GetComponent<Animator> ().Play ("RefreshWaiting");
 		mapViewPanel.GetComponent<Animator> ().speed = 1;
-		backbuttonClicked = false;
+		revealPlayerTwo = false;
 		searchButton.gameObject.SetActive (false);
 		soloButton.gameObject.SetActive (false);
 		blueBG.gameObject.SetActive (true);
