@@ -34,7 +34,7 @@ public class WaitingScene : MonoBehaviour {
 
 	public Image mapViewPanel;
 
-	bool isWaitingPaused, noOnfound, revealPlayerTwo, searchIsDone, timerIsOut, disconnected;
+	bool isWaitingPaused, noOneFound, revealPlayerTwo, searchIsDone, timerIsOut, disconnected;
 	private float seconds = 10, secondsNumber = 10;
 
 	public bool musicFadeOut;
@@ -114,7 +114,7 @@ public class WaitingScene : MonoBehaviour {
 			}
 		} else {
 			GlobalScript.sendAnalyticsLog (AnalyticsData.WAITING_OPPONENT, "Opponents found ","true", string.Empty);
-			noOnfound = false;
+			noOneFound = false;
 			player2Name.gameObject.SetActive (true);
 			player2Title.gameObject.SetActive (true);
 			player2Image.gameObject.SetActive (true);
@@ -188,9 +188,9 @@ public class WaitingScene : MonoBehaviour {
 		if (!searchButton.IsActive() && !gameStarted) {
 			// The whole seconds are read before the decrement, so the timeout fires one frame
 			// after seconds reaches zero; with 10 it fires just after ten seconds.
-			int seconds2 = (int)seconds;
+			int wholeSeconds = (int)seconds;
 			seconds -= Time.deltaTime;
-			if (seconds2 <= 0) {
+			if (wholeSeconds <= 0) {
 				// On timeout the pending search is withdrawn and the room left before solo and
 				// retry are offered; the count resets to secondsNumber for the next try.
 				sfs.Send (new ExtensionRequest ("GTW", new SFSObject ()));
@@ -199,7 +199,7 @@ public class WaitingScene : MonoBehaviour {
 				soloButton.gameObject.SetActive (true);
 				noPlayersFoundText.gameObject.SetActive (true);
 				StartCoroutine (showSingleModeButton ());
-				noOnfound = true;
+				noOneFound = true;
 				seconds = secondsNumber;
 			}
 		}
@@ -239,10 +239,10 @@ public class WaitingScene : MonoBehaviour {
 			noPlayersFoundText.gameObject.SetActive (false);
 			SFSObject valueObj = (SFSObject)e.Params ["params"];
 			print ("Obj RM  " + valueObj.GetDump ());
-			string s = valueObj.GetUtfString ("rsp");
+			string response = valueObj.GetUtfString ("rsp");
 			// An "w" response means the player is queued, so the opponent slot is hidden until SM
 			// arrives.
-			if (s.Equals("w")) {
+			if (response.Equals("w")) {
 				player2Name.gameObject.SetActive (false);
 				player2Title.gameObject.SetActive (false);
 				player2Image.gameObject.SetActive (false);
@@ -265,7 +265,7 @@ public class WaitingScene : MonoBehaviour {
 
 			SFSObject gqm = obj.GetSFSObject ("gqm");
 
-			noOnfound = false;
+			noOneFound = false;
 			GlobalScript.weaponsArr = obj.GetSFSArray ("wps");
 			player2Name.gameObject.SetActive (true);
 			player2Title.gameObject.SetActive (true);
@@ -403,7 +403,7 @@ public class WaitingScene : MonoBehaviour {
 		soloButton.gameObject.SetActive (false);
 		blueBG.gameObject.SetActive (true);
 		noPlayersFoundText.gameObject.SetActive (false);
-		noOnfound = false;
+		noOneFound = false;
 		sfs.Caller = this;
 		ISFSObject obj = new SFSObject ();
 		if (GlobalScript.isGuestLogin) {
