@@ -522,17 +522,17 @@ public class GameScenePlayScript : MonoBehaviour
             }
             // The server is told that we leave the game. ig tells whether the user is a guest, and
             // grv is always false here.
-            SFSObject obj1 = new SFSObject();
-            obj1.PutBool("grv", false);
+            SFSObject leaveParams = new SFSObject();
+            leaveParams.PutBool("grv", false);
             if (GlobalScript.isGuestLogin)
             {
-                obj1.PutBool("ig", true);
+                leaveParams.PutBool("ig", true);
             }
             else
             {
-                obj1.PutBool("ig", false);
+                leaveParams.PutBool("ig", false);
             }
-            SFox.Send(new ExtensionRequest("GUL", obj1));
+            SFox.Send(new ExtensionRequest("GUL", leaveParams));
         }else if(e.Params["cmd"].Equals("GOHL")){
             SFSObject obj = (SFSObject) e.Params["params"];
             print("Hexa  GOHL Obj is : " + obj.GetDump());
@@ -674,17 +674,17 @@ public class GameScenePlayScript : MonoBehaviour
         {
             print("ondestory not null");
 
-            SFSObject obj1 = new SFSObject();
-            obj1.PutBool("grv", false);
+            SFSObject leaveParams = new SFSObject();
+            leaveParams.PutBool("grv", false);
             if (GlobalScript.isGuestLogin)
             {
-                obj1.PutBool("ig", true);
+                leaveParams.PutBool("ig", true);
             }
             else
             {
-                obj1.PutBool("ig", false);
+                leaveParams.PutBool("ig", false);
             }
-            SFox.Send(new ExtensionRequest("GUL", obj1));
+            SFox.Send(new ExtensionRequest("GUL", leaveParams));
             
             SFox.sfs.RemoveAllEventListeners();
             if (SFox.sfs.IsConnected)
