@@ -126,7 +126,7 @@ public class GameSceneQuestionScript : MonoBehaviour
 
         }
 
-        setWeaponsDate();
+        setWeaponsData();
 
         var intValue = GlobalScript.sfs.sfs.MySelf.GetVariable("pt").GetIntValue().ToString();
 
@@ -203,7 +203,7 @@ public class GameSceneQuestionScript : MonoBehaviour
 
     }
 
-    void setWeaponsDate()
+    void setWeaponsData()
     {
 
         weaponHintText.text = GlobalScript.currentLanguagesValues["Key.WeaponHint"];
@@ -425,12 +425,12 @@ public class GameSceneQuestionScript : MonoBehaviour
 
 
 
-    void removeExtraAnswers(int correctAnswer, Button wrongAnswer)
+    void removeExtraAnswers(int correctIndex, Button clickedAnswer)
     {
 
         for (int i = 0; i < answersButtons.Length; i++)
         {
-            if (correctAnswer != i && wrongAnswer != answersButtons[i])
+            if (correctIndex != i && clickedAnswer != answersButtons[i])
             {
                 answersButtons[i].gameObject.SetActive(false);
             }
