@@ -68,17 +68,17 @@ using UnityEngine.UI;
             // assumed by index here and in the other methods.
             gameObject.transform.GetChild(1).GetComponent<Image>().sprite = CategoryIconSprite;
 
-            string obsticalesTypeStr = Question.scs;
+            string obstacleType = Question.scs;
 
-            print("obsticalesTypeStr " + obsticalesTypeStr);
+            print("obsticalesTypeStr " + obstacleType);
             // The obstacle type is matched case-insensitively. Any other value leaves the buttons
             // as the prefab set them, and a null scs throws.
-            if (obsticalesTypeStr.ToLower().Equals("empty"))
+            if (obstacleType.ToLower().Equals("empty"))
             {
                 obstacleButton.gameObject.SetActive(false);
                 blockCellButton.gameObject.SetActive(true);
             }
-            else if (obsticalesTypeStr.ToLower().Equals("dead"))
+            else if (obstacleType.ToLower().Equals("dead"))
             {
                 obstacleButton.gameObject.SetActive(true);
                 // Stone cells have their obstacle Animator turned off, and the category icon is
@@ -88,7 +88,7 @@ using UnityEngine.UI;
                 obstacleButton.image.sprite = stoneSprite;
                 blockCellButton.gameObject.SetActive(false);
             }
-            else if (obsticalesTypeStr.ToLower().Equals("freeze"))
+            else if (obstacleType.ToLower().Equals("freeze"))
             {
                 obstacleButton.gameObject.SetActive(true);
                 obstacleButton.image.sprite = iceSprite;
