@@ -39,9 +39,9 @@ public class GameSceneTimerScript : MonoBehaviour {
 		// update needs the panel.
 		if (seconds > 0 && isGameEnded == false) {
 			int number = (int)seconds;
-			int timeDisplay = Mathf.FloorToInt(number / 60);
-			int niceTimeNumber = Mathf.FloorToInt((number - timeDisplay * 60));
-			string niceTime = string.Format("{0:00}:{1:00}",timeDisplay, niceTimeNumber);
+			int minutes = Mathf.FloorToInt(number / 60);
+			int remainingSeconds = Mathf.FloorToInt((number - minutes * 60));
+			string niceTime = string.Format("{0:00}:{1:00}",minutes, remainingSeconds);
 
 			if (QuestionPanel.gameObject.activeSelf == true) {
 				secondsText.text = niceTime.ToString ();
@@ -55,8 +55,8 @@ public class GameSceneTimerScript : MonoBehaviour {
 		}
 	}
 
-	public void setTimer(float timerr) {
-		timer = timerr;
+	public void setTimer(float timerSeconds) {
+		timer = timerSeconds;
 		print ("set timer my turn : " + timer);
 		timerStarted = true;
 	}
