@@ -128,9 +128,9 @@ public class GameSceneQuestionScript : MonoBehaviour
 
         setWeaponsData();
 
-        var intValue = GlobalScript.sfs.sfs.MySelf.GetVariable("pt").GetIntValue().ToString();
+        var points = GlobalScript.sfs.sfs.MySelf.GetVariable("pt").GetIntValue().ToString();
 
-        GlobalScript.formatString(intValue);
+        GlobalScript.formatString(points);
 
 
         questionPanel.GetComponent<Animator>().enabled = true;
