@@ -130,7 +130,7 @@ public class GameScenePlayScript : MonoBehaviour
         GlobalScript.playerNowPlaying = true;
         gameSceneHexas = GetComponent<GameSceneHexas>();
         gameTurnScript = turnPopupPanel.GetComponent<GameSceneTurnScript>();
-        GlobalScript.sendAnalyticsLog("Visit: Multi Game Mode","","","Multi Game Scene");
+        GlobalScript.sendAnalyticsLog(AnalyticsData.MULTI_GAME_VISIT,"","","Multi Game Scene");
         StartCoroutine(ExecuteQueue());
         setGameWeapons();
         gameSceneHexas.animateHexas();
@@ -150,7 +150,7 @@ public class GameScenePlayScript : MonoBehaviour
             SFSArray weaponsArr = GlobalScript.weaponsArr;
             for (int i = 0; i < weaponsArr.Size(); i++)
             {
-                SFSObject weaponObj = (SFSObject)weaponsArr.GetSFSObject(i);
+                SFSObject weaponObj = weaponsArr.GetSFSObject(i);
                 weaponsName.Add(weaponObj.GetUtfString("wpn"));
                 weaponsId.Add(weaponObj.GetByte("wpi"));
                 weaponsPoints.Add(weaponObj.GetByte("wppt"));
@@ -247,8 +247,7 @@ public class GameScenePlayScript : MonoBehaviour
         gqaw = Obj.GetInt("gqaw");
         gcqw = Obj.GetInt("gcqw");
         myTurn = Obj.GetBool("imt");
-        int gcid = Obj.GetInt("gcid");
-        ID = gcid;
+        ID = Obj.GetInt("gcid");
             
         if(myTurn){
             GetComponent<GameSceneTimerScript>().setTimer(gcqw);
@@ -306,8 +305,8 @@ public class GameScenePlayScript : MonoBehaviour
             // "not_allowed" means the power-up could not be used. The weapon store opens, and
             // weaponNumber 10 clears the selection. Return skips any board update for this reply.
             if(obj.ContainsKey("gcs") && obj.GetUtfString("gcs").Equals("not_allowed")){
-                GlobalScript.fromSceneId = 2;
-                GlobalScript.sendAnalyticsLog("400 Points Viewed - Multi Game Mode", "viewed", "400 points", "");
+                GlobalScript.fromSceneId = (int)GlobalScript.SceneNames.MultiGameModeScene;
+                GlobalScript.sendAnalyticsLog(AnalyticsData.MULTI_GAME_400_VIEWED, "viewed", "400 points", "");
                 GlobalScript.drawWeaponStoreView(GlobalScript.sceneManager.toastsPanel,gameObject.name,"Game Scene");
                 weaponsScript.weaponNumber = 10;
                 weaponsScript.weaponSelected = false;
@@ -342,18 +341,18 @@ public class GameScenePlayScript : MonoBehaviour
                     bool isdraw = obj.GetBool("gisd");
                     if(isWinner){
                         if(GlobalScript.playerColorId == 1){
-                            GlobalScript.sendAnalyticsLog("Game Won: Red Player","win","you win","Multi Game Scene Result View");
+                            GlobalScript.sendAnalyticsLog(AnalyticsData.MULTI_GAME_RED_WON,"win","you win","Multi Game Scene Result View");
                         }else{
-                            GlobalScript.sendAnalyticsLog("Game Won: Green Player","win","you win","Multi Game Scene Result View");
+                            GlobalScript.sendAnalyticsLog(AnalyticsData.MULTI_GAME_GREEN_WON,"win","you win","Multi Game Scene Result View");
                         }
                     }else if(!isdraw){
                         if(GlobalScript.playerColorId == 1){
-                            GlobalScript.sendAnalyticsLog("Game Lost: Red Player","lose","you lose","Multi Game Scene Result View");
+                            GlobalScript.sendAnalyticsLog(AnalyticsData.MULTI_GAME_RED_LOST,"lose","you lose","Multi Game Scene Result View");
                         }else{
-                            GlobalScript.sendAnalyticsLog("Game Lost: Green Player","lose","you lose","Multi Game Scene Result View");
+                            GlobalScript.sendAnalyticsLog(AnalyticsData.MULTI_GAME_GREEM_LOST,"lose","you lose","Multi Game Scene Result View");
                         }
                     }else if(isdraw){
-                        GlobalScript.sendAnalyticsLog("Game Draw: Multi Game Mode","draw","Draw","Multi Game Scene Result View");
+                        GlobalScript.sendAnalyticsLog(AnalyticsData.MULTI_GAME_DRAW,"draw","Draw","Multi Game Scene Result View");
                     }
                     resultPanel.gameObject.SetActive(true);
                     resultPanel.GetComponent<GameSceneResultScript>().showFinalResultView(isWinner,isdraw);
@@ -495,9 +494,9 @@ public class GameScenePlayScript : MonoBehaviour
             int bscore = obj.GetInt("bscore");
             print("b score " + bscore);
             barScore = bscore;
-            bool nscore = obj.GetBool("new_title");
-            newTitle = nscore;
-            print("new score " + nscore);
+            bool isNewTitle = obj.GetBool("new_title");
+            newTitle = isNewTitle;
+            print("new score " + isNewTitle);
             if(GlobalScript.isGuestLogin){
                 titleBar.gameObject.SetActive(false);
             }else{
@@ -523,17 +522,17 @@ public class GameScenePlayScript : MonoBehaviour
             }
             // The server is told that we leave the game. ig tells whether the user is a guest, and
             // grv is always false here.
-            SFSObject obj1 = new SFSObject();
-            obj1.PutBool("grv", false);
+            SFSObject leaveParams = new SFSObject();
+            leaveParams.PutBool("grv", false);
             if (GlobalScript.isGuestLogin)
             {
-                obj1.PutBool("ig", true);
+                leaveParams.PutBool("ig", true);
             }
             else
             {
-                obj1.PutBool("ig", false);
+                leaveParams.PutBool("ig", false);
             }
-            SFox.Send(new ExtensionRequest("GUL", obj1));
+            SFox.Send(new ExtensionRequest("GUL", leaveParams));
         }else if(e.Params["cmd"].Equals("GOHL")){
             SFSObject obj = (SFSObject) e.Params["params"];
             print("Hexa  GOHL Obj is : " + obj.GetDump());
@@ -609,14 +608,13 @@ public class GameScenePlayScript : MonoBehaviour
         // Points and title are saved to PlayerPrefs only for registered users. Guests have the
         // coin icon hidden.
         if(!GlobalScript.isGuestLogin){
-            var approot = ""+ SFox.sfs.MySelf.GetVariable("pt").GetIntValue();
+            var points = ""+ SFox.sfs.MySelf.GetVariable("pt").GetIntValue();
             questionPanel.GetComponent<GameSceneQuestionScript>().categoryIdImage.GetComponent<Animator>().Play("CoinsDecreaseAnimationClip");
-            GlobalScript.playerPoints = approot;
-            questionPanel.GetComponent<GameSceneQuestionScript>().questionCoinsText.text = GlobalScript.formatString(approot);
+            GlobalScript.playerPoints = points;
+            questionPanel.GetComponent<GameSceneQuestionScript>().questionCoinsText.text = GlobalScript.formatString(points);
 
 
-            var approot1 = "" + SFox.sfs.MySelf.GetVariable("ut").GetStringValue();
-            GlobalScript.playerTitle = approot1.ToString();
+            GlobalScript.playerTitle = "" + SFox.sfs.MySelf.GetVariable("ut").GetStringValue();
             PlayerPrefs.SetString("playerPoints", GlobalScript.playerPoints);
             PlayerPrefs.SetString("playerTitle", GlobalScript.playerTitle);
             PlayerPrefs.Save();
@@ -626,20 +624,20 @@ public class GameScenePlayScript : MonoBehaviour
         
         oldScore = int.Parse(GlobalScript.playerScore);
         scoreText.text = GlobalScript.formatString(oldScore.ToString());
-        int approot2 = 0;
+        int score = 0;
         try{
-            approot2 = SFox.sfs.MySelf.GetVariable("scr").GetIntValue(); 
+            score = SFox.sfs.MySelf.GetVariable("scr").GetIntValue(); 
         }catch(Exception){
-            approot2 = int.Parse(SFox.sfs.MySelf.GetVariable("scr").GetStringValue());
+            score = int.Parse(SFox.sfs.MySelf.GetVariable("scr").GetStringValue());
         }
-        GlobalScript.playerScore = approot2.ToString();
+        GlobalScript.playerScore = score.ToString();
         if(!GlobalScript.isGuestLogin){
             PlayerPrefs.SetString("playerScore", GlobalScript.playerScore);
             PlayerPrefs.Save();
         }
 
-        print("updated score " + approot2);
-        newScore = approot2;
+        print("updated score " + score);
+        newScore = score;
 
         if(newScore - oldScore != 0){
             bounceScoreText.text = "+"+(newScore - oldScore);
@@ -676,17 +674,17 @@ public class GameScenePlayScript : MonoBehaviour
         {
             print("ondestory not null");
 
-            SFSObject obj1 = new SFSObject();
-            obj1.PutBool("grv", false);
+            SFSObject leaveParams = new SFSObject();
+            leaveParams.PutBool("grv", false);
             if (GlobalScript.isGuestLogin)
             {
-                obj1.PutBool("ig", true);
+                leaveParams.PutBool("ig", true);
             }
             else
             {
-                obj1.PutBool("ig", false);
+                leaveParams.PutBool("ig", false);
             }
-            SFox.Send(new ExtensionRequest("GUL", obj1));
+            SFox.Send(new ExtensionRequest("GUL", leaveParams));
             
             SFox.sfs.RemoveAllEventListeners();
             if (SFox.sfs.IsConnected)

@@ -60,27 +60,25 @@ using UnityEngine.UI;
             soloParent = Pare;
 
 
-            int n = Question.sci;
-
             // The icon is loaded from Resources as "category_" plus the category number, e.g.
             // "category_3" for sci 3; a missing asset makes Instantiate fail.
-            Sprite CategoryIconSprite = (Sprite)Instantiate(Resources.Load<Sprite>("category_" + n));
+            Sprite CategoryIconSprite = Instantiate(Resources.Load<Sprite>("category_" + Question.sci));
 
             // Child index 1 is the category icon image; the layout of the prefab's children is
             // assumed by index here and in the other methods.
             gameObject.transform.GetChild(1).GetComponent<Image>().sprite = CategoryIconSprite;
 
-            string obsticalesTypeStr = Question.scs;
+            string obstacleType = Question.scs;
 
-            print("obsticalesTypeStr " + obsticalesTypeStr);
+            print("obsticalesTypeStr " + obstacleType);
             // The obstacle type is matched case-insensitively. Any other value leaves the buttons
             // as the prefab set them, and a null scs throws.
-            if (obsticalesTypeStr.ToLower().Equals("empty"))
+            if (obstacleType.ToLower().Equals("empty"))
             {
                 obstacleButton.gameObject.SetActive(false);
                 blockCellButton.gameObject.SetActive(true);
             }
-            else if (obsticalesTypeStr.ToLower().Equals("dead"))
+            else if (obstacleType.ToLower().Equals("dead"))
             {
                 obstacleButton.gameObject.SetActive(true);
                 // Stone cells have their obstacle Animator turned off, and the category icon is
@@ -90,7 +88,7 @@ using UnityEngine.UI;
                 obstacleButton.image.sprite = stoneSprite;
                 blockCellButton.gameObject.SetActive(false);
             }
-            else if (obsticalesTypeStr.ToLower().Equals("freeze"))
+            else if (obstacleType.ToLower().Equals("freeze"))
             {
                 obstacleButton.gameObject.SetActive(true);
                 obstacleButton.image.sprite = iceSprite;
@@ -110,9 +108,8 @@ using UnityEngine.UI;
             Question = Quest;
             PlayerID = ID;
             Parent = Pare;
-            int n = Question.sci;
 
-            Sprite CategoryIconSprite = (Sprite)Instantiate(Resources.Load<Sprite>("category_" + n));
+            Sprite CategoryIconSprite = Instantiate(Resources.Load<Sprite>("category_" + Question.sci));
 
             gameObject.transform.GetChild(1).GetComponent<Image>().sprite = CategoryIconSprite;
 

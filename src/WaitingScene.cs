@@ -34,7 +34,7 @@ public class WaitingScene : MonoBehaviour {
 
 	public Image mapViewPanel;
 
-	bool isWaitingPaused, noOnfound, backbuttonClicked, searchIsDone, timerIsOut, disconnected;
+	bool isWaitingPaused, noOneFound, revealPlayerTwo, searchIsDone, timerIsOut, disconnected;
 	private float seconds = 10, secondsNumber = 10;
 
 	public bool musicFadeOut;
@@ -42,7 +42,7 @@ public class WaitingScene : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		GlobalScript.sendAnalyticsLog ("Visit: Waiting View", string.Empty, string.Empty, "Waiting View");
+		GlobalScript.sendAnalyticsLog (AnalyticsData.WAITING_VISIT, string.Empty, string.Empty, "Waiting View");
 		gameStarted = false;
 		sfs = GlobalScript.sfs;
 		sfs.Caller = this;
@@ -64,9 +64,7 @@ public class WaitingScene : MonoBehaviour {
 			playerTitle.text = GlobalScript.playerTitle;
 			waitingPanel.GetComponent<Animator> ().Play ("Player2DataAnimation");
 			backButton.gameObject.SetActive (false);
-			// backbuttonClicked here drives the player-two reveal animation in Update, not a
-			// button press.
-			backbuttonClicked = true;
+			revealPlayerTwo = true;
 			player2Name.gameObject.SetActive (true);
 			player2Title.gameObject.SetActive (true);
 			player2Image.gameObject.SetActive (true);
@@ -100,7 +98,7 @@ public class WaitingScene : MonoBehaviour {
 		// already chosen, and waiting for accept only shows placeholder labels.
 		if (!GlobalScript.isWaitingForAccept) {
 			if (GlobalScript.isDefaultWaitingScene) {
-				GlobalScript.sendAnalyticsLog ("Waiting: Searching for opponent", "Opponents found ", "false", string.Empty);
+				GlobalScript.sendAnalyticsLog (AnalyticsData.WAITING_OPPONENT, "Opponents found ", "false", string.Empty);
 				ISFSObject obj = new SFSObject ();
 				if (GlobalScript.isGuestLogin) {
 					// "ig" tells the server whether this is a guest; it is sent with every RM
@@ -115,8 +113,8 @@ public class WaitingScene : MonoBehaviour {
 				StartCoroutine(waitOtherPlayer());
 			}
 		} else {
-			GlobalScript.sendAnalyticsLog ("Waiting: Searching for opponent", "Opponents found ","true", string.Empty);
-			noOnfound = false;
+			GlobalScript.sendAnalyticsLog (AnalyticsData.WAITING_OPPONENT, "Opponents found ","true", string.Empty);
+			noOneFound = false;
 			player2Name.gameObject.SetActive (true);
 			player2Title.gameObject.SetActive (true);
 			player2Image.gameObject.SetActive (true);
@@ -131,7 +129,7 @@ public class WaitingScene : MonoBehaviour {
 	{
 		backButton.gameObject.SetActive (false);
 		yield return new WaitForSeconds (1);
-		backbuttonClicked = true;
+		revealPlayerTwo = true;
 		player2Name.gameObject.SetActive (true);
 		player2Title.gameObject.SetActive (true);
 		player2Image.gameObject.SetActive (true);
@@ -190,9 +188,9 @@ public class WaitingScene : MonoBehaviour {
 		if (!searchButton.IsActive() && !gameStarted) {
 			// The whole seconds are read before the decrement, so the timeout fires one frame
 			// after seconds reaches zero; with 10 it fires just after ten seconds.
-			int seconds2 = (int)seconds;
+			int wholeSeconds = (int)seconds;
 			seconds -= Time.deltaTime;
-			if (seconds2 <= 0) {
+			if (wholeSeconds <= 0) {
 				// On timeout the pending search is withdrawn and the room left before solo and
 				// retry are offered; the count resets to secondsNumber for the next try.
 				sfs.Send (new ExtensionRequest ("GTW", new SFSObject ()));
@@ -201,19 +199,19 @@ public class WaitingScene : MonoBehaviour {
 				soloButton.gameObject.SetActive (true);
 				noPlayersFoundText.gameObject.SetActive (true);
 				StartCoroutine (showSingleModeButton ());
-				noOnfound = true;
+				noOneFound = true;
 				seconds = secondsNumber;
 			}
 		}
 
-		// The countdown only advances while backbuttonClicked is set, and it falls three times
+		// The countdown only advances while revealPlayerTwo is set, and it falls three times
 		// faster than real time, so 1.0 lasts about a third of a second.
-		if (backbuttonClicked) {
+		if (revealPlayerTwo) {
 			if (timer > 0.0f) {
 				timer -= Time.deltaTime * 3f;
 			} else {
 				// Once the timer is spent this starts a new coroutine on every frame while
-				// backbuttonClicked stays set, replaying the player-two animation each time.
+				// revealPlayerTwo stays set, replaying the player-two animation each time.
 				StartCoroutine (scaleAnimation ());
 			}
 		}
@@ -236,15 +234,15 @@ public class WaitingScene : MonoBehaviour {
 	}
 	public void OnExtensionResponse(BaseEvent e){
 		if (e.Params ["cmd"].Equals ("RM")) {
-			backbuttonClicked = false;
+			revealPlayerTwo = false;
 			searchButton.gameObject.SetActive (false);
 			noPlayersFoundText.gameObject.SetActive (false);
 			SFSObject valueObj = (SFSObject)e.Params ["params"];
 			print ("Obj RM  " + valueObj.GetDump ());
-			string s = valueObj.GetUtfString ("rsp");
+			string response = valueObj.GetUtfString ("rsp");
 			// An "w" response means the player is queued, so the opponent slot is hidden until SM
 			// arrives.
-			if (s.Equals("w")) {
+			if (response.Equals("w")) {
 				player2Name.gameObject.SetActive (false);
 				player2Title.gameObject.SetActive (false);
 				player2Image.gameObject.SetActive (false);
@@ -255,20 +253,20 @@ public class WaitingScene : MonoBehaviour {
 			// A matched game clears any pending challenger so leaving later does not withdraw a
 			// challenge that no longer exists.
 			GlobalScript.challengerID = 0;
-			GlobalScript.sendAnalyticsLog ("Waiting: Searching for opponent", "Opponents found ","true", string.Empty);
+			GlobalScript.sendAnalyticsLog (AnalyticsData.WAITING_OPPONENT, "Opponents found ","true", string.Empty);
 			gameStarted = true;
 			SFSObject obj = (SFSObject)e.Params ["params"];
 			// The full SM payload is stored globally for the game scene to read after the view
 			// changes.
 			GlobalScript.gameSceneSFSobject = obj;
-			SFSObject god = (SFSObject)obj.GetSFSObject ("god");
+			SFSObject god = obj.GetSFSObject ("god");
 			StartCoroutine (GlobalScript.coDownloadImage (player2Image, god.GetUtfString ("av"), 2, defaultImage));
 			print ("Obj SM  " + obj.GetDump ());
 
-			SFSObject gqm = (SFSObject)obj.GetSFSObject ("gqm");
+			SFSObject gqm = obj.GetSFSObject ("gqm");
 
-			noOnfound = false;
-			GlobalScript.weaponsArr = (SFSArray)obj.GetSFSArray ("wps");
+			noOneFound = false;
+			GlobalScript.weaponsArr = obj.GetSFSArray ("wps");
 			player2Name.gameObject.SetActive (true);
 			player2Title.gameObject.SetActive (true);
 			player2Image.gameObject.SetActive (true);
@@ -296,7 +294,7 @@ public class WaitingScene : MonoBehaviour {
 			GlobalScript.playerColorId = playerColorId;
 
 			if (!isSingleMode) {
-				backbuttonClicked = true;
+				revealPlayerTwo = true;
 				if (playerColorId == 1) {
 					playerFrame.sprite = redPlayerImage;
 					player2Frame.sprite = bluePlayerImage;
@@ -337,7 +335,7 @@ public class WaitingScene : MonoBehaviour {
 		} else if (e.Params ["cmd"].Equals ("GCU")) {
 			SFSObject obj = (SFSObject)e.Params ["params"];
 			print (" GCU Obj is : " + obj.GetDump ());
-			GlobalScript.connectedPayers = (SFSArray)obj.GetSFSArray ("scu");
+			GlobalScript.connectedPayers = obj.GetSFSArray ("scu");
 			GlobalScript.connectedUsersCount = GlobalScript.connectedPayers.Size ();
 		} else if (e.Params ["cmd"].Equals ("GOHL")) {
 			SFSObject obj = (SFSObject)e.Params ["params"];
@@ -376,7 +374,7 @@ public class WaitingScene : MonoBehaviour {
 
 	void loadLobbyView()
 	{
-		GlobalScript.sendAnalyticsLog ("Exit to Lobby From Waiting View", string.Empty, string.Empty, string.Empty);
+		GlobalScript.sendAnalyticsLog (AnalyticsData.WAITING_EXIT_TO_LOBBY, string.Empty, string.Empty, string.Empty);
 		GameObject go = GlobalScript.sceneManager.drawViewAsParent ("LobbyView");
 	}
 
@@ -400,12 +398,12 @@ public class WaitingScene : MonoBehaviour {
 		timerIsOut = false;
 		waitingPanel.GetComponent<Animator> ().Play ("RefreshWaiting");
 		mapViewPanel.GetComponent<Animator> ().speed = 1;
-		backbuttonClicked = false;
+		revealPlayerTwo = false;
 		searchButton.gameObject.SetActive (false);
 		soloButton.gameObject.SetActive (false);
 		blueBG.gameObject.SetActive (true);
 		noPlayersFoundText.gameObject.SetActive (false);
-		noOnfound = false;
+		noOneFound = false;
 		sfs.Caller = this;
 		ISFSObject obj = new SFSObject ();
 		if (GlobalScript.isGuestLogin) {
@@ -414,7 +412,7 @@ public class WaitingScene : MonoBehaviour {
 			obj.PutBool ("ig", false);
 		}
 		sfs.Send (new ExtensionRequest ("RM", obj));
-		GlobalScript.sendAnalyticsLog ("Waiting: Search Again", "Waiting View", "Search Again", "Waiting View");
+		GlobalScript.sendAnalyticsLog (AnalyticsData.WAITING_TO_SEARCH_AGAIN, "Waiting View", "Search Again", "Waiting View");
 	}
 
 
@@ -543,7 +541,7 @@ public class WaitingScene : MonoBehaviour {
 		if (GlobalScript.isGuestLogin) {
 			GlobalScript.drawGuestLogin (GlobalScript.sceneManager.toastsPanel);
 		} else {
-			GlobalScript.sendAnalyticsLog ("Waiting: To Challenge Friends", "Waiting View", "Challenge View", "Waiting View");
+			GlobalScript.sendAnalyticsLog (AnalyticsData.WAITING_TO_CHALLENGE, "Waiting View", "Challenge View", "Waiting View");
 			GlobalScript.sceneManager.fadeViewIn(this.gameObject, GlobalScript.SceneNames.ChallengeView.ToString());
 		}
 	}
@@ -553,7 +551,7 @@ public class WaitingScene : MonoBehaviour {
 		if (GlobalScript.isGuestLogin) {
 			GlobalScript.drawGuestLogin (GlobalScript.sceneManager.toastsPanel);
 		} else {
-			GlobalScript.sendAnalyticsLog ("Waiting: To Invite Friends", "Waiting View", "Invite View", "Waiting View");
+			GlobalScript.sendAnalyticsLog (AnalyticsData.WAITING_TO_INVITE, "Waiting View", "Invite View", "Waiting View");
 			GlobalScript.sceneManager.fadeViewIn(this.gameObject, GlobalScript.SceneNames.inviteFriendsView.ToString());
 		}
 	}
