@@ -572,7 +572,7 @@ public class GlobalScript : MonoBehaviour {
 				return;
 			}
 			else{
-                GlobalScript.sendAnalyticsLog("promotion code: written/SUBMIT", "Promotion Code", "submit", "free award");
+                GlobalScript.sendAnalyticsLog(AnalyticsData.PROMOTION_CODE_WRITTENSUBMIT, "Promotion Code", "submit", "free award");
                 string message = ((System.Object)(popupObj.transform.GetChild(0).GetChild(2)).GetComponent<InputField>().text).ToString();
 				Debug.Log ("text input field" +message);
 
@@ -602,7 +602,7 @@ public class GlobalScript : MonoBehaviour {
 
 
 		updateButton.onClick.AddListener(() => {
-            GlobalScript.sendAnalyticsLog("update version: clicked on update button", "update version button ", "clicked", "scene manager");
+            GlobalScript.sendAnalyticsLog(AnalyticsData.CLICKED_UPDATEVIEWVERSION, "update version button ", "clicked", "scene manager");
 			Application.OpenURL("https://play.google.com/store/apps/details?id=com.gs.hexa");
 		});
 		return popupObj;
@@ -631,7 +631,7 @@ public class GlobalScript : MonoBehaviour {
 
         Button firstButton = (popupObj.transform.GetChild(0).GetChild(2)).GetComponent<Button>();
         firstButton.onClick.AddListener(() => {
-            GlobalScript.sendAnalyticsLog("help lobby tutorial : multi clicked", "help tutorial multigame", "clicked", "lobby");
+            GlobalScript.sendAnalyticsLog(AnalyticsData.CLICKED_MULTTUTORIAL_HELP, "help tutorial multigame", "clicked", "lobby");
             popupObj.GetComponent<Animator>().Play("ReverseLikePopupShowing");
             GlobalScript.isHelpMultiPlayer = true;
             Destroy(popupObj.gameObject, 0.15f);
@@ -643,7 +643,7 @@ public class GlobalScript : MonoBehaviour {
 
         Button secondButton = (popupObj.transform.GetChild(0).GetChild(3)).GetComponent<Button>();
         secondButton.onClick.AddListener(() => {
-            GlobalScript.sendAnalyticsLog("help lobby tutorial:league clicked", "help tutorial league game", "clicked", "lobby");
+            GlobalScript.sendAnalyticsLog(AnalyticsData.CLICKED_LEAGUETUTORIAL_HELP, "help tutorial league game", "clicked", "lobby");
             GlobalScript.isHelpOnePlayer = true; 
             popupObj.GetComponent<Animator>().Play("ReverseLikePopupShowing");
             Destroy(popupObj.gameObject, 0.15f);
@@ -684,7 +684,7 @@ public class GlobalScript : MonoBehaviour {
 		Button storeButton = (popupObj.transform.GetChild(0).GetChild(5)).GetComponent<Button>();
 
 		closeButton.onClick.AddListener(() => {
-            GlobalScript.sendAnalyticsLog("close : no coin enough view", "no coin enough popup ", "closed without no action", "lobby");
+            GlobalScript.sendAnalyticsLog(AnalyticsData.NOCOINENOUGH_SHOW_NOACTION, "no coin enough popup ", "closed without no action", "lobby");
 			popupObj.GetComponent<Animator>().Play("ReverseLikePopupShowing");
 			Destroy(popupObj.gameObject, 0.15f);
 		});
@@ -694,7 +694,7 @@ public class GlobalScript : MonoBehaviour {
 
 		inviteButton.onClick.AddListener(() => {
 			Debug.Log ("open invite view");
-            GlobalScript.sendAnalyticsLog("invite: clicked from no coin enough", "no coin enough popup ", "invite button clicked", "lobby");
+            GlobalScript.sendAnalyticsLog(AnalyticsData.INVITE_NOCOINENOUGH, "no coin enough popup ", "invite button clicked", "lobby");
             sceneManager.drawView ("inviteFriendsView",true);
 			popupObj.GetComponent<Animator>().Play("ReverseLikePopupShowing");
 			Destroy(popupObj.gameObject, 0.15f);
@@ -702,7 +702,7 @@ public class GlobalScript : MonoBehaviour {
 		watchButton.onClick.AddListener(() => {
 
 			Debug.Log ("open watch view");
-            GlobalScript.sendAnalyticsLog("watch video:clicked from no coin enough", "no coin enough popup", "watch video button clicked", "lobby");
+            GlobalScript.sendAnalyticsLog(AnalyticsData.WATCHVIDEO_NOCOINENOUGH, "no coin enough popup", "watch video button clicked", "lobby");
             isFromNoCoin = true;
             watchVideoCoins = watchValue;
             showVideo(true, popupObj);
@@ -710,7 +710,7 @@ public class GlobalScript : MonoBehaviour {
 
 		storeButton.onClick.AddListener(() => {
 			Debug.Log("open store view");
-            GlobalScript.sendAnalyticsLog("store :clicked from no coin enough", "no coin enough popup", "store view button clicked", "lobby");
+            GlobalScript.sendAnalyticsLog(AnalyticsData.STORE_NOCOINENOUGH, "no coin enough popup", "store view button clicked", "lobby");
             sceneManager.drawView ("newStore", true);
 			popupObj.GetComponent<Animator>().Play("ReverseLikePopupShowing");
 			Destroy(popupObj.gameObject, 0.15f);
@@ -1142,7 +1142,7 @@ public class GlobalScript : MonoBehaviour {
 		(popupImage.transform.GetChild (0).GetChild (1)).GetComponent<Image> ().sprite = countryFlagSprite;
 		Button[] buttons  =  popupImage.gameObject.GetComponentsInChildren <Button> ();
 		buttons[0].onClick.AddListener (() => {
-            GlobalScript.sendAnalyticsLog("Heart Recieved", "Accepted", "New Heart", "Ask/Request View Popup");
+            GlobalScript.sendAnalyticsLog(AnalyticsData.HEART_RECIEVED, "Accepted", "New Heart", "Ask/Request View Popup");
 
 			SFSObject objMsg = new SFSObject();
 			objMsg.PutInt("oid", sfsObj.GetInt("oid"));
@@ -1151,7 +1151,7 @@ public class GlobalScript : MonoBehaviour {
 			Destroy(popupImage.gameObject, 0.5f);
 		});
 		buttons[1].onClick.AddListener (() => {
-            GlobalScript.sendAnalyticsLog("Heart Recieved", "Rejected", "Reject Heart", "Ask/Request View Popup");
+            GlobalScript.sendAnalyticsLog(AnalyticsData.HEART_RECIEVED, "Rejected", "Reject Heart", "Ask/Request View Popup");
 			popupImage.GetComponent<Animator>().Play("ReverseLikePopupShowing");
 			Destroy(popupImage.gameObject, 0.5f);
 		});
@@ -1222,9 +1222,9 @@ public class GlobalScript : MonoBehaviour {
 
 		//track analytics
 		if (title.Equals ("update_title")) {
-			sendAnalyticsLog("Congratulation: New Title","Congratulation","Title","Congratulation Popup");
+			sendAnalyticsLog(AnalyticsData.CONGRATULATION_TITLE,"Congratulation","Title","Congratulation Popup");
 		} else if (title.Equals ("leaderboard")) {
-			sendAnalyticsLog("Congratulation: Top In Leaderboard","Congratulation","Leaderboard","Congratulation Popup");
+			sendAnalyticsLog(AnalyticsData.CONGRATULATION_LEADERBOARD,"Congratulation","Leaderboard","Congratulation Popup");
 		}
 
 		return popupObject;

@@ -61,7 +61,7 @@ public class QuestionFormScript : MonoBehaviour
 
     private void Start()
     {
-        GlobalScript.sendAnalyticsLog("Visit: Add Question View", string.Empty, string.Empty, "Add Question View");
+        GlobalScript.sendAnalyticsLog(AnalyticsData.QUESTION_ADD_VISIT, string.Empty, string.Empty, "Add Question View");
         sfs = GlobalScript.sfs;
         // Setting Caller before the "uaq" request is sent lets the category-list response reach
         // OnExtensionResponse on this screen rather than the previous one.

@@ -142,7 +142,7 @@ public class SceneManager : MonoBehaviour
 
         if (googleVersioniden > currentVersioniden)
         {
-            GlobalScript.sendAnalyticsLog("update version :there is new update in hexa", "update in hexa", "shown", "scenemanager");
+            GlobalScript.sendAnalyticsLog(AnalyticsData.VIEW_UPDATEVERSION, "update in hexa", "shown", "scenemanager");
             GlobalScript.showUpdateVersion();
         }
         else

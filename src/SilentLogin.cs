@@ -159,7 +159,7 @@ public class SilentLogin : MonoBehaviour
             sfs = GlobalScript.sfs;
             sfs.Caller = this;
         }
-        GlobalScript.sendAnalyticsLog("Visit: Silent Login", string.Empty, string.Empty, "Silent Login View");
+        GlobalScript.sendAnalyticsLog(AnalyticsData.SILENT_LOGIN_VISIT, string.Empty, string.Empty, "Silent Login View");
 
         if (PlayerPrefs.GetString("playerGender").Equals("f"))
         {
