@@ -573,7 +573,7 @@ public class GlobalScript : MonoBehaviour {
 			}
 			else{
                 GlobalScript.sendAnalyticsLog(AnalyticsData.PROMOTION_CODE_WRITTENSUBMIT, "Promotion Code", "submit", "free award");
-                string message = ((System.Object)(popupObj.transform.GetChild(0).GetChild(2)).GetComponent<InputField>().text).ToString();
+                string message = (popupObj.transform.GetChild(0).GetChild(2)).GetComponent<InputField>().text.ToString();
 				Debug.Log ("text input field" +message);
 
 				SFSObject objMsg = new SFSObject();
@@ -1121,7 +1121,7 @@ public class GlobalScript : MonoBehaviour {
 				popupObject.transform.SetParent(panel.transform, false);
 
 				(popupObject.transform.GetChild(3)).GetComponent<Text>().text = sfsObj.GetUtfString("ufn");
-		Sprite countryFlagSprite = Instantiate(Resources.Load<Sprite>(sfsObj.GetInt("fid").ToString())) as Sprite;
+		Sprite countryFlagSprite = Instantiate(Resources.Load<Sprite>(sfsObj.GetInt("fid").ToString()));
 		(popupObject.transform.GetChild(1)).GetComponent<Image>().sprite = countryFlagSprite;
 
 		(popupObject.transform.GetChild(4)).GetComponent<Text>().text = currentLanguagesValues ["Key.LiveRecieved"];
@@ -1138,7 +1138,7 @@ public class GlobalScript : MonoBehaviour {
 		(popupImage.transform.GetChild (0).GetChild(3)).GetComponent <Text> ().text = sfsObj.GetUtfString("ufn");
 
 		(popupImage.transform.GetChild (0).GetChild (2)).GetComponent <Text> ().text = GlobalScript.currentLanguagesValues["Key."+"LiveNeed"];
-		Sprite countryFlagSprite = Instantiate(Resources.Load<Sprite>(sfsObj.GetInt("fid").ToString())) as Sprite;
+		Sprite countryFlagSprite = Instantiate(Resources.Load<Sprite>(sfsObj.GetInt("fid").ToString()));
 		(popupImage.transform.GetChild (0).GetChild (1)).GetComponent<Image> ().sprite = countryFlagSprite;
 		Button[] buttons  =  popupImage.gameObject.GetComponentsInChildren <Button> ();
 		buttons[0].onClick.AddListener (() => {

@@ -177,8 +177,8 @@ public class QuestionFormScript : MonoBehaviour
         {
             for (int i = 0; i < this.categoryListArray.Size(); i++)
             {
-                SFSObject categoryObj = (SFSObject)this.categoryListArray.GetSFSObject(i);
-                Image categoryCell = (Image)Instantiate(Resources.Load<Image>("Category Cell - Image"));
+                SFSObject categoryObj = this.categoryListArray.GetSFSObject(i);
+                Image categoryCell = Instantiate(Resources.Load<Image>("Category Cell - Image"));
                 Toggle toggleObj = categoryCell.transform.GetChild(0).GetComponent<Toggle>();
                 categoryCell.transform.SetParent(listLayoutGroup.transform, false);
                 toggleGroup.RegisterToggle(toggleObj);
@@ -189,7 +189,7 @@ public class QuestionFormScript : MonoBehaviour
                 int id = categoryObj.GetInt("sci");
                 // The sprite resource name is built from the id, for example id 7 gives
                 // "category_7", so every server category needs a matching resource.
-                Sprite categSprite = (Sprite)Instantiate(Resources.Load<Sprite>("category_" + id));
+                Sprite categSprite = Instantiate(Resources.Load<Sprite>("category_" + id));
                 categoryCell.transform.GetChild(2).GetComponent<Image>().sprite = categSprite;
                 categoryCell.transform.GetChild(1).GetComponent<Text>().text = categoryName;
                 // The bool argument is ignored. The listener reads toggleObj.isOn, and
@@ -278,12 +278,12 @@ public class QuestionFormScript : MonoBehaviour
             SFSObject resObj = (SFSObject)e.Params["params"];
             print("uaq is " + resObj.GetDump());
             loadingObj.gameObject.SetActive(false);
-            categoryListArray = (SFSArray)resObj.GetSFSArray("rsp");
+            categoryListArray = resObj.GetSFSArray("rsp");
 
             // Element 0 becomes the default selection. An empty "rsp" array would make this lookup
             // fail.
             this.showCategoryButton.GetComponentInChildren<Text>().text = this.categoryListArray.GetSFSObject(0).GetUtfString("scn");
-            Sprite picture = (Sprite)Instantiate(Resources.Load<Sprite>("category_" + this.categoryListArray.GetSFSObject(0).GetInt("sci")));
+            Sprite picture = Instantiate(Resources.Load<Sprite>("category_" + this.categoryListArray.GetSFSObject(0).GetInt("sci")));
             this.categoryId = this.categoryListArray.GetSFSObject(0).GetInt("sci");
             this.categoryName = this.categoryListArray.GetSFSObject(0).GetUtfString("scn");
             this.categoryButtonImage.sprite = picture;

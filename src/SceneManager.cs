@@ -202,7 +202,7 @@ public class SceneManager : MonoBehaviour
 
     public GameObject drawViewOnPanel(Image parentPanel, string viewName)
     {
-        GameObject scene = (GameObject)Instantiate(Resources.Load<GameObject>(viewName));
+        GameObject scene = Instantiate(Resources.Load<GameObject>(viewName));
         scene.transform.localScale = new Vector3(1, 1, 1);
         scene.gameObject.SetActive(true);
         scene.transform.SetParent(parentPanel.transform, false);

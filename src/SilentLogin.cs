@@ -442,8 +442,8 @@ public class SilentLogin : MonoBehaviour
             var gsObj = (SFSObject)e.Params["params"];
             print("GS Obj is " + gsObj.GetDump());
             GlobalScript.profileGender = gsObj.GetUtfString("g");
-            GlobalScript.profileLanguages = (SFSArray)gsObj.GetSFSArray("ls");
-            GlobalScript.socialAccounts = (SFSArray)gsObj.GetSFSArray("sa");
+            GlobalScript.profileLanguages = gsObj.GetSFSArray("ls");
+            GlobalScript.socialAccounts = gsObj.GetSFSArray("sa");
 
             // Social flags are only ever set to "true" here and never cleared, so an unlinked
             // account keeps its old value.
@@ -482,7 +482,7 @@ public class SilentLogin : MonoBehaviour
         {
             var gsObj = (SFSObject)e.Params["params"];
             print(" GCU Obj is : " + gsObj.GetDump());
-            GlobalScript.connectedPayers = (SFSArray)gsObj.GetSFSArray("scu");
+            GlobalScript.connectedPayers = gsObj.GetSFSArray("scu");
             GlobalScript.connectedUsersCount = GlobalScript.connectedPayers.Size();
         }
         else if (e.Params["cmd"].Equals("NE"))
