@@ -159,8 +159,7 @@ public class QuestionFormScript : MonoBehaviour
 
     private void getCategoriesList()
     {
-        ISFSObject param = new SFSObject();
-        sfs.Send(new ExtensionRequest("uaq", param));
+        sfs.Send(new ExtensionRequest("uaq", new SFSObject()));
 
     }
 

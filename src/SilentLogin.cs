@@ -102,8 +102,7 @@ public class SilentLogin : MonoBehaviour
         GlobalScript.isSilentLogin = true;
         // The flag sprite is loaded from Resources by its numeric id, so a sprite named after that
         // id has to exist there.
-        Sprite images = Instantiate(Resources.Load<Sprite>(GlobalScript.playerFlagId.ToString()));
-        playerFlagImage.sprite = images;
+        playerFlagImage.sprite = Instantiate(Resources.Load<Sprite>(GlobalScript.playerFlagId.ToString()));
 
         GlobalScript.playerTitle = PlayerPrefs.GetString("playerTitle");
         // The name is lowercased before title-casing, so "JOHN SMITH" comes out as "John Smith" in
@@ -433,8 +432,7 @@ public class SilentLogin : MonoBehaviour
             PlayerPrefs.Save();
 
             // goto lobby
-            ISFSObject gsObj = new SFSObject();
-            sfs.Send(new ExtensionRequest("GS", gsObj));
+            sfs.Send(new ExtensionRequest("GS", new SFSObject()));
         }
         else if (e.Params["cmd"].Equals("GS"))
         {

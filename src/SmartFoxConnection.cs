@@ -256,9 +256,7 @@ public class SmartFoxConnection
                 loginParams.PutUtfString("udk", GlobalScript.deviceToken);
             loginParams.PutInt("nlvn", GlobalScript.loginVersionNumber);
 
-            string uskDevicetoken = string.Empty;
-                uskDevicetoken = "android";
-            loginParams.PutUtfString("udt", uskDevicetoken);
+            loginParams.PutUtfString("udt", "android");
                
                 // The user name is socialId, which stays empty unless it is set before connecting.
                 // The password is empty and the zone matches cfg.Zone.
