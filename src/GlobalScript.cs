@@ -567,8 +567,7 @@ public class GlobalScript : MonoBehaviour {
 
 			if ((popupObj.transform.GetChild(0).GetChild(2)).GetComponent<InputField>().text==String.Empty) {
 				Debug.Log ("field is empty");
-				var empetyMessages = GlobalScript.currentLanguagesValues ["Key." + "EmptyField"];
-				showPopupToast (empetyMessages);
+				showPopupToast (GlobalScript.currentLanguagesValues ["Key." + "EmptyField"]);
 				return;
 			}
 			else{
@@ -962,8 +961,7 @@ public class GlobalScript : MonoBehaviour {
 	}
 
 	public static Image drawAdminMessage(Image panel, string message){
-		Image tutorialObj = showPopupToast (message);
-		return tutorialObj;
+		return showPopupToast (message);
 	}
 
     public static void addToBlurScene(Image view)

@@ -251,8 +251,7 @@ public class SceneManager : MonoBehaviour
 
     private IEnumerator animateViews(GameObject oldView, string newView)
     {
-        GameObject loadedView = oldView;
-        loadedView.GetComponent<Animator>().Play("CanvasGroupFadeOut");
+        oldView.GetComponent<Animator>().Play("CanvasGroupFadeOut");
 
         yield return new WaitForSeconds(0.4f);
         drawViewOnPanel(parentPanel, newView);
