@@ -232,7 +232,7 @@ public class GlobalScript : MonoBehaviour {
 
     public static Image guestLoginObj;
 
-    public static int fromSceneId = 1;
+    public static int fromSceneId = (int)SceneNames.LobbyScene;
 
     public static int loginVersionNumber = 1;
 
@@ -694,7 +694,7 @@ public class GlobalScript : MonoBehaviour {
 		inviteButton.onClick.AddListener(() => {
 			Debug.Log ("open invite view");
             GlobalScript.sendAnalyticsLog(AnalyticsData.INVITE_NOCOINENOUGH, "no coin enough popup ", "invite button clicked", "lobby");
-            sceneManager.drawView ("inviteFriendsView",true);
+            sceneManager.drawView (SceneNames.inviteFriendsView.ToString(),true);
 			popupObj.GetComponent<Animator>().Play("ReverseLikePopupShowing");
 			Destroy(popupObj.gameObject, 0.15f);
 		});
@@ -788,7 +788,7 @@ public class GlobalScript : MonoBehaviour {
 
 	public static Image showInviteFriendsPopup(Canvas canvas){
 
-		Image inviteObj = Instantiate (Resources.Load("inviteFriendsView", typeof(Image))) as Image;
+		Image inviteObj = Instantiate (Resources.Load(SceneNames.inviteFriendsView.ToString(), typeof(Image))) as Image;
 		inviteObj.transform.parent= canvas.transform;
 		inviteObj.GetComponent<RectTransform> ().sizeDelta = new Vector2 (0, 0);
 
@@ -807,7 +807,7 @@ public class GlobalScript : MonoBehaviour {
 	}
 	public static Image showInviteFriendsPopupInImage(Image image){
 
-		Image inviteObj = Instantiate (Resources.Load("inviteFriendsView", typeof(Image))) as Image;
+		Image inviteObj = Instantiate (Resources.Load(SceneNames.inviteFriendsView.ToString(), typeof(Image))) as Image;
 		inviteObj.transform.parent= image.transform;
 		inviteObj.GetComponent<RectTransform> ().sizeDelta = new Vector2 (0, 0);
 
