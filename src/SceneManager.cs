@@ -33,7 +33,7 @@ public class SceneManager : MonoBehaviour
     public Image StoreCoinsCell;
     public Image toastsPanel;
     public bool isNew = true;
-    private float bingTimer = 20f;
+    private float pingTimer = 20f;
     private bool animateView;
     private bool currentViewRemoved;
 
@@ -85,12 +85,12 @@ public class SceneManager : MonoBehaviour
         // The keep-alive "RTI" is paused while a game is in progress.
         if (GlobalScript.sfs != null && !GlobalScript.playerNowPlaying)
         {
-            bingTimer -= Time.deltaTime;
+            pingTimer -= Time.deltaTime;
             // Casting to int truncates toward zero, so the request fires once the timer drops
             // below 1 second, for example at 0.98.
-            if ((int)bingTimer <= 0)
+            if ((int)pingTimer <= 0)
             {
-                bingTimer = 20f;
+                pingTimer = 20f;
                 GlobalScript.sfs.Send(new ExtensionRequest("RTI", new SFSObject()));
             }
 
