@@ -166,7 +166,7 @@ public class SceneManager : MonoBehaviour
         GameObject newScene = drawViewAsParent(viewName);
 
         LayerTransitions.doTransition(this, Transitions.slideInFromLeftTransition, parentPanel.transform.GetChild(0).gameObject);
-        StartCoroutine(destoryPanel(lastOpenedPanel.transform.GetChild(0).GetComponent<Image>()));
+        StartCoroutine(destroyPanel(lastOpenedPanel.transform.GetChild(0).GetComponent<Image>()));
 
         return parentPanel.transform.GetChild(0).GetComponent<Image>();
     }
@@ -176,10 +176,10 @@ public class SceneManager : MonoBehaviour
         parentPanel.transform.GetChild(0).transform.parent = lastOpenedPanel.transform;
         GameObject newScene = drawViewAsParent(viewName);
         LayerTransitions.doTransition(this, Transitions.slideInFromRightTransition, newScene.gameObject);
-        StartCoroutine(destoryPanel(lastOpenedPanel.transform.GetChild(0).GetComponent<Image>()));
+        StartCoroutine(destroyPanel(lastOpenedPanel.transform.GetChild(0).GetComponent<Image>()));
     }
 
-    IEnumerator destoryPanel(Image panelToDestroy)
+    IEnumerator destroyPanel(Image panelToDestroy)
     {
         var blurScript = Camera.main.GetComponent<Blur>();
         blurScript.enabled = false;
@@ -258,7 +258,7 @@ public class SceneManager : MonoBehaviour
 
         if (lastOpenedPanel.transform.childCount > 1)
         {
-            StartCoroutine(destoryPanel(lastOpenedPanel.transform.GetChild(0).GetComponent<Image>()));
+            StartCoroutine(destroyPanel(lastOpenedPanel.transform.GetChild(0).GetComponent<Image>()));
 
         }
 
