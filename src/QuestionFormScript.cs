@@ -437,9 +437,9 @@ public class QuestionFormScript : MonoBehaviour
     private void OnUserEnterRoom(BaseEvent evt)
     {
         print("OnUserEnterRoom event : " + evt.Params);
-        User evtRoom = (User)evt.Params["user"];
-        GlobalScript.userList.Add(evtRoom);
-        lobbyScene.dyanamicScroll.AddNewElement(evtRoom);
+        User user = (User)evt.Params["user"];
+        GlobalScript.userList.Add(user);
+        lobbyScene.dyanamicScroll.AddNewElement(user);
         // Distinct drops a user added twice, for example after repeated enter events. The scroll
         // list itself is not de-duplicated.
         GlobalScript.userList = GlobalScript.userList.Distinct().ToList();
@@ -448,9 +448,9 @@ public class QuestionFormScript : MonoBehaviour
     private void OnUSER_EXIT_ROOM(BaseEvent evt)
     {
         print("OnUSER_EXIT_ROOM event : " + evt.Params);
-        User evtRoom = (User)evt.Params["user"];
-        GlobalScript.userList.Remove(evtRoom);
-        lobbyScene.dyanamicScroll.RemoveElementFromList(evtRoom);
+        User user = (User)evt.Params["user"];
+        GlobalScript.userList.Remove(user);
+        lobbyScene.dyanamicScroll.RemoveElementFromList(user);
 
     }
 
