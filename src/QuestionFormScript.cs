@@ -328,9 +328,9 @@ public class QuestionFormScript : MonoBehaviour
             string userName = res.GetUtfString("ufn");
             string playerImage = res.GetUtfString("av");
             string message = res.GetUtfString("msg");
-            int friendRequestId = res.GetInt("fid");
+            int flagId = res.GetInt("fid");
             int friendId = res.GetInt("id");
-            Image friendWarningObj = GlobalScript.drawFriendRequestPopup(viewPanel, userName, friendId, friendRequestId, message);
+            Image friendWarningObj = GlobalScript.drawFriendRequestPopup(viewPanel, userName, friendId, flagId, message);
             // This path depends on the popup prefab's child layout; the avatar Image sits four
             // levels under the first child.
             Image friendWarningPicture = friendWarningObj.transform.GetChild(0).GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
