@@ -343,9 +343,9 @@ public class GlobalScript : MonoBehaviour {
 		try {  
 			using (HttpWebResponse mResponse = (HttpWebResponse)webRequest.GetResponse())
 			{
-				bool goodReponse = (int) mResponse.StatusCode < 299 && (int) mResponse.StatusCode >= 200;
+				bool goodResponse = (int) mResponse.StatusCode < 299 && (int) mResponse.StatusCode >= 200;
 
-				if (goodReponse) {
+				if (goodResponse) {
 			        using (StreamReader streamReader = new StreamReader(mResponse.GetResponseStream()))  
 					{  
 						char[] buff = new char[80];
@@ -661,8 +661,8 @@ public class GlobalScript : MonoBehaviour {
         popupObj.transform.SetParent (rootPanel.transform, false);
 
 		Text popupText = (popupObj.transform.GetChild(0).GetChild(0)).GetComponent<Text>();
-        Text coinsInvitText = (popupObj.transform.GetChild(0).GetChild(6)).GetComponent<Text>();
-        coinsInvitText.text = "+ " + inviteValue.ToString();
+        Text coinsInviteText = (popupObj.transform.GetChild(0).GetChild(6)).GetComponent<Text>();
+        coinsInviteText.text = "+ " + inviteValue.ToString();
         Text coinsWatchText = (popupObj.transform.GetChild(0).GetChild(7)).GetComponent<Text>();
         coinsWatchText.text = "+ " + watchValue.ToString();
         popupText.text = GlobalScript.currentLanguagesValues ["Key." + "nocoinMessage"];
@@ -1238,8 +1238,8 @@ public class GlobalScript : MonoBehaviour {
 		return popupObject;
 	}
 
-    public static void showVideo(bool isFromNoCoinsPoup,Image popupObj)
+    public static void showVideo(bool isFromNoCoinsPopup,Image popupObj)
     {
-		Camera.main.GetComponent<VideoAdsScript>().RequestRewardBasedVideo(isFromNoCoinsPoup, popupObj);
+		Camera.main.GetComponent<VideoAdsScript>().RequestRewardBasedVideo(isFromNoCoinsPopup, popupObj);
     }
 }
