@@ -37,11 +37,11 @@ public class GPSScript : MonoBehaviour
         Destroy(gameObject);
     }
 
-    public void gpsPluginCallback(string reponse)
+    public void gpsPluginCallback(string response)
     {
 
         // Only the exact reply "cancel" keeps the prompt open; any other reply closes it.
-        if (reponse.Equals(@"cancel"))
+        if (response.Equals(@"cancel"))
         {
             loadingView.gameObject.SetActive(false);
 
