@@ -478,18 +478,18 @@ public class SilentLogin : MonoBehaviour
         }
         else if (e.Params["cmd"].Equals("GCU"))
         {
-            var gsObj = (SFSObject)e.Params["params"];
-            print(" GCU Obj is : " + gsObj.GetDump());
-            GlobalScript.connectedPayers = gsObj.GetSFSArray("scu");
+            var gcuObj = (SFSObject)e.Params["params"];
+            print(" GCU Obj is : " + gcuObj.GetDump());
+            GlobalScript.connectedPayers = gcuObj.GetSFSArray("scu");
             GlobalScript.connectedUsersCount = GlobalScript.connectedPayers.Size();
         }
         else if (e.Params["cmd"].Equals("NE"))
         {
-            var gsObj = (SFSObject)e.Params["params"];
-            print(" NE Obj is : " + gsObj.GetDump());
+            var neObj = (SFSObject)e.Params["params"];
+            print(" NE Obj is : " + neObj.GetDump());
             GlobalScript.notifyMail = true;
-            GlobalScript.mailWaitingForValidation = gsObj.GetBool("e");
-            GlobalScript.mailValidatinoMessage = gsObj.GetUtfString("msg");
+            GlobalScript.mailWaitingForValidation = neObj.GetBool("e");
+            GlobalScript.mailValidatinoMessage = neObj.GetUtfString("msg");
         }
     }
 
