@@ -232,7 +232,7 @@ public class GlobalScript : MonoBehaviour {
 
     public static Image guestLoginObj;
 
-    public static int fromSceneId = 1;
+    public static int fromSceneId = (int)SceneNames.LobbyScene;
 
     public static int loginVersionNumber = 1;
 
@@ -343,9 +343,9 @@ public class GlobalScript : MonoBehaviour {
 		try {  
 			using (HttpWebResponse mResponse = (HttpWebResponse)webRequest.GetResponse())
 			{
-				bool goodReponse = (int) mResponse.StatusCode < 299 && (int) mResponse.StatusCode >= 200;
+				bool goodResponse = (int) mResponse.StatusCode < 299 && (int) mResponse.StatusCode >= 200;
 
-				if (goodReponse) {
+				if (goodResponse) {
 			        using (StreamReader streamReader = new StreamReader(mResponse.GetResponseStream()))  
 					{  
 						char[] buff = new char[80];
@@ -567,13 +567,12 @@ public class GlobalScript : MonoBehaviour {
 
 			if ((popupObj.transform.GetChild(0).GetChild(2)).GetComponent<InputField>().text==String.Empty) {
 				Debug.Log ("field is empty");
-				var empetyMessages = GlobalScript.currentLanguagesValues ["Key." + "EmptyField"];
-				showPopupToast (empetyMessages);
+				showPopupToast (GlobalScript.currentLanguagesValues ["Key." + "EmptyField"]);
 				return;
 			}
 			else{
-                GlobalScript.sendAnalyticsLog("promotion code: written/SUBMIT", "Promotion Code", "submit", "free award");
-                string message = ((System.Object)(popupObj.transform.GetChild(0).GetChild(2)).GetComponent<InputField>().text).ToString();
+                GlobalScript.sendAnalyticsLog(AnalyticsData.PROMOTION_CODE_WRITTENSUBMIT, "Promotion Code", "submit", "free award");
+                string message = (popupObj.transform.GetChild(0).GetChild(2)).GetComponent<InputField>().text.ToString();
 				Debug.Log ("text input field" +message);
 
 				SFSObject objMsg = new SFSObject();
@@ -602,7 +601,7 @@ public class GlobalScript : MonoBehaviour {
 
 
 		updateButton.onClick.AddListener(() => {
-            GlobalScript.sendAnalyticsLog("update version: clicked on update button", "update version button ", "clicked", "scene manager");
+            GlobalScript.sendAnalyticsLog(AnalyticsData.CLICKED_UPDATEVIEWVERSION, "update version button ", "clicked", "scene manager");
 			Application.OpenURL("https://play.google.com/store/apps/details?id=com.gs.hexa");
 		});
 		return popupObj;
@@ -631,7 +630,7 @@ public class GlobalScript : MonoBehaviour {
 
         Button firstButton = (popupObj.transform.GetChild(0).GetChild(2)).GetComponent<Button>();
         firstButton.onClick.AddListener(() => {
-            GlobalScript.sendAnalyticsLog("help lobby tutorial : multi clicked", "help tutorial multigame", "clicked", "lobby");
+            GlobalScript.sendAnalyticsLog(AnalyticsData.CLICKED_MULTTUTORIAL_HELP, "help tutorial multigame", "clicked", "lobby");
             popupObj.GetComponent<Animator>().Play("ReverseLikePopupShowing");
             GlobalScript.isHelpMultiPlayer = true;
             Destroy(popupObj.gameObject, 0.15f);
@@ -643,7 +642,7 @@ public class GlobalScript : MonoBehaviour {
 
         Button secondButton = (popupObj.transform.GetChild(0).GetChild(3)).GetComponent<Button>();
         secondButton.onClick.AddListener(() => {
-            GlobalScript.sendAnalyticsLog("help lobby tutorial:league clicked", "help tutorial league game", "clicked", "lobby");
+            GlobalScript.sendAnalyticsLog(AnalyticsData.CLICKED_LEAGUETUTORIAL_HELP, "help tutorial league game", "clicked", "lobby");
             GlobalScript.isHelpOnePlayer = true; 
             popupObj.GetComponent<Animator>().Play("ReverseLikePopupShowing");
             Destroy(popupObj.gameObject, 0.15f);
@@ -662,8 +661,8 @@ public class GlobalScript : MonoBehaviour {
         popupObj.transform.SetParent (rootPanel.transform, false);
 
 		Text popupText = (popupObj.transform.GetChild(0).GetChild(0)).GetComponent<Text>();
-        Text coinsInvitText = (popupObj.transform.GetChild(0).GetChild(6)).GetComponent<Text>();
-        coinsInvitText.text = "+ " + inviteValue.ToString();
+        Text coinsInviteText = (popupObj.transform.GetChild(0).GetChild(6)).GetComponent<Text>();
+        coinsInviteText.text = "+ " + inviteValue.ToString();
         Text coinsWatchText = (popupObj.transform.GetChild(0).GetChild(7)).GetComponent<Text>();
         coinsWatchText.text = "+ " + watchValue.ToString();
         popupText.text = GlobalScript.currentLanguagesValues ["Key." + "nocoinMessage"];
@@ -684,7 +683,7 @@ public class GlobalScript : MonoBehaviour {
 		Button storeButton = (popupObj.transform.GetChild(0).GetChild(5)).GetComponent<Button>();
 
 		closeButton.onClick.AddListener(() => {
-            GlobalScript.sendAnalyticsLog("close : no coin enough view", "no coin enough popup ", "closed without no action", "lobby");
+            GlobalScript.sendAnalyticsLog(AnalyticsData.NOCOINENOUGH_SHOW_NOACTION, "no coin enough popup ", "closed without no action", "lobby");
 			popupObj.GetComponent<Animator>().Play("ReverseLikePopupShowing");
 			Destroy(popupObj.gameObject, 0.15f);
 		});
@@ -694,15 +693,15 @@ public class GlobalScript : MonoBehaviour {
 
 		inviteButton.onClick.AddListener(() => {
 			Debug.Log ("open invite view");
-            GlobalScript.sendAnalyticsLog("invite: clicked from no coin enough", "no coin enough popup ", "invite button clicked", "lobby");
-            sceneManager.drawView ("inviteFriendsView",true);
+            GlobalScript.sendAnalyticsLog(AnalyticsData.INVITE_NOCOINENOUGH, "no coin enough popup ", "invite button clicked", "lobby");
+            sceneManager.drawView (SceneNames.inviteFriendsView.ToString(),true);
 			popupObj.GetComponent<Animator>().Play("ReverseLikePopupShowing");
 			Destroy(popupObj.gameObject, 0.15f);
 		});
 		watchButton.onClick.AddListener(() => {
 
 			Debug.Log ("open watch view");
-            GlobalScript.sendAnalyticsLog("watch video:clicked from no coin enough", "no coin enough popup", "watch video button clicked", "lobby");
+            GlobalScript.sendAnalyticsLog(AnalyticsData.WATCHVIDEO_NOCOINENOUGH, "no coin enough popup", "watch video button clicked", "lobby");
             isFromNoCoin = true;
             watchVideoCoins = watchValue;
             showVideo(true, popupObj);
@@ -710,7 +709,7 @@ public class GlobalScript : MonoBehaviour {
 
 		storeButton.onClick.AddListener(() => {
 			Debug.Log("open store view");
-            GlobalScript.sendAnalyticsLog("store :clicked from no coin enough", "no coin enough popup", "store view button clicked", "lobby");
+            GlobalScript.sendAnalyticsLog(AnalyticsData.STORE_NOCOINENOUGH, "no coin enough popup", "store view button clicked", "lobby");
             sceneManager.drawView ("newStore", true);
 			popupObj.GetComponent<Animator>().Play("ReverseLikePopupShowing");
 			Destroy(popupObj.gameObject, 0.15f);
@@ -789,7 +788,7 @@ public class GlobalScript : MonoBehaviour {
 
 	public static Image showInviteFriendsPopup(Canvas canvas){
 
-		Image inviteObj = Instantiate (Resources.Load("inviteFriendsView", typeof(Image))) as Image;
+		Image inviteObj = Instantiate (Resources.Load(SceneNames.inviteFriendsView.ToString(), typeof(Image))) as Image;
 		inviteObj.transform.parent= canvas.transform;
 		inviteObj.GetComponent<RectTransform> ().sizeDelta = new Vector2 (0, 0);
 
@@ -808,7 +807,7 @@ public class GlobalScript : MonoBehaviour {
 	}
 	public static Image showInviteFriendsPopupInImage(Image image){
 
-		Image inviteObj = Instantiate (Resources.Load("inviteFriendsView", typeof(Image))) as Image;
+		Image inviteObj = Instantiate (Resources.Load(SceneNames.inviteFriendsView.ToString(), typeof(Image))) as Image;
 		inviteObj.transform.parent= image.transform;
 		inviteObj.GetComponent<RectTransform> ().sizeDelta = new Vector2 (0, 0);
 
@@ -962,8 +961,7 @@ public class GlobalScript : MonoBehaviour {
 	}
 
 	public static Image drawAdminMessage(Image panel, string message){
-		Image tutorialObj = showPopupToast (message);
-		return tutorialObj;
+		return showPopupToast (message);
 	}
 
     public static void addToBlurScene(Image view)
@@ -1121,7 +1119,7 @@ public class GlobalScript : MonoBehaviour {
 				popupObject.transform.SetParent(panel.transform, false);
 
 				(popupObject.transform.GetChild(3)).GetComponent<Text>().text = sfsObj.GetUtfString("ufn");
-		Sprite countryFlagSprite = Instantiate(Resources.Load<Sprite>(sfsObj.GetInt("fid").ToString())) as Sprite;
+		Sprite countryFlagSprite = Instantiate(Resources.Load<Sprite>(sfsObj.GetInt("fid").ToString()));
 		(popupObject.transform.GetChild(1)).GetComponent<Image>().sprite = countryFlagSprite;
 
 		(popupObject.transform.GetChild(4)).GetComponent<Text>().text = currentLanguagesValues ["Key.LiveRecieved"];
@@ -1138,11 +1136,11 @@ public class GlobalScript : MonoBehaviour {
 		(popupImage.transform.GetChild (0).GetChild(3)).GetComponent <Text> ().text = sfsObj.GetUtfString("ufn");
 
 		(popupImage.transform.GetChild (0).GetChild (2)).GetComponent <Text> ().text = GlobalScript.currentLanguagesValues["Key."+"LiveNeed"];
-		Sprite countryFlagSprite = Instantiate(Resources.Load<Sprite>(sfsObj.GetInt("fid").ToString())) as Sprite;
+		Sprite countryFlagSprite = Instantiate(Resources.Load<Sprite>(sfsObj.GetInt("fid").ToString()));
 		(popupImage.transform.GetChild (0).GetChild (1)).GetComponent<Image> ().sprite = countryFlagSprite;
 		Button[] buttons  =  popupImage.gameObject.GetComponentsInChildren <Button> ();
 		buttons[0].onClick.AddListener (() => {
-            GlobalScript.sendAnalyticsLog("Heart Recieved", "Accepted", "New Heart", "Ask/Request View Popup");
+            GlobalScript.sendAnalyticsLog(AnalyticsData.HEART_RECIEVED, "Accepted", "New Heart", "Ask/Request View Popup");
 
 			SFSObject objMsg = new SFSObject();
 			objMsg.PutInt("oid", sfsObj.GetInt("oid"));
@@ -1151,7 +1149,7 @@ public class GlobalScript : MonoBehaviour {
 			Destroy(popupImage.gameObject, 0.5f);
 		});
 		buttons[1].onClick.AddListener (() => {
-            GlobalScript.sendAnalyticsLog("Heart Recieved", "Rejected", "Reject Heart", "Ask/Request View Popup");
+            GlobalScript.sendAnalyticsLog(AnalyticsData.HEART_RECIEVED, "Rejected", "Reject Heart", "Ask/Request View Popup");
 			popupImage.GetComponent<Animator>().Play("ReverseLikePopupShowing");
 			Destroy(popupImage.gameObject, 0.5f);
 		});
@@ -1222,9 +1220,9 @@ public class GlobalScript : MonoBehaviour {
 
 		//track analytics
 		if (title.Equals ("update_title")) {
-			sendAnalyticsLog("Congratulation: New Title","Congratulation","Title","Congratulation Popup");
+			sendAnalyticsLog(AnalyticsData.CONGRATULATION_TITLE,"Congratulation","Title","Congratulation Popup");
 		} else if (title.Equals ("leaderboard")) {
-			sendAnalyticsLog("Congratulation: Top In Leaderboard","Congratulation","Leaderboard","Congratulation Popup");
+			sendAnalyticsLog(AnalyticsData.CONGRATULATION_LEADERBOARD,"Congratulation","Leaderboard","Congratulation Popup");
 		}
 
 		return popupObject;
@@ -1240,8 +1238,8 @@ public class GlobalScript : MonoBehaviour {
 		return popupObject;
 	}
 
-    public static void showVideo(bool isFromNoCoinsPoup,Image popupObj)
+    public static void showVideo(bool isFromNoCoinsPopup,Image popupObj)
     {
-		Camera.main.GetComponent<VideoAdsScript>().RequestRewardBasedVideo(isFromNoCoinsPoup, popupObj);
+		Camera.main.GetComponent<VideoAdsScript>().RequestRewardBasedVideo(isFromNoCoinsPopup, popupObj);
     }
 }

@@ -61,7 +61,7 @@ public class QuestionFormScript : MonoBehaviour
 
     private void Start()
     {
-        GlobalScript.sendAnalyticsLog("Visit: Add Question View", string.Empty, string.Empty, "Add Question View");
+        GlobalScript.sendAnalyticsLog(AnalyticsData.QUESTION_ADD_VISIT, string.Empty, string.Empty, "Add Question View");
         sfs = GlobalScript.sfs;
         // Setting Caller before the "uaq" request is sent lets the category-list response reach
         // OnExtensionResponse on this screen rather than the previous one.
@@ -159,8 +159,7 @@ public class QuestionFormScript : MonoBehaviour
 
     private void getCategoriesList()
     {
-        ISFSObject param = new SFSObject();
-        sfs.Send(new ExtensionRequest("uaq", param));
+        sfs.Send(new ExtensionRequest("uaq", new SFSObject()));
 
     }
 
@@ -177,8 +176,8 @@ public class QuestionFormScript : MonoBehaviour
         {
             for (int i = 0; i < this.categoryListArray.Size(); i++)
             {
-                SFSObject categoryObj = (SFSObject)this.categoryListArray.GetSFSObject(i);
-                Image categoryCell = (Image)Instantiate(Resources.Load<Image>("Category Cell - Image"));
+                SFSObject categoryObj = this.categoryListArray.GetSFSObject(i);
+                Image categoryCell = Instantiate(Resources.Load<Image>("Category Cell - Image"));
                 Toggle toggleObj = categoryCell.transform.GetChild(0).GetComponent<Toggle>();
                 categoryCell.transform.SetParent(listLayoutGroup.transform, false);
                 toggleGroup.RegisterToggle(toggleObj);
@@ -189,7 +188,7 @@ public class QuestionFormScript : MonoBehaviour
                 int id = categoryObj.GetInt("sci");
                 // The sprite resource name is built from the id, for example id 7 gives
                 // "category_7", so every server category needs a matching resource.
-                Sprite categSprite = (Sprite)Instantiate(Resources.Load<Sprite>("category_" + id));
+                Sprite categSprite = Instantiate(Resources.Load<Sprite>("category_" + id));
                 categoryCell.transform.GetChild(2).GetComponent<Image>().sprite = categSprite;
                 categoryCell.transform.GetChild(1).GetComponent<Text>().text = categoryName;
                 // The bool argument is ignored. The listener reads toggleObj.isOn, and
@@ -278,12 +277,12 @@ public class QuestionFormScript : MonoBehaviour
             SFSObject resObj = (SFSObject)e.Params["params"];
             print("uaq is " + resObj.GetDump());
             loadingObj.gameObject.SetActive(false);
-            categoryListArray = (SFSArray)resObj.GetSFSArray("rsp");
+            categoryListArray = resObj.GetSFSArray("rsp");
 
             // Element 0 becomes the default selection. An empty "rsp" array would make this lookup
             // fail.
             this.showCategoryButton.GetComponentInChildren<Text>().text = this.categoryListArray.GetSFSObject(0).GetUtfString("scn");
-            Sprite picture = (Sprite)Instantiate(Resources.Load<Sprite>("category_" + this.categoryListArray.GetSFSObject(0).GetInt("sci")));
+            Sprite picture = Instantiate(Resources.Load<Sprite>("category_" + this.categoryListArray.GetSFSObject(0).GetInt("sci")));
             this.categoryId = this.categoryListArray.GetSFSObject(0).GetInt("sci");
             this.categoryName = this.categoryListArray.GetSFSObject(0).GetUtfString("scn");
             this.categoryButtonImage.sprite = picture;
@@ -329,9 +328,9 @@ public class QuestionFormScript : MonoBehaviour
             string userName = res.GetUtfString("ufn");
             string playerImage = res.GetUtfString("av");
             string message = res.GetUtfString("msg");
-            int friendRequestId = res.GetInt("fid");
+            int flagId = res.GetInt("fid");
             int friendId = res.GetInt("id");
-            Image friendWarningObj = GlobalScript.drawFriendRequestPopup(viewPanel, userName, friendId, friendRequestId, message);
+            Image friendWarningObj = GlobalScript.drawFriendRequestPopup(viewPanel, userName, friendId, flagId, message);
             // This path depends on the popup prefab's child layout; the avatar Image sits four
             // levels under the first child.
             Image friendWarningPicture = friendWarningObj.transform.GetChild(0).GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
@@ -438,9 +437,9 @@ public class QuestionFormScript : MonoBehaviour
     private void OnUserEnterRoom(BaseEvent evt)
     {
         print("OnUserEnterRoom event : " + evt.Params);
-        User evtRoom = (User)evt.Params["user"];
-        GlobalScript.userList.Add(evtRoom);
-        lobbyScene.dyanamicScroll.AddNewElement(evtRoom);
+        User user = (User)evt.Params["user"];
+        GlobalScript.userList.Add(user);
+        lobbyScene.dyanamicScroll.AddNewElement(user);
         // Distinct drops a user added twice, for example after repeated enter events. The scroll
         // list itself is not de-duplicated.
         GlobalScript.userList = GlobalScript.userList.Distinct().ToList();
@@ -449,9 +448,9 @@ public class QuestionFormScript : MonoBehaviour
     private void OnUSER_EXIT_ROOM(BaseEvent evt)
     {
         print("OnUSER_EXIT_ROOM event : " + evt.Params);
-        User evtRoom = (User)evt.Params["user"];
-        GlobalScript.userList.Remove(evtRoom);
-        lobbyScene.dyanamicScroll.RemoveElementFromList(evtRoom);
+        User user = (User)evt.Params["user"];
+        GlobalScript.userList.Remove(user);
+        lobbyScene.dyanamicScroll.RemoveElementFromList(user);
 
     }
 

@@ -33,7 +33,7 @@ public class SceneManager : MonoBehaviour
     public Image StoreCoinsCell;
     public Image toastsPanel;
     public bool isNew = true;
-    private float bingTimer = 20f;
+    private float pingTimer = 20f;
     private bool animateView;
     private bool currentViewRemoved;
 
@@ -85,12 +85,12 @@ public class SceneManager : MonoBehaviour
         // The keep-alive "RTI" is paused while a game is in progress.
         if (GlobalScript.sfs != null && !GlobalScript.playerNowPlaying)
         {
-            bingTimer -= Time.deltaTime;
+            pingTimer -= Time.deltaTime;
             // Casting to int truncates toward zero, so the request fires once the timer drops
             // below 1 second, for example at 0.98.
-            if ((int)bingTimer <= 0)
+            if ((int)pingTimer <= 0)
             {
-                bingTimer = 20f;
+                pingTimer = 20f;
                 GlobalScript.sfs.Send(new ExtensionRequest("RTI", new SFSObject()));
             }
 
@@ -142,7 +142,7 @@ public class SceneManager : MonoBehaviour
 
         if (googleVersioniden > currentVersioniden)
         {
-            GlobalScript.sendAnalyticsLog("update version :there is new update in hexa", "update in hexa", "shown", "scenemanager");
+            GlobalScript.sendAnalyticsLog(AnalyticsData.VIEW_UPDATEVERSION, "update in hexa", "shown", "scenemanager");
             GlobalScript.showUpdateVersion();
         }
         else
@@ -166,7 +166,7 @@ public class SceneManager : MonoBehaviour
         GameObject newScene = drawViewAsParent(viewName);
 
         LayerTransitions.doTransition(this, Transitions.slideInFromLeftTransition, parentPanel.transform.GetChild(0).gameObject);
-        StartCoroutine(destoryPanel(lastOpenedPanel.transform.GetChild(0).GetComponent<Image>()));
+        StartCoroutine(destroyPanel(lastOpenedPanel.transform.GetChild(0).GetComponent<Image>()));
 
         return parentPanel.transform.GetChild(0).GetComponent<Image>();
     }
@@ -176,10 +176,10 @@ public class SceneManager : MonoBehaviour
         parentPanel.transform.GetChild(0).transform.parent = lastOpenedPanel.transform;
         GameObject newScene = drawViewAsParent(viewName);
         LayerTransitions.doTransition(this, Transitions.slideInFromRightTransition, newScene.gameObject);
-        StartCoroutine(destoryPanel(lastOpenedPanel.transform.GetChild(0).GetComponent<Image>()));
+        StartCoroutine(destroyPanel(lastOpenedPanel.transform.GetChild(0).GetComponent<Image>()));
     }
 
-    IEnumerator destoryPanel(Image panelToDestroy)
+    IEnumerator destroyPanel(Image panelToDestroy)
     {
         var blurScript = Camera.main.GetComponent<Blur>();
         blurScript.enabled = false;
@@ -202,7 +202,7 @@ public class SceneManager : MonoBehaviour
 
     public GameObject drawViewOnPanel(Image parentPanel, string viewName)
     {
-        GameObject scene = (GameObject)Instantiate(Resources.Load<GameObject>(viewName));
+        GameObject scene = Instantiate(Resources.Load<GameObject>(viewName));
         scene.transform.localScale = new Vector3(1, 1, 1);
         scene.gameObject.SetActive(true);
         scene.transform.SetParent(parentPanel.transform, false);
@@ -251,15 +251,14 @@ public class SceneManager : MonoBehaviour
 
     private IEnumerator animateViews(GameObject oldView, string newView)
     {
-        GameObject loadedView = oldView;
-        loadedView.GetComponent<Animator>().Play("CanvasGroupFadeOut");
+        oldView.GetComponent<Animator>().Play("CanvasGroupFadeOut");
 
         yield return new WaitForSeconds(0.4f);
         drawViewOnPanel(parentPanel, newView);
 
         if (lastOpenedPanel.transform.childCount > 1)
         {
-            StartCoroutine(destoryPanel(lastOpenedPanel.transform.GetChild(0).GetComponent<Image>()));
+            StartCoroutine(destroyPanel(lastOpenedPanel.transform.GetChild(0).GetComponent<Image>()));
 
         }
 

@@ -102,8 +102,7 @@ public class SilentLogin : MonoBehaviour
         GlobalScript.isSilentLogin = true;
         // The flag sprite is loaded from Resources by its numeric id, so a sprite named after that
         // id has to exist there.
-        Sprite images = Instantiate(Resources.Load<Sprite>(GlobalScript.playerFlagId.ToString()));
-        playerFlagImage.sprite = images;
+        playerFlagImage.sprite = Instantiate(Resources.Load<Sprite>(GlobalScript.playerFlagId.ToString()));
 
         GlobalScript.playerTitle = PlayerPrefs.GetString("playerTitle");
         // The name is lowercased before title-casing, so "JOHN SMITH" comes out as "John Smith" in
@@ -159,7 +158,7 @@ public class SilentLogin : MonoBehaviour
             sfs = GlobalScript.sfs;
             sfs.Caller = this;
         }
-        GlobalScript.sendAnalyticsLog("Visit: Silent Login", string.Empty, string.Empty, "Silent Login View");
+        GlobalScript.sendAnalyticsLog(AnalyticsData.SILENT_LOGIN_VISIT, string.Empty, string.Empty, "Silent Login View");
 
         if (PlayerPrefs.GetString("playerGender").Equals("f"))
         {
@@ -433,8 +432,7 @@ public class SilentLogin : MonoBehaviour
             PlayerPrefs.Save();
 
             // goto lobby
-            ISFSObject gsObj = new SFSObject();
-            sfs.Send(new ExtensionRequest("GS", gsObj));
+            sfs.Send(new ExtensionRequest("GS", new SFSObject()));
         }
         else if (e.Params["cmd"].Equals("GS"))
         {
@@ -442,8 +440,8 @@ public class SilentLogin : MonoBehaviour
             var gsObj = (SFSObject)e.Params["params"];
             print("GS Obj is " + gsObj.GetDump());
             GlobalScript.profileGender = gsObj.GetUtfString("g");
-            GlobalScript.profileLanguages = (SFSArray)gsObj.GetSFSArray("ls");
-            GlobalScript.socialAccounts = (SFSArray)gsObj.GetSFSArray("sa");
+            GlobalScript.profileLanguages = gsObj.GetSFSArray("ls");
+            GlobalScript.socialAccounts = gsObj.GetSFSArray("sa");
 
             // Social flags are only ever set to "true" here and never cleared, so an unlinked
             // account keeps its old value.
@@ -480,18 +478,18 @@ public class SilentLogin : MonoBehaviour
         }
         else if (e.Params["cmd"].Equals("GCU"))
         {
-            var gsObj = (SFSObject)e.Params["params"];
-            print(" GCU Obj is : " + gsObj.GetDump());
-            GlobalScript.connectedPayers = (SFSArray)gsObj.GetSFSArray("scu");
+            var gcuObj = (SFSObject)e.Params["params"];
+            print(" GCU Obj is : " + gcuObj.GetDump());
+            GlobalScript.connectedPayers = gcuObj.GetSFSArray("scu");
             GlobalScript.connectedUsersCount = GlobalScript.connectedPayers.Size();
         }
         else if (e.Params["cmd"].Equals("NE"))
         {
-            var gsObj = (SFSObject)e.Params["params"];
-            print(" NE Obj is : " + gsObj.GetDump());
+            var neObj = (SFSObject)e.Params["params"];
+            print(" NE Obj is : " + neObj.GetDump());
             GlobalScript.notifyMail = true;
-            GlobalScript.mailWaitingForValidation = gsObj.GetBool("e");
-            GlobalScript.mailValidatinoMessage = gsObj.GetUtfString("msg");
+            GlobalScript.mailWaitingForValidation = neObj.GetBool("e");
+            GlobalScript.mailValidatinoMessage = neObj.GetUtfString("msg");
         }
     }
 
