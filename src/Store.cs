@@ -66,16 +66,16 @@ public class Store : MonoBehaviour {
         // the analytics log is still sent.
         switch (GlobalScript.fromSceneId)
         {
-            case 1:
+            case (int)GlobalScript.SceneNames.LobbyScene:
                 fromSceneStr = "Visit: Store View";
                 break;
-            case 2:
+            case (int)GlobalScript.SceneNames.MultiGameModeScene:
                 fromSceneStr = "Visit: Store From Multi Game Mode";
                 break;
-            case 4:
+            case (int)GlobalScript.SceneNames.MapGameModeScene:
                 fromSceneStr = "Visit: Store From Map Game Mode";
                 break;
-            case 5:
+            case (int)GlobalScript.SceneNames.MapScene:
                 fromSceneStr = "Visit: Store From Map Game View";
                 break;
             default:
