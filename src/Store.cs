@@ -67,16 +67,16 @@ public class Store : MonoBehaviour {
         switch (GlobalScript.fromSceneId)
         {
             case (int)GlobalScript.SceneNames.LobbyScene:
-                fromSceneStr = "Visit: Store View";
+                fromSceneStr = AnalyticsData.STORE_VISIT;
                 break;
             case (int)GlobalScript.SceneNames.MultiGameModeScene:
-                fromSceneStr = "Visit: Store From Multi Game Mode";
+                fromSceneStr = AnalyticsData.STORE_VISIT_FROM_MULTI_GAME_SCENE;
                 break;
             case (int)GlobalScript.SceneNames.MapGameModeScene:
-                fromSceneStr = "Visit: Store From Map Game Mode";
+                fromSceneStr = AnalyticsData.STORE_VISIT_FROM_MAP_GAME_SCENE;
                 break;
             case (int)GlobalScript.SceneNames.MapScene:
-                fromSceneStr = "Visit: Store From Map Game View";
+                fromSceneStr = AnalyticsData.STORE_VISIT_FROM_MAP_VIEW;
                 break;
             default:
                 break;
