@@ -499,7 +499,7 @@ public class Store : MonoBehaviour {
                 print(e.Params["cmd"] + " Obj is : " + _responseParams.GetDump());
                 if (!_responseParams.ContainsKey("rsp"))
                 {
-                    SFSObject data = (SFSObject)_responseParams.GetSFSObject("god");
+                    SFSObject data = _responseParams.GetSFSObject("god");
                     string playerName = data.GetUtfString("ufn");
                     string playerImage = data.GetUtfString("av");
                     int id = data.GetInt("sid");
@@ -548,8 +548,8 @@ public class Store : MonoBehaviour {
             SFSObject _responseParams = (SFSObject)e.Params["params"];
             print("Obj SM  " + _responseParams.GetDump());
             GlobalScript.gameSceneSFSobject = _responseParams;
-            SFSObject data = (SFSObject)_responseParams.GetSFSObject("god");
-            GlobalScript.weaponsArr = (SFSArray)_responseParams.GetSFSArray("wps");
+            SFSObject data = _responseParams.GetSFSObject("god");
+            GlobalScript.weaponsArr = _responseParams.GetSFSArray("wps");
             GlobalScript.player2Name = data.GetUtfString("ufn");
             GlobalScript.player2Title = data.GetUtfString("ut");
             GlobalScript.playerColorId = _responseParams.GetInt("gcid");
@@ -567,7 +567,7 @@ public class Store : MonoBehaviour {
         {
             SFSObject _responseParams = (SFSObject)e.Params["params"];
             print(" GCU Obj is : " + _responseParams.GetDump());
-            GlobalScript.connectedPayers = (SFSArray)_responseParams.GetSFSArray("scu");
+            GlobalScript.connectedPayers = _responseParams.GetSFSArray("scu");
             GlobalScript.connectedUsersCount = GlobalScript.connectedPayers.Size();
         }
         else if (e.Params["cmd"].Equals("FIS"))
@@ -739,11 +739,11 @@ public class Store : MonoBehaviour {
         print("before score " + GlobalScript.playerScore + " title " + GlobalScript.playerTitle + "points " + GlobalScript.playerPoints);
         // The event payload is only logged. Points, score and title are read again from MySelf and
         // saved, so they carry into other scenes and later sessions.
-        string updatedPoints = ((Variable)sfsFox.sfs.MySelf.GetVariable("pt")).GetIntValue().ToString();
+        string updatedPoints = sfsFox.sfs.MySelf.GetVariable("pt").GetIntValue().ToString();
         GlobalScript.playerPoints = updatedPoints;
-        string updatedScore = ((Variable)sfsFox.sfs.MySelf.GetVariable("scr")).GetIntValue().ToString();
+        string updatedScore = sfsFox.sfs.MySelf.GetVariable("scr").GetIntValue().ToString();
         GlobalScript.playerScore = updatedScore;
-        string updatedTitle = ((Variable)sfsFox.sfs.MySelf.GetVariable("ut")).GetStringValue() + "";
+        string updatedTitle = sfsFox.sfs.MySelf.GetVariable("ut").GetStringValue() + "";
         GlobalScript.playerTitle = updatedTitle;
         print("updated score " + updatedScore + " title " + updatedTitle + " points " + updatedPoints);
         PlayerPrefs.SetString("playerScore", GlobalScript.playerScore);
