@@ -503,12 +503,12 @@ public class Store : MonoBehaviour {
                     string playerName = data.GetUtfString("ufn");
                     string playerImage = data.GetUtfString("av");
                     int id = data.GetInt("sid");
-                    int friendId = data.GetInt("fid");
+                    int flagId = data.GetInt("fid");
                     // Only one challenge panel is shown at a time. A challenge that arrives while
                     // one is open is dropped, and the open panel removes itself after 30 seconds.
                     if (GlobalScript.challengePanel == null)
                     {
-                        Button[] buttons = GlobalScript.DrawChallengeViewPanel(panel, playerName, playerImage, defaultImage, id, friendId, messageKey);
+                        Button[] buttons = GlobalScript.DrawChallengeViewPanel(panel, playerName, playerImage, defaultImage, id, flagId, messageKey);
                         StartCoroutine(GlobalScript.coDownloadImage(GlobalScript.challengerImage, data.GetUtfString("av"), 2, defaultImage));
                         StartCoroutine(destroyToastChallenge(GlobalScript.challengePanel));
                         Button bAccept = buttons[0];
@@ -586,9 +586,9 @@ public class Store : MonoBehaviour {
             string playerName = _responseParams.GetUtfString("ufn");
             string playerImage = _responseParams.GetUtfString("av");
             string playerMessage = _responseParams.GetUtfString("msg");
-            int friendId = _responseParams.GetInt("fid");
+            int flagId = _responseParams.GetInt("fid");
             int senderId = _responseParams.GetInt("id");
-            Image addPanel = GlobalScript.drawFriendRequestPopup(panel, playerName, senderId, friendId, playerMessage);
+            Image addPanel = GlobalScript.drawFriendRequestPopup(panel, playerName, senderId, flagId, playerMessage);
             Image playerImg = addPanel.transform.GetChild(0).GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
             StartCoroutine(GlobalScript.coDownloadImage(playerImg, playerImage, 2, GlobalScript.defaultMaleImage));
         }
