@@ -42,7 +42,7 @@ public class FreeCoinsScript : MonoBehaviour
 
     public static bool loadingFinished;
 
-    bool androidBackButtonCliked = false;
+    bool androidBackButtonClicked = false;
 
     bool isShareToTwitter = false;
 
@@ -77,11 +77,11 @@ public class FreeCoinsScript : MonoBehaviour
     {
         // The flag makes Escape trigger the lobby transition only once, even if the key is pressed
         // again during the fade.
-        if (!androidBackButtonCliked)
+        if (!androidBackButtonClicked)
         {
             if (Input.GetKeyDown(KeyCode.Escape))
             {
-                androidBackButtonCliked = true;
+                androidBackButtonClicked = true;
 
 
                 goToLobby();

@@ -40,7 +40,7 @@ public class Store : MonoBehaviour {
     SFSArray arr;
     int pckId;
     public Sprite defaultImage;
-    bool androidBackButtonCliked;
+    bool androidBackButtonClicked;
     public Image rewardPanel;
     public Text rewadText;
     bool disconnected;
@@ -262,9 +262,9 @@ public class Store : MonoBehaviour {
         }
 
         // The flag stops a second Escape press from starting a second scene change.
-        if (!androidBackButtonCliked && Input.GetKeyDown(KeyCode.Escape))
+        if (!androidBackButtonClicked && Input.GetKeyDown(KeyCode.Escape))
         {
-            androidBackButtonCliked = true;
+            androidBackButtonClicked = true;
             goToLobby();
         }
 
