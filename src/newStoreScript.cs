@@ -79,16 +79,16 @@ public class newStoreScript : MonoBehaviour
 		string fromSceneStr = string.Empty;
 		switch (GlobalScript.fromSceneId) {
 		case (int)GlobalScript.SceneNames.LobbyScene:
-			fromSceneStr = "Visit: Store View";
+			fromSceneStr = AnalyticsData.STORE_VISIT;
 			break;
 		case (int)GlobalScript.SceneNames.MultiGameModeScene:
-			fromSceneStr = "Visit: Store From Multi Game Mode";
+			fromSceneStr = AnalyticsData.STORE_VISIT_FROM_MULTI_GAME_SCENE;
 			break;
 		case (int)GlobalScript.SceneNames.MapGameModeScene:
-			fromSceneStr = "Visit: Store From Map Game Mode";
+			fromSceneStr = AnalyticsData.STORE_VISIT_FROM_MAP_GAME_SCENE;
 			break;
 		case (int)GlobalScript.SceneNames.MapScene:
-			fromSceneStr = "Visit: Store From Map Game View";
+			fromSceneStr = AnalyticsData.STORE_VISIT_FROM_MAP_VIEW;
 			break;default:break;
 		}
 		print("fromSceneStr : "+fromSceneStr);
@@ -112,7 +112,7 @@ public class newStoreScript : MonoBehaviour
 	/// while the others stay usable.
 	/// </summary>
 	public void openCoinList(){
-		GlobalScript.sendAnalyticsLog("coins tab: view from store"," coin tab","viewed ","store view ");
+		GlobalScript.sendAnalyticsLog(AnalyticsData.COINS_TAB_STORE," coin tab","viewed ","store view ");
 		textVariableYouHave.gameObject.SetActive (true);
 		textVariableYouHave.text = GlobalScript.currentLanguagesValues ["Key.youhavepointscoins"] + " " + inappPaymentScript.points.ToString();
 		RemoveListViewItems ();
@@ -130,7 +130,7 @@ public class newStoreScript : MonoBehaviour
 		DrawListItems (inappPaymentScript.arrCoins);
 	}
 	public void openFeaturedList(){
-		GlobalScript.sendAnalyticsLog("Featured tab :view from store","featured tab ","viewed ","store view");
+		GlobalScript.sendAnalyticsLog(AnalyticsData.FEATURED_TAB_STORE,"featured tab ","viewed ","store view");
 		textVariableYouHave.gameObject.SetActive (false);
 		RemoveListViewItems ();
 		LoadingObj.gameObject.SetActive (true);
@@ -151,7 +151,7 @@ public class newStoreScript : MonoBehaviour
 		DrawListItems (inappPaymentScript.arrFeatured);
 	}
 	public void openliveList(){
-		GlobalScript.sendAnalyticsLog("Lives tab :view from store","live tab ","viewed","store view ");
+		GlobalScript.sendAnalyticsLog(AnalyticsData.LIVES_TAB_STORE,"live tab ","viewed","store view ");
 		textVariableYouHave.gameObject.SetActive (true);
 		textVariableYouHave.text = GlobalScript.currentLanguagesValues ["Key.youhavepointslives"] + " " + inappPaymentScript.lives.ToString();
 		RemoveListViewItems ();
@@ -172,7 +172,7 @@ public class newStoreScript : MonoBehaviour
 		DrawListItems (inappPaymentScript.arrLives);
 	}
 	public void opendoubleList(){
-		GlobalScript.sendAnalyticsLog("doubling tab:view from store","double tab","viewed","store view");
+		GlobalScript.sendAnalyticsLog(AnalyticsData.DOUBLING_TAB_STORE,"double tab","viewed","store view");
 		textVariableYouHave.gameObject.SetActive (true);
 		textVariableYouHave.text = GlobalScript.currentLanguagesValues ["Key.youhavepointsdoubled"] + " " + inappPaymentScript.doubles.ToString();
 		RemoveListViewItems ();
