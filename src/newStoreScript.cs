@@ -500,7 +500,7 @@ public class newStoreScript : MonoBehaviour
 				// A payload without "rsp" is an incoming challenge. A payload with both "rsp" and
 				// "msg" means the player is not available.
 				if (!responseParams.ContainsKey ("rsp")) {
-					SFSObject msgObj = (SFSObject)responseParams.GetSFSObject ("god");
+					SFSObject msgObj = responseParams.GetSFSObject ("god");
 					string challengerName = msgObj.GetUtfString ("ufn");
 					string challengerImage = msgObj.GetUtfString ("av");
 					int challengerID = msgObj.GetInt ("sid");
@@ -512,8 +512,8 @@ public class newStoreScript : MonoBehaviour
 						StartCoroutine (GlobalScript.coDownloadImage (GlobalScript.challengerImage, msgObj.GetUtfString ("av"),2,defaultImage));
 						// An unanswered challenge panel is removed after 30 seconds.
 						StartCoroutine (destroyToastChallenge (GlobalScript.challengePanel));
-						Button acceptBtn = buttonsArr [0] as Button;
-						Button refuseBtn = buttonsArr [1] as Button;
+						Button acceptBtn = buttonsArr [0];
+						Button refuseBtn = buttonsArr [1];
 						acceptBtn.onClick.AddListener (delegate {
 							GlobalScript.acceptChallenge (sentCmd, challengerID, 1);
 							StartCoroutine (destroyToast (GlobalScript.challengePanel));
@@ -539,7 +539,7 @@ public class newStoreScript : MonoBehaviour
 			print ("Obj SM  " + joinRes.GetDump ());
 			GlobalScript.gameSceneSFSobject = joinRes;
 			var userObj = joinRes.GetSFSObject ("god");
-			GlobalScript.weaponsArr = (SFSArray)joinRes.GetSFSArray ("wps");
+			GlobalScript.weaponsArr = joinRes.GetSFSArray ("wps");
 			GlobalScript.player2Name = userObj.GetUtfString ("ufn");
 			GlobalScript.player2Title = userObj.GetUtfString ("ut");
 			GlobalScript.playerColorId = joinRes.GetInt ("gcid");
@@ -554,7 +554,7 @@ public class newStoreScript : MonoBehaviour
 		} else if (e.Params ["cmd"].Equals ("GCU")) {
 			SFSObject resObj = (SFSObject)e.Params ["params"];
 			print (" GCU Obj is : " + resObj.GetDump ());
-			GlobalScript.connectedPayers = (SFSArray)resObj.GetSFSArray ("scu");
+			GlobalScript.connectedPayers = resObj.GetSFSArray ("scu");
 			GlobalScript.connectedUsersCount = GlobalScript.connectedPayers.Size ();
 		} else if (e.Params ["cmd"].Equals ("FIS")) {
 			SFSObject resObj = (SFSObject)e.Params ["params"];
@@ -617,9 +617,9 @@ public class newStoreScript : MonoBehaviour
 			}
 		} else if (e.Params ["cmd"].Equals ("NUL")) {
 			SFSObject resObj = (SFSObject)e.Params ["params"];
-			string type =(string) resObj.GetUtfString("type");
+			string type = resObj.GetUtfString("type");
 			Debug.Log("start or end" + type);
-			string msg =(string) resObj.GetUtfString("msg");
+			string msg = resObj.GetUtfString("msg");
 			Debug.Log("msg" + msg);
 			GlobalScript.showPopupToast(msg);
 		}  
