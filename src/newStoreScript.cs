@@ -504,11 +504,11 @@ public class newStoreScript : MonoBehaviour
 					string challengerName = msgObj.GetUtfString ("ufn");
 					string challengerImage = msgObj.GetUtfString ("av");
 					int challengerID = msgObj.GetInt ("sid");
-					int id = msgObj.GetInt ("fid");
+					int flagId = msgObj.GetInt ("fid");
 					// Only one challenge panel is shown at a time. Further challenges that arrive
 					// while one is open are dropped.
 					if (GlobalScript.challengePanel == null) {
-						var buttonsArr = GlobalScript.DrawChallengeViewPanel (viewPanel, challengerName, challengerImage,defaultImage,challengerID,id,message);
+						var buttonsArr = GlobalScript.DrawChallengeViewPanel (viewPanel, challengerName, challengerImage,defaultImage,challengerID,flagId,message);
 						StartCoroutine (GlobalScript.coDownloadImage (GlobalScript.challengerImage, msgObj.GetUtfString ("av"),2,defaultImage));
 						// An unanswered challenge panel is removed after 30 seconds.
 						StartCoroutine (destroyToastChallenge (GlobalScript.challengePanel));
@@ -569,9 +569,9 @@ public class newStoreScript : MonoBehaviour
 			string reqSenderName = resObj.GetUtfString ("ufn");
 			string reqSenderImage = resObj.GetUtfString ("av");
 			string message = resObj.GetUtfString ("msg");
-			int idFreind = resObj.GetInt ("fid");
+			int flagId = resObj.GetInt ("fid");
 			int playerId = resObj.GetInt ("id");
-			Image friendReqPopup = GlobalScript.drawFriendRequestPopup (viewPanel, reqSenderName, playerId, idFreind, message);
+			Image friendReqPopup = GlobalScript.drawFriendRequestPopup (viewPanel, reqSenderName, playerId, flagId, message);
 			Image reqSenderImag = friendReqPopup.transform.GetChild (0).GetChild (0).GetChild (0).GetChild (0).GetComponent<Image> ();
 			StartCoroutine (GlobalScript.coDownloadImage (reqSenderImag, reqSenderImage,2,GlobalScript.defaultMaleImage));
 		} else if (e.Params ["cmd"].Equals ("RFR")) {
