@@ -586,8 +586,8 @@ public class newStoreScript : MonoBehaviour
 			print (" RG Obj is : " + resObj.GetDump ());
 			Image toast = GlobalScript.drawGiftRecievedPanel (viewPanel, resObj);
 			if (toast != null) {
-				Image giftPanel = toast.transform.GetChild (0).GetChild (0).GetChild (0).GetComponent<Image> ();
-				StartCoroutine (GlobalScript.coDownloadImage (giftPanel, resObj.GetUtfString ("av"),3,GlobalScript.defaultMaleImage));
+				Image senderImage = toast.transform.GetChild (0).GetChild (0).GetChild (0).GetComponent<Image> ();
+				StartCoroutine (GlobalScript.coDownloadImage (senderImage, resObj.GetUtfString ("av"),3,GlobalScript.defaultMaleImage));
 			}
 		} else if (e.Params ["cmd"].Equals ("QG")) {
 			SFSObject resObj = (SFSObject)e.Params ["params"];
