@@ -150,7 +150,7 @@ public class FreeCoinsScript : MonoBehaviour
     {
         GlobalScript.sendAnalyticsLog("Free Coins : Invite Friends",
             "free coins",  "Invite friends",  "Free Coins");
-        GlobalScript.sceneManager.drawView("inviteFriendsView", true);
+        GlobalScript.sceneManager.drawView(GlobalScript.SceneNames.inviteFriendsView.ToString(), true);
     }
 
     public void openAddQuestionView()
@@ -166,7 +166,7 @@ public class FreeCoinsScript : MonoBehaviour
 
     public void goToLobby()
     {
-        GlobalScript.sceneManager.closeView("LobbyView");
+        GlobalScript.sceneManager.closeView(GlobalScript.SceneNames.LobbyView.ToString());
     }
 
     /// <summary>

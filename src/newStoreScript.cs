@@ -421,7 +421,7 @@ public class newStoreScript : MonoBehaviour
 		}
 		else {
 			GlobalScript.productsSFSArray=null;
-			GlobalScript.sceneManager.closeView ("LobbyView");
+			GlobalScript.sceneManager.closeView (GlobalScript.SceneNames.LobbyView.ToString());
 		}
 	}
 	/// <summary>
