@@ -66,7 +66,7 @@ public class FreeCoinsScript : MonoBehaviour
     {
         sfsFox = GlobalScript.sfs;
         sfsFox.Caller = this;
-        GlobalScript.sendAnalyticsLog("Visit: Free Coins", "free coins", "Visit View", "Free Coins");
+        GlobalScript.sendAnalyticsLog(AnalyticsData.FREE_VISIT_VIEW, "free coins", "Visit View", "Free Coins");
         setTextsLocalizations();
         sfsFox.Send(new ExtensionRequest("gfc", new SFSObject()));
         
@@ -141,21 +141,21 @@ public class FreeCoinsScript : MonoBehaviour
 
     public void goToProfileView()
     {
-        GlobalScript.sendAnalyticsLog("Free Coins : Merge Accounts",
+        GlobalScript.sendAnalyticsLog(AnalyticsData.FREE_MERGE_ACCOUNTS,
             "free coins", "merge accounts", "Free Coins");
         GlobalScript.sceneManager.drawView("ProfileView", true);
    }
 
     public void goToInviteView()
     {
-        GlobalScript.sendAnalyticsLog("Free Coins : Invite Friends",
+        GlobalScript.sendAnalyticsLog(AnalyticsData.FREE_INVITE_FRIENDS,
             "free coins",  "Invite friends",  "Free Coins");
         GlobalScript.sceneManager.drawView(GlobalScript.SceneNames.inviteFriendsView.ToString(), true);
     }
 
     public void openAddQuestionView()
     {
-        GlobalScript.sendAnalyticsLog("Free Coins : Add Question",
+        GlobalScript.sendAnalyticsLog(AnalyticsData.FREE_ADD_QUESTION,
             "free coins", 
             "Add Question",
             "Free Coins");
@@ -244,7 +244,7 @@ public class FreeCoinsScript : MonoBehaviour
     void shareToTwitter()
     {
 
-        GlobalScript.sendAnalyticsLog("Free Coins : Share Game, Twitter",
+        GlobalScript.sendAnalyticsLog(AnalyticsData.FREE_TWITTER_SHARE_GAME,
             "free coins", "Share twitter", "Free Coins");
         isShareToTwitter = true;
         pageType = 3;
@@ -383,7 +383,7 @@ public class FreeCoinsScript : MonoBehaviour
             loadingView.gameObject.SetActive(false);
 		    Debug.Log ("ShareLink Error: "+result.Error);
 	    } else if (!string.IsNullOrEmpty(result.PostId)) {
-            GlobalScript.sendAnalyticsLog("Free Coins : Share Game, Facebook",
+            GlobalScript.sendAnalyticsLog(AnalyticsData.FREE_FACEBOOK_SHARE_GAME,
                 "free coins", "Share facebook", "Free Coins");
             sfsFox.Send(new ExtensionRequest("sos", new SFSObject()));
             // Print post identifier of the shared content
@@ -706,7 +706,7 @@ public class FreeCoinsScript : MonoBehaviour
             loadingView.gameObject.SetActive(false);
             if (response)
             {
-                GlobalScript.sendAnalyticsLog("Free Coins : Like Facebook Page",
+                GlobalScript.sendAnalyticsLog(AnalyticsData.FREE_LIKE_FACEBOOK,
                     "free coins",  "Like facebook", "Free Coins");
                 facebookToken = string.Empty;
                 // The token is cleared only on success, so a rejected like can be claimed again on
@@ -731,7 +731,7 @@ public class FreeCoinsScript : MonoBehaviour
                 // cached both globally and in PlayerPrefs.
                 string playerPoints = sfsFox.sfs.MySelf.GetVariable("pt").GetIntValue().ToString();
                 GlobalScript.playerPoints = playerPoints;
-                GlobalScript.sendAnalyticsLog("Free Coins : Follow Twitter Page",
+                GlobalScript.sendAnalyticsLog(AnalyticsData.FREE_FOLLOW_TWITTER,
                     "free coins",  "Follow Twitter", "Free Coins");
                 PlayerPrefs.SetString("playerPoints", GlobalScript.playerPoints);
                 PlayerPrefs.Save();
@@ -807,7 +807,7 @@ public class FreeCoinsScript : MonoBehaviour
 
     public void showPromotionCode()
     {
-        GlobalScript.sendAnalyticsLog("Promotion Code: Clicked", "Promotion Code", "Clicked", "Free Awards");
+        GlobalScript.sendAnalyticsLog(AnalyticsData.PROMOTION_CODE_ENTERED, "Promotion Code", "Clicked", "Free Awards");
         promoCodePanel = GlobalScript.showPopupPanel();
     }
 
