@@ -714,8 +714,8 @@ public class FreeCoinsScript : MonoBehaviour
                 updateCoins(likeCoins);
 
             }
-            Image tmpImage = GlobalScript.showPopupToast(message);
-            GlobalScript.removeWarningPopup(tmpImage);
+            Image toastImg = GlobalScript.showPopupToast(message);
+            GlobalScript.removeWarningPopup(toastImg);
         }
         else if (e.Params["cmd"].Equals("FTA"))
         {
@@ -735,8 +735,8 @@ public class FreeCoinsScript : MonoBehaviour
                     "free coins",  "Follow Twitter", "Free Coins");
                 PlayerPrefs.SetString("playerPoints", GlobalScript.playerPoints);
                 PlayerPrefs.Save();
-                Image tmpImage = GlobalScript.showPopupToast(message);
-                GlobalScript.removeWarningPopup(tmpImage);
+                Image toastImg = GlobalScript.showPopupToast(message);
+                GlobalScript.removeWarningPopup(toastImg);
                 twitterAccessToken = string.Empty;
                 twitterSecretToken = string.Empty;
                 // Following on Twitter pays the same amount as a Facebook like; there is no
@@ -746,8 +746,8 @@ public class FreeCoinsScript : MonoBehaviour
             }
             else
             {
-                Image tmpImage = GlobalScript.showPopupToast(message);
-                GlobalScript.removeWarningPopup(tmpImage);
+                Image toastImg = GlobalScript.showPopupToast(message);
+                GlobalScript.removeWarningPopup(toastImg);
             }
         }
         else if (e.Params["cmd"].ToString().ToLower().Equals("sos"))
@@ -844,8 +844,8 @@ public class FreeCoinsScript : MonoBehaviour
         GlobalScript.sfs.Caller = null;
         GlobalScript.sfs = null;
         sfsFox = null;
-        Image temp = GlobalScript.showPopupToast(GlobalScript.currentLanguagesValues["Key.ConnectionLost"]);
-        GlobalScript.removeWarningPopup(temp);
+        Image toastImg = GlobalScript.showPopupToast(GlobalScript.currentLanguagesValues["Key.ConnectionLost"]);
+        GlobalScript.removeWarningPopup(toastImg);
         StartCoroutine(goConnectionIsLost());
     }
 }
