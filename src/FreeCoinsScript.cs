@@ -120,7 +120,7 @@ public class FreeCoinsScript : MonoBehaviour
 
                     sfsFox.sfs.Disconnect();
                 }
-                Image temp = GlobalScript.showPopupToast(GlobalScript.currentLanguagesValues["Key.ConnectionLost"]);
+                GlobalScript.showPopupToast(GlobalScript.currentLanguagesValues["Key.ConnectionLost"]);
                 disconnected = true;
             }
         }
@@ -729,8 +729,7 @@ public class FreeCoinsScript : MonoBehaviour
             {
                 // Points are taken from the "pt" user variable on the server-side user, then
                 // cached both globally and in PlayerPrefs.
-                string playerPoints = sfsFox.sfs.MySelf.GetVariable("pt").GetIntValue().ToString();
-                GlobalScript.playerPoints = playerPoints;
+                GlobalScript.playerPoints = sfsFox.sfs.MySelf.GetVariable("pt").GetIntValue().ToString();
                 GlobalScript.sendAnalyticsLog(AnalyticsData.FREE_FOLLOW_TWITTER,
                     "free coins",  "Follow Twitter", "Free Coins");
                 PlayerPrefs.SetString("playerPoints", GlobalScript.playerPoints);
@@ -774,8 +773,7 @@ public class FreeCoinsScript : MonoBehaviour
             SFSObject response = (SFSObject)e.Params["params"];
             print("PCR is " + response.GetDump());
             GlobalScript.showPopupToast(response.GetUtfString("msg"));
-            bool rsp = response.GetBool("rsp");
-            if (rsp)
+            if (response.GetBool("rsp"))
             {
                 int coins = response.GetInt("cs");
                 int hearts = response.GetInt("hts");
@@ -801,8 +799,7 @@ public class FreeCoinsScript : MonoBehaviour
 
     void OnUSER_VARIABLES_UPDATE(BaseEvent evt)
     {
-        string playerPoints = sfsFox.sfs.MySelf.GetVariable("pt").GetIntValue().ToString();
-        GlobalScript.playerPoints = playerPoints;
+        GlobalScript.playerPoints = sfsFox.sfs.MySelf.GetVariable("pt").GetIntValue().ToString();
     }
 
     public void showPromotionCode()
