@@ -652,11 +652,10 @@ public class FreeCoinsScript : MonoBehaviour
             loadingView.gameObject.SetActive(true);
             // Expects at least four comma-separated fields with token at index 1 and secret at 2;
             // fewer fields throw IndexOutOfRangeException.
-            string[] tempSplitter = new string[0];
-            tempSplitter = response.Split(',');
-            string authToken = tempSplitter[1];
-            string authTokenSecret = tempSplitter[2];
-            string userID = tempSplitter[3];
+            string[] responseFields = response.Split(',');
+            string authToken = responseFields[1];
+            string authTokenSecret = responseFields[2];
+            string userID = responseFields[3];
 
             
             SFSObject parms = new SFSObject();
