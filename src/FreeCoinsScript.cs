@@ -284,10 +284,10 @@ public class FreeCoinsScript : MonoBehaviour
         {
             imgPath = "hexa-english.png";
         }
-        string realativeImagePath = Path.Combine(Application.dataPath, imgPath);
+        string fullImagePath = Path.Combine(Application.dataPath, imgPath);
 
 
-        var uri = new System.Uri(realativeImagePath);
+        var uri = new System.Uri(fullImagePath);
 
         var myUriBuilder = new System.UriBuilder(uri);
 
