@@ -62,11 +62,11 @@ namespace TwitterKit.Internal
                 }
                 else
                 {
-                    var a = Account;
+                    var testAccount = Account;
                     session = new TwitterSession
                     {
-                        id = a.UserId,
-                        authToken = new TwitterAuthToken { token = a.Token, secret = a.Secret },
+                        id = testAccount.UserId,
+                        authToken = new TwitterAuthToken { token = testAccount.Token, secret = testAccount.Secret },
                     };
                     Twitter.LoginCompleted(session);
                 }

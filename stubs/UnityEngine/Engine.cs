@@ -511,10 +511,10 @@ namespace UnityEngine
             map[src] = go; map[src.transform] = go.transform;
             foreach (Component c in src.components.Skip(1))
             {
-                var n = (Component)Activator.CreateInstance(c.GetType());
-                n.gameObject = go; n.name = go.name;
-                go.components.Add(n);
-                map[c] = n;
+                var clone = (Component)Activator.CreateInstance(c.GetType());
+                clone.gameObject = go; clone.name = go.name;
+                go.components.Add(clone);
+                map[c] = clone;
             }
             foreach (Transform child in src.transform.children)
             {
