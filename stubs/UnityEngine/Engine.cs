@@ -518,8 +518,7 @@ namespace UnityEngine
             }
             foreach (Transform child in src.transform.children)
             {
-                GameObject cg = CopyTree(child.gameObject, map);
-                cg.transform.SetParent(go.transform, false);
+                CopyTree(child.gameObject, map).transform.SetParent(go.transform, false);
             }
             return go;
         }

@@ -299,8 +299,7 @@ namespace Stubs.Server
             else if (msg.TryGetProperty("uservars", out JsonElement vars))
             {
                 if (s.Me == null) throw new InvalidOperationException("uservars before login");
-                SFSObject changes = SFSObject.FromJson(vars);
-                client.OnServerUserVariables(changes);
+                client.OnServerUserVariables(SFSObject.FromJson(vars));
             }
             else if (msg.TryGetProperty("enter", out JsonElement enter))
             {
