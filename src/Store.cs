@@ -25,7 +25,7 @@ public class Store : MonoBehaviour {
     string bkName;
     double bkPrice;
     /// <summary>
-    /// This field is never read in the shown code.
+    /// This field is never read.
     /// </summary>
     string stringd = "PURCHASE_TOKEN_PLACEHOLDER";
     /// <summary>
@@ -45,7 +45,7 @@ public class Store : MonoBehaviour {
     public Text rewadText;
     bool disconnected;
     /// <summary>
-    /// internetIsValid is set here but never read in the shown code.
+    /// internetIsValid is set here but never read.
     /// </summary>
     bool internetIsValid = true;
 
