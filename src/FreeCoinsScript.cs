@@ -258,7 +258,7 @@ public class FreeCoinsScript : MonoBehaviour
 
     public void ShareLoginComplete(TwitterSession session)
     {
-        // shareImageLink and the Uri values below are only logged; the tweet image is chosen by
+        // shareImageLink is unused and the Uri values below are only logged; the tweet image is chosen by
         // the platform check on the Compose call.
         string shareImageLink = "http://scores.example/image_scores/level.php?l=" + GlobalScript.playerLastLevel + "&lang=" +GlobalScript.currentLanguageCode;
 
