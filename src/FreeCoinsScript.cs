@@ -42,7 +42,7 @@ public class FreeCoinsScript : MonoBehaviour
 
     public static bool loadingFinished;
 
-    bool androidBackButtonCliked = false;
+    bool androidBackButtonClicked = false;
 
     bool isShareToTwitter = false;
 
@@ -66,7 +66,7 @@ public class FreeCoinsScript : MonoBehaviour
     {
         sfsFox = GlobalScript.sfs;
         sfsFox.Caller = this;
-        GlobalScript.sendAnalyticsLog("Visit: Free Coins", "free coins", "Visit View", "Free Coins");
+        GlobalScript.sendAnalyticsLog(AnalyticsData.FREE_VISIT_VIEW, "free coins", "Visit View", "Free Coins");
         setTextsLocalizations();
         sfsFox.Send(new ExtensionRequest("gfc", new SFSObject()));
         
@@ -77,11 +77,11 @@ public class FreeCoinsScript : MonoBehaviour
     {
         // The flag makes Escape trigger the lobby transition only once, even if the key is pressed
         // again during the fade.
-        if (!androidBackButtonCliked)
+        if (!androidBackButtonClicked)
         {
             if (Input.GetKeyDown(KeyCode.Escape))
             {
-                androidBackButtonCliked = true;
+                androidBackButtonClicked = true;
 
 
                 goToLobby();
@@ -120,7 +120,7 @@ public class FreeCoinsScript : MonoBehaviour
 
                     sfsFox.sfs.Disconnect();
                 }
-                Image temp = GlobalScript.showPopupToast(GlobalScript.currentLanguagesValues["Key.ConnectionLost"]);
+                GlobalScript.showPopupToast(GlobalScript.currentLanguagesValues["Key.ConnectionLost"]);
                 disconnected = true;
             }
         }
@@ -141,21 +141,21 @@ public class FreeCoinsScript : MonoBehaviour
 
     public void goToProfileView()
     {
-        GlobalScript.sendAnalyticsLog("Free Coins : Merge Accounts",
+        GlobalScript.sendAnalyticsLog(AnalyticsData.FREE_MERGE_ACCOUNTS,
             "free coins", "merge accounts", "Free Coins");
         GlobalScript.sceneManager.drawView("ProfileView", true);
    }
 
     public void goToInviteView()
     {
-        GlobalScript.sendAnalyticsLog("Free Coins : Invite Friends",
+        GlobalScript.sendAnalyticsLog(AnalyticsData.FREE_INVITE_FRIENDS,
             "free coins",  "Invite friends",  "Free Coins");
-        GlobalScript.sceneManager.drawView("inviteFriendsView", true);
+        GlobalScript.sceneManager.drawView(GlobalScript.SceneNames.inviteFriendsView.ToString(), true);
     }
 
     public void openAddQuestionView()
     {
-        GlobalScript.sendAnalyticsLog("Free Coins : Add Question",
+        GlobalScript.sendAnalyticsLog(AnalyticsData.FREE_ADD_QUESTION,
             "free coins", 
             "Add Question",
             "Free Coins");
@@ -166,7 +166,7 @@ public class FreeCoinsScript : MonoBehaviour
 
     public void goToLobby()
     {
-        GlobalScript.sceneManager.closeView("LobbyView");
+        GlobalScript.sceneManager.closeView(GlobalScript.SceneNames.LobbyView.ToString());
     }
 
     /// <summary>
@@ -244,7 +244,7 @@ public class FreeCoinsScript : MonoBehaviour
     void shareToTwitter()
     {
 
-        GlobalScript.sendAnalyticsLog("Free Coins : Share Game, Twitter",
+        GlobalScript.sendAnalyticsLog(AnalyticsData.FREE_TWITTER_SHARE_GAME,
             "free coins", "Share twitter", "Free Coins");
         isShareToTwitter = true;
         pageType = 3;
@@ -258,7 +258,7 @@ public class FreeCoinsScript : MonoBehaviour
 
     public void ShareLoginComplete(TwitterSession session)
     {
-        // shareImageLink and the Uri values below are only logged; the tweet image is chosen by
+        // shareImageLink is unused and the Uri values below are only logged; the tweet image is chosen by
         // the platform check on the Compose call.
         string shareImageLink = "http://scores.example/image_scores/level.php?l=" + GlobalScript.playerLastLevel + "&lang=" +GlobalScript.currentLanguageCode;
 
@@ -284,10 +284,10 @@ public class FreeCoinsScript : MonoBehaviour
         {
             imgPath = "hexa-english.png";
         }
-        string realativeImagePath = Path.Combine(Application.dataPath, imgPath);
+        string fullImagePath = Path.Combine(Application.dataPath, imgPath);
 
 
-        var uri = new System.Uri(realativeImagePath);
+        var uri = new System.Uri(fullImagePath);
 
         var myUriBuilder = new System.UriBuilder(uri);
 
@@ -383,7 +383,7 @@ public class FreeCoinsScript : MonoBehaviour
             loadingView.gameObject.SetActive(false);
 		    Debug.Log ("ShareLink Error: "+result.Error);
 	    } else if (!string.IsNullOrEmpty(result.PostId)) {
-            GlobalScript.sendAnalyticsLog("Free Coins : Share Game, Facebook",
+            GlobalScript.sendAnalyticsLog(AnalyticsData.FREE_FACEBOOK_SHARE_GAME,
                 "free coins", "Share facebook", "Free Coins");
             sfsFox.Send(new ExtensionRequest("sos", new SFSObject()));
             // Print post identifier of the shared content
@@ -652,11 +652,10 @@ public class FreeCoinsScript : MonoBehaviour
             loadingView.gameObject.SetActive(true);
             // Expects at least four comma-separated fields with token at index 1 and secret at 2;
             // fewer fields throw IndexOutOfRangeException.
-            string[] tempSplitter = new string[0];
-            tempSplitter = response.Split(',');
-            string authToken = tempSplitter[1];
-            string authTokenSecret = tempSplitter[2];
-            string userID = tempSplitter[3];
+            string[] responseFields = response.Split(',');
+            string authToken = responseFields[1];
+            string authTokenSecret = responseFields[2];
+            string userID = responseFields[3];
 
             
             SFSObject parms = new SFSObject();
@@ -706,7 +705,7 @@ public class FreeCoinsScript : MonoBehaviour
             loadingView.gameObject.SetActive(false);
             if (response)
             {
-                GlobalScript.sendAnalyticsLog("Free Coins : Like Facebook Page",
+                GlobalScript.sendAnalyticsLog(AnalyticsData.FREE_LIKE_FACEBOOK,
                     "free coins",  "Like facebook", "Free Coins");
                 facebookToken = string.Empty;
                 // The token is cleared only on success, so a rejected like can be claimed again on
@@ -714,8 +713,8 @@ public class FreeCoinsScript : MonoBehaviour
                 updateCoins(likeCoins);
 
             }
-            Image tmpImage = GlobalScript.showPopupToast(message);
-            GlobalScript.removeWarningPopup(tmpImage);
+            Image toastImg = GlobalScript.showPopupToast(message);
+            GlobalScript.removeWarningPopup(toastImg);
         }
         else if (e.Params["cmd"].Equals("FTA"))
         {
@@ -729,14 +728,13 @@ public class FreeCoinsScript : MonoBehaviour
             {
                 // Points are taken from the "pt" user variable on the server-side user, then
                 // cached both globally and in PlayerPrefs.
-                string playerPoints = sfsFox.sfs.MySelf.GetVariable("pt").GetIntValue().ToString();
-                GlobalScript.playerPoints = playerPoints;
-                GlobalScript.sendAnalyticsLog("Free Coins : Follow Twitter Page",
+                GlobalScript.playerPoints = sfsFox.sfs.MySelf.GetVariable("pt").GetIntValue().ToString();
+                GlobalScript.sendAnalyticsLog(AnalyticsData.FREE_FOLLOW_TWITTER,
                     "free coins",  "Follow Twitter", "Free Coins");
                 PlayerPrefs.SetString("playerPoints", GlobalScript.playerPoints);
                 PlayerPrefs.Save();
-                Image tmpImage = GlobalScript.showPopupToast(message);
-                GlobalScript.removeWarningPopup(tmpImage);
+                Image toastImg = GlobalScript.showPopupToast(message);
+                GlobalScript.removeWarningPopup(toastImg);
                 twitterAccessToken = string.Empty;
                 twitterSecretToken = string.Empty;
                 // Following on Twitter pays the same amount as a Facebook like; there is no
@@ -746,8 +744,8 @@ public class FreeCoinsScript : MonoBehaviour
             }
             else
             {
-                Image tmpImage = GlobalScript.showPopupToast(message);
-                GlobalScript.removeWarningPopup(tmpImage);
+                Image toastImg = GlobalScript.showPopupToast(message);
+                GlobalScript.removeWarningPopup(toastImg);
             }
         }
         else if (e.Params["cmd"].ToString().ToLower().Equals("sos"))
@@ -774,8 +772,7 @@ public class FreeCoinsScript : MonoBehaviour
             SFSObject response = (SFSObject)e.Params["params"];
             print("PCR is " + response.GetDump());
             GlobalScript.showPopupToast(response.GetUtfString("msg"));
-            bool rsp = response.GetBool("rsp");
-            if (rsp)
+            if (response.GetBool("rsp"))
             {
                 int coins = response.GetInt("cs");
                 int hearts = response.GetInt("hts");
@@ -801,13 +798,12 @@ public class FreeCoinsScript : MonoBehaviour
 
     void OnUSER_VARIABLES_UPDATE(BaseEvent evt)
     {
-        string playerPoints = sfsFox.sfs.MySelf.GetVariable("pt").GetIntValue().ToString();
-        GlobalScript.playerPoints = playerPoints;
+        GlobalScript.playerPoints = sfsFox.sfs.MySelf.GetVariable("pt").GetIntValue().ToString();
     }
 
     public void showPromotionCode()
     {
-        GlobalScript.sendAnalyticsLog("Promotion Code: Clicked", "Promotion Code", "Clicked", "Free Awards");
+        GlobalScript.sendAnalyticsLog(AnalyticsData.PROMOTION_CODE_ENTERED, "Promotion Code", "Clicked", "Free Awards");
         promoCodePanel = GlobalScript.showPopupPanel();
     }
 
@@ -844,8 +840,8 @@ public class FreeCoinsScript : MonoBehaviour
         GlobalScript.sfs.Caller = null;
         GlobalScript.sfs = null;
         sfsFox = null;
-        Image temp = GlobalScript.showPopupToast(GlobalScript.currentLanguagesValues["Key.ConnectionLost"]);
-        GlobalScript.removeWarningPopup(temp);
+        Image toastImg = GlobalScript.showPopupToast(GlobalScript.currentLanguagesValues["Key.ConnectionLost"]);
+        GlobalScript.removeWarningPopup(toastImg);
         StartCoroutine(goConnectionIsLost());
     }
 }

@@ -25,7 +25,7 @@ public class Store : MonoBehaviour {
     string bkName;
     double bkPrice;
     /// <summary>
-    /// This field is never read in the shown code.
+    /// This field is never read.
     /// </summary>
     string stringd = "PURCHASE_TOKEN_PLACEHOLDER";
     /// <summary>
@@ -40,12 +40,12 @@ public class Store : MonoBehaviour {
     SFSArray arr;
     int pckId;
     public Sprite defaultImage;
-    bool androidBackButtonCliked;
+    bool androidBackButtonClicked;
     public Image rewardPanel;
     public Text rewadText;
     bool disconnected;
     /// <summary>
-    /// internetIsValid is set here but never read in the shown code.
+    /// internetIsValid is set here but never read.
     /// </summary>
     bool internetIsValid = true;
 
@@ -66,17 +66,17 @@ public class Store : MonoBehaviour {
         // the analytics log is still sent.
         switch (GlobalScript.fromSceneId)
         {
-            case 1:
-                fromSceneStr = "Visit: Store View";
+            case (int)GlobalScript.SceneNames.LobbyScene:
+                fromSceneStr = AnalyticsData.STORE_VISIT;
                 break;
-            case 2:
-                fromSceneStr = "Visit: Store From Multi Game Mode";
+            case (int)GlobalScript.SceneNames.MultiGameModeScene:
+                fromSceneStr = AnalyticsData.STORE_VISIT_FROM_MULTI_GAME_SCENE;
                 break;
-            case 4:
-                fromSceneStr = "Visit: Store From Map Game Mode";
+            case (int)GlobalScript.SceneNames.MapGameModeScene:
+                fromSceneStr = AnalyticsData.STORE_VISIT_FROM_MAP_GAME_SCENE;
                 break;
-            case 5:
-                fromSceneStr = "Visit: Store From Map Game View";
+            case (int)GlobalScript.SceneNames.MapScene:
+                fromSceneStr = AnalyticsData.STORE_VISIT_FROM_MAP_VIEW;
                 break;
             default:
                 break;
@@ -262,9 +262,9 @@ public class Store : MonoBehaviour {
         }
 
         // The flag stops a second Escape press from starting a second scene change.
-        if (!androidBackButtonCliked && Input.GetKeyDown(KeyCode.Escape))
+        if (!androidBackButtonClicked && Input.GetKeyDown(KeyCode.Escape))
         {
-            androidBackButtonCliked = true;
+            androidBackButtonClicked = true;
             goToLobby();
         }
 
@@ -499,16 +499,16 @@ public class Store : MonoBehaviour {
                 print(e.Params["cmd"] + " Obj is : " + _responseParams.GetDump());
                 if (!_responseParams.ContainsKey("rsp"))
                 {
-                    SFSObject data = (SFSObject)_responseParams.GetSFSObject("god");
+                    SFSObject data = _responseParams.GetSFSObject("god");
                     string playerName = data.GetUtfString("ufn");
                     string playerImage = data.GetUtfString("av");
                     int id = data.GetInt("sid");
-                    int friendId = data.GetInt("fid");
+                    int flagId = data.GetInt("fid");
                     // Only one challenge panel is shown at a time. A challenge that arrives while
                     // one is open is dropped, and the open panel removes itself after 30 seconds.
                     if (GlobalScript.challengePanel == null)
                     {
-                        Button[] buttons = GlobalScript.DrawChallengeViewPanel(panel, playerName, playerImage, defaultImage, id, friendId, messageKey);
+                        Button[] buttons = GlobalScript.DrawChallengeViewPanel(panel, playerName, playerImage, defaultImage, id, flagId, messageKey);
                         StartCoroutine(GlobalScript.coDownloadImage(GlobalScript.challengerImage, data.GetUtfString("av"), 2, defaultImage));
                         StartCoroutine(destroyToastChallenge(GlobalScript.challengePanel));
                         Button bAccept = buttons[0];
@@ -548,8 +548,8 @@ public class Store : MonoBehaviour {
             SFSObject _responseParams = (SFSObject)e.Params["params"];
             print("Obj SM  " + _responseParams.GetDump());
             GlobalScript.gameSceneSFSobject = _responseParams;
-            SFSObject data = (SFSObject)_responseParams.GetSFSObject("god");
-            GlobalScript.weaponsArr = (SFSArray)_responseParams.GetSFSArray("wps");
+            SFSObject data = _responseParams.GetSFSObject("god");
+            GlobalScript.weaponsArr = _responseParams.GetSFSArray("wps");
             GlobalScript.player2Name = data.GetUtfString("ufn");
             GlobalScript.player2Title = data.GetUtfString("ut");
             GlobalScript.playerColorId = _responseParams.GetInt("gcid");
@@ -567,7 +567,7 @@ public class Store : MonoBehaviour {
         {
             SFSObject _responseParams = (SFSObject)e.Params["params"];
             print(" GCU Obj is : " + _responseParams.GetDump());
-            GlobalScript.connectedPayers = (SFSArray)_responseParams.GetSFSArray("scu");
+            GlobalScript.connectedPayers = _responseParams.GetSFSArray("scu");
             GlobalScript.connectedUsersCount = GlobalScript.connectedPayers.Size();
         }
         else if (e.Params["cmd"].Equals("FIS"))
@@ -586,9 +586,9 @@ public class Store : MonoBehaviour {
             string playerName = _responseParams.GetUtfString("ufn");
             string playerImage = _responseParams.GetUtfString("av");
             string playerMessage = _responseParams.GetUtfString("msg");
-            int friendId = _responseParams.GetInt("fid");
+            int flagId = _responseParams.GetInt("fid");
             int senderId = _responseParams.GetInt("id");
-            Image addPanel = GlobalScript.drawFriendRequestPopup(panel, playerName, senderId, friendId, playerMessage);
+            Image addPanel = GlobalScript.drawFriendRequestPopup(panel, playerName, senderId, flagId, playerMessage);
             Image playerImg = addPanel.transform.GetChild(0).GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
             StartCoroutine(GlobalScript.coDownloadImage(playerImg, playerImage, 2, GlobalScript.defaultMaleImage));
         }
@@ -739,11 +739,11 @@ public class Store : MonoBehaviour {
         print("before score " + GlobalScript.playerScore + " title " + GlobalScript.playerTitle + "points " + GlobalScript.playerPoints);
         // The event payload is only logged. Points, score and title are read again from MySelf and
         // saved, so they carry into other scenes and later sessions.
-        string updatedPoints = ((Variable)sfsFox.sfs.MySelf.GetVariable("pt")).GetIntValue().ToString();
+        string updatedPoints = sfsFox.sfs.MySelf.GetVariable("pt").GetIntValue().ToString();
         GlobalScript.playerPoints = updatedPoints;
-        string updatedScore = ((Variable)sfsFox.sfs.MySelf.GetVariable("scr")).GetIntValue().ToString();
+        string updatedScore = sfsFox.sfs.MySelf.GetVariable("scr").GetIntValue().ToString();
         GlobalScript.playerScore = updatedScore;
-        string updatedTitle = ((Variable)sfsFox.sfs.MySelf.GetVariable("ut")).GetStringValue() + "";
+        string updatedTitle = sfsFox.sfs.MySelf.GetVariable("ut").GetStringValue() + "";
         GlobalScript.playerTitle = updatedTitle;
         print("updated score " + updatedScore + " title " + updatedTitle + " points " + updatedPoints);
         PlayerPrefs.SetString("playerScore", GlobalScript.playerScore);

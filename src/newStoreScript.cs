@@ -79,16 +79,16 @@ public class newStoreScript : MonoBehaviour
 		string fromSceneStr = string.Empty;
 		switch (GlobalScript.fromSceneId) {
 		case (int)GlobalScript.SceneNames.LobbyScene:
-			fromSceneStr = "Visit: Store View";
+			fromSceneStr = AnalyticsData.STORE_VISIT;
 			break;
 		case (int)GlobalScript.SceneNames.MultiGameModeScene:
-			fromSceneStr = "Visit: Store From Multi Game Mode";
+			fromSceneStr = AnalyticsData.STORE_VISIT_FROM_MULTI_GAME_SCENE;
 			break;
 		case (int)GlobalScript.SceneNames.MapGameModeScene:
-			fromSceneStr = "Visit: Store From Map Game Mode";
+			fromSceneStr = AnalyticsData.STORE_VISIT_FROM_MAP_GAME_SCENE;
 			break;
 		case (int)GlobalScript.SceneNames.MapScene:
-			fromSceneStr = "Visit: Store From Map Game View";
+			fromSceneStr = AnalyticsData.STORE_VISIT_FROM_MAP_VIEW;
 			break;default:break;
 		}
 		print("fromSceneStr : "+fromSceneStr);
@@ -112,7 +112,7 @@ public class newStoreScript : MonoBehaviour
 	/// while the others stay usable.
 	/// </summary>
 	public void openCoinList(){
-		GlobalScript.sendAnalyticsLog("coins tab: view from store"," coin tab","viewed ","store view ");
+		GlobalScript.sendAnalyticsLog(AnalyticsData.COINS_TAB_STORE," coin tab","viewed ","store view ");
 		textVariableYouHave.gameObject.SetActive (true);
 		textVariableYouHave.text = GlobalScript.currentLanguagesValues ["Key.youhavepointscoins"] + " " + inappPaymentScript.points.ToString();
 		RemoveListViewItems ();
@@ -130,7 +130,7 @@ public class newStoreScript : MonoBehaviour
 		DrawListItems (inappPaymentScript.arrCoins);
 	}
 	public void openFeaturedList(){
-		GlobalScript.sendAnalyticsLog("Featured tab :view from store","featured tab ","viewed ","store view");
+		GlobalScript.sendAnalyticsLog(AnalyticsData.FEATURED_TAB_STORE,"featured tab ","viewed ","store view");
 		textVariableYouHave.gameObject.SetActive (false);
 		RemoveListViewItems ();
 		LoadingObj.gameObject.SetActive (true);
@@ -151,7 +151,7 @@ public class newStoreScript : MonoBehaviour
 		DrawListItems (inappPaymentScript.arrFeatured);
 	}
 	public void openliveList(){
-		GlobalScript.sendAnalyticsLog("Lives tab :view from store","live tab ","viewed","store view ");
+		GlobalScript.sendAnalyticsLog(AnalyticsData.LIVES_TAB_STORE,"live tab ","viewed","store view ");
 		textVariableYouHave.gameObject.SetActive (true);
 		textVariableYouHave.text = GlobalScript.currentLanguagesValues ["Key.youhavepointslives"] + " " + inappPaymentScript.lives.ToString();
 		RemoveListViewItems ();
@@ -172,7 +172,7 @@ public class newStoreScript : MonoBehaviour
 		DrawListItems (inappPaymentScript.arrLives);
 	}
 	public void opendoubleList(){
-		GlobalScript.sendAnalyticsLog("doubling tab:view from store","double tab","viewed","store view");
+		GlobalScript.sendAnalyticsLog(AnalyticsData.DOUBLING_TAB_STORE,"double tab","viewed","store view");
 		textVariableYouHave.gameObject.SetActive (true);
 		textVariableYouHave.text = GlobalScript.currentLanguagesValues ["Key.youhavepointsdoubled"] + " " + inappPaymentScript.doubles.ToString();
 		RemoveListViewItems ();
@@ -421,7 +421,7 @@ public class newStoreScript : MonoBehaviour
 		}
 		else {
 			GlobalScript.productsSFSArray=null;
-			GlobalScript.sceneManager.closeView ("LobbyView");
+			GlobalScript.sceneManager.closeView (GlobalScript.SceneNames.LobbyView.ToString());
 		}
 	}
 	/// <summary>
@@ -500,20 +500,20 @@ public class newStoreScript : MonoBehaviour
 				// A payload without "rsp" is an incoming challenge. A payload with both "rsp" and
 				// "msg" means the player is not available.
 				if (!responseParams.ContainsKey ("rsp")) {
-					SFSObject msgObj = (SFSObject)responseParams.GetSFSObject ("god");
+					SFSObject msgObj = responseParams.GetSFSObject ("god");
 					string challengerName = msgObj.GetUtfString ("ufn");
 					string challengerImage = msgObj.GetUtfString ("av");
 					int challengerID = msgObj.GetInt ("sid");
-					int id = msgObj.GetInt ("fid");
+					int flagId = msgObj.GetInt ("fid");
 					// Only one challenge panel is shown at a time. Further challenges that arrive
 					// while one is open are dropped.
 					if (GlobalScript.challengePanel == null) {
-						var buttonsArr = GlobalScript.DrawChallengeViewPanel (viewPanel, challengerName, challengerImage,defaultImage,challengerID,id,message);
+						var buttonsArr = GlobalScript.DrawChallengeViewPanel (viewPanel, challengerName, challengerImage,defaultImage,challengerID,flagId,message);
 						StartCoroutine (GlobalScript.coDownloadImage (GlobalScript.challengerImage, msgObj.GetUtfString ("av"),2,defaultImage));
 						// An unanswered challenge panel is removed after 30 seconds.
 						StartCoroutine (destroyToastChallenge (GlobalScript.challengePanel));
-						Button acceptBtn = buttonsArr [0] as Button;
-						Button refuseBtn = buttonsArr [1] as Button;
+						Button acceptBtn = buttonsArr [0];
+						Button refuseBtn = buttonsArr [1];
 						acceptBtn.onClick.AddListener (delegate {
 							GlobalScript.acceptChallenge (sentCmd, challengerID, 1);
 							StartCoroutine (destroyToast (GlobalScript.challengePanel));
@@ -539,7 +539,7 @@ public class newStoreScript : MonoBehaviour
 			print ("Obj SM  " + joinRes.GetDump ());
 			GlobalScript.gameSceneSFSobject = joinRes;
 			var userObj = joinRes.GetSFSObject ("god");
-			GlobalScript.weaponsArr = (SFSArray)joinRes.GetSFSArray ("wps");
+			GlobalScript.weaponsArr = joinRes.GetSFSArray ("wps");
 			GlobalScript.player2Name = userObj.GetUtfString ("ufn");
 			GlobalScript.player2Title = userObj.GetUtfString ("ut");
 			GlobalScript.playerColorId = joinRes.GetInt ("gcid");
@@ -554,7 +554,7 @@ public class newStoreScript : MonoBehaviour
 		} else if (e.Params ["cmd"].Equals ("GCU")) {
 			SFSObject resObj = (SFSObject)e.Params ["params"];
 			print (" GCU Obj is : " + resObj.GetDump ());
-			GlobalScript.connectedPayers = (SFSArray)resObj.GetSFSArray ("scu");
+			GlobalScript.connectedPayers = resObj.GetSFSArray ("scu");
 			GlobalScript.connectedUsersCount = GlobalScript.connectedPayers.Size ();
 		} else if (e.Params ["cmd"].Equals ("FIS")) {
 			SFSObject resObj = (SFSObject)e.Params ["params"];
@@ -569,9 +569,9 @@ public class newStoreScript : MonoBehaviour
 			string reqSenderName = resObj.GetUtfString ("ufn");
 			string reqSenderImage = resObj.GetUtfString ("av");
 			string message = resObj.GetUtfString ("msg");
-			int idFreind = resObj.GetInt ("fid");
+			int flagId = resObj.GetInt ("fid");
 			int playerId = resObj.GetInt ("id");
-			Image friendReqPopup = GlobalScript.drawFriendRequestPopup (viewPanel, reqSenderName, playerId, idFreind, message);
+			Image friendReqPopup = GlobalScript.drawFriendRequestPopup (viewPanel, reqSenderName, playerId, flagId, message);
 			Image reqSenderImag = friendReqPopup.transform.GetChild (0).GetChild (0).GetChild (0).GetChild (0).GetComponent<Image> ();
 			StartCoroutine (GlobalScript.coDownloadImage (reqSenderImag, reqSenderImage,2,GlobalScript.defaultMaleImage));
 		} else if (e.Params ["cmd"].Equals ("RFR")) {
@@ -586,8 +586,8 @@ public class newStoreScript : MonoBehaviour
 			print (" RG Obj is : " + resObj.GetDump ());
 			Image toast = GlobalScript.drawGiftRecievedPanel (viewPanel, resObj);
 			if (toast != null) {
-				Image giftPanel = toast.transform.GetChild (0).GetChild (0).GetChild (0).GetComponent<Image> ();
-				StartCoroutine (GlobalScript.coDownloadImage (giftPanel, resObj.GetUtfString ("av"),3,GlobalScript.defaultMaleImage));
+				Image senderImage = toast.transform.GetChild (0).GetChild (0).GetChild (0).GetComponent<Image> ();
+				StartCoroutine (GlobalScript.coDownloadImage (senderImage, resObj.GetUtfString ("av"),3,GlobalScript.defaultMaleImage));
 			}
 		} else if (e.Params ["cmd"].Equals ("QG")) {
 			SFSObject resObj = (SFSObject)e.Params ["params"];
@@ -617,9 +617,9 @@ public class newStoreScript : MonoBehaviour
 			}
 		} else if (e.Params ["cmd"].Equals ("NUL")) {
 			SFSObject resObj = (SFSObject)e.Params ["params"];
-			string type =(string) resObj.GetUtfString("type");
+			string type = resObj.GetUtfString("type");
 			Debug.Log("start or end" + type);
-			string msg =(string) resObj.GetUtfString("msg");
+			string msg = resObj.GetUtfString("msg");
 			Debug.Log("msg" + msg);
 			GlobalScript.showPopupToast(msg);
 		}  
