@@ -951,7 +951,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
             // is showing.
             if (hexaListCanClicked)
             {
-                SFSArray response = respObj.GetSFSArray("rsp");
+                SFSArray response = (SFSArray)respObj.GetSFSArray("rsp");
                 bool hasNext = respObj.GetBool("next");
                 drawListItems(response, hasNext, Panel);
 
@@ -964,7 +964,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
                     ISFSObject respObj = (SFSObject)e.Params["params"];
                     print("GNBU OBJ is " + respObj.GetDump());
                     LoadingObj.gameObject.SetActive(false);
-                    SFSArray response = respObj.GetSFSArray("rsp");
+                    SFSArray response = (SFSArray)respObj.GetSFSArray("rsp");
         
                     // An empty nearby page shows the "no friends" notice without calling
                     // drawListItems, so the invite button is not offered here.
@@ -1054,7 +1054,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
                     print("Obj SM  " + param.GetDump());
                     GlobalScript.gameSceneSFSobject = param;
                     ISFSObject player2Obj = param.GetSFSObject("god");
-                        GlobalScript.weaponsArr = param.GetSFSArray("wps");
+                        GlobalScript.weaponsArr = (SFSArray)param.GetSFSArray("wps");
                     GlobalScript.player2Name = player2Obj.GetUtfString("ufn");
 					GlobalScript.player2Title = player2Obj.GetUtfString ("ut");
 					GlobalScript.playerColorId = param.GetInt ("gcid");
@@ -1089,7 +1089,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
                 {
                     ISFSObject param = (SFSObject)e.Params["params"];
                     print(" GFF Obj is : " + param.GetDump());
-                    SFSArray response = param.GetSFSArray("friends");
+                    SFSArray response = (SFSArray)param.GetSFSArray("friends");
                     // A late reply is dropped once another list or a search has taken over.
                     if (lastCMD.Equals("GFF"))
                     {
@@ -1102,7 +1102,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
                 {
                     ISFSObject param = (SFSObject)e.Params["params"];
                     print(" SU Obj is : " + param.GetDump());
-                    SFSArray response = param.GetSFSArray("rsp");
+                    SFSArray response = (SFSArray)param.GetSFSArray("rsp");
                     // searchForFriend cleared the panel for the first page, so a later page is
                     // appended to the rows kept in cellsList.
                     FBChallengeLoading.gameObject.SetActive(true);
@@ -1122,7 +1122,7 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
                 {
                     ISFSObject param = (SFSObject)e.Params["params"];
                     print(" GCU Obj is : " + param.GetDump());     
-                    GlobalScript.connectedPayers = param.GetSFSArray("scu");
+                    GlobalScript.connectedPayers = (SFSArray) param.GetSFSArray("scu");
                     GlobalScript.connectedUsersCount = GlobalScript.connectedPayers.Size();
                     
                     

@@ -434,7 +434,7 @@ public class GameControl : MonoBehaviour
                     // position of the level in that list is therefore also the position of its
                     // entry in giftsArray, and drawGifts must run before this method.
                     int popIndex = GameLevelSingletonSctipt.Instance.giftsIndexs.FindIndex(index => index == currentLevel);
-                    SFSObject giftdata = giftsArray.GetSFSObject(popIndex);
+                    SFSObject giftdata = (SFSObject)giftsArray.GetSFSObject(popIndex);
 
                     // The offset is computed from the node's world position but assigned as a
                     // local position under the node. The image is then reparented with its world
@@ -508,7 +508,7 @@ public class GameControl : MonoBehaviour
         for (int i = 0; i < friendsArr.Size(); i++)
         {
 
-            SFSObject friendObj = friendsArr.GetSFSObject(i);
+            SFSObject friendObj = (SFSObject)friendsArr.GetSFSObject(i);
 
             int userLevel = friendObj.GetInt("umcp");
 
@@ -557,7 +557,7 @@ public class GameControl : MonoBehaviour
     {
         for (int i = 0; i < giftsArr.Size(); i++)
         {
-            SFSObject gift = giftsArr.GetSFSObject(i);
+            SFSObject gift = (SFSObject)giftsArr.GetSFSObject(i);
             int level = gift.GetInt("gic");
             int index = gift.GetInt("gi");
             int giftPoints = gift.GetInt("gv");
@@ -643,7 +643,7 @@ public class GameControl : MonoBehaviour
             loadingView.gameObject.SetActive(false);
             drawMapLevels();
 
-            SFSArray uFriendsArr = obj.GetSFSArray("ufm");
+            SFSArray uFriendsArr = (SFSArray)obj.GetSFSArray("ufm");
             int uLevel = obj.GetInt("umcp");
 
             GlobalScript.playerLastLevel = uLevel;
@@ -677,8 +677,8 @@ public class GameControl : MonoBehaviour
 
             // Gifts must be drawn before the player marker, because drawMeOnMap looks levels up in
             // the list that drawGifts fills.
-            drawGifts(obj.GetSFSArray("gif"));
-            drawMeOnMap(uLevel, obj.GetSFSArray("gif"));
+            drawGifts((SFSArray)obj.GetSFSArray("gif"));
+            drawMeOnMap(uLevel, (SFSArray)obj.GetSFSArray("gif"));
             drawFriendsOnMap(uFriendsArr);
             // With no lives left, the timer popup opens at once and the response object is kept in
             // heartObj.
@@ -703,7 +703,7 @@ public class GameControl : MonoBehaviour
             SFSObject obj = (SFSObject)e.Params["params"];
             print(" GLB Obj is : " + obj.GetDump());
 
-            SFSArray lbList = obj.GetSFSArray("mlb");
+            SFSArray lbList = (SFSArray)obj.GetSFSArray("mlb");
 
             drawLeaderboardsList(lbList);
         }
@@ -712,7 +712,7 @@ public class GameControl : MonoBehaviour
             SFSObject obj = (SFSObject)e.Params["params"];
             print(" NLB Obj is : " + obj.GetDump());
 
-            SFSArray lbList = obj.GetSFSArray("mlb");
+            SFSArray lbList = (SFSArray)obj.GetSFSArray("mlb");
 
             drawLeaderboardsList(lbList);
         }
@@ -901,7 +901,7 @@ public class GameControl : MonoBehaviour
             leaderboardCellItem.transform.localScale = new Vector3(1, 1, 1);
             leaderboardCellItem.transform.SetParent(leaderboardListPanel.transform, false);
 
-            SFSObject leaderboardUser = playerList.GetSFSObject(i);
+            SFSObject leaderboardUser = (SFSObject)playerList.GetSFSObject(i);
 
             string userName = leaderboardUser.GetUtfString("ufn");
             string imageUrl = leaderboardUser.GetUtfString("av");

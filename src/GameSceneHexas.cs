@@ -114,7 +114,7 @@ public class GameSceneHexas : MonoBehaviour {
 		}
 		else
 		{
-			SFSObject sfsObj = roomObject.GetSFSObject("gqm");
+			SFSObject sfsObj = (SFSObject)roomObject.GetSFSObject("gqm");
 			int ID = roomObject.GetInt("gcid");
 			DrawButtonForPlayer(sfsObj,ID);
 			gamesScenePlayScript.startGame(roomObject);

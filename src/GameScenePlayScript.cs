@@ -150,7 +150,7 @@ public class GameScenePlayScript : MonoBehaviour
             SFSArray weaponsArr = GlobalScript.weaponsArr;
             for (int i = 0; i < weaponsArr.Size(); i++)
             {
-                SFSObject weaponObj = weaponsArr.GetSFSObject(i);
+                SFSObject weaponObj = (SFSObject)weaponsArr.GetSFSObject(i);
                 weaponsName.Add(weaponObj.GetUtfString("wpn"));
                 weaponsId.Add(weaponObj.GetByte("wpi"));
                 weaponsPoints.Add(weaponObj.GetByte("wppt"));

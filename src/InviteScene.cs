@@ -154,7 +154,7 @@ public class InviteScene : MonoBehaviour
 			GlobalScript.player2Name = player2Obj.GetUtfString("ufn");
 			GlobalScript.player2Title = player2Obj.GetUtfString("ut");
 			
-			GlobalScript.weaponsArr = gameSceneObj.GetSFSArray("wps");
+			GlobalScript.weaponsArr = (SFSArray)gameSceneObj.GetSFSArray("wps");
 			
 			// A colour id of 1 is the only case that shows the challenge-accepted toast before the
 			// game scene opens.
@@ -171,7 +171,7 @@ public class InviteScene : MonoBehaviour
 		} else if(e.Params["cmd"].Equals("GCU")){
 			SFSObject obj = (SFSObject)e.Params["params"];
 			print(" GCU Obj is : " + obj.GetDump());
-			GlobalScript.connectedPayers = obj.GetSFSArray("scu");
+			GlobalScript.connectedPayers = (SFSArray)obj.GetSFSArray("scu");
 			// The count is copied here so screens can read it without going through the array
 			// again.
 			GlobalScript.connectedUsersCount = GlobalScript.connectedPayers.Size();

@@ -1084,7 +1084,7 @@ public class LobbyScene : MonoBehaviour {
 		languageLoading.gameObject.SetActive (false);
 		int count = languages.Size ();
 		for (int i= 0; i<count; i++) {
-			SFSObject tmpObj = languages.GetSFSObject (i);
+			SFSObject tmpObj = (SFSObject)languages.GetSFSObject (i);
 			string name = tmpObj.GetUtfString ("name");
 			string ic =  tmpObj.GetLong("ic").ToString();
 			string languageId =  tmpObj.GetInt("id").ToString();
@@ -1181,7 +1181,7 @@ public class LobbyScene : MonoBehaviour {
 		}else if (e.Params["cmd"].Equals ("GL")) {
 			SFSObject Obj = (SFSObject)e.Params ["params"];
 			print ("GL Obj is " + Obj.GetDump ());
-			SFSArray languages = Obj.GetSFSArray ("rsp");
+			SFSArray languages = (SFSArray)Obj.GetSFSArray ("rsp");
 			drawLanguages (languages);
 		} else if (e.Params ["cmd"].Equals ("UL")) {
 			if (!GlobalScript.selectedLanguage.Equals (newLanguage)) {
@@ -1260,7 +1260,7 @@ public class LobbyScene : MonoBehaviour {
 					titleText = "Key.ChallengeToWaiting";
 				}
 				if (!responseObj.ContainsKey ("rsp")) {
-					SFSObject Obj = responseObj.GetSFSObject ("god");
+					SFSObject Obj = (SFSObject)responseObj.GetSFSObject ("god");
 					string nameText = Obj.GetUtfString ("ufn");
 					string playerImage = Obj.GetUtfString ("av");
 					int sid = Obj.GetInt ("sid");
@@ -1316,8 +1316,8 @@ public class LobbyScene : MonoBehaviour {
 			
 			GlobalScript.gameSceneSFSobject = Obj;
 
-			SFSObject opponentData = Obj.GetSFSObject ("god");
-			GlobalScript.weaponsArr = Obj.GetSFSArray ("wps");
+			SFSObject opponentData = (SFSObject)Obj.GetSFSObject ("god");
+			GlobalScript.weaponsArr = (SFSArray)Obj.GetSFSArray ("wps");
 			GlobalScript.player2Name = opponentData.GetUtfString ("ufn");
 			GlobalScript.playerColorId = Obj.GetInt ("gcid");
 			if(!isSoloMode){

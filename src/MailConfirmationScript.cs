@@ -326,7 +326,7 @@ public class MailConfirmationScript : MonoBehaviour
                 // "msg" key means the player cannot be reached.
                 if (!receivedObj.ContainsKey("rsp"))
                 {
-                    Sfs2X.Entities.Data.SFSObject challengerOBJ = receivedObj.GetSFSObject("god");
+                    Sfs2X.Entities.Data.SFSObject challengerOBJ = (Sfs2X.Entities.Data.SFSObject)receivedObj.GetSFSObject("god");
 
                     string challengerName = challengerOBJ.GetUtfString("ufn");
                     string avatarImage = challengerOBJ.GetUtfString("av");
@@ -400,11 +400,11 @@ public class MailConfirmationScript : MonoBehaviour
             // The whole SM payload is kept for the game scene, along with opponent and weapon
             // fields pulled out here.
             GlobalScript.gameSceneSFSobject = receivedObj;
-            SFSObject player2Obj = receivedObj.GetSFSObject("god");
+            SFSObject player2Obj = (SFSObject)receivedObj.GetSFSObject("god");
 
             GlobalScript.player2Name = player2Obj.GetUtfString("ufn");
             GlobalScript.player2Title = player2Obj.GetUtfString("ut");
-            GlobalScript.weaponsArr = receivedObj.GetSFSArray("wps");
+            GlobalScript.weaponsArr = (SFSArray)receivedObj.GetSFSArray("wps");
             GlobalScript.playerColorId = receivedObj.GetInt("gcid");
             GlobalScript.player2Image = player2Obj.GetUtfString("av");
 
@@ -423,7 +423,7 @@ public class MailConfirmationScript : MonoBehaviour
             Sfs2X.Entities.Data.SFSObject receivedObj = (Sfs2X.Entities.Data.SFSObject)e.Params["params"];
 
             print(" GCU Obj is : " + receivedObj.GetDump());
-            GlobalScript.connectedPayers = receivedObj.GetSFSArray("scu");
+            GlobalScript.connectedPayers = (SFSArray)receivedObj.GetSFSArray("scu");
         }
         else if (e.Params["cmd"].Equals("REFR"))
         {

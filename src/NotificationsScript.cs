@@ -260,7 +260,7 @@ public class NotificationsScript : MonoBehaviour {
 
 			for (int i = 0; i < ArrSize; i++) {
 
-				SFSObject obj = notificationsArr.GetSFSObject (i);
+				SFSObject obj = (SFSObject) notificationsArr.GetSFSObject (i);
 				string id = obj.GetUtfString ("id");
 				string isSeen = obj.GetUtfString ("isn");
 				string player1Name = obj.GetUtfString ("ufn");
@@ -420,7 +420,7 @@ public class NotificationsScript : MonoBehaviour {
 		if(e.Params["cmd"].Equals("GN")){
 			SFSObject obj = (SFSObject) e.Params["params"];
 			print (" GN Obj is : "+obj.GetDump ());
-			userNotificationsArr = obj.GetSFSArray("untf");
+			userNotificationsArr = (SFSArray)obj.GetSFSArray("untf");
 			drawCells (userNotificationsArr, obj.GetBool ("next"));
 			lastCMD = "GN";
 			notificationLoading.gameObject.SetActive (false);
@@ -452,7 +452,7 @@ public class NotificationsScript : MonoBehaviour {
 				}
 				print (e.Params["cmd"]+" Obj is : "+obj.GetDump ());
 				if(!obj.ContainsKey("rsp")){
-					SFSObject challengerObj = obj.GetSFSObject("god");
+					SFSObject challengerObj = (SFSObject) obj.GetSFSObject("god");
 					string challengerName = challengerObj.GetUtfString ("ufn");
 					string challengerAvatar = challengerObj.GetUtfString ("av");
 					int sid = challengerObj.GetInt("sid");
@@ -498,8 +498,8 @@ public class NotificationsScript : MonoBehaviour {
 			// The whole SM payload is kept globally for the game scene, alongside the opponent's
 			// name, title, avatar and weapons.
 			GlobalScript.gameSceneSFSobject = obj;
-			SFSObject playerObj = obj.GetSFSObject("god");
-			GlobalScript.weaponsArr = obj.GetSFSArray("wps");
+			SFSObject playerObj = (SFSObject)obj.GetSFSObject("god");
+			GlobalScript.weaponsArr = (SFSArray)obj.GetSFSArray("wps");
 			GlobalScript.player2Name =  playerObj.GetUtfString("ufn");
 			GlobalScript.player2Title =  playerObj.GetUtfString("ut");
 			GlobalScript.playerColorId =  obj.GetInt("gcid");
@@ -537,7 +537,7 @@ public class NotificationsScript : MonoBehaviour {
 			SFSObject obj = (SFSObject) e.Params["params"];
 			print (" GFN Obj is : "+obj.GetDump ());
 
-			SFSArray userNotificationsArr = obj.GetSFSArray("untf");
+			SFSArray userNotificationsArr = (SFSArray)obj.GetSFSArray("untf");
 			lastCMD = "GFN";
 			// GFN and GCN clear cellsList before drawing a first page only, so a later page is
 			// sized and laid out with the rows kept from earlier pages, as GN is.
@@ -549,7 +549,7 @@ public class NotificationsScript : MonoBehaviour {
 			SFSObject obj = (SFSObject) e.Params["params"];
 			print (" GCN Obj is : "+obj.GetDump ());
 
-			SFSArray userNotificationsArr = obj.GetSFSArray("untf");
+			SFSArray userNotificationsArr = (SFSArray)obj.GetSFSArray("untf");
 			lastCMD = "GCN";
 			if (pageNo == 1) cellsList.Clear();
 			drawCells (userNotificationsArr, obj.GetBool ("next"));
@@ -559,7 +559,7 @@ public class NotificationsScript : MonoBehaviour {
 			SFSObject obj = (SFSObject) e.Params["params"];
 			print (" GCU Obj is : "+obj.GetDump ());
 
-			GlobalScript.connectedPayers = obj.GetSFSArray ("scu");
+			GlobalScript.connectedPayers = (SFSArray)obj.GetSFSArray ("scu");
 			GlobalScript.connectedUsersCount = GlobalScript.connectedPayers.Size ();
 		}
 		else if(e.Params["cmd"].Equals("FIS")){

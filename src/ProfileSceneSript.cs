@@ -507,7 +507,7 @@ public class ProfileSceneSript : MonoBehaviour {
                 // A response without "rsp" is an incoming challenge described by "god". A response
                 // with "msg" means the target player cannot be reached.
                 if (!responseObject.ContainsKey("rsp")) {
-                    SFSObject othersData = responseObject.GetSFSObject("god");
+                    SFSObject othersData = (SFSObject)responseObject.GetSFSObject("god");
                     string userName = othersData.GetUtfString("ufn");
                     string avatar = othersData.GetUtfString("av");
                     int serverId = othersData.GetInt("sid");
@@ -555,8 +555,8 @@ public class ProfileSceneSript : MonoBehaviour {
             // The whole SM payload is kept for the game scene. Weapons, opponent data and the
             // colour id are copied to globals before the scene change.
             GlobalScript.gameSceneSFSobject = responseObject;
-            SFSObject othersData = responseObject.GetSFSObject("god");
-            GlobalScript.weaponsArr = responseObject.GetSFSArray("wps");
+            SFSObject othersData = (SFSObject)responseObject.GetSFSObject("god");
+            GlobalScript.weaponsArr = (SFSArray)responseObject.GetSFSArray("wps");
             GlobalScript.player2Name = othersData.GetUtfString("ufn");
             GlobalScript.player2Title = othersData.GetUtfString("ut");
             GlobalScript.playerColorId = responseObject.GetInt("gcid");
@@ -631,7 +631,7 @@ public class ProfileSceneSript : MonoBehaviour {
             print(" GCU Obj is : " + responseObject.GetDump());
             // The full connected user list replaces the cached one, and the count is derived from
             // its size.
-            GlobalScript.connectedPayers = responseObject.GetSFSArray("scu");
+            GlobalScript.connectedPayers = (SFSArray)responseObject.GetSFSArray("scu");
             GlobalScript.connectedUsersCount = GlobalScript.connectedPayers.Size();
         }
         else if (e.Params["cmd"].Equals("FIS")) {
@@ -648,7 +648,7 @@ public class ProfileSceneSript : MonoBehaviour {
             print("Obj my friends is " + responseObject.GetDump());
             // Friend lists come in pages. "next" tells DrawListItems whether to offer load more,
             // and only this command passes true for enableLoadMore.
-            SFSArray resultArr = responseObject.GetSFSArray("rsp");
+            SFSArray resultArr = (SFSArray)responseObject.GetSFSArray("rsp");
             // SET WICH LIST TYPE GRID TO USE 
             grid = friendsVerticalGroup;
             DrawListItems(resultArr, responseObject.GetBool("next"), true);
@@ -665,7 +665,7 @@ public class ProfileSceneSript : MonoBehaviour {
                 e.Params["cmd"].Equals("GHAR") ||
                 e.Params["cmd"].Equals("GFAR")) {
             SFSObject responseObject = (SFSObject)e.Params["params"];
-            SFSArray resultArr = responseObject.GetSFSArray("rsp");
+            SFSArray resultArr = (SFSArray)responseObject.GetSFSArray("rsp");
             print(lastCommand + " " + responseObject.GetDump());
             // Rank lists are drawn without load more. The grid was already chosen by getFriends.
             DrawListItems(resultArr, responseObject.GetBool("next"), false);
@@ -1274,7 +1274,7 @@ public class ProfileSceneSript : MonoBehaviour {
             for (int i = 0; i < size; i++) {
 
                 // NOW FIND THE PLAYER DATA FROM THE RECIVD ARRAY
-                SFSObject data = response.GetSFSObject(i);
+                SFSObject data = (SFSObject)response.GetSFSObject(i);
                 string name = string.Empty;
 
                 try {
@@ -1515,7 +1515,7 @@ public class ProfileSceneSript : MonoBehaviour {
         int challengeDraw = obj.GetInt("cmd");
         int totalChallangeMatches = obj.GetInt("tcm");
 
-        SFSArray recentMatches = obj.GetSFSArray("rm");
+        SFSArray recentMatches = (SFSArray)obj.GetSFSArray("rm");
         int recentMatchSize = recentMatches.Size();
         // Each recent match takes 160 units, and 600 is reserved for the two statistics cells
         // above them. For example, 2 matches give 920, which is just over the 916 minimum, so y =
@@ -1614,7 +1614,7 @@ public class ProfileSceneSript : MonoBehaviour {
             LayoutElement layoutElement01 = cell.GetComponent<LayoutElement>();
             layoutElement01.minWidth = 270;
             layoutElement01.minHeight = 160;
-            SFSObject resultData = recentMatches.GetSFSObject(i);
+            SFSObject resultData = (SFSObject)recentMatches.GetSFSObject(i);
             int playerId = resultData.GetInt("id");
             int flag_type = resultData.GetInt("fid");
             int serverId = resultData.GetInt("sid");

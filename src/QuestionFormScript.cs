@@ -176,7 +176,7 @@ public class QuestionFormScript : MonoBehaviour
         {
             for (int i = 0; i < this.categoryListArray.Size(); i++)
             {
-                SFSObject categoryObj = this.categoryListArray.GetSFSObject(i);
+                SFSObject categoryObj = (SFSObject)this.categoryListArray.GetSFSObject(i);
                 Image categoryCell = Instantiate(Resources.Load<Image>("Category Cell - Image"));
                 Toggle toggleObj = categoryCell.transform.GetChild(0).GetComponent<Toggle>();
                 categoryCell.transform.SetParent(listLayoutGroup.transform, false);
@@ -277,7 +277,7 @@ public class QuestionFormScript : MonoBehaviour
             SFSObject resObj = (SFSObject)e.Params["params"];
             print("uaq is " + resObj.GetDump());
             loadingObj.gameObject.SetActive(false);
-            categoryListArray = resObj.GetSFSArray("rsp");
+            categoryListArray = (SFSArray)resObj.GetSFSArray("rsp");
 
             // Element 0 becomes the default selection. An empty "rsp" array would make this lookup
             // fail.

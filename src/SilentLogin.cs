@@ -440,8 +440,8 @@ public class SilentLogin : MonoBehaviour
             var gsObj = (SFSObject)e.Params["params"];
             print("GS Obj is " + gsObj.GetDump());
             GlobalScript.profileGender = gsObj.GetUtfString("g");
-            GlobalScript.profileLanguages = gsObj.GetSFSArray("ls");
-            GlobalScript.socialAccounts = gsObj.GetSFSArray("sa");
+            GlobalScript.profileLanguages = (SFSArray)gsObj.GetSFSArray("ls");
+            GlobalScript.socialAccounts = (SFSArray)gsObj.GetSFSArray("sa");
 
             // Social flags are only ever set to "true" here and never cleared, so an unlinked
             // account keeps its old value.
@@ -480,7 +480,7 @@ public class SilentLogin : MonoBehaviour
         {
             var gcuObj = (SFSObject)e.Params["params"];
             print(" GCU Obj is : " + gcuObj.GetDump());
-            GlobalScript.connectedPayers = gcuObj.GetSFSArray("scu");
+            GlobalScript.connectedPayers = (SFSArray)gcuObj.GetSFSArray("scu");
             GlobalScript.connectedUsersCount = GlobalScript.connectedPayers.Size();
         }
         else if (e.Params["cmd"].Equals("NE"))

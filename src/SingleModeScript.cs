@@ -582,7 +582,7 @@ public class SingleModeScript : MonoBehaviour {
     offColor = new Color(0.5764f, 0.5764f, 0.5764f, 1.0f);
     var weaponsSfs = GlobalScript.weaponsArr;
     for (var i = 0; i < weaponsSfs.Size(); i++) {
-      var weaponObj = weaponsSfs.GetSFSObject(i);
+      var weaponObj = (SFSObject)weaponsSfs.GetSFSObject(i);
       weaponsName.Add(weaponObj.GetUtfString("wpn"));
       weaponsId.Add(weaponObj.GetByte("wpi"));
       weaponsPoints.Add(weaponObj.GetByte("wppt"));
@@ -1108,7 +1108,7 @@ public class SingleModeScript : MonoBehaviour {
       var SFSObj = (SFSObject)e.Params["params"];
       print("Hexa GRSM Obj " + SFSObj.GetDump());
 
-      var dataObj = SFSObj.GetSFSObject("gqm");
+      var dataObj = (SFSObject)SFSObj.GetSFSObject("gqm");
 
       ID = SFSObj.GetInt("gcid");
 
@@ -1182,11 +1182,11 @@ public class SingleModeScript : MonoBehaviour {
         }
       } else {
         stat = SFSObj.GetUtfString("gcs");
-        var data = SFSObj.GetSFSArray("aqs");
+        var data = (SFSArray)SFSObj.GetSFSArray("aqs");
         List<string> keyToBeRemoved = new List<string>();
         foreach (KeyValuePair<string, bool> cell in answeredCells) {
           for (var i = 0; i < data.Size(); i++) {
-            var cellData = data.GetSFSObject(i);
+            var cellData = (SFSObject)data.GetSFSObject(i);
             print(cellData.GetUtfString("index") + " and " + cell.Key +
                   " conds " + answeredCells.Count + " cells " +
                   data.GetDump());
@@ -1287,9 +1287,9 @@ public class SingleModeScript : MonoBehaviour {
       var SFSObj = (SFSObject)e.Params["params"];
       print("Hexa  SM Obj is : " + SFSObj.GetDump());
 
-      var god = SFSObj.GetSFSObject("god");
+      var god = (SFSObject)SFSObj.GetSFSObject("god");
 
-      GlobalScript.weaponsArr = SFSObj.GetSFSArray("wps");
+      GlobalScript.weaponsArr = (SFSArray)SFSObj.GetSFSArray("wps");
 
       GlobalScript.playerColorId = SFSObj.GetInt("gcid");
       initSoloMode();

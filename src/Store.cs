@@ -499,7 +499,7 @@ public class Store : MonoBehaviour {
                 print(e.Params["cmd"] + " Obj is : " + _responseParams.GetDump());
                 if (!_responseParams.ContainsKey("rsp"))
                 {
-                    SFSObject data = _responseParams.GetSFSObject("god");
+                    SFSObject data = (SFSObject)_responseParams.GetSFSObject("god");
                     string playerName = data.GetUtfString("ufn");
                     string playerImage = data.GetUtfString("av");
                     int id = data.GetInt("sid");
@@ -548,8 +548,8 @@ public class Store : MonoBehaviour {
             SFSObject _responseParams = (SFSObject)e.Params["params"];
             print("Obj SM  " + _responseParams.GetDump());
             GlobalScript.gameSceneSFSobject = _responseParams;
-            SFSObject data = _responseParams.GetSFSObject("god");
-            GlobalScript.weaponsArr = _responseParams.GetSFSArray("wps");
+            SFSObject data = (SFSObject)_responseParams.GetSFSObject("god");
+            GlobalScript.weaponsArr = (SFSArray)_responseParams.GetSFSArray("wps");
             GlobalScript.player2Name = data.GetUtfString("ufn");
             GlobalScript.player2Title = data.GetUtfString("ut");
             GlobalScript.playerColorId = _responseParams.GetInt("gcid");
@@ -567,7 +567,7 @@ public class Store : MonoBehaviour {
         {
             SFSObject _responseParams = (SFSObject)e.Params["params"];
             print(" GCU Obj is : " + _responseParams.GetDump());
-            GlobalScript.connectedPayers = _responseParams.GetSFSArray("scu");
+            GlobalScript.connectedPayers = (SFSArray)_responseParams.GetSFSArray("scu");
             GlobalScript.connectedUsersCount = GlobalScript.connectedPayers.Size();
         }
         else if (e.Params["cmd"].Equals("FIS"))

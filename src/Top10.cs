@@ -150,7 +150,7 @@ public class Top10 : MonoBehaviour {
 
 			for (int i = 0; i < count; i++) {
 
-				SFSObject obj1 = response.GetSFSObject (i);
+				SFSObject obj1 = (SFSObject)response.GetSFSObject (i);
 				string name = string.Empty;
 				// A full name of "null" or a missing or unreadable full name falls back to the
 				// user name.
@@ -519,7 +519,7 @@ public class Top10 : MonoBehaviour {
 			SFSObject obj = (SFSObject)e.Params["params"];
 			print ("Obj is "+e.Params ["cmd"] +" "+ obj.GetDump ());
 
-			DrawListView (obj.GetSFSArray ("rsp"));
+			DrawListView ((SFSArray)obj.GetSFSArray ("rsp"));
 			LoadingObj.gameObject.SetActive (false);
 
 		}else if (e.Params ["cmd"].Equals ("SFR")) {
@@ -560,7 +560,7 @@ public class Top10 : MonoBehaviour {
 
 				if (!obj.ContainsKey ("rsp")) {
 
-					var challengerObj = obj.GetSFSObject ("god");
+					var challengerObj = (SFSObject)obj.GetSFSObject ("god");
 
 					var challengerName = challengerObj.GetUtfString ("ufn");
 					var challengerImage = challengerObj.GetUtfString ("av");
@@ -613,11 +613,11 @@ public class Top10 : MonoBehaviour {
 			// its "god" object.
 			GlobalScript.gameSceneSFSobject = obj;
 
-			SFSObject player2Obj = obj.GetSFSObject ("god");
+			SFSObject player2Obj = (SFSObject)obj.GetSFSObject ("god");
 			GlobalScript.player2Name = player2Obj.GetUtfString ("ufn");
 			GlobalScript.player2Title = player2Obj.GetUtfString ("ut");
 
-			GlobalScript.weaponsArr = obj.GetSFSArray ("wps");
+			GlobalScript.weaponsArr = (SFSArray)obj.GetSFSArray ("wps");
 
 			GlobalScript.playerColorId = obj.GetInt ("gcid");
 			GlobalScript.player2Image = player2Obj.GetUtfString ("av");
@@ -661,7 +661,7 @@ public class Top10 : MonoBehaviour {
 			print (" GCU Obj is : " + obj.GetDump ());
 
 			// Replaces the shared connected-player list and its count with the server's snapshot.
-			GlobalScript.connectedPayers = obj.GetSFSArray ("scu");
+			GlobalScript.connectedPayers = (SFSArray)obj.GetSFSArray ("scu");
 			GlobalScript.connectedUsersCount = GlobalScript.connectedPayers.Size ();
 			
 		}else if (e.Params ["cmd"].Equals ("FIS")) {

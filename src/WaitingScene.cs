@@ -259,14 +259,14 @@ public class WaitingScene : MonoBehaviour {
 			// The full SM payload is stored globally for the game scene to read after the view
 			// changes.
 			GlobalScript.gameSceneSFSobject = obj;
-			SFSObject god = obj.GetSFSObject ("god");
+			SFSObject god = (SFSObject)obj.GetSFSObject ("god");
 			StartCoroutine (GlobalScript.coDownloadImage (player2Image, god.GetUtfString ("av"), 2, defaultImage));
 			print ("Obj SM  " + obj.GetDump ());
 
-			SFSObject gqm = obj.GetSFSObject ("gqm");
+			SFSObject gqm = (SFSObject)obj.GetSFSObject ("gqm");
 
 			noOneFound = false;
-			GlobalScript.weaponsArr = obj.GetSFSArray ("wps");
+			GlobalScript.weaponsArr = (SFSArray)obj.GetSFSArray ("wps");
 			player2Name.gameObject.SetActive (true);
 			player2Title.gameObject.SetActive (true);
 			player2Image.gameObject.SetActive (true);
@@ -335,7 +335,7 @@ public class WaitingScene : MonoBehaviour {
 		} else if (e.Params ["cmd"].Equals ("GCU")) {
 			SFSObject obj = (SFSObject)e.Params ["params"];
 			print (" GCU Obj is : " + obj.GetDump ());
-			GlobalScript.connectedPayers = obj.GetSFSArray ("scu");
+			GlobalScript.connectedPayers = (SFSArray)obj.GetSFSArray ("scu");
 			GlobalScript.connectedUsersCount = GlobalScript.connectedPayers.Size ();
 		} else if (e.Params ["cmd"].Equals ("GOHL")) {
 			SFSObject obj = (SFSObject)e.Params ["params"];

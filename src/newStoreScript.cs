@@ -500,7 +500,7 @@ public class newStoreScript : MonoBehaviour
 				// A payload without "rsp" is an incoming challenge. A payload with both "rsp" and
 				// "msg" means the player is not available.
 				if (!responseParams.ContainsKey ("rsp")) {
-					SFSObject msgObj = responseParams.GetSFSObject ("god");
+					SFSObject msgObj = (SFSObject)responseParams.GetSFSObject ("god");
 					string challengerName = msgObj.GetUtfString ("ufn");
 					string challengerImage = msgObj.GetUtfString ("av");
 					int challengerID = msgObj.GetInt ("sid");
@@ -539,7 +539,7 @@ public class newStoreScript : MonoBehaviour
 			print ("Obj SM  " + joinRes.GetDump ());
 			GlobalScript.gameSceneSFSobject = joinRes;
 			var userObj = joinRes.GetSFSObject ("god");
-			GlobalScript.weaponsArr = joinRes.GetSFSArray ("wps");
+			GlobalScript.weaponsArr = (SFSArray)joinRes.GetSFSArray ("wps");
 			GlobalScript.player2Name = userObj.GetUtfString ("ufn");
 			GlobalScript.player2Title = userObj.GetUtfString ("ut");
 			GlobalScript.playerColorId = joinRes.GetInt ("gcid");
@@ -554,7 +554,7 @@ public class newStoreScript : MonoBehaviour
 		} else if (e.Params ["cmd"].Equals ("GCU")) {
 			SFSObject resObj = (SFSObject)e.Params ["params"];
 			print (" GCU Obj is : " + resObj.GetDump ());
-			GlobalScript.connectedPayers = resObj.GetSFSArray ("scu");
+			GlobalScript.connectedPayers = (SFSArray)resObj.GetSFSArray ("scu");
 			GlobalScript.connectedUsersCount = GlobalScript.connectedPayers.Size ();
 		} else if (e.Params ["cmd"].Equals ("FIS")) {
 			SFSObject resObj = (SFSObject)e.Params ["params"];
