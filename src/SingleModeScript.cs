@@ -2010,9 +2010,9 @@ public class SingleModeScript : MonoBehaviour {
   /// <summary>
   /// Every answer except the correct one and the clicked one is hidden, so at most two remain.
   /// </summary>
-  private void removeExtraAnswers(int correctAnswer, Button wrongAnswer) {
+  private void removeExtraAnswers(int correctIndex, Button clickedAnswer) {
     for (var i = 0; i < answersButtons.Length; i++) {
-      if (correctAnswer != i && wrongAnswer != answersButtons[i]) {
+      if (correctIndex != i && clickedAnswer != answersButtons[i]) {
         answersButtons[i].gameObject.SetActive(false);
       }
     }
