@@ -1122,8 +1122,8 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
                 {
                     ISFSObject param = (SFSObject)e.Params["params"];
                     print(" GCU Obj is : " + param.GetDump());     
-                    GlobalScript.connectedPayers = (SFSArray) param.GetSFSArray("scu");
-                    GlobalScript.connectedUsersCount = GlobalScript.connectedPayers.Size();
+                    GlobalScript.connectedPlayers = (SFSArray) param.GetSFSArray("scu");
+                    GlobalScript.connectedUsersCount = GlobalScript.connectedPlayers.Size();
                     
                     
                     

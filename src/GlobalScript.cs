@@ -160,7 +160,7 @@ public class GlobalScript : MonoBehaviour {
 
 	Canvas canvas;
 
-	public static SFSArray connectedPayers = null;
+	public static SFSArray connectedPlayers = null;
 
 	public static bool notifyMail = false;
 

@@ -171,10 +171,10 @@ public class InviteScene : MonoBehaviour
 		} else if(e.Params["cmd"].Equals("GCU")){
 			SFSObject obj = (SFSObject)e.Params["params"];
 			print(" GCU Obj is : " + obj.GetDump());
-			GlobalScript.connectedPayers = (SFSArray)obj.GetSFSArray("scu");
+			GlobalScript.connectedPlayers = (SFSArray)obj.GetSFSArray("scu");
 			// The count is copied here so screens can read it without going through the array
 			// again.
-			GlobalScript.connectedUsersCount = GlobalScript.connectedPayers.Size();
+			GlobalScript.connectedUsersCount = GlobalScript.connectedPlayers.Size();
 		} else if(e.Params["cmd"].Equals("REFR")) {
 			SFSObject obj = (SFSObject)e.Params["params"];
 			print(" REFR Obj is : " + obj.GetDump());

@@ -423,7 +423,7 @@ public class MailConfirmationScript : MonoBehaviour
             Sfs2X.Entities.Data.SFSObject receivedObj = (Sfs2X.Entities.Data.SFSObject)e.Params["params"];
 
             print(" GCU Obj is : " + receivedObj.GetDump());
-            GlobalScript.connectedPayers = (SFSArray)receivedObj.GetSFSArray("scu");
+            GlobalScript.connectedPlayers = (SFSArray)receivedObj.GetSFSArray("scu");
         }
         else if (e.Params["cmd"].Equals("REFR"))
         {

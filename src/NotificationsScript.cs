@@ -559,8 +559,8 @@ public class NotificationsScript : MonoBehaviour {
 			SFSObject obj = (SFSObject) e.Params["params"];
 			print (" GCU Obj is : "+obj.GetDump ());
 
-			GlobalScript.connectedPayers = (SFSArray)obj.GetSFSArray ("scu");
-			GlobalScript.connectedUsersCount = GlobalScript.connectedPayers.Size ();
+			GlobalScript.connectedPlayers = (SFSArray)obj.GetSFSArray ("scu");
+			GlobalScript.connectedUsersCount = GlobalScript.connectedPlayers.Size ();
 		}
 		else if(e.Params["cmd"].Equals("FIS")){
 			SFSObject obj = (SFSObject) e.Params["params"];

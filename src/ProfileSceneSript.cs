@@ -631,8 +631,8 @@ public class ProfileSceneSript : MonoBehaviour {
             print(" GCU Obj is : " + responseObject.GetDump());
             // The full connected user list replaces the cached one, and the count is derived from
             // its size.
-            GlobalScript.connectedPayers = (SFSArray)responseObject.GetSFSArray("scu");
-            GlobalScript.connectedUsersCount = GlobalScript.connectedPayers.Size();
+            GlobalScript.connectedPlayers = (SFSArray)responseObject.GetSFSArray("scu");
+            GlobalScript.connectedUsersCount = GlobalScript.connectedPlayers.Size();
         }
         else if (e.Params["cmd"].Equals("FIS")) {
             SFSObject responseObject = (SFSObject)e.Params["params"];

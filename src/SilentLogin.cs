@@ -480,8 +480,8 @@ public class SilentLogin : MonoBehaviour
         {
             var gcuObj = (SFSObject)e.Params["params"];
             print(" GCU Obj is : " + gcuObj.GetDump());
-            GlobalScript.connectedPayers = (SFSArray)gcuObj.GetSFSArray("scu");
-            GlobalScript.connectedUsersCount = GlobalScript.connectedPayers.Size();
+            GlobalScript.connectedPlayers = (SFSArray)gcuObj.GetSFSArray("scu");
+            GlobalScript.connectedUsersCount = GlobalScript.connectedPlayers.Size();
         }
         else if (e.Params["cmd"].Equals("NE"))
         {

@@ -567,8 +567,8 @@ public class Store : MonoBehaviour {
         {
             SFSObject _responseParams = (SFSObject)e.Params["params"];
             print(" GCU Obj is : " + _responseParams.GetDump());
-            GlobalScript.connectedPayers = (SFSArray)_responseParams.GetSFSArray("scu");
-            GlobalScript.connectedUsersCount = GlobalScript.connectedPayers.Size();
+            GlobalScript.connectedPlayers = (SFSArray)_responseParams.GetSFSArray("scu");
+            GlobalScript.connectedUsersCount = GlobalScript.connectedPlayers.Size();
         }
         else if (e.Params["cmd"].Equals("FIS"))
         {

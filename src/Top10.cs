@@ -661,8 +661,8 @@ public class Top10 : MonoBehaviour {
 			print (" GCU Obj is : " + obj.GetDump ());
 
 			// Replaces the shared connected-player list and its count with the server's snapshot.
-			GlobalScript.connectedPayers = (SFSArray)obj.GetSFSArray ("scu");
-			GlobalScript.connectedUsersCount = GlobalScript.connectedPayers.Size ();
+			GlobalScript.connectedPlayers = (SFSArray)obj.GetSFSArray ("scu");
+			GlobalScript.connectedUsersCount = GlobalScript.connectedPlayers.Size ();
 			
 		}else if (e.Params ["cmd"].Equals ("FIS")) {
 

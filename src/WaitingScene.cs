@@ -335,8 +335,8 @@ public class WaitingScene : MonoBehaviour {
 		} else if (e.Params ["cmd"].Equals ("GCU")) {
 			SFSObject obj = (SFSObject)e.Params ["params"];
 			print (" GCU Obj is : " + obj.GetDump ());
-			GlobalScript.connectedPayers = (SFSArray)obj.GetSFSArray ("scu");
-			GlobalScript.connectedUsersCount = GlobalScript.connectedPayers.Size ();
+			GlobalScript.connectedPlayers = (SFSArray)obj.GetSFSArray ("scu");
+			GlobalScript.connectedUsersCount = GlobalScript.connectedPlayers.Size ();
 		} else if (e.Params ["cmd"].Equals ("GOHL")) {
 			SFSObject obj = (SFSObject)e.Params ["params"];
 			print ("Hexa  GOHL Obj is : " + obj.GetDump ());

@@ -554,8 +554,8 @@ public class newStoreScript : MonoBehaviour
 		} else if (e.Params ["cmd"].Equals ("GCU")) {
 			SFSObject resObj = (SFSObject)e.Params ["params"];
 			print (" GCU Obj is : " + resObj.GetDump ());
-			GlobalScript.connectedPayers = (SFSArray)resObj.GetSFSArray ("scu");
-			GlobalScript.connectedUsersCount = GlobalScript.connectedPayers.Size ();
+			GlobalScript.connectedPlayers = (SFSArray)resObj.GetSFSArray ("scu");
+			GlobalScript.connectedUsersCount = GlobalScript.connectedPlayers.Size ();
 		} else if (e.Params ["cmd"].Equals ("FIS")) {
 			SFSObject resObj = (SFSObject)e.Params ["params"];
 			print (" FIS Obj is : " + resObj.GetDump ());
