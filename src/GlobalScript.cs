@@ -41,7 +41,7 @@ public class GlobalScript : MonoBehaviour {
 	public static int HTTP = 0;
 	public static int HTTPS = 0;
 
-	public static string zoonName = "hexa";
+	public static string zoneName = "hexa";
 
 	public static string myProfileRank = "";
 	public static bool alreadyLoggedIn = false;
@@ -112,7 +112,7 @@ public class GlobalScript : MonoBehaviour {
 
 	public static bool inappFinishLoad = false;
 
-	public static bool firtTimeInLobby = false;
+	public static bool firstTimeInLobby = false;
 
 	public static string packageEnum = "";
 
@@ -146,7 +146,7 @@ public class GlobalScript : MonoBehaviour {
 
 	public static string errorMessage = "";
 
-	public static string interstitalAdsEnabled = "";
+	public static string interstitialAdsEnabled = "";
 
 	public static bool isTesting = false;
 
@@ -166,7 +166,7 @@ public class GlobalScript : MonoBehaviour {
 
 	public static bool mailWaitingForValidation = false;
 
-	public static string mailValidatinoMessage = "";
+	public static string mailValidationMessage = "";
 
 	public static string supportMail = "support@company.example";
 
@@ -238,7 +238,7 @@ public class GlobalScript : MonoBehaviour {
 
     public static bool guestPopupOpened = false;
 
-    public static bool isLiveRecieved = false;
+    public static bool isLiveReceived = false;
 
     public static bool isFromNoCoin = false;
 
@@ -323,7 +323,7 @@ public class GlobalScript : MonoBehaviour {
 		}
 	}
 
-	public static bool checkForIntenetConnection(Image Panel)
+	public static bool checkForInternetConnection(Image Panel)
 	{
 		if (Application.internetReachability == NetworkReachability.ReachableViaCarrierDataNetwork ||Application.internetReachability == NetworkReachability.ReachableViaLocalAreaNetwork)
 		{

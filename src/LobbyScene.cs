@@ -107,7 +107,7 @@ public class LobbyScene : MonoBehaviour {
 	// Use this for initialization
 	void Awake () {
 		connectionIsFailed = false;
-		if (GlobalScript.firtTimeInLobby) {
+		if (GlobalScript.firstTimeInLobby) {
 						lobbyPanel.GetComponent<Animator> ().enabled = false;
 				}
 		if(GlobalScript.isGuestLogin){
@@ -240,10 +240,10 @@ public class LobbyScene : MonoBehaviour {
 			progressBarText.GetComponent<Text>().text =  PlayerPrefs.GetFloat("CurrentScore").ToString() + " / " + PlayerPrefs.GetFloat("MaxScore").ToString();
 		}
 
-		// firtTimeInLobby is static, so the mail reminder, or for guests the language picker, runs
+		// firstTimeInLobby is static, so the mail reminder, or for guests the language picker, runs
 		// only on the first lobby visit of the session.
-		if (!GlobalScript.firtTimeInLobby) {
-						GlobalScript.firtTimeInLobby = true;
+		if (!GlobalScript.firstTimeInLobby) {
+						GlobalScript.firstTimeInLobby = true;
 						
 						if (!GlobalScript.isGuestLogin) {
 								if (PlayerPrefs.GetInt ("TutorialShown") != 0) {

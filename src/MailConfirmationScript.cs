@@ -130,7 +130,7 @@ public class MailConfirmationScript : MonoBehaviour
             mailValidationMessageImage.gameObject.SetActive(true);
             mailValidationMessageImage.GetComponent<Animator>().Play("LikePopupShowing");
 
-            mailValidationText.text = GlobalScript.mailValidatinoMessage;
+            mailValidationText.text = GlobalScript.mailValidationMessage;
 
             resetInputField.text = GlobalScript.playerEmail;
 

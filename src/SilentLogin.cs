@@ -349,7 +349,7 @@ public class SilentLogin : MonoBehaviour
             print("RDY Obj is languae " + rdyObj.GetDump());
 
             GlobalScript.bannersAdsEnabled = rdyObj.GetUtfString("adf");
-            GlobalScript.interstitalAdsEnabled = rdyObj.GetUtfString("adfi");
+            GlobalScript.interstitialAdsEnabled = rdyObj.GetUtfString("adfi");
 
             GlobalScript.playerTitle = rdyObj.GetUtfString("ut");
             GlobalScript.playerScore = rdyObj.GetInt("scr").ToString();
@@ -489,7 +489,7 @@ public class SilentLogin : MonoBehaviour
             print(" NE Obj is : " + neObj.GetDump());
             GlobalScript.notifyMail = true;
             GlobalScript.mailWaitingForValidation = neObj.GetBool("e");
-            GlobalScript.mailValidatinoMessage = neObj.GetUtfString("msg");
+            GlobalScript.mailValidationMessage = neObj.GetUtfString("msg");
         }
     }
 
@@ -558,7 +558,7 @@ public class SilentLogin : MonoBehaviour
     {
         GlobalScript.clearData();
         GlobalScript.firstUse = false;
-        GlobalScript.firtTimeInLobby = false;
+        GlobalScript.firstTimeInLobby = false;
         // Facebook is logged out only when the SDK is initialized. Local data is cleared either
         // way.
         if (FB.IsInitialized)

@@ -64,7 +64,7 @@ public class SmartFoxConnection
       cfg.HttpsPort = Int32.Parse(FirebaseRemoteConfig.GetValue("HTTPS").StringValue.ToString());
 	cfg.Port = Int32.Parse(FirebaseRemoteConfig.GetValue("ServerPort").StringValue.ToString());
 
-            cfg.Zone = GlobalScript.zoonName;
+            cfg.Zone = GlobalScript.zoneName;
             // The same remote values are copied to GlobalScript so other code can read the address
             // without this instance.
             GlobalScript.HostIP = FirebaseRemoteConfig.GetValue("HostIP").StringValue;
@@ -260,7 +260,7 @@ public class SmartFoxConnection
                
                 // The user name is socialId, which stays empty unless it is set before connecting.
                 // The password is empty and the zone matches cfg.Zone.
-                sfs.Send(new LoginRequest(socialId, string.Empty, GlobalScript.zoonName, loginParams));
+                sfs.Send(new LoginRequest(socialId, string.Empty, GlobalScript.zoneName, loginParams));
                 Debug.Log(sfs.IsConnected);
 
         }
