@@ -1160,10 +1160,10 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 					print (" RG Obj is : " + param.GetDump ());
 
 					Image playerImage;
-					Image drawGiftRecievedPanel = GlobalScript.drawGiftRecievedPanel(viewPanel, param);
-					if(drawGiftRecievedPanel!=null)
+					Image drawGiftReceivedPanel = GlobalScript.drawGiftReceivedPanel(viewPanel, param);
+					if(drawGiftReceivedPanel!=null)
 					{
-						playerImage = drawGiftRecievedPanel.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
+						playerImage = drawGiftReceivedPanel.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
 						StartCoroutine (GlobalScript.coDownloadImage (playerImage,  param.GetUtfString("av"), 3, GlobalScript.defaultMaleImage));
 
 					}
@@ -1172,8 +1172,8 @@ public class ChallengeScene : MonoBehaviour, InputFieldSimulator.OnSubmitListene
 
 					ISFSObject param = (SFSObject)e.Params ["params"];
 					print (" QG Obj is : " + param.GetDump ());
-					Image drawGiftRecivedAction = GlobalScript.drawGiftRecivedAction(viewPanel, param);
-					Image playerImage = drawGiftRecivedAction.transform.GetChild(0).GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
+					Image drawGiftReceivedAction = GlobalScript.drawGiftReceivedAction(viewPanel, param);
+					Image playerImage = drawGiftReceivedAction.transform.GetChild(0).GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
 					StartCoroutine (GlobalScript.coDownloadImage (playerImage,  param.GetUtfString("av"), 3, GlobalScript.defaultMaleImage));
 
 				} else if (e.Params ["cmd"].Equals ("SH")) {

@@ -753,7 +753,7 @@ public class GameControl : MonoBehaviour
             SFSObject obj = (SFSObject)e.Params["params"];
             print(" RG Obj is : " + obj.GetDump());
 
-            Image recGiftImage = GlobalScript.drawGiftRecievedPanel(viewPanel, obj);
+            Image recGiftImage = GlobalScript.drawGiftReceivedPanel(viewPanel, obj);
 
             if (recGiftImage != null)
             {
@@ -767,7 +767,7 @@ public class GameControl : MonoBehaviour
             SFSObject obj = (SFSObject)e.Params["params"];
             print(" QG Obj is : " + obj.GetDump());
 
-            Image recGiftImage = GlobalScript.drawGiftRecivedAction(viewPanel, obj);
+            Image recGiftImage = GlobalScript.drawGiftReceivedAction(viewPanel, obj);
 
             Image recGiftProfileImage = recGiftImage.transform.GetChild(0).GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
             StartCoroutine(GlobalScript.coDownloadImage(recGiftProfileImage, obj.GetUtfString("av"), 3, GlobalScript.defaultMaleImage));

@@ -1079,7 +1079,7 @@ public class GlobalScript : MonoBehaviour {
 	public void pluginCallBack (string response){
 
 	}
-	public static Image drawMailConfimationPanel(Image panel,LobbyScene lobbyScene){
+	public static Image drawMailConfirmationPanel(Image panel,LobbyScene lobbyScene){
 		Image view = Instantiate(Resources.Load("Mail - Panel", typeof(Image))) as Image;
 		view.transform.SetParent (panel.transform,false);
 		MailConfirmationScript mailScript = view.GetComponent<MailConfirmationScript> ();
@@ -1113,7 +1113,7 @@ public class GlobalScript : MonoBehaviour {
 		}
 	}
 
-	public static Image drawGiftRecievedPanel(Image panel,SFSObject sfsObj){
+	public static Image drawGiftReceivedPanel(Image panel,SFSObject sfsObj){
 				Image popupObject = Instantiate(Resources.Load("GiftRecieve - Panel ", typeof(Image))) as Image;
 		popupObject.GetComponent<Animator> ().Play ("OnlineBarClip");
 				popupObject.transform.SetParent(panel.transform, false);
@@ -1129,7 +1129,7 @@ public class GlobalScript : MonoBehaviour {
 				return popupObject;
 	}
 
-	public static Image drawGiftRecivedAction(Image panel,SFSObject sfsObj){
+	public static Image drawGiftReceivedAction(Image panel,SFSObject sfsObj){
 		Image popupImage = Instantiate(Resources.Load("GiftRecievedAction - Panel", typeof(Image))) as Image;
 		popupImage.GetComponent<Animator> ().Play ("LikePopupShowing");
 		popupImage.transform.SetParent (panel.transform, false);
@@ -1209,7 +1209,7 @@ public class GlobalScript : MonoBehaviour {
 		return popupObject;
 	}
 
-	public static Image showCongrulationPopup(SFSObject sfsObj){
+	public static Image showCongratulationPopup(SFSObject sfsObj){
 		string title = sfsObj.GetUtfString ("title").ToString ();
 		Image popupObject = Instantiate (Resources.Load ("Congratulation - Panel", typeof(Image))) as Image;
 		popupObject.transform.SetParent (sceneManager.toastsPanel.transform, false);
@@ -1228,7 +1228,7 @@ public class GlobalScript : MonoBehaviour {
 		return popupObject;
 	}
 
-	public static Image showCongrulationPopup(string msg,string title,string type){
+	public static Image showCongratulationPopup(string msg,string title,string type){
 		Image popupObject = Instantiate (Resources.Load ("Congratulation - Panel", typeof(Image))) as Image;
 		popupObject.transform.SetParent (sceneManager.toastsPanel.transform, false);
 		popupObject.GetComponent<CongratzScript> ().bodyText.text = msg;

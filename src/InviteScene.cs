@@ -201,7 +201,7 @@ public class InviteScene : MonoBehaviour
 			SFSObject obj = (SFSObject)e.Params["params"];
 			print(" RG Obj is : " + obj.GetDump());
 			
-			Image giftRecievedLayout = GlobalScript.drawGiftRecievedPanel(GlobalScript.sceneManager.toastsPanel, obj);
+			Image giftRecievedLayout = GlobalScript.drawGiftReceivedPanel(GlobalScript.sceneManager.toastsPanel, obj);
 			// The gift panel may come back null and is checked here; the QG path below uses its
 			// panel without a check.
 			if(giftRecievedLayout != null) {
@@ -213,7 +213,7 @@ public class InviteScene : MonoBehaviour
 			SFSObject obj = (SFSObject)e.Params["params"];
 			print(" QG Obj is : " + obj.GetDump());
 			
-			Image giftRecievedLayout = GlobalScript.drawGiftRecivedAction(GlobalScript.sceneManager.toastsPanel, obj);
+			Image giftRecievedLayout = GlobalScript.drawGiftReceivedAction(GlobalScript.sceneManager.toastsPanel, obj);
 			Image avatarImage = giftRecievedLayout.transform.GetChild(0).GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
 			
 			StartCoroutine(GlobalScript.coDownloadImage(avatarImage, obj.GetUtfString("av"), 3, GlobalScript.defaultMaleImage));

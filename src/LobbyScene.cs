@@ -473,7 +473,7 @@ public class LobbyScene : MonoBehaviour {
 									PlayerPrefs.SetString("MailPopupNextDate",convertedDate);
 									PlayerPrefs.SetInt("mailPopupAppeared",1);
 									PlayerPrefs.Save();
-									mailPanel = GlobalScript.drawMailConfimationPanel(GlobalScript.sceneManager.toastsPanel,this);
+									mailPanel = GlobalScript.drawMailConfirmationPanel(GlobalScript.sceneManager.toastsPanel,this);
 								}
 
 						}
@@ -1454,7 +1454,7 @@ public class LobbyScene : MonoBehaviour {
 		} else if (e.Params ["cmd"].Equals ("RG")) {
 			SFSObject Obj = (SFSObject)e.Params ["params"];
 			print (" RG Obj is : " + Obj.GetDump ());
-			Image FRPopup = GlobalScript.drawGiftRecievedPanel (lobbyPanel,Obj);
+			Image FRPopup = GlobalScript.drawGiftReceivedPanel (lobbyPanel,Obj);
 				
 			if(FRPopup!=null){
 				Image playerObj = FRPopup.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
@@ -1463,7 +1463,7 @@ public class LobbyScene : MonoBehaviour {
 		} else if (e.Params ["cmd"].Equals ("QG")) {
 			SFSObject Obj = (SFSObject)e.Params ["params"];
 			print (" QG Obj is : " + Obj.GetDump ());
-			Image FRPopup = GlobalScript.drawGiftRecivedAction(lobbyPanel,Obj);
+			Image FRPopup = GlobalScript.drawGiftReceivedAction(lobbyPanel,Obj);
 			Image playerObj = FRPopup.transform.GetChild(0).GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
 			StartCoroutine (GlobalScript.coDownloadImage (playerObj, Obj.GetUtfString ("av"), 3, GlobalScript.defaultMaleImage));
 		}else if(e.Params["cmd"].Equals("SH")){
@@ -1484,7 +1484,7 @@ public class LobbyScene : MonoBehaviour {
         {
             SFSObject Obj = (SFSObject)e.Params["params"];
             Debug.Log("PCR res : " + Obj.GetDump());
-			GlobalScript.showCongrulationPopup (Obj);
+			GlobalScript.showCongratulationPopup (Obj);
         }
         else if(e.Params["cmd"].Equals("NUL"))
         {

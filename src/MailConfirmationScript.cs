@@ -50,7 +50,7 @@ public class MailConfirmationScript : MonoBehaviour
         // hands them back on close, so skipping that call leaves the lobby deaf to the server.
         sfsFox.Caller = this;
 
-        drawMailConfimationPanel();
+        drawMailConfirmationPanel();
 
     }
 
@@ -113,7 +113,7 @@ public class MailConfirmationScript : MonoBehaviour
     /// Shows the entry panel when no address is awaiting validation, otherwise the validation panel
     /// pre-filled with the stored address.
     /// </summary>
-    public void drawMailConfimationPanel()
+    public void drawMailConfirmationPanel()
     {
         if (!GlobalScript.mailWaitingForValidation)
         {
@@ -459,7 +459,7 @@ public class MailConfirmationScript : MonoBehaviour
             Sfs2X.Entities.Data.SFSObject receivedObj = (Sfs2X.Entities.Data.SFSObject)e.Params["params"];
             print(" RG Obj is : " + receivedObj.GetDump());
 
-            Image popup = GlobalScript.drawGiftRecievedPanel(mailConfirmationPanel, receivedObj);
+            Image popup = GlobalScript.drawGiftReceivedPanel(mailConfirmationPanel, receivedObj);
 
             // The gift panel may not be drawn, so the avatar is loaded only when a popup came
             // back.
@@ -474,7 +474,7 @@ public class MailConfirmationScript : MonoBehaviour
             Sfs2X.Entities.Data.SFSObject receivedObj = (Sfs2X.Entities.Data.SFSObject)e.Params["params"];
             print(" QG Obj is : " + receivedObj.GetDump());
 
-            Image popup = GlobalScript.drawGiftRecivedAction(mailConfirmationPanel, receivedObj);
+            Image popup = GlobalScript.drawGiftReceivedAction(mailConfirmationPanel, receivedObj);
 
             // Same fixed child path for the avatar as above, but one level deeper than the
             // gift-received panel's path.

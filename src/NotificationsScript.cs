@@ -596,8 +596,8 @@ public class NotificationsScript : MonoBehaviour {
 		else if(e.Params["cmd"].Equals("RG")){
 			SFSObject obj = (SFSObject) e.Params["params"];
 			print (" RG Obj is : "+obj.GetDump ());
-			Image toast = GlobalScript.drawGiftRecievedPanel (viewPanel,obj);
-			// drawGiftRecievedPanel can return null, and in that case no sender image is loaded.
+			Image toast = GlobalScript.drawGiftReceivedPanel (viewPanel,obj);
+			// drawGiftReceivedPanel can return null, and in that case no sender image is loaded.
 			if (toast != null) {
 				Image giftSenderImage = toast.transform.GetChild (0).GetChild (0).GetChild (0).GetComponent<Image> ();
 				StartCoroutine (GlobalScript.coDownloadImage (giftSenderImage, obj.GetUtfString ("av"),3,GlobalScript.defaultMaleImage));
@@ -606,7 +606,7 @@ public class NotificationsScript : MonoBehaviour {
 		else if(e.Params["cmd"].Equals("QG")){
 			SFSObject obj = (SFSObject) e.Params["params"];
 			print (" QG Obj is : "+obj.GetDump ());
-			Image toast = GlobalScript.drawGiftRecivedAction (viewPanel,obj);
+			Image toast = GlobalScript.drawGiftReceivedAction (viewPanel,obj);
 			Image giftSenderImage = toast.transform.GetChild (0).GetChild (0).GetChild (0).GetChild (0).GetComponent<Image> ();
 			StartCoroutine (GlobalScript.coDownloadImage (giftSenderImage, obj.GetUtfString ("av"),3,GlobalScript.defaultMaleImage));
 		}

@@ -41,7 +41,7 @@ public class PagerScript : MonoBehaviour
         if (!GlobalScript.isGuestLogin && GlobalScript.notifyMail)
         {
             GlobalScript.notifyMail = false;
-            mailConfirmationPanel = GlobalScript.drawMailConfimationPanel(GlobalScript.sceneManager.toastsPanel, lobbyScene);
+            mailConfirmationPanel = GlobalScript.drawMailConfirmationPanel(GlobalScript.sceneManager.toastsPanel, lobbyScene);
         }
         // Blur canvas, panel and camera effect are all turned off before hiding this pager.
         GlobalScript.sceneManager.blurCanvas.gameObject.SetActive(false);

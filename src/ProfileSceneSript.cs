@@ -693,7 +693,7 @@ public class ProfileSceneSript : MonoBehaviour {
         else if (e.Params["cmd"].Equals("RG")) {
             SFSObject responseObject = (SFSObject)e.Params["params"];
             print(" RG Obj is : " + responseObject.GetDump());
-            Image notifactionPopup = GlobalScript.drawGiftRecievedPanel(viewPanel, responseObject);
+            Image notifactionPopup = GlobalScript.drawGiftReceivedPanel(viewPanel, responseObject);
             if (notifactionPopup != null) {
                 Image tmpImg =
                 notifactionPopup.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
@@ -704,7 +704,7 @@ public class ProfileSceneSript : MonoBehaviour {
         else if (e.Params["cmd"].Equals("QG")) {
             SFSObject responseObject = (SFSObject)e.Params["params"];
             print(" QG Obj is : " + responseObject.GetDump());
-            Image notifactionPopup = GlobalScript.drawGiftRecivedAction(viewPanel, responseObject);
+            Image notifactionPopup = GlobalScript.drawGiftReceivedAction(viewPanel, responseObject);
             Image tmpImg =
                 notifactionPopup.transform.GetChild(0).GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
             StartCoroutine(GlobalScript.coDownloadImage(tmpImg, responseObject.GetUtfString("av"), 3, GlobalScript.defaultMaleImage));

@@ -1400,7 +1400,7 @@ public class SingleModeScript : MonoBehaviour {
     } else if (e.Params["cmd"].Equals("CPU")) {
       var SFSObj = (SFSObject)e.Params["params"];
       Debug.Log("PCR res : " + SFSObj.GetDump());
-      GlobalScript.showCongrulationPopup(SFSObj);
+      GlobalScript.showCongratulationPopup(SFSObj);
     } else if (e.Params["cmd"].Equals("USI")) {
       var SFSObj = (SFSObject)e.Params["params"];
       Debug.Log("USI res : " + SFSObj.GetDump());

@@ -606,7 +606,7 @@ public class Store : MonoBehaviour {
             SFSObject _responseParams = (SFSObject)e.Params["params"];
             print(" RG Obj is : " + _responseParams.GetDump());
 
-            Image giftPanel = GlobalScript.drawGiftRecievedPanel(panel, _responseParams);
+            Image giftPanel = GlobalScript.drawGiftReceivedPanel(panel, _responseParams);
             if (giftPanel != null)
             {
                 Image PlayerImg = giftPanel.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
@@ -618,7 +618,7 @@ public class Store : MonoBehaviour {
             SFSObject _responseParams = (SFSObject)e.Params["params"];
             print(" QG Obj is : " + _responseParams.GetDump());
 
-            Image giftPanel = GlobalScript.drawGiftRecivedAction(panel, _responseParams);
+            Image giftPanel = GlobalScript.drawGiftReceivedAction(panel, _responseParams);
             // Unlike RG, this result is used without a null check.
             Image PlayerImg = giftPanel.transform.GetChild(0).GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>();
             StartCoroutine(GlobalScript.coDownloadImage(PlayerImg, _responseParams.GetUtfString("av"), 3, GlobalScript.defaultMaleImage));

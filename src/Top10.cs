@@ -702,7 +702,7 @@ public class Top10 : MonoBehaviour {
 			SFSObject obj = (SFSObject)e.Params ["params"];
 			print (" RG Obj is : " + obj.GetDump ());
 
-			Image giftRecievedPanel = GlobalScript.drawGiftRecievedPanel (viewPanel, obj);
+			Image giftRecievedPanel = GlobalScript.drawGiftReceivedPanel (viewPanel, obj);
 
 			if(giftRecievedPanel != null){
 				Image image = giftRecievedPanel.transform.GetChild (0).GetChild(0).GetChild(0).GetComponent<Image> ();
@@ -715,7 +715,7 @@ public class Top10 : MonoBehaviour {
 			SFSObject obj = (SFSObject)e.Params ["params"];
 			print (" QG Obj is : " + obj.GetDump ());
 
-			Image Panel = GlobalScript.drawGiftRecivedAction (viewPanel, obj);
+			Image Panel = GlobalScript.drawGiftReceivedAction (viewPanel, obj);
 			Image image = Panel.transform.GetChild (0).GetChild (0).GetChild (0).GetChild(0).GetComponent<Image> ();
 
 					StartCoroutine(GlobalScript.coDownloadImage (image,obj.GetUtfString ("av"),3,GlobalScript.defaultMaleImage));

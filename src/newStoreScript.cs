@@ -584,7 +584,7 @@ public class newStoreScript : MonoBehaviour
 		} else if (e.Params ["cmd"].Equals ("RG")) {
 			SFSObject resObj = (SFSObject)e.Params ["params"];
 			print (" RG Obj is : " + resObj.GetDump ());
-			Image toast = GlobalScript.drawGiftRecievedPanel (viewPanel, resObj);
+			Image toast = GlobalScript.drawGiftReceivedPanel (viewPanel, resObj);
 			if (toast != null) {
 				Image senderImage = toast.transform.GetChild (0).GetChild (0).GetChild (0).GetComponent<Image> ();
 				StartCoroutine (GlobalScript.coDownloadImage (senderImage, resObj.GetUtfString ("av"),3,GlobalScript.defaultMaleImage));
@@ -592,7 +592,7 @@ public class newStoreScript : MonoBehaviour
 		} else if (e.Params ["cmd"].Equals ("QG")) {
 			SFSObject resObj = (SFSObject)e.Params ["params"];
 			print (" QG Obj is : " + resObj.GetDump ());
-			Image toast = GlobalScript.drawGiftRecivedAction (viewPanel, resObj);
+			Image toast = GlobalScript.drawGiftReceivedAction (viewPanel, resObj);
 			Image giftImage = toast.transform.GetChild (0).GetChild (0).GetChild (0).GetChild (0).GetComponent<Image> ();
 			StartCoroutine (GlobalScript.coDownloadImage (giftImage, resObj.GetUtfString ("av"),3,GlobalScript.defaultMaleImage));
 		} else if (e.Params ["cmd"].Equals ("SH")) {
