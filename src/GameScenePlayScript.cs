@@ -349,7 +349,7 @@ public class GameScenePlayScript : MonoBehaviour
                         if(GlobalScript.playerColorId == 1){
                             GlobalScript.sendAnalyticsLog(AnalyticsData.MULTI_GAME_RED_LOST,"lose","you lose","Multi Game Scene Result View");
                         }else{
-                            GlobalScript.sendAnalyticsLog(AnalyticsData.MULTI_GAME_GREEM_LOST,"lose","you lose","Multi Game Scene Result View");
+                            GlobalScript.sendAnalyticsLog(AnalyticsData.MULTI_GAME_GREEN_LOST,"lose","you lose","Multi Game Scene Result View");
                         }
                     }else if(isdraw){
                         GlobalScript.sendAnalyticsLog(AnalyticsData.MULTI_GAME_DRAW,"draw","Draw","Multi Game Scene Result View");

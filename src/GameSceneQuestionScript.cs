@@ -520,7 +520,7 @@ public class GameSceneQuestionScript : MonoBehaviour
 
         if (isCorrectAnswer)
         {
-            GlobalScript.sendAnalyticsLog(AnalyticsData.MULTI_GAME_CORRECT_AMSWER, "correct", "correct", string.Empty);
+            GlobalScript.sendAnalyticsLog(AnalyticsData.MULTI_GAME_CORRECT_ANSWER, "correct", "correct", string.Empty);
         }
         else
         {

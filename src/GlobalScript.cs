@@ -630,7 +630,7 @@ public class GlobalScript : MonoBehaviour {
 
         Button firstButton = (popupObj.transform.GetChild(0).GetChild(2)).GetComponent<Button>();
         firstButton.onClick.AddListener(() => {
-            GlobalScript.sendAnalyticsLog(AnalyticsData.CLICKED_MULTTUTORIAL_HELP, "help tutorial multigame", "clicked", "lobby");
+            GlobalScript.sendAnalyticsLog(AnalyticsData.CLICKED_MULTITUTORIAL_HELP, "help tutorial multigame", "clicked", "lobby");
             popupObj.GetComponent<Animator>().Play("ReverseLikePopupShowing");
             GlobalScript.isHelpMultiPlayer = true;
             Destroy(popupObj.gameObject, 0.15f);
@@ -1140,7 +1140,7 @@ public class GlobalScript : MonoBehaviour {
 		(popupImage.transform.GetChild (0).GetChild (1)).GetComponent<Image> ().sprite = countryFlagSprite;
 		Button[] buttons  =  popupImage.gameObject.GetComponentsInChildren <Button> ();
 		buttons[0].onClick.AddListener (() => {
-            GlobalScript.sendAnalyticsLog(AnalyticsData.HEART_RECIEVED, "Accepted", "New Heart", "Ask/Request View Popup");
+            GlobalScript.sendAnalyticsLog(AnalyticsData.HEART_RECEIVED, "Accepted", "New Heart", "Ask/Request View Popup");
 
 			SFSObject objMsg = new SFSObject();
 			objMsg.PutInt("oid", sfsObj.GetInt("oid"));
@@ -1149,7 +1149,7 @@ public class GlobalScript : MonoBehaviour {
 			Destroy(popupImage.gameObject, 0.5f);
 		});
 		buttons[1].onClick.AddListener (() => {
-            GlobalScript.sendAnalyticsLog(AnalyticsData.HEART_RECIEVED, "Rejected", "Reject Heart", "Ask/Request View Popup");
+            GlobalScript.sendAnalyticsLog(AnalyticsData.HEART_RECEIVED, "Rejected", "Reject Heart", "Ask/Request View Popup");
 			popupImage.GetComponent<Animator>().Play("ReverseLikePopupShowing");
 			Destroy(popupImage.gameObject, 0.5f);
 		});

@@ -130,7 +130,7 @@ public class HeartTimerScript : MonoBehaviour
 		}
 		else if (!String.IsNullOrEmpty(result.PostId))
 		{
-			GlobalScript.sendAnalyticsLog(AnalyticsData.LEUAGE_VIEW_SOCIAL_SHARE, "Map view", "Share facebook", "Map View");
+			GlobalScript.sendAnalyticsLog(AnalyticsData.LEAGUE_VIEW_SOCIAL_SHARE, "Map view", "Share facebook", "Map View");
 			// The server is asked for extra hearts only when the share returned a post id; a
 			// cancelled share, an error or a share without a post id sends nothing.
 			sfs.Send(new Sfs2X.Requests.ExtensionRequest("soh", new Sfs2X.Entities.Data.SFSObject()));
@@ -180,7 +180,7 @@ public class HeartTimerScript : MonoBehaviour
 		// Set right after LogIn is called, so the flag is raised even if login later fails;
 		// LoginFailure clears it again.
 		isShareToTwitter = true;
-		GlobalScript.sendAnalyticsLog(AnalyticsData.LEUAGE_VIEW_SOCIAL_SHARE, "Map view", "Share Twitter", "Map View");
+		GlobalScript.sendAnalyticsLog(AnalyticsData.LEAGUE_VIEW_SOCIAL_SHARE, "Map view", "Share Twitter", "Map View");
 	}
 	public void ShareLoginComplete(TwitterSession session)
 	{

@@ -604,13 +604,13 @@ public class AnalyticsData
 {
 	public const string MULTI_GAME_INCORRECT_ANSWER = "Incorrect Answer: Multi Game Mode";
 	public const string LOBBY_VISIT = "Visit: Lobby";
-	public const string MULTI_GAME_CORRECT_AMSWER = "Correct Answer: Multi Game Mode";
+	public const string MULTI_GAME_CORRECT_ANSWER = "Correct Answer: Multi Game Mode";
 	public const string MULTI_GAME_VISIT = "Visit: Multi Game Mode";
-	public const string MULTI_GAME_EXTI_TO_LOBBY = "Exit to Lobby From Multi Game Mode";
+	public const string MULTI_GAME_EXIT_TO_LOBBY = "Exit to Lobby From Multi Game Mode";
 	public const string LOBBY_SELECT_CHALLENGE = "Select Challenge From Main Screen";
 	public const string MULTI_GAME_ROUND_COMPLETED = "Round Completed: Multi Game Mode";
 	public const string MULTI_GAME_RED_LOST = "Game Lost: Red Player";
-	public const string MULTI_GAME_GREEM_LOST = "Game Lost: Green Player";
+	public const string MULTI_GAME_GREEN_LOST = "Game Lost: Green Player";
 	public const string LOGIN_FACEBOOK = "Facebook Login";
 	public const string LOGIN_GPLUS = "GPlus Login";
 	public const string LOGIN_TWITTER = "Twitter Login";
@@ -620,11 +620,11 @@ public class AnalyticsData
 	public const string MULTI_GAME_SOCIAL_SHARE = "Social Share: Multi";
 	public const string SETTINGS_SOCIAL_SHARE = "Social Share: Settings";
 	public const string MAP_GAME_SOCIAL_SHARE = "Social Share: Map Game";
-	public const string LEUAGE_VIEW_SOCIAL_SHARE = "Social Share: Leuage View";
+	public const string LEAGUE_VIEW_SOCIAL_SHARE = "Social Share: Leuage View";
 	public const string MAP_VIEW_VISIT = "Visit: Map View";
 	public const string LANGUAGE_CHANGED = "Language Changed";
 	public const string SETTING_VISIT = "Visit: Setting View";
-	public const string MAP_SCENE_VISIST = "Visit: Map Scene Mode ";
+	public const string MAP_SCENE_VISIT = "Visit: Map Scene Mode ";
 	public const string SELECT_LEVEL_MAP_MODE = "Select Level: Map Mode";
 	public const string ROUND_COMPLETED = "Round completed win/lose view will appear";
 	public const string WAITING_VISIT = "Visit: Waiting View";
@@ -650,8 +650,8 @@ public class AnalyticsData
 	/// Communication Analaytics 
 	public const string INVITE_VISIT = "Visit: Invite View";
 	public const string EDIT_PROFILE_VISIT = "Visit: Edit Profile View";
-	public const string SEND_RECIEVE_VIEW_VISIT = "Visit: Send/Request View";
-	public const string HEART_RECIEVED = "Heart Recieved";
+	public const string SEND_RECEIVE_VIEW_VISIT = "Visit: Send/Request View";
+	public const string HEART_RECEIVED = "Heart Recieved";
 	public const string MAIL_CONFIRMED = "Mail Confirmed";
 	
 	/// Map Prize Won Interaction
@@ -674,7 +674,7 @@ public class AnalyticsData
 	public const string STORE_VISIT_FROM_MAP_GAME_SCENE = "Visit: Store From Map Game Mode";
 	public const string STORE_VISIT_FROM_MAP_VIEW = "Visit: Store From Map Game View";
 
-	public const string STORE_ITEM_SELECTD = "Store Item Selected";
+	public const string STORE_ITEM_SELECTED = "Store Item Selected";
 
 
 	public const string MAP_GAME_SCENE_VISIT = "Visit: Map Game Scene";
@@ -704,14 +704,14 @@ public class AnalyticsData
 	public const string RATE_APP_POPUP_RATELATER = "Rate App: Rate Later";
 	public const string RATE_APP_POPUP_RATENEVER = "Rate App: Rate Never";
 	/// Question Review
-	public const string QUESTION_REVIEW_POPOUP_VISIT = "Visit: Question Review View";
+	public const string QUESTION_REVIEW_POPUP_VISIT = "Visit: Question Review View";
 	public const string QUESTION_REVIEW_REPORTED = "Question Review: Question Reported";
 	/// Player Local Language Checks
 	public const string PLAYER_DEFAULT_LANGUAGE = "Player: Default Language";
 	/// About
 	public const string ABOUT_CALVETIA = "Open: About Calvetia Games";
 
-	public const string SETTINGS_PRIVACE = "Open: Privacy";
+	public const string SETTINGS_PRIVACY = "Open: Privacy";
 
 	public const string SETTINGS_RULES = "Open: Game Rules";
 	
@@ -751,7 +751,7 @@ public class AnalyticsData
 	public const string CLICKED_UPDATEVIEWVERSION = "update version: clicked on update button";
 
 	public const string CLICKED_HELP_LOBBY = "help lobby tutorial: clicked";
-	public const string CLICKED_MULTTUTORIAL_HELP = "help lobby tutorial : multi clicked";
+	public const string CLICKED_MULTITUTORIAL_HELP = "help lobby tutorial : multi clicked";
 	public const string CLICKED_LEAGUETUTORIAL_HELP = "help lobby tutorial:league clicked";
 
 	public const string CLICKED_WATCHVIDEO_LOBBY = "watch video in lobby :clicked";

@@ -443,7 +443,7 @@ public class SingleModeScript : MonoBehaviour {
     progressText.GetComponent<Text>().text =
         PlayerPrefs.GetFloat("CurrentScore").ToString() + " / " +
         PlayerPrefs.GetFloat("MaxScore").ToString();
-    GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_SCENE_VISIST, string.Empty,
+    GlobalScript.sendAnalyticsLog(AnalyticsData.MAP_SCENE_VISIT, string.Empty,
                                   string.Empty, screenName);
     blurEffect = Camera.main.GetComponent<Blur>();
     GlobalScript.playerNowPlaying = true;
